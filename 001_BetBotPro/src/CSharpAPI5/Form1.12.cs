@@ -1,0 +1,612 @@
+using BetBot;
+using BetBot.betfair.UK.exchange;
+using CSharpAPI5.Utils;
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.Dynamic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+namespace CSharpAPI5
+{
+    public partial class Form1 : System.Windows.Forms.Form
+    {
+        private void mainGrid_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            try
+            {
+                // Header clicks arrive with a row index of -1 and would fail the row lookup below.
+                if (e.RowIndex < 0)
+                {
+                    return;
+                }
+                DataGridViewRow dataGridViewRow;
+                int num;
+                TimeSpan t;
+                DataGridViewCell dataGridViewCell;
+                if (e.ColumnIndex == 0)
+                {
+                    dataGridViewRow = this.mainGrid.Rows[e.RowIndex];
+                    num = int.Parse(dataGridViewRow.Cells["marketId"].Value.ToString());
+                    t = Utilities.ToBST(DateTime.Now).Subtract(DateTime.Parse(dataGridViewRow.Cells["startTime"].Value.ToString(), Form1.culture_GB));
+                    // Suspended markets cannot be ticked or unticked; the click returns before the
+                    // selections grid is shown.
+                    if (Form1.suspendedMarkets.Contains(num))
+                    {
+                        return;
+                    }
+                    dataGridViewCell = dataGridViewRow.Cells[e.ColumnIndex];
+                    dataGridViewCell.Style.BackColor = Color.White;
+                    // The check cell toggles between true and null, not false; other code tests
+                    // for null to mean unticked.
+                    if (dataGridViewCell.Value == null)
+                    {
+                        // While a race is ticked as a whole, runner picking is disabled; unticking
+                        // enables it again.
+                        this.selectionsGrid.Enabled = false;
+                        dataGridViewCell.Value = true;
+                    }
+                    else
+                    {
+                        this.selectionsGrid.Enabled = true;
+                        dataGridViewCell.Value = null;
+                    }
+                    this.UpdateActiveRaces();
+                    // Changing the race tick clears any runner choices for that market, but only
+                    // after the file was saved, so the cleared list is written on the next save.
+                    if (Form1.selectionsToPlace.ContainsKey(num))
+                    {
+                        Form1.selectionsToPlace[num] = new List<int>();
+                    }
+                }
+                DataGridViewRow dataGridViewRow2 = this.mainGrid.Rows[e.RowIndex];
+                int num2 = int.Parse(dataGridViewRow2.Cells["marketId"].Value.ToString());
+                bool flag = false;
+                // flag is computed but never read.
+                if (dataGridViewRow2.Cells[0].Value == null)
+                {
+                    flag = true;
+                }
+                bool flag2 = false;
+                // The runner grid is editable only when the market status is known and ACTIVE; an
+                // unknown status leaves it read-only.
+                MarketStatusEnum? marketStatusEnum = this.GetMarketStatus(num2);
+                if (!marketStatusEnum.HasValue)
+                {
+                    flag2 = false;
+                }
+                else
+                {
+                    MarketStatusEnum? marketStatusEnum2 = marketStatusEnum;
+                    MarketStatusEnum marketStatusEnum3 = MarketStatusEnum.ACTIVE;
+                    bool flag3 = marketStatusEnum2 == marketStatusEnum3;
+                    flag2 = (flag3 && true);
+                }
+                this.selectionsGrid.Visible = true;
+                this.InitSelectionsGrid();
+                this.selectionsGrid.BringToFront();
+                this.tabControl1.SelectTab(1);
+                this.placebet_groupbox.Enabled = false;
+                this.manualbet_error.Visible = false;
+                this.RePaintSelectionsGrid(num2, flag2, false, null);
+            }
+            catch (Exception e2)
+            {
+                Utilities.Exc(e2);
+            }
+        }
+
+        private void InitSelectionsGrid()
+        {
+            // BSP switches the headers to starting price labels; the column visibility rules are
+            // the same in both branches.
+            bool flag = Utilities.GetProperty("BSP") == "1";
+            if (flag)
+            {
+                this.selectionsGrid.Columns["bf_lay"].HeaderText = "SP L";
+                this.selectionsGrid.Columns["bf_back"].HeaderText = "SP B";
+                this.selectionsGrid.Columns["bq_lay"].HeaderText = "SP L";
+                this.selectionsGrid.Columns["bq_back"].HeaderText = "SP B";
+                if (Utilities.GetProperty("BET_TYPE") == "L")
+                {
+                    // betfair.Value throws when betfair is null, which is the state where both
+                    // exchanges are shown.
+                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
+                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
+                    bool value = Form1.betfair.Value;
+                    if (value)
+                    {
+                        this.selectionsGrid.Columns["bq_back"].Visible = false;
+                        this.selectionsGrid.Columns["bq_lay"].Visible = false;
+                    }
+                    else
+                    {
+                        this.selectionsGrid.Columns["bq_back"].Visible = true;
+                        this.selectionsGrid.Columns["bq_lay"].Visible = true;
+                    }
+                }
+                else
+                {
+                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
+                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
+                    bool value = Form1.betfair.Value;
+                    if (value)
+                    {
+                        this.selectionsGrid.Columns["bq_back"].Visible = false;
+                        this.selectionsGrid.Columns["bq_lay"].Visible = false;
+                    }
+                    else
+                    {
+                        this.selectionsGrid.Columns["bq_back"].Visible = true;
+                        this.selectionsGrid.Columns["bq_lay"].Visible = true;
+                    }
+                }
+            }
+            else
+            {
+                this.selectionsGrid.Columns["bf_lay"].HeaderText = "L";
+                this.selectionsGrid.Columns["bf_back"].HeaderText = "B";
+                this.selectionsGrid.Columns["bq_lay"].HeaderText = "L";
+                this.selectionsGrid.Columns["bq_back"].HeaderText = "B";
+                this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
+                bool value = Form1.betfair.Value;
+                if (value)
+                {
+                    this.selectionsGrid.Columns["bq_back"].Visible = false;
+                    this.selectionsGrid.Columns["bq_lay"].Visible = false;
+                }
+                else
+                {
+                    this.selectionsGrid.Columns["bq_back"].Visible = true;
+                    this.selectionsGrid.Columns["bq_lay"].Visible = true;
+                }
+                this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
+            }
+            // Row 0 is the Book % summary row inserted by ShowSelectionPrices; it is only styled
+            // when at least one runner row follows it.
+            bool flag2 = this.selectionsGrid.Rows.Count <= 1;
+            if (!flag2)
+            {
+                DataGridViewRow dataGridViewRow = this.selectionsGrid.Rows[0];
+                dataGridViewRow.DefaultCellStyle.BackColor = Color.Black;
+                dataGridViewRow.Cells["selectionName"].Style.ForeColor = Color.White;
+                dataGridViewRow.Cells["bf_lay"].Style.ForeColor = Color.Gray;
+                dataGridViewRow.Cells["bf_back"].Style.ForeColor = Color.Gray;
+                dataGridViewRow.Cells["bq_back"].Style.ForeColor = Color.Gray;
+                dataGridViewRow.Cells["bq_lay"].Style.ForeColor = Color.Gray;
+                dataGridViewRow.Cells["check"].Style.ForeColor = Color.Black;
+            }
+        }
+
+        /// <summary>
+        /// Builds one row per runner with back and lay prices from both exchanges, then inserts a
+        /// Book % row at the top and sizes the grid to fit every row so no scroll bar is needed.
+        /// </summary>
+        public void ShowSelectionPrices(int marketId)
+        {
+            bool flag = !Form1.AllRunners.ContainsKey(marketId);
+            if (!flag)
+            {
+                int num = 0;
+                Dictionary<int, double> dictionary = new Dictionary<int, double>();
+                Dictionary<int, double> dictionary2 = new Dictionary<int, double>();
+                Dictionary<int, double> dictionary3 = new Dictionary<int, double>();
+                Dictionary<int, double> dictionary4 = new Dictionary<int, double>();
+                bool flag2 = Form1.AllPrices.ContainsKey(marketId);
+                if (flag2)
+                {
+                    // For lay betting the two price tables swap columns, so the grid column
+                    // meaning follows BET_TYPE rather than the table name.
+                    bool flag3 = Settings1.Default.BET_TYPE.ToLower() == "l";
+                    if (flag3)
+                    {
+                        dictionary = Form1.AllPrices[marketId];
+                        dictionary2 = Form1.AllPrices2[marketId];
+                    }
+                    else
+                    {
+                        dictionary = Form1.AllPrices2[marketId];
+                        dictionary2 = Form1.AllPrices[marketId];
+                    }
+                }
+                // A null betfair means both exchanges are used; the second exchange prices are
+                // looked up through the linked market id in marketsMap.
+                if (!Form1.betfair.HasValue)
+                {
+                    bool flag8 = Form1.marketsMap.ContainsKey(marketId);
+                    if (flag8)
+                    {
+                        bool flag3 = Settings1.Default.BET_TYPE.ToLower() == "l";
+                        if (flag3)
+                        {
+                            dictionary3 = Form1.AllPrices[Form1.marketsMap[marketId].Value];
+                        }
+                        else
+                        {
+                            dictionary3 = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
+                        }
+                        bool flag4 = Settings1.Default.BET_TYPE.ToLower() == "l";
+
+                        if (flag4)
+                        {
+                            dictionary4 = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
+                        }
+                        else
+                        {
+                            dictionary4 = Form1.AllPrices[Form1.marketsMap[marketId].Value];
+                        }
+                    }
+                }
+                else if (Form1.betfair == false)
+                {
+                    bool flag9 = Settings1.Default.BET_TYPE.ToLower() == "l";
+                    if (flag9)
+                    {
+                        dictionary3 = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
+                        dictionary4 = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
+                    }
+                    else
+                    {
+                        dictionary3 = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
+                        dictionary4 = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
+                    }
+                }
+                using (Dictionary<int, string>.Enumerator enumerator = Form1.AllRunners[marketId].GetEnumerator())
+                {
+                    while (enumerator.MoveNext())
+                    {
+                        KeyValuePair<int, string> current = enumerator.Current;
+                        string runnerName = Form1.AllRunners[marketId][current.Key];
+                        bool? flag5 = null;
+                        bool flag6 = Form1.selectionsToPlace.ContainsKey(marketId) && Form1.selectionsToPlace[marketId].Contains(current.Key);
+                        if (flag6)
+                        {
+                            flag5 = true;
+                        }
+                        bool? flag3 = Form1.betfair;
+                        bool flag7 = true;
+                        // With both exchanges, second exchange prices are keyed by the linked
+                        // selection id from selectionsMap; with one exchange the runner id is used
+                        // directly.
+                        if ((flag3.GetValueOrDefault() == flag7 & flag3.HasValue) || !Form1.betfair.HasValue)
+                        {
+                            this.selectionsGrid.Rows.Add(new object[]
+                            {
+                                current.Key.ToString(),
+                                marketId.ToString(),
+                                runnerName,
+                                dictionary2.ContainsKey(current.Key) ? dictionary2[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                dictionary.ContainsKey(current.Key) ? dictionary[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                (Form1.selectionsMap.ContainsKey(current.Key) && dictionary4.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? dictionary4[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
+                                (Form1.selectionsMap.ContainsKey(current.Key) && dictionary3.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? dictionary3[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
+                                flag5
+                            });
+                            num += this.selectionsGrid.Rows[this.selectionsGrid.Rows.Count - 1].Height;
+                        }
+                        else
+                        {
+                            this.selectionsGrid.Rows.Add(new object[]
+                            {
+                                current.Key.ToString(),
+                                marketId.ToString(),
+                                runnerName,
+                                dictionary2.ContainsKey(current.Key) ? dictionary2[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                dictionary.ContainsKey(current.Key) ? dictionary[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                dictionary4.ContainsKey(current.Key) ? dictionary4[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                dictionary3.ContainsKey(current.Key) ? dictionary3[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                flag5
+                            });
+                            num += this.selectionsGrid.Rows[this.selectionsGrid.Rows.Count - 1].Height;
+                        }
+                    }
+                }
+                // The book percentage uses the first exchange tables when betfair is true and the
+                // second otherwise; a result of 0 shows as an empty cell. For example 0.985 prints
+                // as 98.5 %.
+                double bookPercentage = Utilities.GetBookPercentage(((Form1.betfair == true) ? dictionary2 : dictionary4));
+                double bookPercentage2 = Utilities.GetBookPercentage(((Form1.betfair == true) ? dictionary : dictionary3));
+                this.selectionsGrid.Rows.Insert(0, new object[]
+                {
+                    "0",
+                    marketId.ToString(),
+                    "Book %",
+                    (Form1.betfair == true) ? ((bookPercentage != 0.0) ? (bookPercentage * 100.0).ToString("0.0", Form1.culture_GB) + " %" : "") : "",
+                    (Form1.betfair == true) ? ((bookPercentage2 != 0.0) ? (bookPercentage2 * 100.0).ToString("0.0", Form1.culture_GB) + " %" : "") : "",
+                    (Form1.betfair == false) ? ((bookPercentage != 0.0) ? (bookPercentage * 100.0).ToString("0.0", Form1.culture_GB) + " %" : "") : "",
+                    (Form1.betfair == false) ? ((bookPercentage2 != 0.0) ? (bookPercentage2 * 100.0).ToString("0.0", Form1.culture_GB) + " %" : "") : "",
+                    false
+                });
+                num += this.selectionsGrid.Rows[0].Height;
+                this.selectionsGrid.AllowUserToResizeRows = false;
+                this.selectionsGrid.ScrollBars = ScrollBars.None;
+                // The height is the sum of all row heights plus the header, so the grid grows with
+                // the number of runners.
+                this.selectionsGrid.Height = num + this.selectionsGrid.ColumnHeadersHeight;
+            }
+            this.selectionsGrid.Visible = true;
+            this.InitSelectionsGrid();
+        }
+
+        private void RePaintSelectionsGrid(int marketId, bool enabled, bool pricesready, int? highlightid)
+        {
+            try
+            {
+                // Only repaints while the selections tab is showing, so the later SelectTab(1)
+                // call is never reached from here.
+                if (this.tabControl1.SelectedIndex != 1)
+                {
+                    return;
+                }
+                // Reads the setting default value, not the saved user value; when it is not "1" no
+                // price fetch is started.
+                bool flag = Settings1.Default.Properties["SHOW_PRICES"]
+                    .DefaultValue.ToString() != "1";
+                if (flag)
+                {
+                    pricesready = true;
+                }
+                bool flag2 = !pricesready && !Form1.relive;
+                if (flag2)
+                {
+                    // The entry is replaced so the count reflects the current request; 2 means two
+                    // exchange replies are awaited, 1 means one.
+                    if (waitingforprices.ContainsKey(marketId))
+                    {
+                        waitingforprices.Remove(marketId);
+                    }
+                    if (!Form1.betfair.HasValue)
+                    {
+                        waitingforprices.Add(marketId, Form1.marketsMap.ContainsKey(marketId) ? (short)2 : (short)1);
+                    }
+                    else
+                    {
+                        waitingforprices.Add(marketId, (short)1);
+                    }
+                    bool? flag3 = Form1.betfair;
+                    bool flag4 = true;
+                    if ((flag3.GetValueOrDefault() == flag4 & flag3.HasValue) || !Form1.betfair.HasValue)
+                    {
+                        // The relive task runs on the calling thread, while the live tasks run on
+                        // background threads so the UI is not blocked.
+                        if (Form1.relive)
+                        {
+                            IApiTask apiTask = new GetMarketPricesTask_Relive(marketId, false);
+                            apiTask.PerformTask();
+                        }
+                        else
+                        {
+                            // rowsmap must hold the market, or this throws and the error handler
+                            // catches it.
+                            IApiTask apiTask2 = new GetMarketPricesTask(marketId, (this.rowsmap[marketId].Cells["exchange"].Value.ToString() == "AUS") ? 2 : 1, false);
+                            Thread thread = new Thread(new ThreadStart(apiTask2.PerformTask));
+                            thread.IsBackground = true;
+                            thread.Start();
+                        }
+                    }
+                    flag3 = Form1.betfair;
+                    flag4 = false;
+                    if ((flag3.GetValueOrDefault() == flag4 & flag3.HasValue) || !Form1.betfair.HasValue)
+                    {
+                        // With both exchanges the second exchange is queried by the linked market
+                        // id, so marketsMap must hold the market.
+                        IApiTask apiTask3 = new GetMarketPricesTask_BQ(_readonlyAgent, (Form1.betfair == null) ? Form1.marketsMap[marketId].Value : marketId, false);
+                        Thread thread2 = new Thread(new ThreadStart(apiTask3.PerformTask));
+                        thread2.IsBackground = true;
+                        thread2.Start();
+                    }
+                    Form1.lastrefreshforprices = DateTime.Now;
+                }
+                else
+                {
+                    // A ready price update clears the wait entry; the grid is redrawn in both
+                    // cases from the prices held so far.
+                    bool flag5 = pricesready && waitingforprices.ContainsKey(marketId);
+                    if (flag5)
+                    {
+                        waitingforprices.Remove(marketId);
+                    }
+                }
+                this.selectionsGrid.Rows.Clear();
+                this.ShowSelectionPrices(marketId);
+                this.selectionsGrid.Enabled = enabled;
+                bool flag6 = this.tabControl1.SelectedIndex != 1;
+                if (flag6)
+                {
+                    this.tabControl1.SelectTab(1);
+                }
+                bool flag7 = highlightid.HasValue;
+                if (flag7)
+                {
+                    foreach (DataGridViewRow obj in (IEnumerable)this.selectionsGrid.Rows)
+                    {
+                        // Any row whose SelectionID matches is highlighted; the Book % row uses
+                        // "0" as its id.
+                        bool flag8 = obj.Cells["SelectionID"].Value.ToString() == highlightid.ToString();
+                        if (flag8)
+                        {
+                            obj.DefaultCellStyle.BackColor = Color.Yellow;
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Utilities.Exc(e);
+            }
+        }
+
+        private void UpdateActiveRaces()
+        {
+            try
+            {
+                // Each ticked race is written with a blank fourth field; ReadActiveRaces tells
+                // race lines from runner lines by whether that field is empty after trimming, so
+                // the blank must stay whitespace only.
+                StreamWriter streamWriter = new StreamWriter("bets.txt", false);
+                for (int i = 0; i < this.mainGrid.Rows.Count; i++)
+                {
+                    DataGridViewRow dataGridViewRow = this.mainGrid.Rows[i];
+                    // The file is truncated and refilled with the ticked races on every call, so
+                    // it always holds the full current state rather than a log of changes.
+                    dataGridViewRow.Cells["active"].Style.BackColor = Color.White;
+                    bool flag = dataGridViewRow.Cells["active"].Value != null;
+                    if (flag)
+                    {
+                        streamWriter.Write(string.Format("\"{0}\";\"{1}\";\"{2}\";\"{3}\"\n", new object[]
+                        {
+                            dataGridViewRow.Cells["marketId"].Value,
+                            dataGridViewRow.Cells["marketName"].Value,
+                            dataGridViewRow.Cells["startTime"].Value,
+                            " "
+                        }));
+                    }
+                }
+                streamWriter.Close();
+                // Must run after the race lines are closed, because it reopens the same file in
+                // append mode and adds one line per chosen runner.
+                this.UpdateActiveRacesSelections();
+            }
+            catch (Exception e)
+            {
+                Utilities.Exc(e);
+            }
+        }
+
+        private void UpdateActiveRacesSelections()
+        {
+            try
+            {
+                // Appends to the file just rewritten by UpdateActiveRaces; calling this on its own
+                // would duplicate runner lines already in the file.
+                StreamWriter streamWriter = new StreamWriter("bets.txt", true);
+                for (int i = 0; i < this.mainGrid.Rows.Count; i++)
+                {
+                    DataGridViewRow dataGridViewRow = this.mainGrid.Rows[i];
+                    dataGridViewRow.Cells["active"].Style.BackColor = Color.White;
+                    bool flag = dataGridViewRow.Cells["marketId"].Value != null;
+                    if (flag)
+                    {
+                        int key = int.Parse(dataGridViewRow.Cells["marketId"].Value.ToString());
+                        bool flag2 = Form1.selectionsToPlace.ContainsKey(key);
+                        if (flag2)
+                        {
+                            // Stays true while no runner line was written, so a market with an
+                            // empty list in selectionsToPlace does not get the blue marker.
+                            bool flag3 = true;
+                            foreach (int num in Form1.selectionsToPlace[key])
+                            {
+                                streamWriter.Write(string.Format("\"{0}\";\"{1}\";\"{2}\";\"{3}\"\n", new object[]
+                                {
+                                    dataGridViewRow.Cells["marketId"].Value,
+                                    dataGridViewRow.Cells["marketName"].Value,
+                                    dataGridViewRow.Cells["startTime"].Value,
+                                    num.ToString()
+                                }));
+                                flag3 = false;
+                            }
+                            // Blue marks a race that has chosen runners but is not itself ticked;
+                            // a ticked race keeps the white background set above.
+                            bool flag4 = !flag3 && dataGridViewRow.Cells["active"].Value == null;
+                            if (flag4)
+                            {
+                                dataGridViewRow.Cells["active"].Style.BackColor = Color.LightSkyBlue;
+                            }
+                        }
+                    }
+                }
+                streamWriter.Close();
+            }
+            catch (Exception e)
+            {
+                Utilities.Exc(e);
+            }
+        }
+
+        private void ReadActiveRaces()
+        {
+            try
+            {
+                string text = "";
+                bool flag = File.Exists("bets.txt");
+                if (flag)
+                {
+                    StreamReader streamReader = new StreamReader("bets.txt");
+                    text = streamReader.ReadToEnd();
+                    streamReader.Close();
+                }
+                else
+                {
+                    return;
+                }
+                DataTable dataTable = Utilities.ParseCSV(text);
+                // Every file line is checked against every grid row, so the cost grows with rows
+                // times lines; the blue background is reset first so stale markers from an earlier
+                // read are cleared.
+                for (int i = 0; i < this.mainGrid.Rows.Count; i++)
+                {
+                    this.mainGrid.Rows[i].Cells["active"].Style.BackColor = Color.White;
+                    for (int j = 0; j < dataTable.Rows.Count; j++)
+                    {
+                        // A line with a non-blank fourth field is a runner line; any other line is
+                        // a whole-race line written by UpdateActiveRaces.
+                        bool flag2 = dataTable.Rows[j].ItemArray.Length >= 4 && dataTable.Rows[j].ItemArray[3].ToString().Trim() != "";
+                        if (flag2)
+                        {
+                            int key = int.Parse(dataTable.Rows[j].ItemArray[0].ToString());
+                            bool flag3 = key == int.Parse(this.mainGrid.Rows[i].Cells["marketId"].Value.ToString());
+                            if (flag3)
+                            {
+                                this.mainGrid.Rows[i].Cells["active"].Style.BackColor = Color.LightSkyBlue;
+                            }
+                            // Runners are gathered per market with duplicates skipped, so reading
+                            // the same file twice leaves selectionsToPlace unchanged.
+                            bool flag4 = !Form1.selectionsToPlace.ContainsKey(key);
+                            if (flag4)
+                            {
+                                // Runner lists are filled even for markets not shown in the grid,
+                                // since this runs inside the row loop but does not depend on a
+                                // match.
+                                Form1.selectionsToPlace.Add(key, new List<int>());
+                            }
+                            int item = int.Parse(dataTable.Rows[j].ItemArray[3].ToString());
+                            bool flag5 = !Form1.selectionsToPlace[key].Contains(item);
+                            if (flag5)
+                            {
+                                Form1.selectionsToPlace[key].Add(item);
+                            }
+                        }
+                        else
+                        {
+                            // Compares the cell value with the parsed string through Equals, so a
+                            // match needs the cell to hold a string; a numeric cell value would
+                            // never tick the race.
+                            bool flag6 = this.mainGrid.Rows[i].Cells["marketId"].Value != null && this.mainGrid.Rows[i].Cells["marketId"].Value.Equals(dataTable.Rows[j].ItemArray[0].ToString());
+                            if (flag6)
+                            {
+                                this.mainGrid.Rows[i].Cells["active"].Value = true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Utilities.Exc(e);
+            }
+        }
+
+        private void mainGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+        }
+
+        private void Reload_Click(object sender, EventArgs e)
+        {
+            ReloadRaces(false);
+        }
+    }
+}
