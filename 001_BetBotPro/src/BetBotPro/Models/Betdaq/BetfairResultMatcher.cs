@@ -1,4 +1,3 @@
-using GBE_Data.Betfair.EliteOdds.Objects.AMarket;
 using System.Collections.Generic;
 
 namespace BetBotPro.Models.Betdaq
