@@ -4,6 +4,7 @@ using CommonGenius.Collections;
 using CSharpAPI5;
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Net;
@@ -13,17 +14,17 @@ using static CSharpAPI5.Utils.Utilities;
 
 namespace BetBot
 {
-	public class StatusEventArgs : EventArgs
-    {
-        public StatusEnum Status { get; private set; }
-        public StatusEventArgs(StatusEnum status)
-        {
-            Status = status;
-        }
-    }
-
     public static class ResultsManager
     {
+        /// <summary>
+        /// Source of a result request: MARKETTREE asks for a whole category of Betfair's own
+        /// results (source 0), which PostBFResults answers.
+        /// </summary>
+        public enum ResultSource
+        {
+            MARKETTREE = 0
+        }
+
         public static Dictionary<string, ContentStatus> URLContents = new Dictionary<string, ContentStatus>();
         public static Dictionary<int, List<Result>> Results = new Dictionary<int, List<Result>>();
         public static OrderedDictionary<IClientRequests, List<string>> ClientRequests = new OrderedDictionary<IClientRequests, List<string>>();
@@ -51,8 +52,37 @@ namespace BetBot
 
         public static  string debugweek = "debug_" + Utilities.GetWeekNumber(CSharpAPI5.Form1.Now()) + ".txt";
         
+        static readonly Color DownloadingColor = Color.Blue;
+
+        /// <summary>
+        /// Shows that a result source is downloading: its check box on the form
+        /// ("source0_results" … "source3_results") turns blue until StopDownloading.
+        /// </summary>
         public static void StartDownloading(int source)
         {
+            SetSourceColor(source, SystemColors.ControlText, DownloadingColor);
+        }
+
+        /// <summary>
+        /// Changes the check box colour only when it is <paramref name="from"/>, so a source that
+        /// DisableResultSource has marked red stays red.
+        /// </summary>
+        private static void SetSourceColor(int source, Color from, Color to)
+        {
+            if (TheForm == null)
+            {
+                return;
+            }
+            TheForm.BeginInvoke(new MethodInvoker(() =>
+            {
+                foreach (Control checkbox in TheForm.Controls.Find("source" + source + "_results", true))
+                {
+                    if (checkbox.ForeColor == from)
+                    {
+                        checkbox.ForeColor = to;
+                    }
+                }
+            }));
         }
 
         private static void iconanim_FrameChange(object sender, FrameDimension fd, int framindex)
@@ -62,10 +92,16 @@ namespace BetBot
 
         public static void StopDownloading(int source)
         {
+            SetSourceColor(source, DownloadingColor, SystemColors.ControlText);
         }
 
+        /// <summary>
+        /// Logs a request to a result source in the week's debug file; marketid is null when a
+        /// whole feed is requested.
+        /// </summary>
         public static void ReportRequest(int resultsource, string marketid, bool isbetfairsource)
         {
+            Utilities.write("\nResults request: source " + resultsource + (isbetfairsource ? " (Betfair)" : "") + (marketid != null ? ", market " + marketid : ""), debugweek);
         }
 
         /// <summary>

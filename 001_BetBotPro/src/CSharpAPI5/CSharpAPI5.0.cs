@@ -4,7 +4,6 @@ using BetBot.betfair.UK.exchange;
 using System.Web.Security;
 using BetBot.betfair.AU.exchange;
 using System.Web.Services.Protocols;
-using BetBot.betfair.UK.apingexchange;
 using CommonGenius.Collections;
 using System.Windows.Forms;
 using System.Drawing;
@@ -66,12 +65,12 @@ namespace CSharpAPI5
         }
     }
 
-    public class CheckBox
+    public class GridCheckBox
     {
         public bool Checked;
         public bool Visible;
 
-        public CheckBox()
+        public GridCheckBox()
         {
         }
     }

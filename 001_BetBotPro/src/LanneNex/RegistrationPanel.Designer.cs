@@ -1,4 +1,4 @@
-namespace LanneNex
+namespace BetBot
 {
     partial class RegistrationPanel
     {
@@ -16,8 +16,8 @@ namespace LanneNex
         private void InitializeComponent()
         {
             this.groupBox_registration = new System.Windows.Forms.GroupBox();
-            this.textBoxLicenceToken = new LanneNex.Licensing.CueTextBox();
-            this.textBoxEmailAddress = new LanneNex.Licensing.CueTextBox();
+            this.textBoxLicenceToken = new BetBot.Licensing.CueTextBox();
+            this.textBoxEmailAddress = new BetBot.Licensing.CueTextBox();
             this.labelLicMessage = new System.Windows.Forms.Label();
             this.buttonBuy = new System.Windows.Forms.Button();
             this.buttonRegisterToken = new System.Windows.Forms.Button();
@@ -134,8 +134,8 @@ namespace LanneNex
         }
 
         private System.Windows.Forms.GroupBox groupBox_registration;
-        private LanneNex.Licensing.CueTextBox textBoxLicenceToken;
-        private LanneNex.Licensing.CueTextBox textBoxEmailAddress;
+        private BetBot.Licensing.CueTextBox textBoxLicenceToken;
+        private BetBot.Licensing.CueTextBox textBoxEmailAddress;
         private System.Windows.Forms.Label labelLicMessage;
         private System.Windows.Forms.Button buttonBuy;
         private System.Windows.Forms.Button buttonRegisterToken;

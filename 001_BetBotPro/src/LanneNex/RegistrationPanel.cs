@@ -1,8 +1,5 @@
-using LanneNex.Licensing;
-using CSharpAPI5.Objects;
+using BetBot.Licensing;
 using CSharpAPI5.Utils;
-using CSharpAPI5.Web;
-using LoggingService;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics;
@@ -15,7 +12,7 @@ using System.Threading;
 using System.Web;
 using System.Windows.Forms;
 
-namespace LanneNex
+namespace BetBot
 {
     public partial class RegistrationPanel : UserControl
     {

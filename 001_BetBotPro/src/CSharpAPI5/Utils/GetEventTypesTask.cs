@@ -1,5 +1,4 @@
-using LanneNex;
-using LanneNex.betfair.GlobalService;
+using BetBot.betfair.GlobalService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

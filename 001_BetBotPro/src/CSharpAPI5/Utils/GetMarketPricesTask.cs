@@ -1,5 +1,4 @@
-using LanneNex;
-using LanneNex.betfair.UK.exchange;
+using BetBot.betfair.UK.exchange;
 using System;
 
 namespace CSharpAPI5.Utils
@@ -11,11 +10,11 @@ namespace CSharpAPI5.Utils
     public class GetMarketPricesTask : IApiTask
     {
         private int m_market;
-        private LanneNex.BettingExchangeType m_exchange;
+        private BettingExchangeType m_exchange;
         private bool m_toplace;
 
 
-        public delegate void OnGetMarketPricesDelegate(GetMarketPricesCompressedResp respUK, LanneNex.betfair.AU.exchange.GetMarketPricesCompressedResp respAU, GBE_Data.DataObjects.Market market, bool toplace);
+        public delegate void OnGetMarketPricesDelegate(GetMarketPricesCompressedResp respUK, BetBot.betfair.AU.exchange.GetMarketPricesCompressedResp respAU, GBE_Data.DataObjects.Market market, bool toplace);
         public static event OnGetMarketPricesDelegate OnGetMarketPrices;
 
         public GetMarketPricesTask(int marketID, int exchangeId, bool toplace)
@@ -25,20 +24,20 @@ namespace CSharpAPI5.Utils
             // Only 1 (UK) and 2 (AUS) are mapped; any other id leaves the enum default, so
             // PerformTask runs whichever branch matches that default.
             if (exchangeId == 1)
-                m_exchange = LanneNex.BettingExchangeType.UK;
+                m_exchange = BettingExchangeType.UK;
             if (exchangeId == 2)
-                m_exchange = LanneNex.BettingExchangeType.AUS;
+                m_exchange = BettingExchangeType.AUS;
         }
 
         public void PerformTask()
         {
             try
             {
-                string sessionToken = LanneNex.SessionTokenManager.GetSessionToken();
+                string sessionToken = SessionTokenManager.GetSessionToken();
                 LoginTask.LogRequest(this.ToString() + " " + m_market.ToString());
                 if (sessionToken == null)
                     sessionToken = LoginTask.Login().header.sessionToken;
-                if (m_exchange == LanneNex.BettingExchangeType.UK)
+                if (m_exchange == BettingExchangeType.UK)
                 {
                     GetMarketPricesCompressedReq req = new GetMarketPricesCompressedReq();
                     req.header = new APIRequestHeader();
@@ -53,14 +52,14 @@ namespace CSharpAPI5.Utils
                     if (OnGetMarketPrices != null)
                         OnGetMarketPrices(res, null, null, m_toplace);
                 }
-                if (m_exchange == LanneNex.BettingExchangeType.AUS)
+                if (m_exchange == BettingExchangeType.AUS)
                 {
-                    LanneNex.betfair.AU.exchange.GetMarketPricesCompressedReq req = new LanneNex.betfair.AU.exchange.GetMarketPricesCompressedReq();
-                    req.header = new LanneNex.betfair.AU.exchange.APIRequestHeader();
+                    BetBot.betfair.AU.exchange.GetMarketPricesCompressedReq req = new BetBot.betfair.AU.exchange.GetMarketPricesCompressedReq();
+                    req.header = new BetBot.betfair.AU.exchange.APIRequestHeader();
                     req.header.sessionToken = sessionToken;
                     req.marketId = m_market;
                     req.currencyCode = Form1.currency;
-                    LanneNex.betfair.AU.exchange.GetMarketPricesCompressedResp res = Utilities.GetBFExchangeService_AU().getMarketPricesCompressed(req);
+                    BetBot.betfair.AU.exchange.GetMarketPricesCompressedResp res = Utilities.GetBFExchangeService_AU().getMarketPricesCompressed(req);
                     SessionTokenManager.ReturnSessionToken(res.header.sessionToken);
 
                     if (OnGetMarketPrices != null)

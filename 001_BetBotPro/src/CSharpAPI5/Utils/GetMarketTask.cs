@@ -1,5 +1,4 @@
-using LanneNex;
-using LanneNex.betfair.UK.exchange;
+using BetBot.betfair.UK.exchange;
 using System;
 
 namespace CSharpAPI5.Utils
@@ -15,10 +14,10 @@ namespace CSharpAPI5.Utils
 
 
 
-        public delegate void OnGetMarketDelegate(LanneNex.betfair.UK.exchange.GetMarketResp respUK, LanneNex.betfair.AU.exchange.GetMarketResp respAU, LanneNex.betfair.UK.exchange.GetSilksV2Resp respsilkUK, LanneNex.betfair.AU.exchange.GetSilksV2Resp respsilkAU);
+        public delegate void OnGetMarketDelegate(BetBot.betfair.UK.exchange.GetMarketResp respUK, BetBot.betfair.AU.exchange.GetMarketResp respAU, BetBot.betfair.UK.exchange.GetSilksV2Resp respsilkUK, BetBot.betfair.AU.exchange.GetSilksV2Resp respsilkAU);
         public static event OnGetMarketDelegate OnGetMarket;
 
-        public GetMarketTask(int marketID, LanneNex.BettingExchangeType exchange)
+        public GetMarketTask(int marketID, BettingExchangeType exchange)
         {
             m_marketID = marketID;
             m_exchange = exchange;
@@ -28,12 +27,12 @@ namespace CSharpAPI5.Utils
         {
             try
             {
-                string sessionToken = LanneNex.SessionTokenManager.GetSessionToken();
+                string sessionToken = SessionTokenManager.GetSessionToken();
                 LoginTask.LogRequest(this.ToString());
                 if (sessionToken == null)
                     sessionToken = LoginTask.Login().header.sessionToken;
 
-                if (m_exchange == LanneNex.BettingExchangeType.UK)
+                if (m_exchange == BettingExchangeType.UK)
                 {
 
                     GetMarketReq req = new GetMarketReq();
@@ -48,28 +47,28 @@ namespace CSharpAPI5.Utils
                     // OnGetMarket fires only after they arrive.
                     if (res.market.eventTypeId == 7)
                     {
-						silkTask =new GetSilksV2Task(new int?[1] { m_marketID }, LanneNex.BettingExchangeType.UK);
+						silkTask =new GetSilksV2Task(new int?[1] { m_marketID }, BettingExchangeType.UK);
                         silkTask.PerformTask();
                     }
                     if (OnGetMarket != null)
                         OnGetMarket(res, null, silkTask != null? silkTask.resp: null, null);
                 }
-                if (m_exchange == LanneNex.BettingExchangeType.AUS)
+                if (m_exchange == BettingExchangeType.AUS)
                 {
 
-                    LanneNex.betfair.AU.exchange.GetMarketReq req = new LanneNex.betfair.AU.exchange.GetMarketReq();
-                    req.header = new LanneNex.betfair.AU.exchange.APIRequestHeader();
+                    BetBot.betfair.AU.exchange.GetMarketReq req = new BetBot.betfair.AU.exchange.GetMarketReq();
+                    req.header = new BetBot.betfair.AU.exchange.APIRequestHeader();
                     req.header.sessionToken = sessionToken;
                     req.marketId = m_marketID;
                     req.locale = "en_GB";
-                    LanneNex.betfair.AU.exchange.GetMarketResp res = Utilities.GetBFExchangeService_AU().getMarket(req);
+                    BetBot.betfair.AU.exchange.GetMarketResp res = Utilities.GetBFExchangeService_AU().getMarket(req);
                     SessionTokenManager.ReturnSessionToken(res.header.sessionToken);
 					GetSilksV2Task silkTask = null;
 					if (res.market.eventTypeId == 7)
 					{
 						// Uses the AUS exchange so the silk response lands in silkTask.respAU
 						// rather than resp.
-						silkTask = new GetSilksV2Task(new int?[1] { m_marketID }, LanneNex.BettingExchangeType.AUS);
+						silkTask = new GetSilksV2Task(new int?[1] { m_marketID }, BettingExchangeType.AUS);
 						silkTask.PerformTask();
 					}
 					if (OnGetMarket != null)

@@ -1,4 +1,4 @@
-using LanneNex;
+using BetBot;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -118,15 +118,15 @@ namespace CSharpAPI5.Utils
 
             // The 'as' cast gives null for keys that are not RequestResult, and reading .Source on
             // that throws here.
-            clientrequests = LanneNex.ResultsManager.ClientRequests.Where(p => (p.Key as RequestResult).Source == (int)LanneNex.ResultsManager.ResultSource.MARKETTREE).ToList();
+            clientrequests = BetBot.ResultsManager.ClientRequests.Where(p => (p.Key as RequestResult).Source == (int)BetBot.ResultsManager.ResultSource.MARKETTREE).ToList();
 
             //grey results 
-            if (force || (Form1.RequestResults.ContainsKey(Form1.GREY_RESULTS) && Form1.RequestResults[Form1.GREY_RESULTS].Count > 0) || LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.GREY_RESULTS).Count() > 0)
+            if (force || (Form1.RequestResults.ContainsKey(Form1.GREY_RESULTS) && Form1.RequestResults[Form1.GREY_RESULTS].Count > 0) || BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.GREY_RESULTS).Count() > 0)
             {
-                Url += LanneNex.Settings1.Default["URL_RSS_RESULTS_GREYHOUNDS"].ToString();
+                Url += BetBot.Settings1.Default["URL_RSS_RESULTS_GREYHOUNDS"].ToString();
                 // A client also asks the server for the same category, so the server's next run
                 // includes it.
-                if (LanneNex.Utils.Pipe.Pipe.IamClient)
+                if (BetBot.Utils.Pipe.Pipe.IamClient)
                 {
                     RequestResult r = new RequestResult()
                     {
@@ -134,23 +134,23 @@ namespace CSharpAPI5.Utils
                         MarketId = Form1.GREY_RESULTS,
                         MarketName = "",
                         RaceTime = DateTime.MinValue,
-                        Source = (int)LanneNex.ResultsManager.ResultSource.MARKETTREE,
+                        Source = (int)BetBot.ResultsManager.ResultSource.MARKETTREE,
                     };
                     // The "R:::" prefix tags the serialized request as a result request on the
                     // pipe.
-                    LanneNex.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
+                    BetBot.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
                 }
             }
 
 
             //horses results 
-            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_UK) && Form1.RequestResults[Form1.HORSE_RESULTS_UK].Count > 0) || LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_UK).Count() > 0)
+            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_UK) && Form1.RequestResults[Form1.HORSE_RESULTS_UK].Count > 0) || BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_UK).Count() > 0)
             {
                 // The separator is added only between entries, so Url never starts with '|';
                 // PerformTask splits on it.
                 if (Url != "") Url += "|";
-                Url += LanneNex.Settings1.Default["URL_RSS_RESULTS_HORSERACING_UK"].ToString();
-                if (LanneNex.Utils.Pipe.Pipe.IamClient)
+                Url += BetBot.Settings1.Default["URL_RSS_RESULTS_HORSERACING_UK"].ToString();
+                if (BetBot.Utils.Pipe.Pipe.IamClient)
                 {
                     RequestResult r = new RequestResult()
                     {
@@ -158,16 +158,16 @@ namespace CSharpAPI5.Utils
                         MarketId = Form1.HORSE_RESULTS_UK,
                         MarketName = "",
                         RaceTime = DateTime.MinValue,
-                        Source = (int)LanneNex.ResultsManager.ResultSource.MARKETTREE,
+                        Source = (int)BetBot.ResultsManager.ResultSource.MARKETTREE,
                     };
-                    LanneNex.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
+                    BetBot.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
                 }
             }
-            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_US) && Form1.RequestResults[Form1.HORSE_RESULTS_US].Count > 0) || LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_US).Count() > 0)
+            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_US) && Form1.RequestResults[Form1.HORSE_RESULTS_US].Count > 0) || BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_US).Count() > 0)
             {
                 if (Url != "") Url += "|";
-                Url += LanneNex.Settings1.Default["URL_RSS_RESULTS_HORSERACING_US"].ToString();
-                if (LanneNex.Utils.Pipe.Pipe.IamClient)
+                Url += BetBot.Settings1.Default["URL_RSS_RESULTS_HORSERACING_US"].ToString();
+                if (BetBot.Utils.Pipe.Pipe.IamClient)
                 {
                     RequestResult r = new RequestResult()
                     {
@@ -175,16 +175,16 @@ namespace CSharpAPI5.Utils
                         MarketId = Form1.HORSE_RESULTS_US,
                         MarketName = "",
                         RaceTime = DateTime.MinValue,
-                        Source = (int)LanneNex.ResultsManager.ResultSource.MARKETTREE,
+                        Source = (int)BetBot.ResultsManager.ResultSource.MARKETTREE,
                     };
-                    LanneNex.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
+                    BetBot.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
                 }
             }
-            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_OTHER) && Form1.RequestResults[Form1.HORSE_RESULTS_OTHER].Count > 0) || LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_OTHER).Count() > 0)
+            if (force || (Form1.RequestResults.ContainsKey(Form1.HORSE_RESULTS_OTHER) && Form1.RequestResults[Form1.HORSE_RESULTS_OTHER].Count > 0) || BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.HORSE_RESULTS_OTHER).Count() > 0)
             {
                 if (Url != "") Url += "|";
-                Url += LanneNex.Settings1.Default["URL_RSS_RESULTS_HORSERACING_OTHER"].ToString();
-                if (LanneNex.Utils.Pipe.Pipe.IamClient)
+                Url += BetBot.Settings1.Default["URL_RSS_RESULTS_HORSERACING_OTHER"].ToString();
+                if (BetBot.Utils.Pipe.Pipe.IamClient)
                 {
                     RequestResult r = new RequestResult()
                     {
@@ -192,17 +192,17 @@ namespace CSharpAPI5.Utils
                         MarketId = Form1.HORSE_RESULTS_OTHER,
                         MarketName = "",
                         RaceTime = DateTime.MinValue,
-                        Source = (int)LanneNex.ResultsManager.ResultSource.MARKETTREE,
+                        Source = (int)BetBot.ResultsManager.ResultSource.MARKETTREE,
                     };
-                    LanneNex.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
+                    BetBot.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
                 }
             }
             //AUS
-            if (force || (Form1.RequestResults.ContainsKey(Form1.BETFAIR_AUS) && Form1.RequestResults[Form1.BETFAIR_AUS].Count > 0) || LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.BETFAIR_AUS).Count() > 0)
+            if (force || (Form1.RequestResults.ContainsKey(Form1.BETFAIR_AUS) && Form1.RequestResults[Form1.BETFAIR_AUS].Count > 0) || BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Where(p => (p.Key as RequestResult).MarketId == Form1.BETFAIR_AUS).Count() > 0)
             {
                 if(Url != "") Url += "|";
-                Url += LanneNex.Settings1.Default["URL_RSS_BETFAIR_AUS"].ToString();
-                if(LanneNex.Utils.Pipe.Pipe.IamClient)
+                Url += BetBot.Settings1.Default["URL_RSS_BETFAIR_AUS"].ToString();
+                if(BetBot.Utils.Pipe.Pipe.IamClient)
                 {
                     RequestResult r =new RequestResult()
                     {
@@ -210,9 +210,9 @@ namespace CSharpAPI5.Utils
                         MarketId = Form1.BETFAIR_AUS,
                         MarketName = "",
                         RaceTime = DateTime.MinValue,
-                        Source = (int)LanneNex.ResultsManager.ResultSource.MARKETTREE,
+                        Source = (int)BetBot.ResultsManager.ResultSource.MARKETTREE,
                     };
-                    LanneNex.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
+                    BetBot.Utils.Pipe.Pipe.SendMessage("R:::" + r.ToString());
                 }
             }
         }
@@ -224,9 +224,9 @@ namespace CSharpAPI5.Utils
                 List<Result> resultsList = new List<Result>();
                 // Continues only for a server that either has source 0 enabled or has pending
                 // client requests; everyone else reports an empty array at once.
-                if (!LanneNex.Utils.Pipe.Pipe.IamServer || Utilities.GetProperty("SOURCE0_RESULTS") != "1")
+                if (!BetBot.Utils.Pipe.Pipe.IamServer || Utilities.GetProperty("SOURCE0_RESULTS") != "1")
                 {
-                    if (!LanneNex.Utils.Pipe.Pipe.IamServer || clientrequests.Count() == 0)
+                    if (!BetBot.Utils.Pipe.Pipe.IamServer || clientrequests.Count() == 0)
                     {
                         // OnGetResults is called without a null check, so this throws when nothing
                         // is subscribed; the outer catch then calls OnError.
@@ -262,7 +262,7 @@ namespace CSharpAPI5.Utils
                         ResultsManager.ReportRequest(resultsource, null, true);
                         foreach (string surl in Url.Split('|'))
                         {
-                            if (LanneNex.ResultsManager.CheckUrl(surl))
+                            if (BetBot.ResultsManager.CheckUrl(surl))
                             {
 
                                 ResultsManager.StartDownloading(0);
@@ -284,7 +284,7 @@ namespace CSharpAPI5.Utils
                                 // The AUS feed is detected by an exact string match against its
                                 // configured URL, and is parsed with a regex instead of the XML
                                 // reader.
-                                bool AUS = (surl == LanneNex.Settings1.Default["URL_RSS_BETFAIR_AUS"].ToString());
+                                bool AUS = (surl == BetBot.Settings1.Default["URL_RSS_BETFAIR_AUS"].ToString());
 
                                 if (AUS)
                                 {
@@ -311,7 +311,7 @@ namespace CSharpAPI5.Utils
                                         string race_time = am.Groups[5].Value;
                                         // One meeting name can map to several abbreviation keys;
                                         // one result pair is produced per key.
-                                        List<KeyValuePair<string, string>> race_details = LanneNex.Abbreviations.AUS_ALL.FindAll(k => { return k.Value == race_meet; });
+                                        List<KeyValuePair<string, string>> race_details = BetBot.Abbreviations.AUS_ALL.FindAll(k => { return k.Value == race_meet; });
 
 										if (race_details != null && race_details.Count > 0)
 										{
@@ -529,13 +529,13 @@ namespace CSharpAPI5.Utils
                 if (OnGetResults != null)
                 {
                     //SUBMIT RESULTS TO API
-                    if (LanneNex.Utils.Pipe.Pipe.IamServer && clientrequests.Count() > 0)
+                    if (BetBot.Utils.Pipe.Pipe.IamServer && clientrequests.Count() > 0)
                     {
                         // The server forwards results to linked clients whenever any client
                         // request exists, even when it does not show them itself.
                         ResultsManager.PostBFResults(resultsList);
                     }
-                    if (LanneNex.Utils.Pipe.Pipe.IamServer && Utilities.GetProperty("SOURCE0_RESULTS") == "1")
+                    if (BetBot.Utils.Pipe.Pipe.IamServer && Utilities.GetProperty("SOURCE0_RESULTS") == "1")
                     {
                         OnGetResults(resultsList.ToArray());
                     }
