@@ -331,7 +331,7 @@ namespace BetBotPro.Models.Betfair
 
                 // RefreshRate, UKResponse and AUSResponse are always sent as 0. Balance and
                 // exposure are 0 while AccFundsUK is null.
-                ModelStats _modelStats = new ModelStats() { RefreshRate = 0, RunTime = timeResponseMain.ElapsedMilliseconds, UKResponse = 0, AUSResponse = 0, EventsMonitored = activeEvents.Count, MarketsMonitored = UKMarkets.Count, ActiveMarkets = MarketSnapDict.ToArray().Count(snap => snap.Value.Status == MarketStatus.OPEN), UKBalance = User.AccFundsUK != null ? User.AccFundsUK.AvailableToBetBalance : 0, Exposure = User.AccFundsUK != null ? User.AccFundsUK.Exposure : 0, SecondsUntilNextEvent = timeToNextEvent, ConnectionUKOK = connectionUKOK, LastTrapStallWinnner = lastTrapStallWinnerNumber };
+                ModelStats _modelStats = new ModelStats() { RefreshRate = 0, RunTime = timeResponseMain.ElapsedMilliseconds, UKResponse = 0, AUSResponse = 0, EventsMonitored = activeEvents.Count, MarketsMonitored = UKMarkets.Count, ActiveMarkets = MarketSnapDict.ToArray().Count(snap => snap.Value.Status == MarketDefinition.StatusEnum.Open), UKBalance = User.AccFundsUK != null ? User.AccFundsUK.AvailableToBetBalance : 0, Exposure = User.AccFundsUK != null ? User.AccFundsUK.Exposure : 0, SecondsUntilNextEvent = timeToNextEvent, ConnectionUKOK = connectionUKOK, LastTrapStallWinnner = lastTrapStallWinnerNumber };
 
                 UpdateViewModel(_modelStats);
 
