@@ -2024,7 +2024,7 @@ namespace CSharpAPI5
             }
         }
 
-        private static void PlaceBetTask_OnPlaceBet_BQ(BetBot.com.betdaq.gbextrader.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
+        private static void PlaceBetTask_OnPlaceBet_BQ(GBE_Data.GBE_API.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
         {
             // Same UI-thread marshalling for BQ placement results.
             if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)

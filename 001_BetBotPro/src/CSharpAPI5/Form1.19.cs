@@ -11,7 +11,7 @@ using CSharpAPI5.Utils;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using BetBot.betfair.UK.exchange;
-using BetBot.com.betdaq.gbextrader;
+using GBE_Data.GBE_API;
 using GBE_Data;
 using System.Xml.Serialization;
 using BetBot;
@@ -251,7 +251,7 @@ namespace CSharpAPI5
         public static Dictionary<int, int?> marketsMap = new Dictionary<int, int?>();
         public static Dictionary<int, int?> marketsMap_rev = new Dictionary<int, int?>();
         public static Dictionary<int, int?> selectionsMap = new Dictionary<int, int?>();
-        public static BetBot.com.betdaq.gbextrader.GetOddsLadderResponseItem[] ladder = null;
+        public static GBE_Data.GBE_API.GetOddsLadderResponseItem[] ladder = null;
         public static Int64 _maxSequenceNo = -1;
         /// <summary>
         /// new DateTime(0) is the earliest DateTime, so it compares earlier than any real refresh

@@ -19,10 +19,10 @@ using IPToLocation;
 using NTPLib;
 using BetBot.Utils;
 using GBE_Trader;
-using BetBot.com.betdaq.gbextrader;
+using GBE_Data.GBE_API;
 using System.Reflection;
 
-using RequestStatus = BetBot.com.betdaq.gbextrader.RequestStatus;
+using RequestStatus = GBE_Data.GBE_API.RequestStatus;
 using System.Management;
 using CSharpAPI5.Logs;
 

@@ -11,7 +11,7 @@ using CSharpAPI5.Utils;
 using System.ComponentModel;
 using BetBot;
 using BetBot.betfair.GlobalService;
-using BetBot.com.betdaq.gbextrader;
+using GBE_Data.GBE_API;
 using GBE_Data;
 using CSharpAPI5;
 

@@ -490,11 +490,11 @@ namespace CSharpAPI5
                     Form1._secureAgent = new GBE_Data.SecureServiceAgent(baseUrl, LoginTask.username,LoginTask.password);
 
 
-                    Form1._secure = new BetBot.com.betdaq.gbextrader.SecureService();
+                    Form1._secure = new GBE_Data.GBE_API.SecureService();
                     Form1._secure.Url = baseUrl;
                     if (Utilities.GetProperty("PROXY_SUPPORT") == "1")
                         Form1._secure.Proxy = webProxy;
-                    BetBot.com.betdaq.gbextrader.ExternalApiHeader header = new BetBot.com.betdaq.gbextrader.ExternalApiHeader();
+                    GBE_Data.GBE_API.ExternalApiHeader header = new GBE_Data.GBE_API.ExternalApiHeader();
                     header.version = (decimal)2.0;
                     header.username = LoginTask.username;
                     header.password = LoginTask.password;
@@ -506,8 +506,8 @@ namespace CSharpAPI5
                     // mode the Betfair login is still attempted.
                     try
                     {
-                        BetBot.com.betdaq.gbextrader.GetAccountBalancesRequest request = new BetBot.com.betdaq.gbextrader.GetAccountBalancesRequest();
-                        BetBot.com.betdaq.gbextrader.GetAccountBalancesResponse response = Form1._secure.GetAccountBalances(request);
+                        GBE_Data.GBE_API.GetAccountBalancesRequest request = new GBE_Data.GBE_API.GetAccountBalancesRequest();
+                        GBE_Data.GBE_API.GetAccountBalancesResponse response = Form1._secure.GetAccountBalances(request);
                         // Return code 0 is treated as a successful login. Any other code shows its
                         // description with underscores replaced by spaces.
                         if (response.ReturnStatus.Code == 0)

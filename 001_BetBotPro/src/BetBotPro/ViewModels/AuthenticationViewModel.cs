@@ -1,4 +1,5 @@
 using BetBotPro.Helpers;
+using GBE_Data;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Licence;
 using BetBotPro.Views;
