@@ -2,6 +2,7 @@ using BetBot;
 using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
 using GBE_Data.DataObjects;
+using Market = GBE_Data.DataObjects.Market;
 using Newtonsoft.Json;
 using SportsbookTrader2.Data;
 using System;

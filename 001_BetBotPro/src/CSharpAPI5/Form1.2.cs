@@ -43,7 +43,7 @@ namespace CSharpAPI5
                     bool refreshAccountAU = false;
                     if (respUK != null)
                     {
-                        if (respUK.errorCode == APIErrorEnumType0.OK)
+                        if (respUK.errorCode == BetBot.betfair.UK.exchange.APIErrorEnumType0.OK)
                         {
                             currentBetfairPoints = respUK.currentBetfairPoints;
                             nextdiscount = respUK.nextDiscount;
@@ -110,7 +110,7 @@ namespace CSharpAPI5
                             this.notifyIcon1.Text = accountFunds.Text + ", " + accountFundsAU.Text + " | " + EXPOSURE.Text;
                         }
                     }
-                    else if (respAU != null && respAU.errorCode == APIErrorEnumType0.OK)
+                    else if (respAU != null && respAU.errorCode == BetBot.betfair.AU.exchange.APIErrorEnumType0.OK)
                     {
                         // Same change detection as the UK branch, against the AU balance and
                         // exposure[1].
@@ -684,7 +684,7 @@ namespace CSharpAPI5
                             return;
                         }
 
-                        if (respUK.errorCode != APIErrorEnumType0.OK)
+                        if (respUK.errorCode != BetBot.betfair.UK.exchange.APIErrorEnumType0.OK)
                         {
                             return;
                         }
@@ -801,7 +801,7 @@ namespace CSharpAPI5
                             return;
                         }
 
-                        if (respAU.errorCode != APIErrorEnumType0.OK)
+                        if (respAU.errorCode != BetBot.betfair.AU.exchange.APIErrorEnumType0.OK)
                         {
                             return;
                         }

@@ -5,6 +5,8 @@ using System.Xml.Serialization;
 using BetBot;
 using BetBot.betfair.UK.exchange;
 using GBE_Data.DataObjects;
+using Market = GBE_Data.DataObjects.Market;
+using Price = BetBot.betfair.UK.exchange.Price;
 using betfair = BetBot.betfair;
 
 namespace CSharpAPI5.Utils {

@@ -142,7 +142,7 @@ namespace CSharpAPI5.Utils
 
                 placeBetReq.bets = new BetBot.betfair.UK.exchange.PlaceBets[] { bet };
                 PlaceBetsResp response = Utilities.GetBFExchangeService_UK().placeBets(placeBetReq);
-                if (response.errorCode == BetBot.betfair.UK.exchange.GroupDefaultEnum.OK)
+                if (response.errorCode == BetBot.betfair.UK.exchange.PlaceBetsErrorEnum.OK)
                 {
                     // If the exchange rejects IP persistence, the same request is sent once more
                     // with persistence NONE, and the second response replaces the first.
@@ -246,7 +246,7 @@ namespace CSharpAPI5.Utils
 
                 placeBetReq.bets = new BetBot.betfair.AU.exchange.PlaceBets[] { bet };
                 BetBot.betfair.AU.exchange.PlaceBetsResp response_AU = Utilities.GetBFExchangeService_AU().placeBets(placeBetReq);
-                if (response_AU.errorCode == BetBot.betfair.AU.exchange.GroupDefaultEnum.OK)
+                if (response_AU.errorCode == BetBot.betfair.AU.exchange.PlaceBetsErrorEnum.OK)
                 {
                     if(response_AU.betResults.Length > 0)
                         if (response_AU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INVALID_PERSISTENCE && placeBetReq.bets[0].betPersistenceType == BetBot.betfair.AU.exchange.BetPersistenceTypeEnum.IP)

@@ -75,8 +75,8 @@ namespace CSharpAPI5.Utils
                 updateBets.oldSize = m_oldSize;
                 // Old and new persistence are both set from the same flag, so an update never
                 // changes how the bet persists at in-play.
-                updateBets.newBetPersistenceType = ((!m_keepinplay) ? BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.NONE : BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.IN_PLAY);
-                updateBets.oldBetPersistenceType = ((!m_keepinplay) ? BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.NONE : BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.IN_PLAY);
+                updateBets.newBetPersistenceType = ((!m_keepinplay) ? BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.NONE : BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.IP);
+                updateBets.oldBetPersistenceType = ((!m_keepinplay) ? BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.NONE : BetBot.betfair.UK.exchange.BetPersistenceTypeEnum.IP);
                 updateBetsReq.bets = new BetBot.betfair.UK.exchange.UpdateBets[1] { updateBets };
                 string text2 = Form1.selected_date.Year.ToString("0000") + Form1.selected_date.Month.ToString("00") + Form1.selected_date.Day.ToString("00");
                 UpdateBetsResp updateBetsResp = Utilities.GetBFExchangeService_UK().updateBets(updateBetsReq);
