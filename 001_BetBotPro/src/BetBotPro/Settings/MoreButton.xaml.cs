@@ -7,7 +7,6 @@ using System.Data;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
-using BetBotPro.Models.Staking_Calculations;
 
 namespace BetBotPro.Settings
 {

@@ -7,8 +7,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using BetBotPro.Helpers;
 using BetBotPro.Models;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
 using BetBotPro.Models.Betfair;
 
 namespace BetBotPro.Settings

@@ -1,6 +1,5 @@
 using BetBotPro.Helpers;
 using BetBotPro.Models;
-using CALLETIX_Data.Botpro;
 using HtmlAgilityPack;
 using MathNet.Numerics;
 using Newtonsoft.Json;
@@ -17,7 +16,6 @@ using System.Runtime.Remoting.Contexts;
 using System.Timers;
 using System.Windows;
 using System.Xml.Serialization;
-using Staking = BetBotPro.Helpers.Staking;
 using System.Web;
 using System.Data.SQLite;
 

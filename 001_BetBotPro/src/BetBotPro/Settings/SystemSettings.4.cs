@@ -3,11 +3,7 @@ using Microsoft.Win32;
 using BetBotPro.Helpers;
 using Newtonsoft.Json;
 using BetBotPro.Models;
-using BetBotPro.Betfair;
-using BetBotPro.Factories;
 using System.Windows.Threading;
-using CalcEngine;
-using BetBotPro.LoggerService;
 using Newtonsoft.Json.Converters;
 
 namespace BetBotPro.Settings

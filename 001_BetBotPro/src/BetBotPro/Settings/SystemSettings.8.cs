@@ -13,7 +13,7 @@ namespace BetBotPro.Settings
         /// <summary>
         /// Copies the first system in importFilename into this user's settings database.
         /// SystemIndex is replaced by GetNextSystemIndex(), Instance becomes this instance, and
-        /// with CreateSim the notes gain a " - Copy" suffix. Settings are then reloaded and the
+        /// with Copy the notes gain a " - Copy" suffix. Settings are then reloaded and the
         /// last system is made current, even when nothing was imported.
         /// </summary>
         public void ImportSystem(string importFilename, ImportSystemType importSystemType)
@@ -79,7 +79,7 @@ namespace BetBotPro.Settings
                             }
                             else if (s == "SystemNotes")
                             {
-                                if (importSystemType == ImportSystemType.CreateSim)
+                                if (importSystemType == ImportSystemType.Copy)
                                 {
                                     // This covers null as well as empty notes, since DBNull
                                     // converts to an empty string. For example, source SystemIndex
@@ -95,7 +95,7 @@ namespace BetBotPro.Settings
                                 }
                                 else
                                 {
-                                    // Without CreateSim the notes are copied as text, so a null
+                                    // Without Copy the notes are copied as text, so a null
                                     // note is stored as an empty string.
                                     par.Value = row[s].ToString();
                                 }

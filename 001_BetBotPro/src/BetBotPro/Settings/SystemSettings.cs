@@ -4,7 +4,6 @@ using GBE_Data;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Telerik.Windows.Controls;
 
 namespace BetBotPro.Settings
 {

@@ -1,6 +1,5 @@
 using BetBotPro.Models;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Models.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

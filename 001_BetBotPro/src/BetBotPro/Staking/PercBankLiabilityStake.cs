@@ -6,9 +6,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using System.Management;
 using BetBotPro.Models;
-using BetBotPro.Models.DAL;
-using BetBotPro.Models.Data;
-using BetBotPro.Models.Loggers;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 

@@ -1,4 +1,3 @@
-using BetBotPro.HelperClasses;
 using BetBotPro.Models;
 using BetBotPro.Models.Betfair.Methods;
 using System;

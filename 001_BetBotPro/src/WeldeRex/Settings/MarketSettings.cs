@@ -1,10 +1,5 @@
-using Betfair.ESAClient.Facades;
-using WeldeRex.Helpers;
-using WeldeRex.Helpers.Exchange.Betfair;
-using WeldeRex.Helpers.Report;
-using WeldeRex.Logging;
-using WeldeRex.Models;
-using CalcEngine;
+using BetBotPro.Helpers;
+using BetBotPro.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -15,7 +10,7 @@ using System.Windows;
 using System.Windows.Threading;
 
 
-namespace WeldeRex.Settings
+namespace BetBotPro.Settings
 {
     /// <summary>
     /// Holds the market filter settings of one named instance. AutoLoad, TodayOnly, InplayOnly, the
@@ -88,7 +83,7 @@ namespace WeldeRex.Settings
         /// The trailing separator is required: the file path is built by appending fileName to this
         /// string without Path.Combine.
         /// </summary>
-        string baseDir = Path.Combine(WeldeRexVersion.AppDataPath, "db\\");
+        string baseDir = Path.Combine(BetBotProVersion.AppDataPath, "db\\");
         string fileName = "Settings.db";
 
         /// <summary>

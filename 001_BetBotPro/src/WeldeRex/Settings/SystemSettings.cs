@@ -1,19 +1,18 @@
-using WeldeRex.Helpers;
-using WeldeRex.Models;
+using BetBotPro.Helpers;
+using BetBotPro.Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq.Expressions;
-using GBE_Data.SiteDataObjects;
 using System.Collections.Concurrent;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Linq;
 
-namespace WeldeRex.Settings
+namespace BetBotPro.Settings
 {
     public partial class SystemSettings : NotifyPropertyBase
     {
@@ -157,7 +156,7 @@ namespace WeldeRex.Settings
             try
             {
                 // Export to an temp output file in Data folder.
-                string copySystemDB = Path.Combine(WeldeRexVersion.AppDataPath, "copySystem.db");
+                string copySystemDB = Path.Combine(BetBotProVersion.AppDataPath, "copySystem.db");
 
                 // A leftover file from an earlier failed copy is removed so the export starts from
                 // an empty file.

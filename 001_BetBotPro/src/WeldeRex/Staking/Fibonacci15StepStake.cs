@@ -4,11 +4,11 @@ using MathNet.Numerics.LinearAlgebra.Double;
 using System.Collections.Generic;
 using System.Linq;
 using NLog;
-using WeldeRex.Models;
-using WeldeRex.Models.Betfair.Methods;
+using BetBotPro.Models;
+using BetBotPro.Models.Betfair.Methods;
 using LogLevel = NLog.LogLevel;
 
-namespace WeldeRex.Staking
+namespace BetBotPro.Staking
 {
     /// <summary>
     /// Stakes from a fixed 15-step ladder. The step climbs one after a loss and steps back after a

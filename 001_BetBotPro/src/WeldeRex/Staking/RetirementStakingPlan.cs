@@ -1,13 +1,5 @@
-using WeldeRex.Caps;
-using WeldeRex.Exchange;
-using WeldeRex.Extensions;
-using WeldeRex.Interfaces;
-using WeldeRex.Models;
-using WeldeRex.Models.Betfair.Methods;
-using WeldeRex.Properties;
-using WeldeRex.Services;
-using WeldeRex.Staking;
-using WeldeRex.Views;
+using BetBotPro.Models;
+using BetBotPro.Models.Betfair.Methods;
 using MathNet.Numerics.LinearAlgebra;
 using Newtonsoft.Json;
 using System;
@@ -18,9 +10,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters;
 using System.Threading.Tasks;
-using static WeldeRex.Models.Betfair.Methods.Accounts;
 
-namespace WeldeRex.Staking
+namespace BetBotPro.Staking
 {
     public class RetirementStakingPlan : IStakingPlan
     {
@@ -686,7 +677,7 @@ namespace WeldeRex.Staking
         /// </summary>
         public StakingProgress Load(int systemIndex)
         {
-            var folder = Path.Combine(WeldeRexVersion.AppDataPath, @"db\");
+            var folder = Path.Combine(BetBotProVersion.AppDataPath, @"db\");
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
@@ -738,7 +729,7 @@ namespace WeldeRex.Staking
             {
                 var jsonString = JsonConvert.SerializeObject(stakingProgress, Formatting.Indented, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormat = FormatterAssemblyStyle.Simple });
 
-                var folder = Path.Combine(WeldeRexVersion.AppDataPath, @"db\");
+                var folder = Path.Combine(BetBotProVersion.AppDataPath, @"db\");
                 if (!Directory.Exists(folder))
                 {
                     Directory.CreateDirectory(folder);
@@ -787,7 +778,7 @@ namespace WeldeRex.Staking
         {
             try
             {
-                var folder = Path.Combine(WeldeRexVersion.AppDataPath, @"db\");
+                var folder = Path.Combine(BetBotProVersion.AppDataPath, @"db\");
                 if (!Directory.Exists(folder))
                 {
                     Directory.CreateDirectory(folder);

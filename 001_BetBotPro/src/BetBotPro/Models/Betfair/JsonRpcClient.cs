@@ -469,7 +469,7 @@ namespace BetBotPro.Models.Betfair
                     // whatever it holds, usually default.
                     if (response.HasError)
                     {
-                        var error = $"{response.Error} {((Methods.Exception)response.Error).Data} {((Methods.Exception)response.Error).Detail}";
+                        var error = $"{response.Error} {((Methods.ApiNgError)response.Error).Data} {((Methods.ApiNgError)response.Error).Detail}";
                         NLog.Log(LogLevel.Error, requestString);
                         NLog.Log(LogLevel.Error, error);
 

@@ -115,7 +115,8 @@ namespace BetBotPro.Models.Betfair.Methods
     {
         LAPSE,
         PERSIST,
-        MARKET_ON_CLOSE
+        MARKET_ON_CLOSE,
+        KEEP
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
