@@ -28,10 +28,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Data.PropertyGrid;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
-using Telerik.Windows.Media.Imaging;
-using Telerik.Windows.Media.Imaging.GifFormat;
-using Telerik.Windows.Media.Imaging.PngFormat;
 
 namespace BetBotPro.ViewModels
 {

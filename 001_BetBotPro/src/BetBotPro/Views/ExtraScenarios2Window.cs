@@ -174,7 +174,7 @@ namespace BetBotPro.Views
             {
                 // The engine runs on a copy of the rows currently shown, so a second test runs on
                 // the previous test's output.
-                BBPCalcEngineWrapper calcEngine = new (dummyData: _dummyData!.ToList());
+                BBPCalcEngineWrapper calcEngine = new (runners: _dummyData!.ToList());
                 List<Runners> runners = calcEngine.Calculate(ExtraScenarios2Formula.Text);
                 this._dummyData = new ObservableCollection<Runners>(runners);
                 this.radGridViewExtraScenarios2TestData.ItemsSource = this._dummyData;

@@ -29,7 +29,6 @@ using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Persistence;
-using Telerik.Windows.Persistence.Storage;
 using AutoUpdaterDotNET;
 using System.Diagnostics;
 using Microsoft.Web.WebView2.Core;

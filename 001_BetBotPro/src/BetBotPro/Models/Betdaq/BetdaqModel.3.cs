@@ -17,7 +17,6 @@ using Market = GBE_Data.DataObjects.Market;
 using BetBotPro.Staking;
 using System.Windows;
 using GBE_Data;
-using Telerik.Windows.Controls.Scheduling;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -26,8 +26,6 @@ using Betfair.ESASwagger.Client;
 using BFEX = BetfairInServices.BFEX;
 using BetBotPro.ViewModels.Helpers;
 using BetBotPro.Models.CustomException;
-using Telerik.Windows.Controls.GridView.Settings;
-using Telerik.Windows.Persistence.Controls;
 using RaceCard = BetBotPro.Models.Betfair.Methods.RaceCard;
 using System.Windows.Controls;
 

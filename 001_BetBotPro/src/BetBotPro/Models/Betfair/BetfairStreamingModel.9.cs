@@ -12,7 +12,6 @@ using BetBotProUI.Views;
 using Betfair.ESASwagger.Model;
 using NLog;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.ExportToExcel;
 using Color = System.Windows.Media.Color;
 using Control = System.Windows.Controls.Control;
 using DateTime = System.DateTime;

@@ -1,0 +1,676 @@
+// Compile-level stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
+// the controls of Telerik.Windows.Controls and its sub-namespaces, with only the types and
+// members that BetBotPro, WeldeRex and their .xaml use. Each control derives from the nearest WPF
+// control. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer; themes,
+// desktop alerts, docking layouts and tree searches do nothing. It defines no ThemeName: that is
+// the program's own enum.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+using Telerik.Windows.Controls.Data.DataFilter;
+using Telerik.Windows.Controls.Data.PropertyGrid;
+using Telerik.Windows.Controls.Docking;
+using Telerik.Windows.Data;
+
+[assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls.Data.PropertyGrid")]
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// A WPF Window whose Header is its title, with a PreviewClosed event that can cancel closing.
+    /// </summary>
+    public class RadWindow : Window
+    {
+        private object header;
+
+        public object Header
+        {
+            get { return header; }
+            set
+            {
+                header = value;
+                Title = value?.ToString();
+            }
+        }
+
+        public event EventHandler<WindowPreviewClosedEventArgs> PreviewClosed;
+
+        public void BringToFront()
+        {
+            Activate();
+        }
+
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            WindowPreviewClosedEventArgs args = new WindowPreviewClosedEventArgs();
+            PreviewClosed?.Invoke(this, args);
+            if (args.Cancel == true)
+            {
+                e.Cancel = true;
+            }
+            base.OnClosing(e);
+        }
+
+        public static void Alert(object content)
+        {
+            Alert(new DialogParameters { Content = content });
+        }
+
+        public static void Alert(DialogParameters dialogParameters)
+        {
+            Show(dialogParameters, MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+
+        public static void Confirm(object content, EventHandler<WindowClosedEventArgs> closed)
+        {
+            Confirm(new DialogParameters { Content = content, Closed = closed });
+        }
+
+        /// <summary>
+        /// Modal: Closed has run, with DialogResult true for Yes and false for No, when this returns.
+        /// </summary>
+        public static void Confirm(DialogParameters dialogParameters)
+        {
+            MessageBoxResult result = Show(dialogParameters, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            dialogParameters.Closed?.Invoke(dialogParameters.Owner, new WindowClosedEventArgs { DialogResult = result == MessageBoxResult.Yes });
+        }
+
+        private static MessageBoxResult Show(DialogParameters p, MessageBoxButton buttons, MessageBoxImage image)
+        {
+            string text = p.Content?.ToString() ?? "";
+            string caption = p.Header?.ToString() ?? "";
+            Window owner = p.Owner as Window;
+            return owner != null ? MessageBox.Show(owner, text, caption, buttons, image) : MessageBox.Show(text, caption, buttons, image);
+        }
+    }
+
+    public class WindowPreviewClosedEventArgs : EventArgs
+    {
+        public bool? Cancel { get; set; }
+    }
+
+    public class WindowClosedEventArgs : EventArgs
+    {
+        public bool? DialogResult { get; set; }
+    }
+
+    public class DialogParameters
+    {
+        public object Header { get; set; }
+
+        public object Content { get; set; }
+
+        public ContentControl Owner { get; set; }
+
+        public EventHandler<WindowClosedEventArgs> Closed { get; set; }
+    }
+
+    public class VisualStudio2013Palette
+    {
+        public enum ColorVariation
+        {
+            Light,
+            Blue,
+            Dark,
+        }
+
+        /// <summary>
+        /// The stand-in has no themes: this does nothing.
+        /// </summary>
+        public static void LoadPreset(ColorVariation variation)
+        {
+        }
+    }
+
+    public enum AlertScreenPosition
+    {
+        BottomRight,
+    }
+
+    public class DesktopAlertParameters
+    {
+        public object Header { get; set; }
+
+        public object Content { get; set; }
+
+        public object Icon { get; set; }
+
+        public double IconColumnWidth { get; set; }
+
+        public Thickness IconMargin { get; set; }
+
+        public int ShowDuration { get; set; }
+    }
+
+    /// <summary>
+    /// The stand-in shows no desktop alerts.
+    /// </summary>
+    public class RadDesktopAlertManager
+    {
+        public RadDesktopAlertManager()
+        {
+        }
+
+        public RadDesktopAlertManager(AlertScreenPosition screenPosition, double alertsDistance)
+        {
+        }
+
+        public void ShowAlert(DesktopAlertParameters alertParameters, bool useAnimations)
+        {
+        }
+
+        public void CloseAllAlerts(bool useAnimations)
+        {
+        }
+    }
+
+    public class RadButton : Button
+    {
+    }
+
+    public class RadDropDownButton : RadButton
+    {
+        public bool IsOpen { get; set; }
+    }
+
+    public class RadComboBox : ComboBox
+    {
+    }
+
+    public class RadExpander : Expander
+    {
+    }
+
+    public class RadTabControl : TabControl
+    {
+    }
+
+    public class RadTabItem : TabItem
+    {
+    }
+
+    public class RadWizard : Control
+    {
+    }
+
+    public class Label : System.Windows.Controls.Label
+    {
+    }
+
+    public class RadWatermarkTextBox : TextBox
+    {
+        public object WatermarkContent { get; set; }
+    }
+
+    public class RadNumericUpDown : Control
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
+            "Value", typeof(double?), typeof(RadNumericUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
+
+        public double? Value
+        {
+            get { return (double?)GetValue(ValueProperty); }
+            set { SetValue(ValueProperty, value); }
+        }
+
+        public double Minimum { get; set; }
+
+        public int NumberDecimalDigits { get; set; }
+
+        public event EventHandler<RadRangeBaseValueChangedEventArgs> ValueChanged;
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            RadNumericUpDown upDown = (RadNumericUpDown)d;
+            upDown.ValueChanged?.Invoke(upDown, new RadRangeBaseValueChangedEventArgs((double?)e.NewValue));
+        }
+    }
+
+    public class RadRangeBaseValueChangedEventArgs : EventArgs
+    {
+        public RadRangeBaseValueChangedEventArgs(double? newValue)
+        {
+            NewValue = newValue;
+        }
+
+        public double? NewValue { get; }
+    }
+
+    public enum InputMode
+    {
+        DateTimePicker,
+    }
+
+    public class RadDateTimePicker : DatePicker
+    {
+        public InputMode InputMode { get; set; }
+    }
+
+    public class RadTreeView : TreeView
+    {
+        /// <summary>
+        /// The stand-in does not search the tree: no item is found.
+        /// </summary>
+        public RadTreeViewItem GetItemByPath(string path, string separator)
+        {
+            return null;
+        }
+    }
+
+    public class RadTreeViewItem : TreeViewItem
+    {
+    }
+
+    public class RadPane : HeaderedContentControl
+    {
+        private bool isActive;
+
+        /// <summary>
+        /// Making a pane active raises ActivePaneChanged on the docking that holds it.
+        /// </summary>
+        public bool IsActive
+        {
+            get { return isActive; }
+            set
+            {
+                isActive = value;
+                if (value)
+                {
+                    DependencyObject parent = LogicalTreeHelper.GetParent(this);
+                    while (parent != null && !(parent is RadDocking))
+                    {
+                        parent = LogicalTreeHelper.GetParent(parent);
+                    }
+                    (parent as RadDocking)?.RaiseActivePaneChanged(this);
+                }
+            }
+        }
+
+        public bool IsHidden
+        {
+            get { return Visibility == Visibility.Collapsed; }
+            set { Visibility = value ? Visibility.Collapsed : Visibility.Visible; }
+        }
+
+        public bool IsPinned { get; set; }
+    }
+
+    public class RadDocking : ItemsControl
+    {
+        /// <summary>
+        /// Every pane in the docking's logical tree.
+        /// </summary>
+        public IEnumerable<RadPane> Panes
+        {
+            get { return Descendants(this).OfType<RadPane>(); }
+        }
+
+        public event EventHandler<ActivePangeChangedEventArgs> ActivePaneChanged;
+
+        /// <summary>
+        /// The stand-in keeps the layout the XAML gives: loading one does nothing.
+        /// </summary>
+        public void LoadLayout(Stream source)
+        {
+        }
+
+        /// <summary>
+        /// The stand-in writes no layout.
+        /// </summary>
+        public void SaveLayout(Stream destination)
+        {
+        }
+
+        internal void RaiseActivePaneChanged(RadPane pane)
+        {
+            ActivePaneChanged?.Invoke(this, new ActivePangeChangedEventArgs(pane));
+        }
+
+        private static IEnumerable<DependencyObject> Descendants(DependencyObject parent)
+        {
+            foreach (DependencyObject child in LogicalTreeHelper.GetChildren(parent).OfType<DependencyObject>())
+            {
+                yield return child;
+                foreach (DependencyObject descendant in Descendants(child))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+    }
+
+    public class RadGridView : GridView.GridViewDataControl
+    {
+    }
+
+    public class GridViewColumn : FrameworkContentElement
+    {
+        private GridView.ColumnFilterDescriptor columnFilterDescriptor;
+
+        public string UniqueName { get; set; }
+
+        public object Header { get; set; }
+
+        public GridViewLength Width { get; set; } = GridViewLength.Auto;
+
+        /// <summary>
+        /// The stand-in lays out no columns: this is the width set in pixels, else 0.
+        /// </summary>
+        public double ActualWidth
+        {
+            get { return Width.Value; }
+        }
+
+        public bool IsReadOnly { get; set; }
+
+        public GridView.IColumnFilterDescriptor ColumnFilterDescriptor
+        {
+            get { return columnFilterDescriptor ?? (columnFilterDescriptor = new GridView.ColumnFilterDescriptor(this)); }
+        }
+
+        public void ClearFilters()
+        {
+            columnFilterDescriptor = null;
+        }
+    }
+
+    public class GridViewBoundColumnBase : GridViewColumn
+    {
+        /// <summary>
+        /// The item's property named by UniqueName, or null when it has none.
+        /// </summary>
+        public object GetValueForItem(object item)
+        {
+            return item?.GetType().GetProperty(UniqueName ?? "")?.GetValue(item, null);
+        }
+    }
+
+    /// <summary>
+    /// A column width in pixels. The sizing modes Auto and SizeToHeader carry no pixels.
+    /// </summary>
+    public struct GridViewLength
+    {
+        private GridViewLength(double value)
+        {
+            Value = value;
+        }
+
+        public static GridViewLength Auto
+        {
+            get { return new GridViewLength(0); }
+        }
+
+        public static GridViewLength SizeToHeader
+        {
+            get { return new GridViewLength(0); }
+        }
+
+        public double Value { get; }
+
+        public static implicit operator GridViewLength(double pixels)
+        {
+            return new GridViewLength(pixels);
+        }
+    }
+
+    public class GridViewColumnCollection : ObservableCollection<GridViewColumn>
+    {
+        /// <summary>
+        /// The column with that UniqueName, or null.
+        /// </summary>
+        public GridViewColumn this[string uniqueName]
+        {
+            get { return this.FirstOrDefault(c => c.UniqueName == uniqueName); }
+        }
+    }
+
+    public class RadDataFilter : Control
+    {
+        public RadDataFilter()
+        {
+            ViewModel = new DataFilterViewModel(FilterDescriptors);
+        }
+
+        public System.Collections.IEnumerable Source { get; set; }
+
+        public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new CompositeFilterDescriptorCollection();
+
+        public DataFilterViewModel ViewModel { get; }
+    }
+
+    public class RadPropertyGrid : Control
+    {
+        public static readonly DependencyProperty ItemProperty = DependencyProperty.Register("Item", typeof(object), typeof(RadPropertyGrid));
+
+        public object Item
+        {
+            get { return GetValue(ItemProperty); }
+            set { SetValue(ItemProperty, value); }
+        }
+
+        public bool AutoGeneratePropertyDefinitions { get; set; } = true;
+
+        public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new ObservableCollection<PropertyDefinition>();
+    }
+
+    public class DelegateCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public DelegateCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
+
+    public static class ChildrenOfTypeExtensions
+    {
+        /// <summary>
+        /// Every descendant of element in the visual tree that is a T.
+        /// </summary>
+        public static IEnumerable<T> ChildrenOfType<T>(this DependencyObject element)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(element, i);
+                if (child is T match)
+                {
+                    yield return match;
+                }
+                foreach (T descendant in child.ChildrenOfType<T>())
+                {
+                    yield return descendant;
+                }
+            }
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls.Navigation
+{
+    public static class RadWindowInteropHelper
+    {
+        public static void SetShowInTaskbar(RadWindow window, bool showInTaskbar)
+        {
+            window.ShowInTaskbar = showInTaskbar;
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls.Docking
+{
+    public class ActivePangeChangedEventArgs : EventArgs
+    {
+        public ActivePangeChangedEventArgs(RadPane newPane)
+        {
+            NewPane = newPane;
+        }
+
+        public RadPane NewPane { get; }
+    }
+}
+
+namespace Telerik.Windows.Controls.GridView
+{
+    public class GridViewDataControl : MultiSelector
+    {
+        public bool IsReadOnly { get; set; }
+
+        public bool ShowGroupPanel { get; set; }
+
+        public bool AutoGenerateColumns { get; set; } = true;
+
+        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
+
+        public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new CompositeFilterDescriptorCollection();
+
+        public GridViewCell CurrentCell { get; set; }
+
+        public event EventHandler DataLoaded;
+
+        public event EventHandler<GridViewBeginningEditRoutedEventArgs> BeginningEdit;
+
+        public event EventHandler<EditorCreatedEventArgs> FieldFilterEditorCreated;
+    }
+
+    public class GridViewCell : ContentControl
+    {
+        public GridViewColumn Column { get; set; }
+
+        public GridViewRow ParentRow { get; set; }
+    }
+
+    public class GridViewRow : Control
+    {
+        public object Item { get; set; }
+    }
+
+    public class GridViewBeginningEditRoutedEventArgs : RoutedEventArgs
+    {
+        public bool? Cancel { get; set; }
+    }
+
+    public class EditorCreatedEventArgs : EventArgs
+    {
+        public GridViewColumn Column { get; set; }
+
+        public FrameworkElement Editor { get; set; }
+    }
+
+    public interface IColumnFilterDescriptor : IFilterDescriptor
+    {
+        GridViewColumn Column { get; }
+
+        DistinctValuesFilterDescriptor DistinctFilter { get; }
+
+        FieldFilterDescriptor FieldFilter { get; }
+    }
+
+    /// <summary>
+    /// Holds a column's filter settings; the stand-in filters no rows with them.
+    /// </summary>
+    public class ColumnFilterDescriptor : IColumnFilterDescriptor
+    {
+        public ColumnFilterDescriptor(GridViewColumn column)
+        {
+            Column = column;
+        }
+
+        public GridViewColumn Column { get; }
+
+        public DistinctValuesFilterDescriptor DistinctFilter { get; } = new DistinctValuesFilterDescriptor();
+
+        public FieldFilterDescriptor FieldFilter { get; } = new FieldFilterDescriptor();
+    }
+}
+
+namespace Telerik.Windows.Controls.Data.DataFilter
+{
+    public class DataFilterViewModel
+    {
+        public DataFilterViewModel(CompositeFilterDescriptorCollection filterDescriptors)
+        {
+            CompositeFilter = new CompositeFilterViewModel(filterDescriptors);
+        }
+
+        public CompositeFilterViewModel CompositeFilter { get; }
+    }
+
+    /// <summary>
+    /// The top condition group of a data filter: its LogicalOperator is that of the filter's
+    /// FilterDescriptors.
+    /// </summary>
+    public class CompositeFilterViewModel
+    {
+        private readonly CompositeFilterDescriptorCollection filterDescriptors;
+
+        public CompositeFilterViewModel(CompositeFilterDescriptorCollection filterDescriptors)
+        {
+            this.filterDescriptors = filterDescriptors;
+        }
+
+        public FilterCompositionLogicalOperator LogicalOperator
+        {
+            get { return filterDescriptors.LogicalOperator; }
+            set { filterDescriptors.LogicalOperator = value; }
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls.Data.PropertyGrid
+{
+    public class PropertyDefinition : DependencyObject
+    {
+        public System.Windows.Data.BindingBase Binding { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public DataTemplate EditorTemplate { get; set; }
+    }
+
+    public class PropertyGridPresenter : Control
+    {
+    }
+
+    public class CollectionEditorPicker : Control
+    {
+    }
+
+    /// <summary>
+    /// Names the control a property grid edits the property with, and the control's property
+    /// that holds the value.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class EditorAttribute : Attribute
+    {
+        public EditorAttribute(Type editorType, string targetProperty)
+        {
+            EditorType = editorType;
+            TargetProperty = targetProperty;
+        }
+
+        public Type EditorType { get; }
+
+        public string TargetProperty { get; }
+    }
+}
