@@ -2,6 +2,7 @@ using BetBot;
 using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
 using GBE_Data.DataObjects;
+using Market = GBE_Data.DataObjects.Market;
 using Newtonsoft.Json;
 using SportsbookTrader2.Data;
 using System;
@@ -2024,7 +2025,7 @@ namespace CSharpAPI5
             }
         }
 
-        private static void PlaceBetTask_OnPlaceBet_BQ(BetBot.com.betdaq.gbextrader.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
+        private static void PlaceBetTask_OnPlaceBet_BQ(GBE_Data.GBE_API.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
         {
             // Same UI-thread marshalling for BQ placement results.
             if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
