@@ -127,22 +127,21 @@ namespace CalcEngine
 
             private Expression ParseAdditive()
             {
-                Expression result = ParseMultiplicative();
-                string op;
-                while ((op = ReadOperator("+", "-")) != null)
-                {
-                    result = Arithmetic(op, result, ParseMultiplicative());
-                }
-                return result;
+                return ParseArithmetic(ParseMultiplicative, "+", "-");
             }
 
             private Expression ParseMultiplicative()
             {
-                Expression result = ParseUnary();
+                return ParseArithmetic(ParseUnary, "*", "/");
+            }
+
+            private Expression ParseArithmetic(Func<Expression> parseOperand, params string[] operators)
+            {
+                Expression result = parseOperand();
                 string op;
-                while ((op = ReadOperator("*", "/")) != null)
+                while ((op = ReadOperator(operators)) != null)
                 {
-                    result = Arithmetic(op, result, ParseUnary());
+                    result = Arithmetic(op, result, parseOperand());
                 }
                 return result;
             }
