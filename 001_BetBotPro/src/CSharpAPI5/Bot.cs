@@ -130,7 +130,7 @@ namespace CSharpAPI5
                 Utilities.Exc(ex1);
             }
         }
-        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched)
+        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched = false)
         {
             try
             {

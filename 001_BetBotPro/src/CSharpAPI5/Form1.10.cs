@@ -293,12 +293,12 @@ namespace CSharpAPI5
       progressBar1.Value = progress_textedit;
       this.sp.progress_textedit.Text = text;
       string debuglog = "\n>" + this.sp.progressBar1.Value.ToString() + " / " + text + "<";
-      Utilities.write(debuglog, "debug_" + (object) Utilities.GetWeekNumber(this.Now()) + ".txt");
+      Utilities.write(debuglog, "debug_" + (object) Utilities.GetWeekNumber(Form1.Now()) + ".txt");
     }
 
     private void CloseSplash()
     {
-      Utilities.write("Close", "debug_" + (object) Utilities.GetWeekNumber(this.Now()) + ".txt");
+      Utilities.write("Close", "debug_" + (object) Utilities.GetWeekNumber(Form1.Now()) + ".txt");
       this.sp.Close();
     }
 
@@ -347,14 +347,14 @@ namespace CSharpAPI5
         // first write below.
         Directory.SetCurrentDirectory(Form1.cur_directory);
         RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP");
-        string[] subKeyNames = registryKey.GetSubKeyNames();
+        string[] subKeyNames = registryKey?.GetSubKeyNames();
         string debuglog = "Version: ";
         if (subKeyNames != null)
         {
           foreach (string str in subKeyNames)
             debuglog = debuglog + str + " | ";
         }
-        Utilities.write(debuglog, "debug_" + (object) Utilities.GetWeekNumber(this.Now()) + ".txt");
+        Utilities.write(debuglog, "debug_" + (object) Utilities.GetWeekNumber(Form1.Now()) + ".txt");
         try
         {
           // The performance counters are optional. If checking them throws, networkcounters stays

@@ -13,12 +13,8 @@ using System.Windows.Forms;
 using System.Threading;
 using Newtonsoft.Json;
 using BetBot.betfair.GlobalService;
-using BetBot.betfair.ApiGlobalService;
-using BetBot.ServiceReference1;
 using BetBot.Utils;
-using BetBot.Utils.Exchange;
 using BetBot.Utils.Pipe;
-using CSharpAPI5.Properties;
 using CSharpAPI5.Utils;
 
 using BetBot;
@@ -31,7 +27,7 @@ namespace CSharpAPI5
         #region internals
         void Form1_Load(object sender, EventArgs e)
         {
-            this.GetThisForm().Visible = false;
+            Form1.GetThisForm().Visible = false;
             // api_time and local time are both taken from the same clock here, so api_time_diff
             // starts near zero. The NTP sync timer started below is what can later give it a real
             // offset.

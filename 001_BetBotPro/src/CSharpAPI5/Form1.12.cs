@@ -332,7 +332,7 @@ namespace CSharpAPI5
             this.InitSelectionsGrid();
         }
 
-        private void RePaintSelectionsGrid(int marketId, bool enabled, bool pricesready, int? highlightid)
+        private void RePaintSelectionsGrid(int marketId, bool enabled = true, bool pricesready = false, int? highlightid = null)
         {
             try
             {
@@ -382,7 +382,7 @@ namespace CSharpAPI5
                         {
                             // rowsmap must hold the market, or this throws and the error handler
                             // catches it.
-                            IApiTask apiTask2 = new GetMarketPricesTask(marketId, (this.rowsmap[marketId].Cells["exchange"].Value.ToString() == "AUS") ? 2 : 1, false);
+                            IApiTask apiTask2 = new GetMarketPricesTask(marketId, (Form1.rowsmap[marketId].Cells["exchange"].Value.ToString() == "AUS") ? 2 : 1, false);
                             Thread thread = new Thread(new ThreadStart(apiTask2.PerformTask));
                             thread.IsBackground = true;
                             thread.Start();

@@ -1,7 +1,6 @@
 using BetBot;
 using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
-using CSharpAPI5.Views;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -2,26 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using BetfairAPI.Uk.HorseRacing.DataTypes;
-using BetFairAPI_3.betfair.aus.api;
-using BetFairAPI_3.betfair.aus.exchange;
-using BetfairAPI.Uk.HorseRacingData.logging;
-using BetfairAPI.Uk.HorseRacingData.myApi;
-using BetfairAPI.Uk.HorseRacingData.MySqlApi;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using CoreCompat.Portable.Licensing;
-using BetFairAPI_3;
 using BetBot;
 using BetBot.betfair.UK.exchange;
 using BetBot.betfair.AU.exchange;
-using BetBot.Images;
-using BetBot.Events_Controllers;
-using BetBot.UI;
-using CSharpAPI5.APIs;
 using CSharpAPI5.Utils;
-using CSharpAPI5.Controls;
 using BetBot.Stake_Plans;
 
 namespace CSharpAPI5
@@ -97,9 +84,9 @@ namespace CSharpAPI5
                 Dictionary<int, double> _dbp_lastselectionspl = null;
                 
 
-                for (int i = 0; i < this.mainGrid2.Rows.Count; i++)
+                for (int i = 0; i < Form1.mainGrid2.Rows.Count; i++)
                 {
-                    GridRow dataGridViewRow = this.mainGrid2.Rows[i];
+                    GridRow dataGridViewRow = Form1.mainGrid2.Rows[i];
 
                     var upper_cell_key = dataGridViewRow.Cells["0"].ToString();
                     int int_cell_key;

@@ -16,7 +16,6 @@ using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
 using CSharpAPI5;
 using Newtonsoft.Json.Linq;
-using BetBot.betdaq;
 using System.Xml.Serialization;
 namespace CSharpAPI5
 {

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows.Forms;
-using NTP;
 using CSharpAPI5.Utils;
 using Newtonsoft.Json;
 using System.IO.Compression;
@@ -59,7 +58,9 @@ namespace CSharpAPI5
             UpdateBet1OldId,
             UpdateBet2NewId,
             UpdateBet2OldId,
-            CancelBetId
+            CancelBetId,
+            UpdateBet,
+            UpdatedLosingBet
         }
 
 
@@ -149,6 +150,12 @@ namespace CSharpAPI5
 
 
         public static bool relive = false;
+        /// <summary>
+        /// en-GB reads dates day first and uses '.' as the decimal separator, whatever the
+        /// machine's regional settings are.
+        /// </summary>
+        public static CultureInfo culture_GB = CultureInfo.GetCultureInfoByIetfLanguageTag("en-GB");
+
         public static DateTime rl_time = Utilities.ToBST(DateTime.Parse("01/04/2009 00:00:00 GMT", culture_GB));
         public static string rl_log = "";
         public static int lastracechecked = 0;
@@ -549,12 +556,6 @@ namespace CSharpAPI5
 
         public static bool restartOnTime = false;
 
-        /// <summary>
-        /// en-GB reads dates day first and uses '.' as the decimal separator, whatever the
-        /// machine's regional settings are.
-        /// </summary>
-        public static CultureInfo culture_GB = CultureInfo.GetCultureInfoByIetfLanguageTag("en-GB");
-
         public static Boolean? betfair = true;
 
         public static SecureService _secure = null;
@@ -698,6 +699,54 @@ namespace CSharpAPI5
 														"PROXY_PASSWORD",
 														"LOGIN_USERNAME"
 																																												};
+
+        public static Dictionary<int, TimestampedPrices> AllPrices;
+        public static Dictionary<int, TimestampedPrices> AllPrices2;
+        public static Dictionary<int, TimestampedPrices> AllPrices_BQ;
+        public static Dictionary<int, TimestampedPrices> AllPrices2_BQ;
+        public static Dictionary<int, Dictionary<int, string>> AllRunners_BQ;
+        public static Dictionary<int, Dictionary<int, double>> AllMinMaxPrices;
+        public static Dictionary<int, int> NoRunners;
+        public static Dictionary<int, short> WithdrawalSeqNo_BQ;
+        public static List<int> closedMarkets;
+        public static Dictionary<int, List<int>> selectionsToPlace;
+        public static List<int> placedBetsSelections;
+        public static Dictionary<long, long> placedBetsIdsMapMarkets;
+        public static TimeSpan api_time_diff;
+        public static double bot_wallet;
+        public static System.Threading.Thread thread;
+        public static DateTime loggedin_time;
+        public static DateTime BSTDateTimeNow;
+
+        private double next_stake_bet;
+        private double? next_stake_betAU;
+        private double initial_stake;
+        private int datechooserindex;
+        private DateTime todayDate;
+        private List<int> bspmarkets;
+        private Dictionary<int, Dictionary<int, double>> openingPrice = new Dictionary<int, Dictionary<int, double>>();
+        private bool openPriceFromHistory;
+        private bool openPricesProcedureRunning;
+        private bool runnerNamesProcedureRunning;
+        private bool networkcounters;
+        private bool Perf_Process;
+        private bool Perf_Memory;
+        private bool Perf_BytesReceived;
+        private bool Perf_BytesSent;
+        private string mutexName;
+        private System.Timers.Timer timer;
+        private System.Timers.Timer performanceTimer;
+        private System.Timers.Timer pipestatusTimer;
+        private System.Timers.Timer timerClock;
+        private System.Timers.Timer timerFiveMinute;
+        private System.Timers.Timer timerNtpSynch;
+        private System.Timers.Timer timerOneSecond;
+        private System.Timers.Timer timerServerUpdate;
+        private System.Threading.Thread threadNames;
+        private Bot bot;
+        private frmLogin loginForm;
+        private Splash sp;
+        private wyDay.Controls.SplitButton export_button;
 
         #region ToolTip for once
         private static bool creatingtooltip = false;

@@ -285,7 +285,7 @@ public partial class Form1 : Form
 					}
 					if (placedBetsSelectionsTree.ContainsKey(num))
 					{
-						int[] array = placedBetsSelectionsTree[num];
+						int[] array = placedBetsSelectionsTree[num].ToArray();
 						foreach (int num2 in array)
 						{
 							if (placedBetsSelections.Contains(num2))
@@ -363,7 +363,7 @@ public partial class Form1 : Form
 					}
 					if (placedBetsSelectionsTree.ContainsKey(num))
 					{
-						int[] array = placedBetsSelectionsTree[num];
+						int[] array = placedBetsSelectionsTree[num].ToArray();
 						foreach (int num3 in array)
 						{
 							if (placedBetsSelections.Contains(num3))
@@ -476,7 +476,7 @@ public partial class Form1 : Form
 								}
 								if (selectionsGrid != null && selectionsGrid.Rows != null && selectionsGrid.Rows.Count > 0 && selectionsGrid.Rows[0].Cells["MarketID"].Value.ToString() == num.ToString())
 								{
-									RePaintSelectionsGrid(num, dbp_change: true, sethighlights: true);
+									RePaintSelectionsGrid(num, enabled: true, pricesready: true);
 								}
 							}
 						}
@@ -509,7 +509,7 @@ public partial class Form1 : Form
 							}
 							if (selectionsGrid != null && selectionsGrid.Rows != null && selectionsGrid.Rows.Count > 0 && selectionsGrid.Rows[0].Cells["MarketID"].Value.ToString() == num.ToString())
 							{
-								RePaintSelectionsGrid(num, dbp_change: true, sethighlights: true);
+								RePaintSelectionsGrid(num, enabled: true, pricesready: true);
 							}
 						}
 					}
@@ -531,7 +531,7 @@ public partial class Form1 : Form
 				dictionary[key2] = (short)(num4 - 1);
 				if (waitingforprices[num] == 0)
 				{
-					RePaintSelectionsGrid(num, dbp_change: true, sethighlights: true);
+					RePaintSelectionsGrid(num, enabled: true, pricesready: true);
 				}
 			}
 			// With no betfair source set, the row instead lists runners whose prices differ
@@ -565,7 +565,7 @@ public partial class Form1 : Form
 						// example "Name[3.00|3.20][2.90|2.95]0".
 						text = text + allRunner.Value + "[" + dictionary2[key3].ToString("0.00", culture_GB) + "|" + dictionary5[(int)selectionsMap[key3]].ToString("0.00", culture_GB) + "][" + dictionary4[(int)selectionsMap[key3]].ToString("0.00", culture_GB) + "|" + dictionary3[key3].ToString("0.00", culture_GB) + "]" + num5++;
 						row.Cells["favourite"].Value = text;
-						RePaintSelectionsGrid(num, dbp_change: true, sethighlights: true, key3);
+						RePaintSelectionsGrid(num, enabled: true, pricesready: true, key3);
 					}
 					row.Cells["favourite"].Value = text;
 				}

@@ -497,7 +497,6 @@ namespace CSharpAPI5
             }
         }
 
-        public static Dictionary<int, string> runnersNames;
         public static List<int> suspendedMarkets;
         public static List<int> placedBets;
         public static List<int> checkMarketStatus;
@@ -509,36 +508,11 @@ namespace CSharpAPI5
         public static Dictionary<int, string> matchedBets;
         public static Dictionary<int, string> selectionBets;
 
-        private string MarketName;
         private Label trapssequence;
 
         private ComboBox datechooser;
 
-        public static string dbp_lastwintrap = "";
         private DataGridViewTextBoxColumn selectionId;
-
-        public static bool relive = false;
-        public static Dictionary<int, List<int>> RequestResults;
-        public static DateTime selected_date;
-
-        public static MUBet[] MUBetInSim = null;
-
-        public static Dictionary<int, Result> NonBF_UKResults = null;
-        public static Dictionary<int, Result> NonBF_AUSResults = null;
-        public static Dictionary<int, BFMarket> BFMarkets = null;
-        public static Dictionary<int, Dictionary<int, List<Reason>>> highlight_bet = null;
-        public static Dictionary<int, string> market_reason_explain = null;
-        public static Dictionary<int, DataGridViewRow> rowsmap = null;
-        public static int NO_BET_BSB_OUT_OF_ODDS_RANGE = 1;
-
-        public static string[] dbp_strategy_names = new string[] { "ALL PLACED", "ALL PLACED (EXCEPT FIRST EXCHANGE TO OPEN, LTD AND SUSP ROI)", "ALL PLACED (EXCEPT FIRST EXCHANGE TO OPEN AND LTD)", "ALL PLACED (EXCEPT FIRST EXCHANGE TO OPEN AND SUSP)" };
-        private static Dictionary<int, OrderedDictionary<DateTime, MarketStatusEnum>> marketEvents = null;
-        public static Dictionary<string, DateTime> races_time = null;
-        public static Dictionary<string, string> races_exchanges = null;
-        public static Grid mainGrid2;
-        public static bool dbp;
-        public static CultureInfo culture_GB;
-        public static bool? betfair;
 
         /// <summary>
         /// Matches result records to grid rows, fills the favourite and winner data, and records

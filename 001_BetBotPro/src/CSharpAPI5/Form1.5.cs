@@ -1,7 +1,6 @@
 using BetBot;
 using BetBot.betfair.UK.exchange;
 
-using BeUtilities;
 
 using CSharpAPI5.Utils;
 

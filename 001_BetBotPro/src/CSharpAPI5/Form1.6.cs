@@ -9,9 +9,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using BetBot;
-using Betfair.ESAClient.Protocol;
 using CSharpAPI5.Utils;
-using Utils;
 
 namespace CSharpAPI5;
 
@@ -75,7 +73,7 @@ public partial class Form1 : Form
 			dbp_sequencetrap.Visible = false;
 			dbp_multipletraps.Visible = false;
 			dbp_firstwintrap.Items.Clear();
-			dbp_firstwintrap.Items.AddRange("1", "2", "3", "4", "5", "6", "7", "8");
+			dbp_firstwintrap.Items.AddRange(new object[] { "1", "2", "3", "4", "5", "6", "7", "8" });
 			// If the stored trap is not one of "1" to "8", IndexOf returns -1 and the picker is
 			// left with no selection.
 			dbp_firstwintrap.SelectedIndex = dbp_firstwintrap.Items.IndexOf(Utilities.GetProperty("DBP_FIRSTWINTRAP").ToString());

@@ -10,10 +10,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Xml.Serialization;
 using BetBot;
-using BetBot.BetFairAPI;
-using BetBot.PunterAPI;
 using BetBot.Stake_Plans;
-using CSharpAPI5.Properties;
 using CSharpAPI5.Utils;
 
 namespace CSharpAPI5
@@ -33,18 +30,6 @@ namespace CSharpAPI5
         private Label accountFundsAU;
    
         private ToolStripStatusLabel serverstatus;
-        public static string cur_directory;
-        public static DateTime selected_date;
-        public static double? virtual_wallet_init;
-        public static double? initial_account;
-        public static double account;
-        public static double realaccount;
-
-        public static double realaccountAU;
-        public static CultureInfo culture_GB;
-        private static bool lastPLCalculation;
-        public static bool? betfair;
-        public InstanceInfo SelectedInstance { get; set; }
 
         private void stake_plans_Changed(Object sender, EventArgs e)
         {

@@ -167,12 +167,12 @@ namespace CSharpAPI5
                 // myproperties entries when AddNewProperty is called near the end.
                 if (betfair == true)
                 {
-                    this.myproperties["source0_results"] = "1";
+                    Form1.myproperties["source0_results"] = "1";
                 }
                 else
                 {
-                    this.myproperties["source1_results"] = "1";
-                    this.myproperties["source3_results"] = "3";
+                    Form1.myproperties["source1_results"] = "1";
+                    Form1.myproperties["source3_results"] = "3";
                 }
 
                 // Invoke runs the progress update on the form's thread and waits for it, so the 14
@@ -551,7 +551,7 @@ namespace CSharpAPI5
                 // indexes match.
                 for (double i = 1.01; i < 1000; i = Utilities.GetDriftedPrice(i, 1))
                 {
-                    this.CommonOddsCol.Add((i.ToString("0.00", culture_GB)));
+                    Form1.CommonOddsCol.Add((i.ToString("0.00", culture_GB)));
                 }
 
                 object[] odds = new object[CommonOddsCol.Count];
@@ -1310,7 +1310,7 @@ namespace CSharpAPI5
                 keep_bets_inplay.CheckedChanged += new EventHandler(this.keep_bets_inplay_CheckedChanged);
                 max_liability.SelectedIndexChanged += new EventHandler(this.max_liability_SelectedIndexChanged);
                 use_quick_results.CheckedChanged += new EventHandler(this.use_quick_results_CheckedChanged);
-                drifted_ticks.ValueChanged += new EventHandler(this.drifted_ticks_ValueChanged);
+                drifted_ticks.ValueChanged += new EventHandler(Form1.drifted_ticks_ValueChanged);
 
                 // Rensatix strategy changes
                 stake_rensatix_1_bank_percentage.SelectedIndexChanged += new EventHandler(this.stake_rensatix_options_SelectedIndexChanged);
@@ -1369,7 +1369,7 @@ namespace CSharpAPI5
                     {
                         foreach (string control in stake_plan.Value.controls)
                         {
-                            this.myproperties.Add(control, "0");
+                            Form1.myproperties.Add(control, "0");
                         }
                     }
                 }

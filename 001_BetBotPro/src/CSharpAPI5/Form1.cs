@@ -15,16 +15,11 @@ using BetBot.Utils.Pipe;
 using BetBot.betfair.UK.exchange;
 using System.Text.RegularExpressions;
 
-using IPToLocation;
-using NTPLib;
 using BetBot.Utils;
-using GBE_Trader;
 using BetBot.com.betdaq.gbextrader;
 using System.Reflection;
 
-using RequestStatus = BetBot.com.betdaq.gbextrader.RequestStatus;
 using System.Management;
-using CSharpAPI5.Logs;
 
 using System.Xml.Serialization;
 using System.Text;

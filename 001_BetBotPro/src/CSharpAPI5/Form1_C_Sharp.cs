@@ -1,14 +1,8 @@
 using BetBot;
 using BetBot.betfair.AU.exchange;
-using BetBot.betfair.AU.globalsport;
 using BetBot.betfair.UK.exchange;
-using BetBot.betfair.UK.globalsport;
-using BetBot.Forms;
-using BetBot.Resources;
 using BetBot.Stake_Plans;
 using CommonGenius.Collections;
-using CSharpAPI5.BetFair_API;
-using CSharpAPI5.USExchange.Bases;
 using CSharpAPI5.Utils;
 using Microsoft.Win32.TaskScheduler;
 using Newtonsoft.Json;
@@ -27,7 +21,6 @@ using System.Threading;
 using System.Timers;
 using System.Web;
 using System.Windows.Forms;
-using HttpBase = CSharpAPI5.BetFair_International2.Base.Http;
 
 
 namespace CSharpAPI5
