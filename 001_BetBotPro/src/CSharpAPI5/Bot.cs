@@ -3,7 +3,6 @@ using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
 using GBE_Data.DataObjects;
 using Newtonsoft.Json;
-using SportsbookTrader2.Data;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
