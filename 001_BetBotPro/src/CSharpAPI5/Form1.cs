@@ -16,7 +16,7 @@ using BetBot.betfair.UK.exchange;
 using System.Text.RegularExpressions;
 
 using BetBot.Utils;
-using BetBot.com.betdaq.gbextrader;
+using GBE_Data.GBE_API;
 using System.Reflection;
 
 using System.Management;
