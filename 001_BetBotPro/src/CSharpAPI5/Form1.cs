@@ -15,16 +15,11 @@ using BetBot.Utils.Pipe;
 using BetBot.betfair.UK.exchange;
 using System.Text.RegularExpressions;
 
-using IPToLocation;
-using NTPLib;
 using BetBot.Utils;
-using GBE_Trader;
 using GBE_Data.GBE_API;
 using System.Reflection;
 
-using RequestStatus = GBE_Data.GBE_API.RequestStatus;
 using System.Management;
-using CSharpAPI5.Logs;
 
 using System.Xml.Serialization;
 using System.Text;
