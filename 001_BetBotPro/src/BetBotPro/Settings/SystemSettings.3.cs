@@ -43,6 +43,13 @@ namespace BetBotPro.Settings
 			LoadCurrentControlSettings(0);
 		} // SystemSettings()
 
+		/// <summary>
+		/// Gives the table SQL and default parameters only; nothing is loaded.
+		/// </summary>
+		public SystemSettings()
+		{
+		}
+
 		private void UpdateAndSaveSimWallet(int systemIndex, double balance)
 		{
 			// SQLite creates a missing database file but not a missing folder, so the folder must
