@@ -263,9 +263,8 @@ namespace BetBotPro.Models.Betdaq
 
         private DateTime ConvertBetdaqTimeToUTCTime(DateTime betdaqTime)
         {
-            // "GMT Standard Time" is the Windows id for UK time. FindSystemTimeZoneById throws if
-            // that zone is not installed.
-            TimeZoneInfo timeUkZone = TimeZoneInfo.FindSystemTimeZoneById("GMT Standard Time");
+            // UK time is "GMT Standard Time" on Windows and "Europe/London" elsewhere (Mono).
+            TimeZoneInfo timeUkZone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "GMT Standard Time" : "Europe/London");
             // The input is read as machine-local time. ConvertTime returns the UK wall-clock value
             // with Kind Unspecified, and ToUniversalTime then treats that value as local. On a
             // machine set to UK time, the result is the input turned into UTC.
