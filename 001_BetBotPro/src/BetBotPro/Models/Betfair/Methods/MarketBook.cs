@@ -12,6 +12,9 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "marketId")]
         public string MarketId { get; set; }
 
+        [JsonProperty(PropertyName = "isMarketDataDelayed")]
+        public bool IsMarketDataDelayed { get; set; }
+
         [JsonProperty(PropertyName = "status")]
         public MarketStatus Status { get; set; }
 
@@ -21,11 +24,17 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "bspReconciled")]
         public bool IsBspReconciled { get; set; }
 
+        [JsonProperty(PropertyName = "complete")]
+        public bool IsComplete { get; set; }
+
         [JsonProperty(PropertyName = "inplay")]
         public bool IsInplay { get; set; }
 
         [JsonProperty(PropertyName = "numberOfWinners")]
         public int NumberOfWinners { get; set; }
+
+        [JsonProperty(PropertyName = "numberOfRunners")]
+        public int NumberOfRunners { get; set; }
 
         [JsonProperty(PropertyName = "numberOfActiveRunners")]
         public int NumberOfActiveRunners { get; set; }

@@ -44,6 +44,8 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "event")]
         public Event Event { get; set; }
 
+        public bool IsMarketDataDelayed { get; set; }
+
         public string MarketStatus { get; set; }
 
         public int PlaceNumberOfWinners { get; set; }

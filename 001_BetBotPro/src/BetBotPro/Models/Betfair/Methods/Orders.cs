@@ -271,22 +271,34 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "sizeRemaining")]
         public double? SizeRemaining { get; set; }
 
+        [JsonProperty(PropertyName = "matchedDate")]
+        public DateTime? MatchedDate { get; set; }
+
+        [JsonProperty(PropertyName = "sizeLapsed")]
+        public double? SizeLapsed { get; set; }
+
+        [JsonProperty(PropertyName = "sizeCancelled")]
+        public double? SizeCancelled { get; set; }
+
+        [JsonProperty(PropertyName = "sizeVoided")]
+        public double? SizeVoided { get; set; }
+
+        [JsonProperty(PropertyName = "regulatorAuthCode")]
+        public string RegulatorAuthCode { get; set; }
+
+        [JsonProperty(PropertyName = "regulatorCode")]
+        public string RegulatorCode { get; set; }
+
         public bool SimulatedOrder { get; set; }
         public bool SimulatedOrderPlacedInLiveMode { get; set; }
-        public List<double> BetSimMatchedPrices { get; set; } = new List<double>();
-        public List<double> BetSimMatchedSizes { get; set; } = new List<double>();
 
         /// <summary>
-        /// Size-weighted average of the simulated fills; 0 with none.
+        /// The simulator's fills: the sum of price × size matched, and the sum of sizes matched.
         /// </summary>
-        public double BetSimAveragePriceMatched
-        {
-            get
-            {
-                var size = BetSimMatchedSizes.Sum();
-                return size > 0 ? BetSimMatchedPrices.Zip(BetSimMatchedSizes, (p, s) => p * s).Sum() / size : 0;
-            }
-        }
+        public double BetSimMatchedPrices { get; set; }
+        public double BetSimMatchedSizes { get; set; }
+
+        public double BetSimAveragePriceMatched => BetSimMatchedSizes > 0 ? BetSimMatchedPrices / BetSimMatchedSizes : 0;
 
         /// <summary>
         /// Live mode shows real orders and simulated ones placed while live; simulator mode shows
@@ -329,7 +341,7 @@ namespace BetBotPro.Models.Betfair.Methods
         public string BetId { get; set; }
 
         [JsonProperty(PropertyName = "placedDate")]
-        public DateTime? PlacedDate { get; set; }
+        public DateTime PlacedDate { get; set; }
 
         [JsonProperty(PropertyName = "persistenceType")]
         public PersistenceType PersistenceType { get; set; }
@@ -344,7 +356,7 @@ namespace BetBotPro.Models.Betfair.Methods
         public double PriceRequested { get; set; }
 
         [JsonProperty(PropertyName = "settledDate")]
-        public DateTime? SettledDate { get; set; }
+        public DateTime SettledDate { get; set; }
 
         [JsonProperty(PropertyName = "betCount")]
         public int BetCount { get; set; }

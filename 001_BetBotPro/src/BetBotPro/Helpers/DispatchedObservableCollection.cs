@@ -1,11 +1,10 @@
-using BetBotPro.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Threading;
 
-namespace BetBotPro.ViewModels.Helpers
+namespace BetBotPro.Helpers
 {
     /// <summary>
     /// SmartCollection for the grids: change notices are raised on the dispatcher of the thread
