@@ -51,7 +51,7 @@ namespace BetBotPro.Tests
             });
 
             var client = new JsonRpcClient($"http://127.0.0.1:{port}", "app-key", "session");
-            var filter = new MarketFilter { EventTypeIds = new HashSet<string> { "7" }, MarketCountries = new HashSet<string> { "GB" } };
+            var filter = new MarketFilter { MarketIds = new HashSet<string> { "1.234" } };
             var markets = client.listMarketCatalogue(filter, new HashSet<MarketProjection> { MarketProjection.RUNNER_METADATA }, MarketSort.FIRST_TO_START, "100");
             var failed = client.listMarketCatalogue(filter, new HashSet<MarketProjection>(), MarketSort.FIRST_TO_START);
             server.Wait(5000);
@@ -69,7 +69,7 @@ namespace BetBotPro.Tests
             Assert.Equal(("app-key", "session"), (request.AppKey, request.Token));
             Assert.Equal("SportsAPING/v1.0/listMarketCatalogue", (string)request.Body["method"]);
             Assert.Equal("2.0", (string)request.Body["jsonrpc"]);
-            Assert.Equal("7", (string)request.Body["params"]["filter"]["eventTypeIds"][0]);
+            Assert.Equal("1.234", (string)request.Body["params"]["filter"]["marketIds"][0]);
             Assert.Equal("RUNNER_METADATA", (string)request.Body["params"]["marketProjection"][0]);
             Assert.Equal("FIRST_TO_START", (string)request.Body["params"]["sort"]);
             Assert.Equal("100", (string)request.Body["params"]["maxResults"]);

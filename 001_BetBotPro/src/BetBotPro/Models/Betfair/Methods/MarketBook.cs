@@ -133,23 +133,12 @@ namespace BetBotPro.Models.Betfair.Methods
 
     public class StartingPrices
     {
-        [JsonProperty(PropertyName = "nearPrice")]
-        public double? NearPrice { get; set; }
-
-        [JsonProperty(PropertyName = "farPrice")]
-        public double? FarPrice { get; set; }
-
         [JsonProperty(PropertyName = "actualSP")]
         public double? ActualSP { get; set; }
     }
 
     public class PriceProjection
     {
-        [JsonProperty(PropertyName = "priceData")]
-        public ISet<PriceData> PriceData { get; set; }
-
-        [JsonProperty(PropertyName = "virtualise")]
-        public bool? Virtualise { get; set; }
     }
 
     [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]

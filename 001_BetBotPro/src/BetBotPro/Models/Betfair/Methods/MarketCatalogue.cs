@@ -64,12 +64,6 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "marketTime")]
         public DateTime MarketTime { get; set; }
 
-        [JsonProperty(PropertyName = "suspendTime")]
-        public DateTime SuspendTime { get; set; }
-
-        [JsonProperty(PropertyName = "settleTime")]
-        public DateTime? SettleTime { get; set; }
-
         [JsonProperty(PropertyName = "bettingType")]
         public MarketBettingType BettingType { get; set; }
 
@@ -88,20 +82,11 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "discountAllowed")]
         public bool IsDiscountAllowed { get; set; }
 
-        [JsonProperty(PropertyName = "wallet")]
-        public string Wallet { get; set; }
-
         [JsonProperty(PropertyName = "rules")]
         public string Rules { get; set; }
 
-        [JsonProperty(PropertyName = "rulesHasDate")]
-        public bool? RulesHasDate { get; set; }
-
         [JsonProperty(PropertyName = "eachWayDivisor")]
         public double? EachWayDivisor { get; set; }
-
-        [JsonProperty(PropertyName = "clarifications")]
-        public string Clarifications { get; set; }
     }
 
     public class RunnerDescription
@@ -138,14 +123,8 @@ namespace BetBotPro.Models.Betfair.Methods
         [JsonProperty(PropertyName = "countryCode")]
         public string CountryCode { get; set; }
 
-        [JsonProperty(PropertyName = "timezone")]
-        public string Timezone { get; set; }
-
         [JsonProperty(PropertyName = "venue")]
         public string Venue { get; set; }
-
-        [JsonProperty(PropertyName = "openDate")]
-        public DateTime? OpenDate { get; set; }
     }
 
     public class EventType
@@ -170,69 +149,18 @@ namespace BetBotPro.Models.Betfair.Methods
     {
         [JsonProperty(PropertyName = "eventType")]
         public EventType EventType { get; set; }
-
-        [JsonProperty(PropertyName = "marketCount")]
-        public int MarketCount { get; set; }
     }
 
     public class CompetitionResult
     {
         [JsonProperty(PropertyName = "competition")]
         public Competition Competition { get; set; }
-
-        [JsonProperty(PropertyName = "marketCount")]
-        public int MarketCount { get; set; }
-
-        [JsonProperty(PropertyName = "competitionRegion")]
-        public string CompetitionRegion { get; set; }
     }
 
     public class MarketFilter
     {
-        [JsonProperty(PropertyName = "textQuery")]
-        public string TextQuery { get; set; }
-
-        [JsonProperty(PropertyName = "exchangeIds")]
-        public ISet<string> ExchangeIds { get; set; }
-
-        [JsonProperty(PropertyName = "eventTypeIds")]
-        public ISet<string> EventTypeIds { get; set; }
-
-        [JsonProperty(PropertyName = "eventIds")]
-        public ISet<string> EventIds { get; set; }
-
-        [JsonProperty(PropertyName = "competitionIds")]
-        public ISet<string> CompetitionIds { get; set; }
-
         [JsonProperty(PropertyName = "marketIds")]
         public ISet<string> MarketIds { get; set; }
-
-        [JsonProperty(PropertyName = "venues")]
-        public ISet<string> Venues { get; set; }
-
-        [JsonProperty(PropertyName = "bspOnly")]
-        public bool? BspOnly { get; set; }
-
-        [JsonProperty(PropertyName = "turnInPlayEnabled")]
-        public bool? TurnInPlayEnabled { get; set; }
-
-        [JsonProperty(PropertyName = "inPlayOnly")]
-        public bool? InPlayOnly { get; set; }
-
-        [JsonProperty(PropertyName = "marketBettingTypes")]
-        public ISet<MarketBettingType> MarketBettingTypes { get; set; }
-
-        [JsonProperty(PropertyName = "marketCountries")]
-        public ISet<string> MarketCountries { get; set; }
-
-        [JsonProperty(PropertyName = "marketTypeCodes")]
-        public ISet<string> MarketTypeCodes { get; set; }
-
-        [JsonProperty(PropertyName = "marketStartTime")]
-        public TimeRange MarketStartTime { get; set; }
-
-        [JsonProperty(PropertyName = "withOrders")]
-        public ISet<OrderStatus> WithOrders { get; set; }
     }
 
     public class TimeRange

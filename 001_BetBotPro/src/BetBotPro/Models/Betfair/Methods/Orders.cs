@@ -61,13 +61,14 @@ namespace BetBotPro.Models.Betfair.Methods
         public double Price { get; set; }
     }
 
-    public class PlaceExecutionReport
+    /// <summary>
+    /// What placeOrders, cancelOrders and replaceOrders report, with one instruction report per
+    /// instruction.
+    /// </summary>
+    public class ExecutionReport<TStatus, TInstructionReport>
     {
-        [JsonProperty(PropertyName = "customerRef")]
-        public string CustomerRef { get; set; }
-
         [JsonProperty(PropertyName = "status")]
-        public ExecutionReportStatus Status { get; set; }
+        public TStatus Status { get; set; }
 
         [JsonProperty(PropertyName = "errorCode")]
         public ExecutionReportErrorCode ErrorCode { get; set; }
@@ -76,17 +77,32 @@ namespace BetBotPro.Models.Betfair.Methods
         public string MarketId { get; set; }
 
         [JsonProperty(PropertyName = "instructionReports")]
-        public List<PlaceInstructionReport> InstructionReports { get; set; }
+        public List<TInstructionReport> InstructionReports { get; set; }
     }
 
-    public class PlaceInstructionReport
+    public class PlaceExecutionReport : ExecutionReport<ExecutionReportStatus, PlaceInstructionReport>
+    {
+    }
+
+    public class CancelExecutionReport : ExecutionReport<CancelExecutionReportStatus, CancelInstructionReport>
+    {
+    }
+
+    public class ReplaceExecutionReport : ExecutionReport<ReplaceExecutionReportStatus, ReplaceInstructionReport>
+    {
+    }
+
+    public class InstructionReport
     {
         [JsonProperty(PropertyName = "status")]
         public InstructionReportStatus Status { get; set; }
 
         [JsonProperty(PropertyName = "errorCode")]
         public InstructionReportErrorCode ErrorCode { get; set; }
+    }
 
+    public class PlaceInstructionReport : InstructionReport
+    {
         [JsonProperty(PropertyName = "instruction")]
         public PlaceInstruction Instruction { get; set; }
 
@@ -95,12 +111,6 @@ namespace BetBotPro.Models.Betfair.Methods
 
         [JsonProperty(PropertyName = "placedDate")]
         public DateTime? PlacedDate { get; set; }
-
-        [JsonProperty(PropertyName = "averagePriceMatched")]
-        public double? AveragePriceMatched { get; set; }
-
-        [JsonProperty(PropertyName = "sizeMatched")]
-        public double? SizeMatched { get; set; }
     }
 
     public class CancelInstruction
@@ -112,40 +122,13 @@ namespace BetBotPro.Models.Betfair.Methods
         public double? SizeReduction { get; set; }
     }
 
-    public class CancelExecutionReport
+    public class CancelInstructionReport : InstructionReport
     {
-        [JsonProperty(PropertyName = "customerRef")]
-        public string CustomerRef { get; set; }
-
-        [JsonProperty(PropertyName = "status")]
-        public CancelExecutionReportStatus Status { get; set; }
-
-        [JsonProperty(PropertyName = "errorCode")]
-        public ExecutionReportErrorCode ErrorCode { get; set; }
-
-        [JsonProperty(PropertyName = "marketId")]
-        public string MarketId { get; set; }
-
-        [JsonProperty(PropertyName = "instructionReports")]
-        public List<CancelInstructionReport> InstructionReports { get; set; }
-    }
-
-    public class CancelInstructionReport
-    {
-        [JsonProperty(PropertyName = "status")]
-        public InstructionReportStatus Status { get; set; }
-
-        [JsonProperty(PropertyName = "errorCode")]
-        public InstructionReportErrorCode ErrorCode { get; set; }
-
         [JsonProperty(PropertyName = "instruction")]
         public CancelInstruction Instruction { get; set; }
 
         [JsonProperty(PropertyName = "sizeCancelled")]
         public double SizeCancelled { get; set; }
-
-        [JsonProperty(PropertyName = "cancelledDate")]
-        public DateTime? CancelledDate { get; set; }
     }
 
     public class ReplaceInstruction
@@ -157,32 +140,8 @@ namespace BetBotPro.Models.Betfair.Methods
         public double NewPrice { get; set; }
     }
 
-    public class ReplaceExecutionReport
+    public class ReplaceInstructionReport : InstructionReport
     {
-        [JsonProperty(PropertyName = "customerRef")]
-        public string CustomerRef { get; set; }
-
-        [JsonProperty(PropertyName = "status")]
-        public ReplaceExecutionReportStatus Status { get; set; }
-
-        [JsonProperty(PropertyName = "errorCode")]
-        public ExecutionReportErrorCode ErrorCode { get; set; }
-
-        [JsonProperty(PropertyName = "marketId")]
-        public string MarketId { get; set; }
-
-        [JsonProperty(PropertyName = "instructionReports")]
-        public List<ReplaceInstructionReport> InstructionReports { get; set; }
-    }
-
-    public class ReplaceInstructionReport
-    {
-        [JsonProperty(PropertyName = "status")]
-        public InstructionReportStatus Status { get; set; }
-
-        [JsonProperty(PropertyName = "errorCode")]
-        public InstructionReportErrorCode ErrorCode { get; set; }
-
         [JsonProperty(PropertyName = "cancelInstructionReport")]
         public CancelInstructionReport CancelInstructionReport { get; set; }
 
@@ -216,11 +175,6 @@ namespace BetBotPro.Models.Betfair.Methods
 
     public class CurrentOrderSummaryReport
     {
-        [JsonProperty(PropertyName = "currentOrders")]
-        public List<CurrentOrderSummary> CurrentOrders { get; set; }
-
-        [JsonProperty(PropertyName = "moreAvailable")]
-        public bool MoreAvailable { get; set; }
     }
 
     /// <summary>
@@ -311,9 +265,6 @@ namespace BetBotPro.Models.Betfair.Methods
     {
         [JsonProperty(PropertyName = "clearedOrders")]
         public List<ClearedOrderSummary> ClearedOrders { get; set; }
-
-        [JsonProperty(PropertyName = "moreAvailable")]
-        public bool MoreAvailable { get; set; }
     }
 
     /// <summary>
