@@ -7,7 +7,6 @@ using System.Collections.Concurrent;
 using NLog;
 using BetBotPro.Models.Betfair.Methods;
 using System.Linq;
-using BetBotPro.Models.Exchange;
 using MessageBox = System.Windows.MessageBox;
 using BetBotPro.Settings;
 using System.Data;

@@ -14,6 +14,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using OrderStatus = BetBotPro.Models.Betfair.Methods.OrderStatus;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -16,6 +16,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
+using MarketFilter = Betfair.ESASwagger.Model.MarketFilter;
+using PriceSize = Betfair.ESAClient.Cache.PriceSize;
 
 namespace BetBotPro.Models.Betfair
 {
@@ -359,7 +361,7 @@ namespace BetBotPro.Models.Betfair
                                             var runnerIndex = new ConcurrentDictionary<long, int>();
                                             for (int i = 0; i < marketCat.Runners.Count; i++)
                                             {
-                                                runnerIndex.AddOrUpdate(key: marketCat.Runners[i].SelectionId, value: i, (key, oldValue) => i);
+                                                runnerIndex.AddOrUpdate(key: marketCat.Runners[i].SelectionId, addValue: i, (key, oldValue) => i);
                                             }
 
                                             await ProvisionalResult(marketSnap, settings, marketCat, runnerIndex);
