@@ -4,7 +4,6 @@ using CSharpAPI5.Utils;
 using GBE_Data.DataObjects;
 using Market = GBE_Data.DataObjects.Market;
 using Newtonsoft.Json;
-using SportsbookTrader2.Data;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -131,7 +130,7 @@ namespace CSharpAPI5
                 Utilities.Exc(ex1);
             }
         }
-        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched)
+        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched = false)
         {
             try
             {
