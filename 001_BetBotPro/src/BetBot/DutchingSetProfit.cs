@@ -1,6 +1,4 @@
 using CSharpAPI5;
-using CSharpAPI5.AllalorTools;
-using CSharpAPI5.Global;
 using CSharpAPI5.Utils;
 using System;
 using System.Collections.Generic;

@@ -5,11 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using CSharpAPI5.Charity;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Configuration;
-using NTP;
 
 
 namespace BetBot.Stake_Plans

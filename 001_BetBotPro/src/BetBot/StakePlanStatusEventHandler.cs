@@ -1,0 +1,4 @@
+namespace BetBot
+{
+    public delegate void StakePlanStatusEventHandler(bool inrecovery, string text);
+}
