@@ -189,6 +189,8 @@ namespace BetBot
                 IsAvailable = true
             };
             System.IO.Directory.CreateDirectory(InstanceInfo.GetAbsolutePath(info.Directory));
+            // On the first run nothing has made the Common folder that holds the .instance files.
+            System.IO.Directory.CreateDirectory(common_directory);
             info.SaveInstance();
             // Rebuilds the list from disk so the new workspace appears with the same fields as
             // those read at startup.
