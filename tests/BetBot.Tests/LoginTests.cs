@@ -16,12 +16,10 @@ namespace BetBot.Tests
     /// <summary>
     /// The login dialog and its registration panel, with the licence client that always refuses.
     /// </summary>
+    [Collection("WinForms")]
     public class LoginTests
     {
-        private static T Find<T>(Control parent, string name) where T : Control
-        {
-            return (T)parent.Controls.Find(name, true).Single();
-        }
+        private static T Find<T>(Control parent, string name) where T : Control => RegistrationPanelTests.Find<T>(parent, name);
 
         [Fact]
         public void ARefusedLicenceKeepsTheLoginButtonDisabled()
@@ -40,39 +38,6 @@ namespace BetBot.Tests
                 Assert.NotNull(login.SelectedInstance);
                 Assert.False(Find<Button>(login, "btnLogin").Enabled);
                 Assert.Equal(Lic.Refusal, Find<Label>(login, "labelLicMessage").Text);
-            }
-        }
-
-        [Fact]
-        public void AnEmailOrTokenThatIsNotOneIsRejectedBeforeAnyRequest()
-        {
-            using (var form = new Form())
-            {
-                var panel = new RegistrationPanel();
-                form.Controls.Add(panel);
-                form.Show();
-                var email = Find<TextBox>(panel, "textBoxEmailAddress");
-                var token = Find<TextBox>(panel, "textBoxLicenceToken");
-                var message = Find<Label>(panel, "labelLicMessage");
-
-                email.Text = "punter.example.com";
-                foreach (var button in new[] { "buttonRequestTrial", "buttonResendToken", "buttonDeactivate" })
-                {
-                    message.Text = "";
-                    Find<Button>(panel, button).PerformClick();
-                    Assert.Equal("Please enter a valid email address.", message.Text);
-                }
-                token.Text = "not-a-token";
-                Find<Button>(panel, "buttonRegisterToken").PerformClick();
-                Assert.Equal("Please enter a valid token.", message.Text);
-
-                email.Text = " punter@example.com ";
-                Find<Button>(panel, "buttonRequestTrial").PerformClick();
-                Assert.Equal(Lic.Refusal, message.Text);
-                token.Text = Guid.NewGuid().ToString();
-                Find<Button>(panel, "buttonRegisterToken").PerformClick();
-                Assert.Equal(Lic.Refusal, message.Text);
-                Assert.False(RegistrationPanel.isActivated);
             }
         }
 
