@@ -1,7 +1,7 @@
 namespace BetBot.Properties
 {
     /// <summary>
-    /// Service URLs of the AU exchange and the Betdaq read-only service; defaults live in app.config.
+    /// Service URLs of the AU exchange and the Betdaq read-only services; defaults live in app.config.
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
@@ -19,6 +19,23 @@ namespace BetBot.Properties
         {
             get { return ((string)(this["BetBot_betfair_AU_exchange_BFExchangeService"])); }
             set { this["BetBot_betfair_AU_exchange_BFExchangeService"] = value; }
+        }
+    
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.com/v2.0/ReadOnlyService.asmx")]
+        public string BetBot_com_betdaq_gbextrader_ReadOnlyService
+        {
+            get { return ((string)(this["BetBot_com_betdaq_gbextrader_ReadOnlyService"])); }
+            set { this["BetBot_com_betdaq_gbextrader_ReadOnlyService"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.co.uk/v2.0/ReadOnlyService.asmx")]
+        public string BetBot_uk_co_betdaq_gbextrader_ReadOnlyService
+        {
+            get { return ((string)(this["BetBot_uk_co_betdaq_gbextrader_ReadOnlyService"])); }
+            set { this["BetBot_uk_co_betdaq_gbextrader_ReadOnlyService"] = value; }
         }
     }
 }
