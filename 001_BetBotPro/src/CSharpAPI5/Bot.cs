@@ -2,8 +2,8 @@ using BetBot;
 using BetBot.betfair.UK.exchange;
 using CSharpAPI5.Utils;
 using GBE_Data.DataObjects;
+using Market = GBE_Data.DataObjects.Market;
 using Newtonsoft.Json;
-using SportsbookTrader2.Data;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -130,7 +130,7 @@ namespace CSharpAPI5
                 Utilities.Exc(ex1);
             }
         }
-        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched)
+        public static void PlaceBetInSimulation(int market_ID, int selectionId, string bettype, double price, double size, bool asunmatched = false)
         {
             try
             {
@@ -2024,7 +2024,7 @@ namespace CSharpAPI5
             }
         }
 
-        private static void PlaceBetTask_OnPlaceBet_BQ(BetBot.com.betdaq.gbextrader.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
+        private static void PlaceBetTask_OnPlaceBet_BQ(GBE_Data.GBE_API.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
         {
             // Same UI-thread marshalling for BQ placement results.
             if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
