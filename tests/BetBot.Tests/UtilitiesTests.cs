@@ -103,6 +103,31 @@ namespace BetBot.Tests
         }
 
         [Fact]
+        public void CompressedExchangeRepliesAreRead()
+        {
+            string prices = "101~GBP~SUSPENDED~5~1~Going\\: soft\\~ good~true~5.0~1700000000000~~N~:"
+                + "7~0~120.5~3.4~0.0~0.0~~~~~|3.4~50.0~L~1~3.3~20.0~L~2~|3.5~10.0~B~1~:"
+                + "8~1~0.0~~0.0~0.0~~~~~||";
+
+            BetBot.betfair.UK.exchange.MarketPrices market = Utilities.ParseMarketPrices(prices);
+
+            Assert.Equal(101, market.marketId);
+            Assert.Equal(BetBot.betfair.UK.exchange.MarketStatusEnum.SUSPENDED, market.marketStatus);
+            Assert.Equal(5, market.delay);
+            Assert.Equal(new[] { 3.4, 3.3 }, Array.ConvertAll(market.runnerPrices[0].bestPricesToBack, p => p.price));
+            Assert.Equal(50.0, market.runnerPrices[0].bestPricesToBack[0].amountAvailable);
+            Assert.Equal(3.5, market.runnerPrices[0].bestPricesToLay[0].price);
+            Assert.Empty(market.runnerPrices[1].bestPricesToLay);
+            Assert.Equal(new[] { 8, 7 }, Array.ConvertAll(Utilities.GetRunnerPricesOfSelections(market, new[] { 8, 9, 7 }), r => r.selectionId));
+
+            BetBot.betfair.UK.exchange.Market[] markets = Utilities.ParseMarketData(":101~Match Odds~O~ACTIVE~1700000000000~\\Tennis\\Group A\\Nadal v Federer~/2/2695/101/~0~1~GBR~1700000000000~2~1~100.0~N~Y");
+            Assert.Equal("Match Odds", markets[0].name);
+            Assert.Equal("\\Tennis\\Group A\\Nadal v Federer", markets[0].menuPath);
+            Assert.Equal(new int?[] { 2, 2695, 101 }, markets[0].eventHierarchy);
+            Assert.Equal(new DateTime(2023, 11, 14, 22, 13, 20, DateTimeKind.Utc), markets[0].marketTime);
+        }
+
+        [Fact]
         public void UkTimeFollowsSummerTime()
         {
             Assert.Equal(new DateTime(2024, 1, 15, 12, 0, 0), Utilities.ToBST(new DateTime(2024, 1, 15, 12, 0, 0, DateTimeKind.Utc)));

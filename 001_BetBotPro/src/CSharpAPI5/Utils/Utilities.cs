@@ -699,6 +699,41 @@ namespace CSharpAPI5.Utils
             }));
         }
 
+
+        /// <summary>
+        /// The records of a Betfair market list (':' between records, '~' between fields).
+        /// </summary>
+        private static IEnumerable<List<string>> MarketRecords(string data)
+        {
+            return SplitEscaped(data, ':', false).Where(r => r != "").Select(r => SplitEscaped(r, '~', true));
+        }
+
+        /// <summary>
+        /// Splits Betfair's compressed text at separators that no '\' escapes (a '\' escapes only
+        /// ':' and '~'; menu paths keep theirs); unescape drops the escapes from the parts.
+        /// </summary>
+        private static List<string> SplitEscaped(string text, char separator, bool unescape)
+        {
+            List<string> parts = new List<string>();
+            StringBuilder part = new StringBuilder();
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '\\' && i + 1 < text.Length && (text[i + 1] == ':' || text[i + 1] == '~'))
+                {
+                    if (!unescape) part.Append(text[i]);
+                    part.Append(text[++i]);
+                }
+                else if (text[i] == separator)
+                {
+                    parts.Add(part.ToString());
+                    part.Clear();
+                }
+                else part.Append(text[i]);
+            }
+            parts.Add(part.ToString());
+            return parts;
+        }
+
         #endregion
 
         #region races and results
