@@ -139,6 +139,16 @@ namespace CSharpAPI5.Utils
         }
 
         /// <summary>
+        /// The trap of a market's (first) winner as one entry of the trap history, "_" when the
+        /// winner has no trap number.
+        /// </summary>
+        public static string GetWinnerTrap(int marketId)
+        {
+            int trap = Form1.rowsmap.ContainsKey(marketId) ? GetTrapFromName(Convert.ToString(Form1.rowsmap[marketId].Cells["winner"].Value).Split('|')[0]) : 0;
+            return trap == 0 ? "_" : trap.ToString();
+        }
+
+        /// <summary>
         /// The trap that won the last settled race with its P/L: the trap whose lay lost, taken
         /// from the per-trap P/L of that race; no trap (0) when none lost.
         /// </summary>
@@ -188,7 +198,7 @@ namespace CSharpAPI5.Utils
                     if (selectionId == 0) continue;
                     foreach (string part in parts.Skip(1))
                     {
-                        Match bet = Regex.Match(part.Trim(), @"^([MU])([BL])\[?([\d.]+)\]?@(\[SP\?\]|[\d.]+)$");
+                        var bet = Regex.Match(part.Trim(), @"^([MU])([BL])\[?([\d.]+)\]?@(\[SP\?\]|[\d.]+)$");
                         if (!bet.Success) continue;
                         bets.Add(new MUBet()
                         {
