@@ -10,6 +10,7 @@ using Xunit;
 
 namespace BetBot.Tests
 {
+    [Collection("exchange settings")]
     public class BetfairSoapTests
     {
         private static string FreeUrl()

@@ -178,7 +178,10 @@ namespace BetBot
             
             MethodInvoker mi = new MethodInvoker(() =>
             {
-                    IApiTask task = new GetResultsTask_SportingLife(rr.EventType, rr.RaceTime, rr.MarketName, rr.MarketId.ToString());
+                    // Each request goes to the task of its result source (Result.SourcesName).
+                    IApiTask task = rr.Source == 2 ? new GetResultsTask_TheDogs(rr.EventType, rr.RaceTime, rr.MarketName, rr.MarketId.ToString())
+                        : rr.Source == 3 ? (IApiTask)new GetResultsTask_Tab(rr.EventType, rr.MarketName, rr.MarketId.ToString(), rr.RaceTime)
+                        : new GetResultsTask_SportingLife(rr.EventType, rr.RaceTime, rr.MarketName, rr.MarketId.ToString());
                     task.PerformTask();
             });
             // Without a form the task runs synchronously on the timer thread; with one it is

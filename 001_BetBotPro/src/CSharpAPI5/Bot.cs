@@ -1378,7 +1378,8 @@ namespace CSharpAPI5
                                             }
 
                                             PlaceBet(respUK != null, respAU != null, market_ID, selection_id, Settings1.Default.BET_TYPE.ToString(),
-                                                driftedprice, stake, minreturn, market != null ? market.WithdrawalSeqNo : (short)0);
+                                                driftedprice, stake, minreturn, market != null ? market.WithdrawalSeqNo : (short)0,
+                                                Utilities.GetProperty("PLACETASKMULTIPLE") == "1" ? ptm : null);
                                         }
                                         // Under the sequence strategy, each placement moves on to
                                         // the next trap.
@@ -1436,9 +1437,10 @@ namespace CSharpAPI5
         }
         /// <summary>
         /// The selection is recorded in placedBetsSelectionsTree before the request is sent, so
-        /// repeat scans see it at once.
+        /// repeat scans see it at once. A Betfair bet given a batch (ptm) is only added to it; the
+        /// caller sends the batch.
         /// </summary>
-        public static void PlaceBet(bool isbf_uk, bool isbf_au, int marketId, int selectionId, string bettype, double price, double stake, double bsprangeodds, short WithdrawalSeqNo)
+        public static void PlaceBet(bool isbf_uk, bool isbf_au, int marketId, int selectionId, string bettype, double price, double stake, double bsprangeodds, short WithdrawalSeqNo, PlaceBetTaskMultiple ptm = null)
         {
             if (!Form1.placedBetsSelectionsTree.ContainsKey(marketId))
             {
@@ -1452,12 +1454,19 @@ namespace CSharpAPI5
             {
                 PlaceBetTask placetask;
                 // BSP orders use 0.1 as the minimum instead of minimumStake.
-                placetask = new PlaceBetTask(marketId, selectionId, 0,
-                        bettype.ToLower(), price, Math.Round(stake, 2), isbf_uk ? BettingExchangeType.UK : BettingExchangeType.AUS,
-                        Settings1.Default.BSP != "1" ? Form1.minimumStake : 0.1, price, Utilities.GetProperty("KEEP_BETS_INPLAY") == "1" && Form1.rowsmap[marketId].Cells[6].Value.ToString() == "H" &&
+                double minimumstake = Settings1.Default.BSP != "1" ? Form1.minimumStake : 0.1;
+                bool keepinplay = Utilities.GetProperty("KEEP_BETS_INPLAY") == "1" && Form1.rowsmap[marketId].Cells[6].Value.ToString() == "H" &&
                         !Form1.rowsmap[marketId].Cells[2].Value.ToString().ToLower().Contains("(us)") &&
                             !Form1.rowsmap[marketId].Cells[2].Value.ToString().ToLower().Contains("(rsa)") &&
-                            !Form1.rowsmap[marketId].Cells[2].Value.ToString().ToLower().Contains("(nzl)"), bsprangeodds);
+                            !Form1.rowsmap[marketId].Cells[2].Value.ToString().ToLower().Contains("(nzl)");
+                if (ptm != null)
+                {
+                    ptm.AddBet(marketId, selectionId, 0, bettype.ToLower(), price, Math.Round(stake, 2), isbf_uk ? BettingExchangeType.UK : BettingExchangeType.AUS, minimumstake, price, keepinplay);
+                    return;
+                }
+                placetask = new PlaceBetTask(marketId, selectionId, 0,
+                        bettype.ToLower(), price, Math.Round(stake, 2), isbf_uk ? BettingExchangeType.UK : BettingExchangeType.AUS,
+                        minimumstake, price, keepinplay, bsprangeodds);
                 placetask.PerformTask();
             }
             else

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Globalization;
+using System.Net;
+using System.Text.RegularExpressions;
 using HtmlAgilityPack;
 using Newtonsoft.Json;
 using BetBot;
@@ -12,6 +14,9 @@ namespace CSharpAPI5.Utils
 {
     /// <summary>
     /// Result source number 2. Matched result links are cached statically by market id.
+    /// The index page at the URL_RESULTS_THEDOGS setting lists the day's races one table row
+    /// each (track, date dd/MM/yyyy, time HH:mm and a link to the race's result, at the cells
+    /// LookupMarket reads); a race's page lists its finishers one row each: position, trap, name.
     /// </summary>
     class GetResultsTask_TheDogs : ResultSource, IApiTask
     {
@@ -38,7 +43,11 @@ namespace CSharpAPI5.Utils
 
         public GetResultsTask_TheDogs(string m_eventtype, DateTime m_starttime, string m_marketname, string m_marketid)
         {
-            
+            eventtype = m_eventtype;
+            starttime = m_starttime;
+            marketname = m_marketname;
+            marketid = m_marketid;
+            urlindex = Settings1.Default["URL_RESULTS_THEDOGS"].ToString();
         }
 
         /// <summary>
@@ -70,6 +79,73 @@ namespace CSharpAPI5.Utils
         public void PerformTask()
         {
             Result result = new Result();
+            try
+            {
+                ResultsManager.ReportRequest(resultsource, marketid, false);
+                // The index page is read at most once a minute, for every request.
+                if (mainpagecontents == null || DateTime.Now.Subtract(LastDownload).TotalMinutes >= 1)
+                {
+                    ResultsManager.StartDownloading(resultsource);
+                    HtmlDocument index = new HtmlDocument();
+                    index.LoadHtml(new WebClient().DownloadString(urlindex));
+                    mainpagecontents = index.DocumentNode.SelectNodes("//tr[td]");
+                    LastDownload = DateTime.Now;
+                    ResultsManager.StopDownloading(resultsource);
+                }
+                LookupMarket(marketid);
+                if (!TheDogsResults_Dictionary_G.ContainsKey(marketid))
+                {
+                    return;
+                }
+
+                // A race page is kept once it shows finishers; until then it is read on each request.
+                string link = new Uri(new Uri(urlindex), TheDogsResults_Dictionary_G[marketid]).ToString();
+                string racepage;
+                if (!TheDogsResults_Dictionary.TryGetValue(link, out racepage))
+                {
+                    racepage = new WebClient().DownloadString(link);
+                }
+                HtmlDocument race = new HtmlDocument();
+                race.LoadHtml(racepage);
+                SortedDictionary<int, string> finishers = new SortedDictionary<int, string>();
+                foreach (HtmlNode row in (IEnumerable<HtmlNode>)race.DocumentNode.SelectNodes("//tr[td]") ?? new HtmlNode[0])
+                {
+                    HtmlNodeCollection cells = row.SelectNodes("td");
+                    System.Text.RegularExpressions.Match position = Regex.Match(cells[0].InnerText, @"\d+");
+                    if (cells.Count > 2 && position.Success && !finishers.ContainsKey(int.Parse(position.Value)))
+                    {
+                        finishers.Add(int.Parse(position.Value), WebUtility.HtmlDecode(cells[2].InnerText).Trim());
+                    }
+                }
+                if (finishers.Count == 0)
+                {
+                    return;
+                }
+                TheDogsResults_Dictionary[link] = racepage;
+
+                result.MarketId = int.Parse(marketid);
+                result.Name = marketname;
+                result.Info = "";
+                result.Day = starttime.Day;
+                result.Month = starttime.ToString("MMM", culture_GB);
+                result.Time = starttime.TimeOfDay;
+                result.Source = resultsource;
+                result.AllWinners = new List<string>(finishers.Values);
+                result.Winner = new List<string>(result.AllWinners);
+                if (OnGetResults_TheDogs != null)
+                {
+                    OnGetResults_TheDogs(marketid, result);
+                }
+            }
+            catch (Exception e)
+            {
+                Utilities.Exc(e);
+                ResultsManager.StopDownloading(resultsource);
+                if (OnError != null)
+                {
+                    OnError(resultsource);
+                }
+            }
         }
     }
 }

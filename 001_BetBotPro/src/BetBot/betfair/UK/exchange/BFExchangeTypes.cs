@@ -115,6 +115,7 @@ namespace BetBot.betfair.UK.exchange {
     
     [XmlType(Namespace="http://www.betfair.com/publicapi/v5/BFExchangeService/")]
     public class GetMarketInfoReq : APIRequest {
+        public int marketId { get; set; }
     }
     
     [XmlType(Namespace="http://www.betfair.com/publicapi/v5/BFExchangeService/")]
@@ -236,6 +237,8 @@ namespace BetBot.betfair.UK.exchange {
     
     [XmlType(Namespace="http://www.betfair.com/publicapi/v5/BFExchangeService/")]
     public class GetMarketTradedVolumeReq : APIRequest {
+        public int marketId { get; set; }
+        public int selectionId { get; set; }
     }
     
     [XmlType(Namespace="http://www.betfair.com/publicapi/v5/BFExchangeService/")]
