@@ -99,7 +99,7 @@ namespace BetBot.Tests
         [Fact]
         public void ARaceFoundOnTheDogsIndexIsReadFromItsOwnPage()
         {
-            site.Page("/dogs", "<table><tr><td>1</td><td>Hove</td><td></td><td>07/03/2024</td><td>14:30</td><td></td><td><a href=\"/race/76\">Result</a></td></tr>"
+            site.Page("/dogs", "<table><tr><td colspan=\"7\">Thursday</td></tr><tr><td>1</td><td>Hove</td><td></td><td>07/03/2024</td><td>14:30</td><td></td><td><a href=\"/race/76\">Result</a></td></tr>"
                 + "<tr><td>2</td><td>Romford</td><td></td><td>07/03/2024</td><td>14:30</td><td></td><td><a href=\"/race/77\">Result</a></td></tr></table>");
             site.Page("/race/77", "<table><tr><th>Pos</th><th>Trap</th><th>Greyhound</th></tr><tr><td>2nd</td><td>1</td><td>Red Moon</td></tr><tr><td>1st</td><td>3</td><td>Blue Star</td></tr></table>");
             Settings1.Default["URL_RESULTS_THEDOGS"] = site.Url + "dogs";

@@ -88,7 +88,8 @@ namespace CSharpAPI5.Utils
                     ResultsManager.StartDownloading(resultsource);
                     HtmlDocument index = new HtmlDocument();
                     index.LoadHtml(new WebClient().DownloadString(urlindex));
-                    mainpagecontents = index.DocumentNode.SelectNodes("//tr[td]");
+                    // Only rows laid out as LookupMarket reads them: a link first in the seventh node.
+                    mainpagecontents = index.DocumentNode.SelectNodes("//tr[node()[7]/node()[1]/@href]");
                     LastDownload = DateTime.Now;
                     ResultsManager.StopDownloading(resultsource);
                 }
