@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BetBot.Utils.Pipe;
@@ -10,8 +11,9 @@ using Xunit;
 namespace BetBot.Tests
 {
     /// <summary>
-    /// The result sources against result pages served on 127.0.0.1, with Betfair market names
-    /// (Form1.betfair is true), for races of 7 March 2024.
+    /// The result sources: Betfair's feeds from the exchange stand-in, and the other sources' pages
+    /// served on 127.0.0.1 for races of 7 March 2024, with Betfair market names (Form1.betfair is
+    /// true).
     /// </summary>
     [Collection("exchange settings")]
     public class ResultsTaskTests : IDisposable
@@ -20,50 +22,54 @@ namespace BetBot.Tests
 
         public void Dispose() => site.Dispose();
 
+        /// <summary>
+        /// Betfair's own feeds, from two exchange stand-ins: race 301 at Cheltenham (UK) and R3 at
+        /// Randwick (AU), read until both are resulted; an AU race gives a win and a place result.
+        /// </summary>
         [Fact]
         public void BetfairsResultFeedsBecomeResults()
         {
-            site.Page("/grey", "<?xml version=\"1.0\"?><rss><channel><item><title>GB / Romfd 7th Mar - 2:30 PM A5 400m</title>"
-                + "<description>Settled\r\n\tRomfd 7th Mar\t\t\t\tWinner(s): Blue Star,Red Moon</description></item>"
-                + "<item><title>AUS / Bend 7th Mar - 2:40 PM R1 425m</title><description>Settled\r\n\tBend\t\t\t\tWinner(s): Far Away</description></item></channel></rss>");
-            site.Page("/empty", "<?xml version=\"1.0\"?><rss><channel></channel></rss>");
-            site.Page("/aus", "<rss><channel><item><title>Addington Race 3 (Trot) - Result</title><description><![CDATA[1=Fast One<br>2=Slow Two<br>]]></description>"
-                + "<pubDate>Thu, 07 Mar 2024 03:15:00 +0000</pubDate><guid>1</guid></item></channel></rss>");
-            Settings1.Default["URL_RSS_RESULTS_GREYHOUNDS"] = site.Url + "grey";
-            Settings1.Default["URL_RSS_RESULTS_HORSERACING_UK"] = site.Url + "empty";
-            Settings1.Default["URL_RSS_RESULTS_HORSERACING_US"] = site.Url + "empty?us";
-            Settings1.Default["URL_RSS_RESULTS_HORSERACING_OTHER"] = site.Url + "empty?other";
-            Settings1.Default["URL_RSS_BETFAIR_AUS"] = site.Url + "aus";
-            Utilities.writeProperties(new Dictionary<string, string> { { "SOURCE0_RESULTS", "1" } }, true, Path.GetTempFileName());
-            Result[] results = null;
-            int errors = 0;
-            GetResultsTask.OnGetResultsDelegate handler = r => results = r;
-            GetResultsTask.ErrorHandler error = source => errors++;
-            GetResultsTask.OnGetResults += handler;
-            GetResultsTask.OnError += error;
-            Pipe.IamServer = true;
-            try
+            using (ExchangeServer.Server uk = StandIn.Start("UK"))
+            using (ExchangeServer.Server au = StandIn.Start("AU"))
             {
-                new GetResultsTask(true, true).PerformTask();
-            }
-            finally
-            {
-                Pipe.IamServer = false;
-                GetResultsTask.OnGetResults -= handler;
-                GetResultsTask.OnError -= error;
-            }
+                Settings1.Default["URL_RSS_RESULTS_GREYHOUNDS"] = uk.Url + "rss/greyhounds";
+                Settings1.Default["URL_RSS_RESULTS_HORSERACING_UK"] = uk.Url + "rss/horses-uk";
+                Settings1.Default["URL_RSS_RESULTS_HORSERACING_US"] = uk.Url + "rss/horses-us";
+                Settings1.Default["URL_RSS_RESULTS_HORSERACING_OTHER"] = uk.Url + "rss/horses-other";
+                Settings1.Default["URL_RSS_BETFAIR_AUS"] = au.Url + "rss/aus";
+                Utilities.writeProperties(new Dictionary<string, string> { { "SOURCE0_RESULTS", "1" } }, true, Path.GetTempFileName());
+                var results = new List<Result>();
+                int errors = 0;
+                GetResultsTask.OnGetResultsDelegate handler = r => results.AddRange(r);
+                GetResultsTask.ErrorHandler error = source => errors++;
+                GetResultsTask.OnGetResults += handler;
+                GetResultsTask.OnError += error;
+                Pipe.IamServer = true;
+                try
+                {
+                    // A feed is read again only once its length has changed.
+                    StandIn.WaitFor(() => { new GetResultsTask(true, true).PerformTask(); return results.Count; }, count => count >= 3);
+                }
+                finally
+                {
+                    Pipe.IamServer = false;
+                    GetResultsTask.OnGetResults -= handler;
+                    GetResultsTask.OnError -= error;
+                }
 
-            Assert.Equal(0, errors);
-            Assert.Equal(new[] { "Romfd", "Addi (NZL) R3", "Addi (NZL)  (Place) R3" }, results.Select(r => r.Name));
-            Result dogs = results[0];
-            Assert.Equal(new[] { "Blue Star", "Red Moon" }, dogs.Winner);
-            Assert.Equal(7, dogs.Day);
-            Assert.Equal("Mar", dogs.Month);
-            Assert.Equal(new TimeSpan(14, 30, 0), dogs.Time);
-            Assert.Equal("A5 400m", dogs.Info);
-            Assert.Equal(new[] { "Fast One", "Slow Two" }, results[2].AllWinners);
-            Assert.Equal("(Place) Trot", results[2].Info);
-            Assert.Equal(new TimeSpan(3, 15, 0), results[1].Time);
+                Assert.Equal(0, errors);
+                Assert.Equal(new[] { "Chelt", "Rand (AUS)  (Place) R3", "Rand (AUS) R3" }, results.Select(r => r.Name).OrderBy(n => n, StringComparer.Ordinal));
+                DateTime off = ExchangeServer.ResultsFeed.UkTime(uk.Exchange.Markets.Single().Start);
+                Result race = results.Single(r => r.Name == "Chelt");
+                Assert.Equal(uk.Exchange.Markets.Single().Winner.Name, race.Winner.Single());
+                Assert.Equal(off.Day, race.Day);
+                Assert.Equal(off.ToString("MMM", CultureInfo.InvariantCulture), race.Month);
+                Assert.Equal(new TimeSpan(off.Hour, off.Minute, 0), race.Time);
+                Assert.Equal("Hcap Hrd", race.Info);
+                Result place = results.Single(r => r.Name == "Rand (AUS)  (Place) R3");
+                Assert.Equal(au.Exchange.Markets.Single().Winner.Name, place.AllWinners.Single());
+                Assert.Equal("(Place) 1200m", place.Info);
+            }
         }
 
         [Fact]
