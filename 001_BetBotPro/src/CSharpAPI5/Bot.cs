@@ -76,8 +76,14 @@ namespace CSharpAPI5
                 Utilities.Exc(ex1);
             }
         }
+        /// <summary>
+        /// Shows the bot's state on the form, also when the bot stops itself at a limit.
+        /// </summary>
         private static void UpdateStatus(bool start)
         {
+            Form1 form = mForm as Form1;
+            if (form != null && form.IsHandleCreated)
+                form.BeginInvoke(new SetStatusCallBack(form.UpdateStatus), start);
         }
         public static void Start()
         {
@@ -144,7 +150,12 @@ namespace CSharpAPI5
                 // The simulated bet counts towards the unsettled limit that OnTimer checks against
                 // UNSETTLED.
                 Form1.unsettled++;
-                Utilities.write("Place\t" + market_ID.ToString() + "\tSIM\t" + selectionId + "\t" + price.ToString("0.00", culture_GB) + "\t" + size.ToString("0.00", culture_GB) + "\t" + bettype.ToUpper() + "\t" + (asunmatched ? "U" : "M") + "\n", "log" + filepath + ".txt");
+                string line = "Place\t" + market_ID.ToString() + "\tSIM\t" + selectionId + "\t" + price.ToString("0.00", culture_GB) + "\t" + size.ToString("0.00", culture_GB) + "\t" + bettype.ToUpper() + "\t" + (asunmatched ? "U" : "M") + "\n";
+                Utilities.write(line, "log" + filepath + ".txt");
+                // In replay the bets are also kept in memory (rl_log), where ReadMatchedBetsInSim
+                // reads them.
+                if (Form1.relive)
+                    Form1.rl_log += line;
 
 
 

@@ -600,8 +600,32 @@ namespace CSharpAPI5
             }
         }
 
+        /// <summary>
+        /// Adds the columns that the race file does not hold in the order of gridcolumns (the
+        /// market info and P/L cells show an image beside their text) and indexes the rows and
+        /// their start time, exchange and number of winners by market.
+        /// </summary>
         private void mainGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
         {
+            for (int i = 0; i < gridcolumns.Count; i++)
+            {
+                if (!mainGrid.Columns.Contains(gridcolumns[i]))
+                    mainGrid.Columns.Add(new DataGridViewColumn(gridcolumns[i] == "marketInfo" || gridcolumns[i] == "pl" ? new TextAndImageCell() : new DataGridViewTextBoxCell()) { Name = gridcolumns[i], HeaderText = gridcolumns[i] });
+                mainGrid.Columns[gridcolumns[i]].DisplayIndex = i;
+            }
+            rowsmap = new Dictionary<int, DataGridViewRow>();
+            foreach (DataGridViewRow row in mainGrid.Rows)
+            {
+                string id = row.Cells["marketId"].Value.ToString();
+                DateTime start = DateTime.Parse(row.Cells["startTime"].Value.ToString(), culture_GB);
+                int winners;
+                rowsmap[int.Parse(id)] = row;
+                races_time[id] = start;
+                races_exchanges[id] = row.Cells["exchange"].Value.ToString();
+                races_numberofwinners[id] = int.TryParse(row.Cells["numberOfWinners"].Value.ToString(), out winners) ? winners : 1;
+                if (row.Cells["marketInfo"].Value == null)
+                    row.Cells["marketInfo"].Value = "[]" + start.ToString("M", culture_GB) + " " + start.ToString("HH:mm", culture_GB) + " GMT " + System.Text.RegularExpressions.Regex.Replace(row.Cells["marketName"].Value.ToString(), @"\d\d[:.]\d\d", "").Trim();
+            }
         }
 
         private void Reload_Click(object sender, EventArgs e)

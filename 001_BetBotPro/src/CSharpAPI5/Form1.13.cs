@@ -447,7 +447,7 @@ namespace CSharpAPI5
 			return 0.0;
 		}
 
-		private void UpdateStatus(bool started)
+		internal void UpdateStatus(bool started)
 		{
 			if (started)
 			{

@@ -327,7 +327,7 @@ namespace CSharpAPI5
                         }
 
                         Utilities.CloseMarket(ref closedMarkets, int_cell_key, ref RequestResults, null);
-                        RegisterMarketEvent(int_cell_key, BetBot.betfair.UK.exchange.MarketStatusEnum.CLOSED);
+                        RegisterMarketEvent(int_cell_key, BetBot.betfair.UK.exchange.MarketStatusEnum.CLOSED, false);
 
                         row.DefaultCellStyle.BackColor = Color.White;
 

@@ -465,7 +465,7 @@ namespace CSharpAPI5
 		{
 			try
 			{
-				if (loginStatus == GlobalService.LoginErrorEnum.LOGIN_UNAUTHORIZED)
+				if (loginStatus == BetBot.betfair.GlobalService.LoginErrorEnum.LOGIN_UNAUTHORIZED)
 				{
 					return;
 				}
@@ -728,7 +728,7 @@ namespace CSharpAPI5
 					ImportCSVToGrid(mainGrid, day);
 					if (relive)
 					{
-						var enumerator = mainGrid.Rows.GetEnumerator();
+						var enumerator = ((System.Collections.IEnumerable)mainGrid.Rows).GetEnumerator();
 						while (enumerator.MoveNext())
 						{
 							var dr = (DataGridViewRow) enumerator.Current;

@@ -67,9 +67,8 @@ public partial class Form1 : Form
 					DtdProcessing = DtdProcessing.Ignore,
 					XmlResolver = null
 				};
-				// Unlike the compressed branches, num is not taken from marketPrices here, so it
-				// stays 0. The rowsmap lookup below then decides whether the row is used.
 				marketPrices = (MarketPrices)xmlSerializer.Deserialize(XmlReader.Create(input, xmlReaderSettings));
+				num = marketPrices.marketId;
 			}
 			else if (respUK != null)
 			{

@@ -4,7 +4,6 @@ using BetBot.betfair.UK.exchange;
 using BetBot.Stake_Plans;
 using CommonGenius.Collections;
 using CSharpAPI5.Utils;
-using Microsoft.Win32.TaskScheduler;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

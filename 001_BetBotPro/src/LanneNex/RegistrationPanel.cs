@@ -241,7 +241,7 @@ namespace BetBot
             Process.Start("https://www.vendor.example/shop/");
         }
 
-        public static DateTime GetNetworkTime()
+        public static DateTime GetNetworkTime(string server = "pool.ntp.org")
         {
             // NTP message size (RFC 2030)
             var ntpData = new byte[48];
@@ -250,7 +250,7 @@ namespace BetBot
             ntpData[0] = 0x1B; //LI = 0 (no warning), VN = 3 (IPv4 only), Mode = 3 (Client Mode)
 
             // Only the first resolved address is tried.
-            var addresses = Dns.GetHostEntry("pool.ntp.org").AddressList;
+            var addresses = Dns.GetHostEntry(server).AddressList;
 
             //The UDP port number assigned to NTP is 123
             var ipEndPoint = new IPEndPoint(addresses[0], 123);

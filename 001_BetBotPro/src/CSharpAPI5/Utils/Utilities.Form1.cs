@@ -218,8 +218,9 @@ namespace CSharpAPI5.Utils
 
         /// <summary>
         /// Loads a sorted replay file (see sortDataFile) into Form1.rl, its rows by time and
-        /// market, and the times in order into Form1.rl_tl. A row is tab-separated: time, market
-        /// id, selection id, back price, lay price, status, ...
+        /// market, and the times in order into Form1.rl_tl; the runner names go into
+        /// Form1.AllRunners and runnersNames. A row is tab-separated: time, market id, selection
+        /// id, back price, lay price, status, runner name, back amount, lay amount.
         /// </summary>
         public static void loadRelive(string file)
         {
@@ -228,8 +229,13 @@ namespace CSharpAPI5.Utils
             {
                 string[] fields = line.Split('\t');
                 DateTime time;
-                int market;
+                int market, selection;
                 if (fields.Length < 6 || !DateTime.TryParse(fields[0], culture_GB, DateTimeStyles.None, out time) || !int.TryParse(fields[1], out market)) continue;
+                if (fields.Length > 6 && fields[6] != "" && int.TryParse(fields[2], out selection))
+                {
+                    if (!Form1.AllRunners.ContainsKey(market)) Form1.AllRunners.Add(market, new Dictionary<int, string>());
+                    Form1.AllRunners[market][selection] = Form1.runnersNames[selection] = fields[6];
+                }
                 if (!Form1.rl.ContainsKey(time)) Form1.rl.Add(time, new Dictionary<int, List<string>>());
                 if (!Form1.rl[time].ContainsKey(market)) Form1.rl[time].Add(market, new List<string>());
                 Form1.rl[time][market].Add(line);
