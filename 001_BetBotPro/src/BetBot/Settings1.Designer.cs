@@ -471,7 +471,7 @@ namespace BetBot
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("01/01/2000")]
         public string RELIVE_START_DAY
         {
             get { return ((string)(this["RELIVE_START_DAY"])); }

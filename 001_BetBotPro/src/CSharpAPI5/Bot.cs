@@ -818,6 +818,7 @@ namespace CSharpAPI5
                         StringReader sr = new StringReader(respUK.marketPrices);
                         XmlSerializer xs = new XmlSerializer(typeof(MarketPrices));
                         mkts = (MarketPrices)xs.Deserialize(sr);
+                        market_ID = mkts.marketId;
                     }
                     else if (respUK != null)
                     {

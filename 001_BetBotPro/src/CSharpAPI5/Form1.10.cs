@@ -346,6 +346,8 @@ namespace CSharpAPI5
         // Log files are written with relative names. The working directory must be set before the
         // first write below.
         Directory.SetCurrentDirectory(Form1.cur_directory);
+        // The options of this working directory (properties.conf) are read before any is asked for.
+        Utilities.readAllProperties();
         RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP");
         string[] subKeyNames = registryKey?.GetSubKeyNames();
         string debuglog = "Version: ";

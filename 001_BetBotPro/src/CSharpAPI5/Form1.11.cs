@@ -112,6 +112,7 @@ namespace CSharpAPI5
 
                 int wsize_height;
                 int wsite_width;
+                bool maximize = false;
                 if (Int32.TryParse(Utilities.readProperty("WINDOW_SIZE_HEIGHT"), out wsize_height) && Int32.TryParse(Utilities.readProperty("WINDOW_SIZE_WIDTH"), out wsite_width))
                 {
                     Height = wsize_height;
@@ -119,7 +120,7 @@ namespace CSharpAPI5
                 }
                 else
                 {
-                    WindowState = System.Windows.Forms.FormWindowState.Maximized;
+                    maximize = true;
                 }
 
                 Visible = false;
@@ -166,21 +167,21 @@ namespace CSharpAPI5
                 {
                     if (betfair == true || betfair == null)
                     {
-                        selectionsGrid.Columns["BF_Back"].Visible = true;
-                        selectionsGrid.Columns["BF_Lay"].Visible = true;
+                        selectionsGrid.Columns["bf_back"].Visible = true;
+                        selectionsGrid.Columns["bf_lay"].Visible = true;
                     }
                     if (betfair == false || betfair == null)
                     {
-                        selectionsGrid.Columns["BQ_Back"].Visible = true;
-                        selectionsGrid.Columns["BQ_Lay"].Visible = true;
+                        selectionsGrid.Columns["bq_back"].Visible = true;
+                        selectionsGrid.Columns["bq_lay"].Visible = true;
                     }
                 }
                 else
                 {
-                    selectionsGrid.Columns["BF_Back"].Visible = false;
-                    selectionsGrid.Columns["BF_Lay"].Visible = false;
-                    selectionsGrid.Columns["BQ_Back"].Visible = false;
-                    selectionsGrid.Columns["BQ_Lay"].Visible = false;
+                    selectionsGrid.Columns["bf_back"].Visible = false;
+                    selectionsGrid.Columns["bf_lay"].Visible = false;
+                    selectionsGrid.Columns["bq_back"].Visible = false;
+                    selectionsGrid.Columns["bq_lay"].Visible = false;
                 }
 
                 if (LoginTask.username == null)
@@ -505,6 +506,12 @@ namespace CSharpAPI5
                 // before the main form is made visible.
                 Invoke(new MethodInvoker(CloseSplash));
                 Visible = true;
+                // Maximized only once shown again: under Mono, without a window manager, a form
+                // maximized while hidden never appears.
+                if (maximize)
+                {
+                    WindowState = System.Windows.Forms.FormWindowState.Maximized;
+                }
 
                 Pipe.Form = this;
                 ResultsManager.CreateManager(this);

@@ -9,6 +9,7 @@ using System.Data;
 using System.Drawing;
 using System.Dynamic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -601,17 +602,22 @@ namespace CSharpAPI5
         }
 
         /// <summary>
-        /// Adds the columns that the race file does not hold in the order of gridcolumns (the
-        /// market info and P/L cells show an image beside their text) and indexes the rows and
-        /// their start time, exchange and number of winners by market.
+        /// Puts the columns in the order of gridcolumns, which the code's column indexes follow,
+        /// adding those that the race file does not hold (the market info and P/L cells show an
+        /// image beside their text), and indexes the rows and their start time, exchange and
+        /// number of winners by market.
         /// </summary>
         private void mainGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
         {
             for (int i = 0; i < gridcolumns.Count; i++)
             {
-                if (!mainGrid.Columns.Contains(gridcolumns[i]))
-                    mainGrid.Columns.Add(new DataGridViewColumn(gridcolumns[i] == "marketInfo" || gridcolumns[i] == "pl" ? new TextAndImageCell() : new DataGridViewTextBoxCell()) { Name = gridcolumns[i], HeaderText = gridcolumns[i] });
-                mainGrid.Columns[gridcolumns[i]].DisplayIndex = i;
+                DataGridViewColumn column = mainGrid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => string.Equals(c.Name, gridcolumns[i], StringComparison.OrdinalIgnoreCase));
+                if (column == null)
+                    column = new DataGridViewColumn(gridcolumns[i] == "marketInfo" || gridcolumns[i] == "pl" ? new TextAndImageCell() : new DataGridViewTextBoxCell()) { Name = gridcolumns[i], HeaderText = gridcolumns[i] };
+                else if (column.Index != i)
+                    mainGrid.Columns.Remove(column);
+                if (column.Index != i)
+                    mainGrid.Columns.Insert(i, column);
             }
             rowsmap = new Dictionary<int, DataGridViewRow>();
             foreach (DataGridViewRow row in mainGrid.Rows)

@@ -95,7 +95,7 @@ namespace CSharpAPI5
         }
 
         /// <summary>
-        /// Shows the clock in the chosen time zone (the replay clock in replay) with the zone.
+        /// Shows the clock in the chosen time zone (the replay clock in replay).
         /// </summary>
         private void OnTimerClock(object source, ElapsedEventArgs e)
         {
@@ -107,8 +107,7 @@ namespace CSharpAPI5
                     return;
                 }
                 DateTime local = relive ? rl_time : Utilities.GetLocalTime(Utilities.ToBST(DateTime.Now), api_time_diff);
-                string zone = TORDENEX.Utils.TimeZoneInformation.GetTimeZone(TORDENEX.Utils.TimeZoneInformation.TimeZoneNames[int.Parse(Utilities.GetProperty("TIMEZONE"))]).DisplayName;
-                l_version2.Text = local.ToString("M", culture_GB) + " " + local.ToString("HH:mm:ss") + " " + zone.Substring(0, zone.IndexOf(")") + 1);
+                l_version2.Text = local.ToString("dd/MM HH:mm:ss", culture_GB);
             }
             catch (Exception ex)
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -26,6 +27,16 @@ namespace CSharpAPI5
             this.progress_textedit.ReadOnly = true;
             this.progress_textedit.BorderStyle = BorderStyle.None;
             this.Controls.AddRange(new Control[] { this.pictureBox1, this.progressBar1, this.progress_textedit });
+        }
+
+        /// <summary>
+        /// Form1 shows the splash modally on a thread of its own. WinForms under Mono cannot run
+        /// that loop beside the main form's (the main window then never appears), so there the
+        /// splash is not shown.
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            return Type.GetType("Mono.Runtime") == null ? base.ShowDialog() : DialogResult.None;
         }
     }
 }

@@ -830,9 +830,12 @@ namespace CSharpAPI5.Utils
             return string.Join(separator, list);
         }
 
+        /// <summary>
+        /// A copy of the dictionary; none (null) for none.
+        /// </summary>
         public static Dictionary<TKey, TValue> CloneDictionary<TKey, TValue>(Dictionary<TKey, TValue> dictionary)
         {
-            return new Dictionary<TKey, TValue>(dictionary);
+            return dictionary == null ? null : new Dictionary<TKey, TValue>(dictionary);
         }
 
         /// <summary>
