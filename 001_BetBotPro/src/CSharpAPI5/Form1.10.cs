@@ -456,6 +456,10 @@ namespace CSharpAPI5
         // The startup path is kept with its backslashes replaced. In a Windows named-mutex name a
         // backslash is read as a namespace separator.
         this.mutexName = Application.StartupPath.Replace("\\", "_");
+        // The window is made before it is shown: under Mono a form made by Show runs its Load
+        // before it knows its thread, so the replies that tasks raise on their threads during
+        // Form1_Load would not be passed to the window's thread (InvokeRequired).
+        this.CreateHandle();
       }
       catch (Exception ex)
       {

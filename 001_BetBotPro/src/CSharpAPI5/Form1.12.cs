@@ -609,6 +609,9 @@ namespace CSharpAPI5
         /// </summary>
         private void mainGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
         {
+            DataTable table = mainGrid.DataSource as DataTable ?? (mainGrid.DataSource as DataView)?.Table;
+            if (table == null || !table.Columns.Contains("marketId"))
+                return;
             for (int i = 0; i < gridcolumns.Count; i++)
             {
                 DataGridViewColumn column = mainGrid.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => string.Equals(c.Name, gridcolumns[i], StringComparison.OrdinalIgnoreCase));

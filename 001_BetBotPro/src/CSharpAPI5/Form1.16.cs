@@ -745,6 +745,9 @@ namespace CSharpAPI5
 								winners[key] = dr.Cells["winner"].Value.ToString().Trim();
 							}
 						}
+						// The replay grid takes the imported winners; a replayed market
+						// without one is not bet on.
+						mainGrid2_ReFormat(mainGrid2);
 					}
 
 					double sum = 0;

@@ -235,20 +235,28 @@ namespace CSharpAPI5
         }
 
         /// <summary>
-        /// Replays, with the scenario that Form1_Load has just put in place (rl_scenario), each
-        /// day of the date chooser from the oldest on that its results file (rl_scenario + ".res")
-        /// does not list yet: the day is loaded, its races are selected, the bot runs to the end
-        /// of the recorded day and the bets are settled; the day's P/L is added to the results
-        /// file as "scenario, scenario:day, P/L".
+        /// Replays, with the settings of the scenario that Form1_Load has just put in place
+        /// (rl_scenario), each day of the date chooser from the oldest on that its results file
+        /// (rl_scenario + ".res") does not list yet: the day is loaded, its races are selected,
+        /// the bot runs to the end of the recorded day and the bets are settled; the day's P/L is
+        /// added to the results file as "scenario, scenario:day, P/L".
         /// </summary>
         private void MoveToNext()
         {
-            Utilities.readAllProperties();
+            foreach (KeyValuePair<string, string> property in Utilities.readAllProperties())
+            {
+                if (typeof(Settings1).GetProperty(property.Key) != null)
+                    Settings1.Default[property.Key] = property.Value;
+            }
+            RefreshUISettings();
             for (int i = datechooser.Items.Count - 1; i > 0; i--)
             {
-                string day = rl_scenario + ":" + DateTime.Parse(datechooser.Items[i].ToString(), culture_GB).ToString("yyyyMMdd");
+                string date = DateTime.Parse(datechooser.Items[i].ToString(), culture_GB).ToString("yyyyMMdd");
+                string day = rl_scenario + ":" + date;
                 if (rl_sc_with_results.Contains(day))
                     continue;
+                // Each scenario replays the day from an empty log.
+                File.Delete("log" + date + ".txt");
                 rl_batch = true;
                 if (datechooser.SelectedIndex == i)
                     datechooser_SelectedIndexChanged(datechooser, EventArgs.Empty);

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using CSharpAPI5;
+using Xunit;
+
+// The main window changes the working directory, the settings and the program's statics, which
+// the other test classes share: the classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BetBot.Tests
+{
+    /// <summary>
+    /// Recorded days for the replay (RELIVE_DATA_DIR): two greyhound races at 14:00 and 14:20,
+    /// whose favourite Trap 1 Dog A is laid at 3.20. The odds are recorded before the
+    /// off, in running (when the replay bets), suspended and closed, and every 20 s between the
+    /// races, so that a bet is settled before the next race.
+    /// </summary>
+    internal static class ReplayData
+    {
+        private static readonly string[] Runners = { "Trap 1 Dog A", "Trap 2 Dog B", "Trap 3 Dog C", "Trap 4 Dog D" };
+        private static readonly double[] Lay = { 3.2, 3.8, 5.5, 7.0 };
+
+        public static void Write(string directory, DateTime day, int market, string winner1, string winner2)
+        {
+            string date = day.ToString("yyyyMMdd");
+            var races = new[] { Tuple.Create(market, day.AddHours(14), winner1), Tuple.Create(market + 1, day.AddHours(14).AddMinutes(20), winner2) };
+            File.WriteAllLines(directory + "races" + date + ".txt", races.Select(r => string.Format(CultureInfo.InvariantCulture,
+                "\"{0}\";\"Romford R{1}\";\"{2:dd/MM/yyyy HH:mm:ss}\";\" \";\"G\";\"UK\";\"1\"", r.Item1, r.Item1 - market + 1, r.Item2)));
+            File.WriteAllLines(directory + "data" + date + ".txt", Enumerable.Repeat("recorded " + date, 8)
+                .Concat(new[] { "marketId;winner" }).Concat(races.Select(r => r.Item1 + ";" + r.Item3)));
+            var odds = new StringBuilder();
+            foreach (var race in races)
+            {
+                foreach (int second in new[] { -150, -90, -60, -40, -20, 0, 5, 10, 15, 40, 180 }.Concat(race.Item1 == market ? Enumerable.Range(10, 48).Select(i => i * 20) : new int[0]))
+                {
+                    string status = second < 0 ? "A" : second < 40 ? "I" : second == 40 ? "S" : "C";
+                    for (int i = 0; i < Runners.Length; i++)
+                    {
+                        odds.AppendFormat(CultureInfo.InvariantCulture, "{0:dd/MM/yyyy HH:mm:ss}\t{1}\t{1}{2}\t{3:0.00}\t{4:0.00}\t{5}\t{6}\t50.00\t40.00\n",
+                            race.Item2.AddSeconds(second), race.Item1, i + 1, Lay[i] - 0.1, Lay[i], status, Runners[i]);
+                    }
+                }
+            }
+            File.WriteAllText(directory + "odds" + date + ".txt", odds.ToString());
+        }
+    }
+
+    /// <summary>
+    /// The main window in replay (RELIVE=1) on a working directory of its own with two recorded
+    /// days, run by its own thread as the program runs it; its start replays the two scenarios of
+    /// scenarios.txt, laying 2.00 and 4.00.
+    /// </summary>
+    public sealed class BetBotWindow : IDisposable
+    {
+        public readonly string Directory = Path.Combine(Path.GetTempPath(), "betbot-window-" + Guid.NewGuid().ToString("N")) + "/";
+        public Form1 Form;
+
+        public BetBotWindow()
+        {
+            string data = Directory + "relive/";
+            System.IO.Directory.CreateDirectory(data);
+            ReplayData.Write(data, new DateTime(2024, 1, 10), 1001, "Trap 2 Dog B", "Trap 1 Dog A");
+            ReplayData.Write(data, new DateTime(2024, 1, 11), 1101, "Trap 1 Dog A", "Trap 1 Dog A");
+            string properties = "RELIVE\t1\nRELIVE_DATA_DIR\t" + data + "\nMARKET\tG\nSIMULATION_MODE\t1\nSTAKE_PLAN_TYPE\tSTAKE_FIXED\nBET_TYPE\tL\nMAXIMUM_LOSS\t200.00\n";
+            File.WriteAllText(Directory + "properties.conf", properties + "INITIAL_STAKE\t2.00\n");
+            File.WriteAllText(Directory + "stake2.conf", properties + "INITIAL_STAKE\t2.00\n");
+            File.WriteAllText(Directory + "stake4.conf", properties + "INITIAL_STAKE\t4.00\n");
+            File.WriteAllText(Directory + "scenarios.txt", "stake2.conf\nstake4.conf\n");
+            Settings1.Default.Reload();
+            Form1.cur_directory = Directory;
+            var ui = new Thread(() =>
+            {
+                Form = new Form1();
+                Application.Run(Form);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            // The window is shown while its start still replays the scenarios.
+            Assert.True(WaitFor(() => File.Exists(Directory + "stake4.conf.res") && File.ReadAllLines(Directory + "stake4.conf.res").Length == 2, 5));
+            Thread.Sleep(2000);
+        }
+
+        /// <summary>
+        /// Runs on the window's thread.
+        /// </summary>
+        public T Do<T>(Func<T> action) => (T)Form.Invoke(action);
+
+        public T Find<T>(string name) where T : Control => Do(() => (T)Form.Controls.Find(name, true).Single());
+
+        public static bool WaitFor(Func<bool> done, int minutes = 1)
+        {
+            for (DateTime end = DateTime.Now.AddMinutes(minutes); !done(); Thread.Sleep(50))
+            {
+                if (DateTime.Now > end)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Loads a recorded day from the date chooser with an empty log, selects all its races,
+        /// presses Start and waits until the bot has stopped at the end of the day or at a limit
+        /// and its bets are settled.
+        /// </summary>
+        public string[] Replay(DateTime day)
+        {
+            string log = Directory + "log" + day.ToString("yyyyMMdd") + ".txt";
+            File.Delete(log);
+            Do(() =>
+            {
+                var dates = (ComboBox)Form.Controls.Find("datechooser", true).Single();
+                dates.SelectedIndex = 0;
+                dates.SelectedItem = day.ToString("D", Form1.culture_GB);
+                ((Button)Form.Controls.Find("selectAll", true).Single()).PerformClick();
+                ((Button)Form.Controls.Find("StartButton", true).Single()).PerformClick();
+                return Bot.started;
+            });
+            Assert.True(WaitFor(() => !Bot.started));
+            WaitFor(() => Form1.unsettled == 0 && File.ReadAllText(log).Contains("pl\t"));
+            Thread.Sleep(2000);
+            return File.ReadAllLines(log);
+        }
+
+        public void Dispose()
+        {
+            // Closing the window would end the process: its timers and loop are stopped instead.
+            foreach (FieldInfo timer in typeof(Form1).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.Timers.Timer)))
+                ((System.Timers.Timer)timer.GetValue(Form))?.Dispose();
+            Form1.thread = null;
+            Bot.Stop();
+        }
+    }
+
+    [CollectionDefinition("BetBot window")]
+    public class BetBotWindowCollection : ICollectionFixture<BetBotWindow>
+    {
+    }
+
+    [Collection("BetBot window")]
+    public class BetBotWindowTests
+    {
+        private readonly BetBotWindow window;
+
+        public BetBotWindowTests(BetBotWindow window)
+        {
+            this.window = window;
+            Settings1.Default.INITIAL_STAKE = "2.00";
+            Settings1.Default.MAXIMUM_LOSS = "200.00";
+        }
+
+        [Fact]
+        public void TheControlsAreWhereTheCodeLooksForThem()
+        {
+            Assert.IsType<DataGridView>(window.Do(() => window.Form.Controls["mainGrid"]));
+            // A plan's controls are the window's, or its own when it is a control itself.
+            foreach (var plan in Form1.StakePlans.Values.Where(p => p.controls != null))
+                Assert.All(plan.controls, name => Assert.Single(window.Do(() => ((plan as Control) ?? window.Form).Controls.Find(name, true))));
+            Assert.Equal(new[] { "selectionId", "marketId", "selectionName", "bf_back", "bf_lay", "bq_back", "bq_lay", "check" },
+                window.Do(() => window.Find<DataGridView>("selectionsGrid").Columns.Cast<DataGridViewColumn>().Select(c => c.Name).ToArray()));
+        }
+
+        /// <summary>
+        /// Form1_Load replayed both recorded days for each scenario of scenarios.txt with its
+        /// stake: day one wins 2.00 per unit and loses 4.40, day two loses both races.
+        /// </summary>
+        [Fact]
+        public void TheStartReplaysEachScenarioOverTheRecordedDays()
+        {
+            Assert.Equal(new[] { "stake2.conf\tstake2.conf:20240110\t-2.40", "stake2.conf\tstake2.conf:20240111\t-8.80" }, File.ReadAllLines(window.Directory + "stake2.conf.res"));
+            Assert.Equal(new[] { "stake4.conf\tstake4.conf:20240110\t-4.80", "stake4.conf\tstake4.conf:20240111\t-17.60" }, File.ReadAllLines(window.Directory + "stake4.conf.res"));
+        }
+
+        [Fact]
+        public void StartReplaysADayOfSimulatedBetsThatAreSettledIntoTheWallet()
+        {
+            string[] log = window.Replay(new DateTime(2024, 1, 10));
+
+            Assert.Equal(new[] { "Place\t1001\tSIM\t10011\t3.20\t2.00\tL\tM", "Place\t1002\tSIM\t10021\t3.20\t2.00\tL\tM" }, log.Where(l => l.StartsWith("Place")));
+            Assert.Equal(new[] { "pl\t1001\t2.00\t2.00", "pl\t1002\t-4.40\t-2.40" }, log.Where(l => l.StartsWith("pl\t")));
+            Assert.Equal(-2.4, Form1.bot_wallet, 2);
+            Assert.Equal("Stopped", window.Do(() => window.Find<Label>("STATUS").Text));
+        }
+
+        [Fact]
+        public void TheBotStopsAtTheMaximumLoss()
+        {
+            Settings1.Default.MAXIMUM_LOSS = "4.00";
+
+            string[] log = window.Replay(new DateTime(2024, 1, 11));
+
+            Assert.Equal(new[] { "Place\t1101\tSIM\t11011\t3.20\t2.00\tL\tM" }, log.Where(l => l.StartsWith("Place")));
+            Assert.Equal(-4.4, Form1.bot_wallet, 2);
+            Assert.True(Form1.rl_time < new DateTime(2024, 1, 11, 14, 23, 0));
+        }
+    }
+}
