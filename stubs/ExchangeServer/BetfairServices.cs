@@ -52,7 +52,7 @@ namespace ExchangeServer
         public GetEventTypesResp getAllEventTypes(GetEventTypesReq request) => Reply(new GetEventTypesResp
         {
             eventTypeItems = exchange.Markets.Select(m => m.EventTypeId).Distinct()
-                .Select(id => new EventType { id = id, name = id == 7 ? "Horse Racing" : "Greyhound Racing" }).ToArray()
+                .Select(id => new EventType { id = id, name = id == 7 ? "Horse Racing - Todays Card" : "Greyhound - Todays Card" }).ToArray()
         }, request);
 
         /// <summary>

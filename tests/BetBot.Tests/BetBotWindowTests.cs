@@ -9,13 +9,27 @@ using System.Threading;
 using System.Windows.Forms;
 using CSharpAPI5;
 using Xunit;
+using Xunit.Abstractions;
 
 // The main window changes the working directory, the settings and the program's statics, which
-// the other test classes share: the classes run one after another.
+// the other test classes share: the classes run one after another, the window's last.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("BetBot.Tests.WindowsLast", "BetBot.Tests")]
 
 namespace BetBot.Tests
 {
+    /// <summary>
+    /// Once a window is made, it and the bot answer the tasks' static events for the rest of the
+    /// run, so the collections of the windows run after the others.
+    /// </summary>
+    public class WindowsLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains("window") ? 1 : 0);
+        }
+    }
+
     /// <summary>
     /// Recorded days for the replay (RELIVE_DATA_DIR): two greyhound races at 14:00 and 14:20,
     /// whose favourite Trap 1 Dog A is laid at 3.20. The odds are recorded before the
@@ -53,15 +67,73 @@ namespace BetBot.Tests
     }
 
     /// <summary>
-    /// The main window in replay (RELIVE=1) on a working directory of its own with two recorded
-    /// days, run by its own thread as the program runs it; its start replays the two scenarios of
-    /// scenarios.txt, laying 2.00 and 4.00.
+    /// The main window on a working directory of its own (properties.conf written by the
+    /// subclass), run by its own thread as the program runs it, from a fresh program's state: not
+    /// signed in, the default settings.
     /// </summary>
-    public sealed class BetBotWindow : IDisposable
+    public abstract class Window : IDisposable
     {
         public readonly string Directory = Path.Combine(Path.GetTempPath(), "betbot-window-" + Guid.NewGuid().ToString("N")) + "/";
         public Form1 Form;
 
+        protected Window()
+        {
+            System.IO.Directory.CreateDirectory(Directory);
+            Settings1.Default.Reload();
+            Settings1.Default.EXCHANGE = "BETFAIR";
+            Settings1.Default.BET_TYPE = "L";
+            CSharpAPI5.Utils.LoginTask.username = null;
+        }
+
+        protected void Open()
+        {
+            Form1.cur_directory = Directory;
+            // The bot keeps the first window it saw; this one is the program's window now.
+            typeof(Bot).GetField("mForm", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var ui = new Thread(() =>
+            {
+                Form = new Form1();
+                Application.Run(Form);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+        }
+
+        /// <summary>
+        /// Runs on the window's thread.
+        /// </summary>
+        public T Do<T>(Func<T> action) => (T)Form.Invoke(action);
+
+        public T Find<T>(string name) where T : Control => Do(() => (T)Form.Controls.Find(name, true).Single());
+
+        public void Click(string button) => Do(() => { ((Button)Form.Controls.Find(button, true).Single()).PerformClick(); return true; });
+
+        public static bool WaitFor(Func<bool> done, int minutes = 1)
+        {
+            for (DateTime end = DateTime.Now.AddMinutes(minutes); !done(); Thread.Sleep(50))
+            {
+                if (DateTime.Now > end)
+                    return false;
+            }
+            return true;
+        }
+
+        public void Dispose()
+        {
+            // Closing the window would end the process: its timers and loop are stopped instead.
+            foreach (FieldInfo timer in typeof(Form1).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.Timers.Timer)))
+                ((System.Timers.Timer)timer.GetValue(Form))?.Dispose();
+            Form1.thread = null;
+            Bot.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The main window in replay (RELIVE=1) with two recorded days; its start replays the two
+    /// scenarios of scenarios.txt, laying 2.00 and 4.00.
+    /// </summary>
+    public sealed class BetBotWindow : Window
+    {
         public BetBotWindow()
         {
             string data = Directory + "relive/";
@@ -73,35 +145,10 @@ namespace BetBot.Tests
             File.WriteAllText(Directory + "stake2.conf", properties + "INITIAL_STAKE\t2.00\n");
             File.WriteAllText(Directory + "stake4.conf", properties + "INITIAL_STAKE\t4.00\n");
             File.WriteAllText(Directory + "scenarios.txt", "stake2.conf\nstake4.conf\n");
-            Settings1.Default.Reload();
-            Form1.cur_directory = Directory;
-            var ui = new Thread(() =>
-            {
-                Form = new Form1();
-                Application.Run(Form);
-            }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            Open();
             // The window is shown while its start still replays the scenarios.
             Assert.True(WaitFor(() => File.Exists(Directory + "stake4.conf.res") && File.ReadAllLines(Directory + "stake4.conf.res").Length == 2, 5));
             Thread.Sleep(2000);
-        }
-
-        /// <summary>
-        /// Runs on the window's thread.
-        /// </summary>
-        public T Do<T>(Func<T> action) => (T)Form.Invoke(action);
-
-        public T Find<T>(string name) where T : Control => Do(() => (T)Form.Controls.Find(name, true).Single());
-
-        public static bool WaitFor(Func<bool> done, int minutes = 1)
-        {
-            for (DateTime end = DateTime.Now.AddMinutes(minutes); !done(); Thread.Sleep(50))
-            {
-                if (DateTime.Now > end)
-                    return false;
-            }
-            return true;
         }
 
         /// <summary>
@@ -118,23 +165,14 @@ namespace BetBot.Tests
                 var dates = (ComboBox)Form.Controls.Find("datechooser", true).Single();
                 dates.SelectedIndex = 0;
                 dates.SelectedItem = day.ToString("D", Form1.culture_GB);
-                ((Button)Form.Controls.Find("selectAll", true).Single()).PerformClick();
-                ((Button)Form.Controls.Find("StartButton", true).Single()).PerformClick();
-                return Bot.started;
+                return true;
             });
+            Click("selectAll");
+            Click("StartButton");
             Assert.True(WaitFor(() => !Bot.started));
             WaitFor(() => Form1.unsettled == 0 && File.ReadAllText(log).Contains("pl\t"));
             Thread.Sleep(2000);
             return File.ReadAllLines(log);
-        }
-
-        public void Dispose()
-        {
-            // Closing the window would end the process: its timers and loop are stopped instead.
-            foreach (FieldInfo timer in typeof(Form1).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.Timers.Timer)))
-                ((System.Timers.Timer)timer.GetValue(Form))?.Dispose();
-            Form1.thread = null;
-            Bot.Stop();
         }
     }
 

@@ -14,8 +14,17 @@ namespace BetBot.Tests
     /// The stake plans as Form1 and Bot drive them: results go in through addPL, the next stake
     /// comes out of stake.
     /// </summary>
-    public class StakePlanTests
+    public class StakePlanTests : IDisposable
     {
+        /// <summary>
+        /// The tests lay by default.
+        /// </summary>
+        public void Dispose()
+        {
+            Settings1.Default.BET_TYPE = "L";
+            Settings1.Default.Properties["BET_TYPE"].DefaultValue = "L";
+        }
+
         private static double StakeAfter(IStake_Plan plan, params double[] pls)
         {
             foreach (double pl in pls)

@@ -41,8 +41,8 @@ namespace CSharpAPI5
         /// Form1's own loop; it ends once Form1.thread is another thread. In replay it moves the
         /// clock to the next recorded time while the bot runs, and stops the bot after the last
         /// one. It asks for the prices of the ticked markets from MINUTES_BEFORE_PLACE_BET before
-        /// their start to MINUTES_AFTER_START_SHOW_PRICES after it, and live it has the runner
-        /// names of the markets loaded.
+        /// their start until they are closed, and live it has the runner names of the markets
+        /// loaded.
         /// </summary>
         private void OnTimer()
         {
@@ -71,8 +71,7 @@ namespace CSharpAPI5
                         int marketId = int.Parse(row.Cells["0"]);
                         if (!rowsmap.ContainsKey(marketId) || rowsmap[marketId].Cells[0].Value == null || closedMarkets.Contains(marketId))
                             continue;
-                        double toStart = Utilities.ToBST(Now()).Subtract(races_time[marketId.ToString()]).TotalMinutes;
-                        if (toStart < -double.Parse(Settings1.Default["MINUTES_BEFORE_PLACE_BET"].ToString(), culture_GB) || toStart > AfterStart)
+                        if (Utilities.ToBST(Now()).Subtract(races_time[marketId.ToString()]).TotalMinutes < -double.Parse(Settings1.Default["MINUTES_BEFORE_PLACE_BET"].ToString(), culture_GB))
                             continue;
                         if (relive)
                             new GetMarketPricesTask_Relive(marketId, false).PerformTask();

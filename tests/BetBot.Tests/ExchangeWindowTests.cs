@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using BetBot.betfair.GlobalService;
+using CSharpAPI5;
+using CSharpAPI5.Utils;
+using GBE_Data;
+using GBE_Data.GBE_API;
+using Xunit;
+
+namespace BetBot.Tests
+{
+    /// <summary>
+    /// The main window live (RELIVE=0) against the exchange stand-in (stubs/ExchangeServer) on a
+    /// free port of 127.0.0.1, signed in on Betfair and Betdaq the way frmLogin's Login leaves the
+    /// program once its licence check has passed, with the races loaded: two greyhound races, 201
+    /// and 202, the favourite at 3.2, off a minute and a half after the stand-in starts and
+    /// resulted ten seconds later.
+    /// </summary>
+    public sealed class ExchangeWindow : Window
+    {
+        public readonly ExchangeServer.Server Server;
+
+        public ExchangeWindow()
+        {
+            File.WriteAllText(Directory + "races.txt",
+                "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
+                "202;UK;4339;GBR;Romfd;Romford;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n");
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = new ExchangeServer.Server(port, Directory + "races.txt", 10.0 / 60);
+            Server.Start();
+            Settings1.Default.BetBot_betfair_api_BFGlobalService = Server.Url + "betfair/global";
+            Settings1.Default.BetBot_betfair_uk_BFExchangeService = Server.Url + "betfair/uk";
+            Settings1.Default.BETDAQ_BASEURL_COM = Server.Url + "betdaq/";
+            Settings1.Default["SECONDS_GET_RESULTS"] = "2";
+            File.WriteAllText(Directory + "properties.conf", "RELIVE\t0\nMARKET\tG\nSIMULATION_MODE\t0\nSTAKE_PLAN_TYPE\tSTAKE_FIXED\nBET_TYPE\tL\nINITIAL_STAKE\t2.00\n");
+
+            LoginTask.username = "punter";
+            LoginTask.password = "secret";
+            LoginTask.m_globalService.Url = Settings1.Default.BetBot_betfair_api_BFGlobalService;
+            LoginResp login = new BFGlobalService().login(new LoginReq { username = LoginTask.username, password = LoginTask.password });
+            Form1.BSTDateTimeNow = login.header.timestamp;
+            Form1.api_time_diff = login.header.timestamp.Subtract(Utilities.ToBST(DateTime.Now));
+            SessionTokenManager.ReturnSessionToken(login.header.sessionToken);
+            Form1.loginStatus = login.errorCode;
+            Form1.currency = login.currency;
+            string secure = Settings1.Default.BETDAQ_BASEURL_COM + Settings1.Default.BETDAQ_SECUREURL;
+            Form1._readonlyAgent = new ReadonlyServiceAgent(Settings1.Default.BETDAQ_BASEURL_COM + Settings1.Default.BETDAQ_READONLYURL, LoginTask.username);
+            Form1._secureAgent = new SecureServiceAgent(secure, LoginTask.username, LoginTask.password);
+            Form1._secure = new SecureService
+            {
+                Url = secure,
+                ExternalApiHeaderValue = new ExternalApiHeader { version = 2, username = LoginTask.username, password = LoginTask.password, applicationIdentifier = "YOUR_APPLICATION_IDENTIFIER", languageCode = "en" }
+            };
+
+            Open();
+            Assert.True(WaitFor(() => Form != null && Form.IsHandleCreated && Do(() => Form.Visible)));
+            Click("ReloadButton");
+            Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
+        }
+
+        public new void Dispose()
+        {
+            base.Dispose();
+            Server.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Exchange window")]
+    public class ExchangeWindowCollection : ICollectionFixture<ExchangeWindow>
+    {
+    }
+
+    [Collection("Exchange window")]
+    public class ExchangeWindowTests
+    {
+        private readonly ExchangeWindow window;
+
+        public ExchangeWindowTests(ExchangeWindow window)
+        {
+            this.window = window;
+        }
+
+        /// <summary>
+        /// The bot lays the favourite of the ticked race 201 on Betfair; a lay of the favourite of
+        /// race 202 at its shown price goes to Betdaq as a manual bet does. Each reaches the stand-in, is matched at the shown price,
+        /// shows in the matched bets the program asks for, and is settled into the log with the
+        /// stand-in's result once the race is resulted.
+        /// </summary>
+        [Fact]
+        public void LiveBetsAreMatchedAndSettledInTheLog()
+        {
+            string log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
+            window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
+            window.Click("StartButton");
+            Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("MatchedBets\t201\t"))));
+            decimal shown = Form1._readonlyAgent.GetPrices(new long[] { 202 })[0].Selections.Single(s => s.Id == 2021).PricesAgainst[0].Odds;
+            Bot.PlaceBet(false, false, 202, 2021, "l", (double)shown, 2, 0, 0);
+
+            Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
+            new GetBetHistoryTask_BQ(Form1._secure).PerformTask();
+            Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t202\t"))));
+
+            string[] lines = File.ReadAllLines(log);
+            foreach (int market in new[] { 201, 202 })
+            {
+                var bet = window.Server.Exchange.Bets.Single(b => b.Market.Id == market);
+                Assert.Contains("PlaceFinal\t" + market + "\t" + bet.Id, lines);
+                Assert.Contains(lines, l => l.StartsWith("MatchedBets\t" + market + "\t") && l.Contains("|ML2.00@"));
+                Assert.Contains(lines, l => l.StartsWith("pl\t" + market + "\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
+            }
+        }
+    }
+}
