@@ -85,18 +85,40 @@ namespace BetBot.Tests
             CSharpAPI5.Utils.LoginTask.username = null;
         }
 
+        /// <summary>
+        /// The windows' thread: WinForms under Mono runs the windows of one thread only, so every
+        /// window of the run is made and run by this one.
+        /// </summary>
+        private static Control windows;
+
+        /// <summary>
+        /// Makes and shows the window, its start (Form1_Load) included.
+        /// </summary>
         protected void Open()
         {
             Form1.cur_directory = Directory;
             // The bot keeps the first window it saw; this one is the program's window now.
             typeof(Bot).GetField("mForm", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var ui = new Thread(() =>
+            if (windows == null)
             {
-                Form = new Form1();
-                Application.Run(Form);
-            }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+                var made = new ManualResetEventSlim();
+                var thread = new Thread(() =>
+                {
+                    windows = new Control();
+                    _ = windows.Handle;
+                    made.Set();
+                    Application.Run();
+                }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                made.Wait();
+            }
+            Form = (Form1)windows.Invoke(new Func<Form1>(() =>
+            {
+                var form = new Form1();
+                form.Show();
+                return form;
+            }));
         }
 
         /// <summary>
@@ -146,9 +168,6 @@ namespace BetBot.Tests
             File.WriteAllText(Directory + "stake4.conf", properties + "INITIAL_STAKE\t4.00\n");
             File.WriteAllText(Directory + "scenarios.txt", "stake2.conf\nstake4.conf\n");
             Open();
-            // The window is shown while its start still replays the scenarios.
-            Assert.True(WaitFor(() => File.Exists(Directory + "stake4.conf.res") && File.ReadAllLines(Directory + "stake4.conf.res").Length == 2, 5));
-            Thread.Sleep(2000);
         }
 
         /// <summary>

@@ -59,7 +59,6 @@ namespace BetBot.Tests
             };
 
             Open();
-            Assert.True(WaitFor(() => Form != null && Form.IsHandleCreated && Do(() => Form.Visible)));
             Click("ReloadButton");
             Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
         }
