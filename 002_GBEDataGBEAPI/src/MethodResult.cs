@@ -4,5 +4,7 @@ namespace GBE_Data
     {
         public bool Success { get; set; }
         public string ErrorMessage { get; set; }
+        /// <summary>The session token a successful login returns (BetBotPro's Betfair login).</summary>
+        public string Token { get; set; }
     }
 }

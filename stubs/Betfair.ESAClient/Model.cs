@@ -139,6 +139,9 @@ namespace Betfair.ESASwagger.Model
 
         [JsonIgnore]
         public double BetSimAveragePriceMatched => BetSimMatchedSizes > 0 ? BetSimMatchedPrices / BetSimMatchedSizes : 0;
+
+        /// <summary>In live mode real orders and simulated ones placed live show; otherwise only simulated ones.</summary>
+        public bool DisplayOrder(bool isBettingLive) => isBettingLive ? SimulatedOrderPlacedInLiveMode || !SimulatedOrder : SimulatedOrder;
     }
 
     // Change messages received from the stream ("mcm" and "ocm"). Ladders are lists of

@@ -256,6 +256,11 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeView : TreeView
     {
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new RadTreeViewItem();
+        }
+
         /// <summary>
         /// The stand-in does not search the tree: no item is found.
         /// </summary>
@@ -267,9 +272,13 @@ namespace Telerik.Windows.Controls
 
     public class RadTreeViewItem : TreeViewItem
     {
+        protected override DependencyObject GetContainerForItemOverride()
+        {
+            return new RadTreeViewItem();
+        }
     }
 
-    public class RadPane : HeaderedContentControl
+    public class RadPane : TabItem
     {
         private bool isActive;
 
@@ -301,6 +310,20 @@ namespace Telerik.Windows.Controls
         }
 
         public bool IsPinned { get; set; }
+    }
+
+    /// <summary>
+    /// Holds pane groups; the stand-in lays them out one below the other.
+    /// </summary>
+    public class RadSplitContainer : ItemsControl
+    {
+    }
+
+    /// <summary>
+    /// Holds panes as the tabs of a tab control.
+    /// </summary>
+    public class RadPaneGroup : TabControl
+    {
     }
 
     public class RadDocking : ItemsControl
@@ -419,6 +442,14 @@ namespace Telerik.Windows.Controls
         {
             return new GridViewLength(pixels);
         }
+    }
+
+    public class GridViewDataColumn : GridViewBoundColumnBase
+    {
+        /// <summary>
+        /// The binding that shows the column's value; the stand-in reads values by UniqueName.
+        /// </summary>
+        public System.Windows.Data.BindingBase DataMemberBinding { get; set; }
     }
 
     public class GridViewColumnCollection : ObservableCollection<GridViewColumn>

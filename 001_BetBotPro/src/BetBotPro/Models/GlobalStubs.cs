@@ -87,6 +87,12 @@ namespace BetBotPro.Models
 
         User User { get; set; }
 
+        /// <summary>
+        /// Event type whose cleared orders the main view adds to its total profit and loss; while
+        /// null, none are added.
+        /// </summary>
+        string EventTypeId { get; }
+
         //endpoints
         void UpdateRefreshRate(int newRefreshRatems);
 

@@ -148,11 +148,16 @@ namespace BetBotPro.Models
         public MethodResult BetdaqLogin(string username, SecureString SecurePassword, string endPoint)
         {
             string baseURL = "https://gbextrader.betdaq.com/v2.0/";
-            // Only the exact string "Betdaq.co.uk" selects that host. Any other value, including
-            // null, keeps the .com host.
+            // Only the exact string "Betdaq.co.uk" selects that host, and an endpoint setting
+            // holding an address is used as it stands. Any other value, including null, keeps the
+            // .com host.
             if (endPoint == "Betdaq.co.uk")
             {
                 baseURL = "https://gbextrader.betdaq.co.uk/v2.0/";
+            }
+            else if (Uri.IsWellFormedUriString(endPoint, UriKind.Absolute))
+            {
+                baseURL = endPoint;
             }
             string suffixSecureService = "Secure/SecureService.asmx";
             string suffixReadOnlyService = "ReadOnlyService.asmx";

@@ -1,5 +1,4 @@
 using BetBotPro.Helpers;
-using System.Linq.Expressions;
 
 namespace BetBotPro.ViewModels
 {

@@ -1,33 +1,13 @@
-using BetBotPro.Excel;
 using BetBotPro.Helpers;
 using BetBotPro.Models;
-using BetBotPro.Persisters;
 using BetBotPro.Settings;
-using BetBotPro.ViewModels.Helpers;
-using BetBotPro.Views;
-using Betfair.ESAClient;
-using GBE_Data;
-using HtmlAgilityPack;
-using MathNet.Numerics;
-using Microsoft.Web.WebView2.Core;
-using Newtonsoft.Json;
 using NLog;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data.SQLite;
 using System.Dynamic;
 using System.Linq;
-using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
-using System.Web;
-using System.Web.Hosting;
-using System.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.PropertyGrid;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
-using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace BetBotPro.ViewModels
 {

@@ -1,19 +1,11 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Runtime.CompilerServices;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
 using BetBotPro.Helpers;
-using BetBotPro.Models;
 using BetBotPro.Models.Licence;
 using BetBotPro.Settings;
 using BetBotPro.Views;
 using NLog;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Docking;
-using Newtonsoft.Json;
 
 namespace BetBotPro.ViewModels {
     public partial class MainViewModel : NotifyPropertyBase {
@@ -705,6 +697,13 @@ namespace BetBotPro.ViewModels {
         /// </summary>
         private bool IsSystemMissingFromSettings(SystemPerformanceData t2) {
             return !Model.SystemSettingsDict.ToArray().Any(t1 => t2.SystemName.Contains(t1.Value.SystemName));
+        }
+
+        /// <summary>
+        /// One TOTAL row is kept: every TOTAL row after the first is removed.
+        /// </summary>
+        private bool IsBottomRowToRemove(SystemPerformanceData row) {
+            return row != SystemPerformanceDataSource.First(x => x.SystemName == "TOTAL");
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Threading;
 using BetBotPro.Models;
 using BetBotPro.Models.Betdaq;

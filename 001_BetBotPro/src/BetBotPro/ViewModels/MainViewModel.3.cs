@@ -1,30 +1,18 @@
 using BetBotPro.Helpers;
 
-using BetBotPro.Models;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.ViewModels.Helpers;
 
-using GBE_Data;
 
-using Newtonsoft.Json;
 
-using NLog;
-using Telerik.Windows;
-using Telerik.Windows.Controls;
 
 using Telerik.Windows.Data;
 
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Data;
-using System.Data.SQLite;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
 
 namespace BetBotPro.ViewModels
 {

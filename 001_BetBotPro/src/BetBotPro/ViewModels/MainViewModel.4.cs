@@ -2,15 +2,10 @@ using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
 using BetBotPro.Helpers;
 using BetBotPro.Models;
-using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.Views;
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
-using System.Windows;
-using System.Windows.Threading;
 
 namespace BetBotPro.ViewModels
 {

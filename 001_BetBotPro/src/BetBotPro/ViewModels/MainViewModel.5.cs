@@ -11,25 +11,11 @@ using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.ViewModels.Helpers;
 
 namespace BetBotPro.ViewModels
 {
-    public class MainViewModel : NotifyPropertyBase
+    public partial class MainViewModel : NotifyPropertyBase
     {
-        private BetBotPro.Models.Exchange mainExchange;
-        private ConcurrentDictionary<string, string> checkedMarkets;
-        private ConcurrentDictionary<string, string> _importedSelectionDict;
-        private ConcurrentDictionary<string, byte[]> silkDictionary;
-        private Dictionary<string, DateTime> _previousSilksMarketRequest;
-
-        public DispatchedObservableCollection<EventData> EventDataSource { get; set; }
-        private ConcurrentDictionary<string, BetBotPro.Models.Betfair.Methods.CurrentOrderSummary> storedCurrentOrdersDict { get; set; }
-        public SystemSettings SystemSettings { get; set; }
-        public ApplicationSettings ApplicationSettings { get; set; }
-        public Action<string, string> DesktopAlertAction { get; set; }
-        public IBaseModel Model { get; set; }
-
         /// <summary>
         /// Brings EventDataSource in line with checkedMarkets. Rows for unchecked markets are
         /// removed, existing rows are updated, and rows for newly checked markets are created. A

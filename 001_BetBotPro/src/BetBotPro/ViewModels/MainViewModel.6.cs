@@ -3,16 +3,12 @@ using BetBotPro.Models;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.ViewModels.Helpers;
-using Microsoft.Web.WebView2.Wpf;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Threading;
-using System.Xml.XPath;
 
 namespace BetBotPro.ViewModels
 {

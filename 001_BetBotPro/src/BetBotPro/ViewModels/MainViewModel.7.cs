@@ -1,5 +1,4 @@
 using BetBotPro.Helpers;
-using BetBotPro.ViewModels.Helpers;
 using Betfair.ESASwagger.Model;
 using NLog;
 using System;

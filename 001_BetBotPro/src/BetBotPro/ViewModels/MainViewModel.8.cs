@@ -1,9 +1,6 @@
-using Betfair.ESASwagger.Model;
 using BetBotPro.Helpers;
-using BetBotPro.Models;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.ViewModels.Helpers;
 using NLog;
 using System;
 using System.Collections.Concurrent;

@@ -1,26 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Collections.Concurrent;
 using BetBotPro.Models;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.DataFilter;
-using System.Windows.Input;
 using BetBotPro.Helpers;
-using BetBotPro.Models.Betfair;
 using BetBotPro.Settings;
-using Betfair.ESAClient.Protocol;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Staking;
-using Betfair.ESAClient.Auth;
-using Betfair.ESAClient.Cache;
-using Telerik.Windows.Controls.GridView;
-using System.Data.Common;
-using System.Data.SQLite;
-using System.Web;
-using HtmlAgilityPack;
-using BetBotPro.ViewModels.Helpers;
 
 namespace BetBotPro.ViewModels
 {
@@ -416,9 +402,9 @@ namespace BetBotPro.ViewModels
 
                         // Counts distinct markets, not bets. Three unsettled bets on two markets
                         // count as 2.
-                        var unsettledBets = Model.BetsNotSettledDict.ToArray().Where(x => x.Value.ParentSystemName == systemName).Select(y => y.Value.MarketId).Distinct().Count();
+                        var unsettledBets = Model.BetsNotSettledDict.ToArray().Where(x => x.Value.SystemName == systemName).Select(y => y.Value.MarketId).Distinct().Count();
 
-                        StakingStats stakingStats = control.StakingPlan.StakingProgress.StakingStats;
+                        BetResult stakingStats = control.StakingPlan.StakingProgress.StakingStats;
 
                         // The totals include inactive systems as well as active ones.
                         profitLossTotal += stakingStats.PLCum;

@@ -4,32 +4,13 @@ using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
 using BetBotPro.Views;
-using GBE_Data.DataAccessLayer;
-using NLog;
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Net.Http;
 using System.Windows;
 using System.Windows.Threading;
-using Telerik.Windows.Controls.Docking;
 using Telerik.Windows.Data;
-using static BetBotPro.Models.BetfairEventProvider;
-using System.Windows.Controls.Primitives;
-using BetBotPro.Models.Betfair.StreamingAPI.Base.Common;
-using BetBotPro.Models.Betfair.StreamingAPI.State;
-using BettingServiceSdk.Models;
-using BetBotPro.Models.ExtensionMethods;
-using CoreCompat.Portable.Licensing;
-using GBE_Data;
-using System.Security.Cryptography.X509Certificates;
-using AutoCalculator;
-using BetBotPro.Conditions.v2ConditionsFacade;
-using System.Web;
-using PasswordInputWindow;
-using BetBotPro.Models.Betdaq.ImportSelectionModels;
 
 namespace BetBotPro.ViewModels
 {

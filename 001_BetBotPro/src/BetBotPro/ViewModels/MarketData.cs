@@ -2,7 +2,6 @@ using BetBotPro.Helpers;
 using BetBotPro.Models;
 using BetBotPro.ViewModels.Helpers;
 using System;
-using System.Linq.Expressions;
 
 namespace BetBotPro.ViewModels
 {

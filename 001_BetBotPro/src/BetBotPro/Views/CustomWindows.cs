@@ -2,7 +2,6 @@ using BetBotPro.ViewModels;
 using NLog;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using Telerik.Windows.Controls;
 
 namespace BetBotPro.Views

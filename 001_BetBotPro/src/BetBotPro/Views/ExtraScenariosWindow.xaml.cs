@@ -4,7 +4,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using Telerik.Windows.Controls;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.IO;
 using Telerik.Windows.Data;
@@ -346,12 +345,5 @@ namespace BetBotPro.Views
     {
         public string ColumnUniqueName { get; set; }
         public ListSortDirection? SortDirection { get; set; }
-    }
-
-    public class FilterDescriptorProxy
-    {
-        public FilterOperator Operator { get; set; }
-        public object Value { get; set; }
-        public bool IsCaseSensitive { get; set; }
     }
 }

@@ -1,14 +1,11 @@
-using GBE_Data;
 using Microsoft.Web.WebView2.Core;
 using NLog;
-using Betfair.ESAClient;
 using BetBotPro.ViewModels.Helpers;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Threading;
 
 namespace BetBotPro.Views

@@ -1,11 +1,9 @@
-using GBE_Data.NLog;
-using WeldeRex.Helpers;
-using WeldeRex.Models;
-using WeldeRex.Models.Betfair;
-using WeldeRex.Models.Licence;
-using WeldeRex.Settings;
-using WeldeRex.ViewModels.Helpers;
-using WeldeRex.Views;
+using BetBotPro.Helpers;
+using BetBotPro.Models;
+using BetBotPro.Models.Betfair;
+using BetBotPro.Models.Licence;
+using BetBotPro.Settings;
+using BetBotPro.Views;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -15,7 +13,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 
-namespace WeldeRex.ViewModels
+namespace BetBotPro.ViewModels
 {
     /// <summary>
     /// Drives the login window: licence panel or login panel, named instances, region endpoints,
@@ -107,7 +105,7 @@ namespace WeldeRex.ViewModels
             LicenceManagerCommand = new DelegateCommand(DoLicenceManager);
             LoginManagerCommand = new DelegateCommand(DoLoginManager);
             CheckLic();
-            instanceSettings = new WeldeRex.Settings.InstanceSettings(ex);
+            instanceSettings = new BetBotPro.Settings.InstanceSettings(ex);
             // Starts true and becomes false as soon as another process of the same executable name
             // with the app's window title is found.
             bool multipleInstances = true;
@@ -115,7 +113,7 @@ namespace WeldeRex.ViewModels
             Process[] processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location));
             foreach (Process process in processes)
             {
-                if (process.Id != processId && process.MainWindowTitle.Contains(WeldeRexVersion.AppName))
+                if (process.Id != processId && process.MainWindowTitle.Contains(BetBotProVersion.AppName))
                 {
                     multipleInstances = false;
                     break;

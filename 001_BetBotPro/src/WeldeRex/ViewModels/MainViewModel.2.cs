@@ -3,25 +3,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Net;
 using System.Text.RegularExpressions;
-using System.Windows.Input;
-using WeldeRex.Helpers;
-using WeldeRex.Models;
+using BetBotPro.Helpers;
+using BetBotPro.Models;
 using Betfair.ESASwagger.Model;
-using WeldeRex.Models.Betfair.Methods;
-using CalcEngine;
+using BetBotPro.Models.Betfair.Methods;
 using Microsoft.Win32;
-using WeldeRex.Properties;
-using WeldeRex.Settings;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
-using WeldeRex.Views;
-using System.Xml.XPath;
+using BetBotPro.Settings;
+using BetBotPro.Views;
 using NLog;
 
-namespace WeldeRex.ViewModels
+namespace BetBotPro.ViewModels
 {
     public partial class MainViewModel : NotifyPropertyBase
     {
@@ -441,7 +434,7 @@ namespace WeldeRex.ViewModels
                 // filepath unchanged.
                 if (filepath.StartsWith("http") || filepath.StartsWith("www"))
                 {
-                    string file = Path.Combine(WeldeRexVersion.AppDataPath, "importcsv.csv");
+                    string file = Path.Combine(BetBotProVersion.AppDataPath, "importcsv.csv");
 
                     using (var client = new WebClient())
                     {
@@ -731,11 +724,11 @@ namespace WeldeRex.ViewModels
         {
             // When the folder does not exist, nothing happens. Shell-executing a folder path with
             // the "open" verb opens it in the file browser.
-            if (Directory.Exists(WeldeRexVersion.AppDataPath))
+            if (Directory.Exists(BetBotProVersion.AppDataPath))
             {
                  Process.Start(new ProcessStartInfo()
                     {
-                        FileName = WeldeRexVersion.AppDataPath,
+                        FileName = BetBotProVersion.AppDataPath,
                         UseShellExecute = true,
                         Verb = "open"
                     });

@@ -1,29 +1,14 @@
-using WeldeRex.Models;
-using WeldeRex.Helpers;
-using WeldeRex.Settings;
-using WeldeRex.ViewModels.Helpers;
-using WeldeRex.Views;
-using Newtonsoft.Json;
+using BetBotPro.Models;
+using BetBotPro.Models.Betfair;
+using BetBotPro.Helpers;
+using BetBotPro.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Windows;
-using static WeldeRex.NativeMethods;
-using WeldeRex.Models.Betfair.Methods;
-using Betfair.ESAClient.OrderBetData;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-using System.Net.Http;
-using WeldeRex.Models.Sporttrade;
-using WeldeRex.Models.Matchbook;
-using WeldeRex.Models.Betdaq;
-using WeldeRex.Models.Betdaq.Enums;
-using System.Windows.Threading;
-using static System.Windows.Clipboard;
-using MathNet.Numerics;
+using BetBotPro.Models.Betfair.Methods;
 
-namespace WeldeRex.ViewModels
+namespace BetBotPro.ViewModels
 {
     public partial class MainViewModel : NotifyPropertyBase
     {

@@ -1,18 +1,9 @@
 using System;
-using Newtonsoft.Json;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Collections.Generic;
-using System.Collections.Concurrent;
 using NLog;
 using BetBotPro.Models.Betfair.Methods;
 using System.Linq;
-using MessageBox = System.Windows.MessageBox;
 using BetBotPro.Settings;
-using System.Data;
-using BetBotPro.Systems;
-using GBE_Data;
-using BetBotPro.Headers;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -1,22 +1,11 @@
 using System;
-using System.Net.Http;
-using System.Windows.Threading;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetfairAPI.Commands;
-using System.Collections.Concurrent;
-using BetBotPro.Dictionaries;
 using NLog;
 using System.Linq;
 using System.Collections.Generic;
-using BetBotPro.Models.Betfair.Methods.Enums;
-using Telerik.Windows.Controls;
 using System.Text;
 using GBE_Data.DataObjects;
-using Market = GBE_Data.DataObjects.Market;
-using BetBotPro.Staking;
-using System.Windows;
-using GBE_Data;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -1,30 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using System.Data;
 using System.Linq;
-using System.Linq.Dynamic;
-using System.Management;
-using System.Net.WebSockets;
 using System.Text;
-using System.Timers;
-using System.Windows;
-using System.Windows.Threading;
-using Telerik.Windows.Controls;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using System.IO.Compression;
 using BetBotPro.ViewModels;
-using Licensing;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.Constants;
-using BetBotPro.Converters;
-using System.Security.Cryptography;
 using BetBotPro.Staking;
-using static BetBotPro.MainWindow;
-using BetBotPro.Convertors;
-using Betfair.ESAClient.Protocol;
 using NLog;
 
 namespace BetBotPro.Models.Betdaq

@@ -1,12 +1,8 @@
-using BetBotPro.Helpers;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.Settings.StakingPlans;
 using BetBotPro.ViewModels;
-using GBE;
 using GBE_Data.DataObjects;
-using GBE_Data.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -344,7 +340,7 @@ namespace BetBotPro.Models.Betdaq
         }
 
         /// <summary>
-        /// Returns false only when requests are backed off, or when the failure's stack trace
+        /// Returns false only when requests are backed off, or when the failure's message
         /// mentions OrderAPIInProgress. Any other exception is logged along with every bet and
         /// still returns true.
         /// </summary>
@@ -421,7 +417,7 @@ namespace BetBotPro.Models.Betdaq
                 {
                     NLog.Log(NLog.LogLevel.Info, exc, "Failed Bet: Side:" + bet.Side + " Price:" + bet.Price + " Size:" + bet.Size + " MarketId:" + bet.MarketId + " SelectionId:" + bet.SelectionId + " SystemName:" + bet.SystemName + " SimulatedBet:" + bet.SimulatedBet);
                 }
-                if (exc.StackTrace.Contains("OrderAPIInProgress"))
+                if (exc.Message.Contains("OrderAPIInProgress"))
                 {
                     return false;
                 }

@@ -1,33 +1,16 @@
-using Betfair.ESAClient.Cache;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Reporting;
-using BetBotPro.Security;
 using BetBotPro.ViewModels.Helpers;
-using BetBotPro.Windows;
-using GBE_Data.DataObjects;
-using Telerik.Windows.Documents.Spreadsheet.Model;
-using Excel = Telerik.Windows.Documents.Spreadsheet.Model;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
-using System.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -1,22 +1,13 @@
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Models.Licence;
 using BetBotPro.Settings;
-using BetBotPro.Utils;
-using BetBotPro.ViewModels;
-using GBE_Data;
 using GBE_Data.DataObjectConverters;
 using GBE_Data.DataObjects;
-using GBE_Data.Management;
-using MathNet.Numerics;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows;
 
 namespace BetBotPro.Models.Betdaq
 {

@@ -1,4 +1,3 @@
-using BetBotPro.Models.Entities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,10 +8,7 @@ using BetBotPro.Settings;
 using BetBotPro.Staking;
 using NLog;
 using BetBotPro.Models.Licence;
-using BetBotPro.ViewModels;
-using Newtonsoft.Json;
 using Betfair.ESAClient.Cache;
-using Betfair.ESAClient.Protocol;
 using GBE_Data.DataObjects;
 
 namespace BetBotPro.Models.Betdaq

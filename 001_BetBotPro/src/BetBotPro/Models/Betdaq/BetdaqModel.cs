@@ -1,35 +1,16 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using System;
 using System.Diagnostics;
 using System.Windows.Threading;
 using NLog;
-using System.Web.UI;
-using Newtonsoft.Json;
-using Betfair.ESAClient;
-using EB = Betfair.ESAClient.Enums;
-using Be = Betfair.ESAClient.Entities;
 using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
-using Betfair.ESASwagger.Apis;
-using Betfair.ESAClient.Orders;
-using Betfair.ESAClient.Auth;
-using BetBotPro.Models.Betdaq;
 using BetBotPro.Models.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
 using BetBotPro.ViewModels;
-using CoreCompat.Portable.Licensing.Validation;
-using HtmlAgilityPack;
-using System.Net.Http;
-using System.IO.Compression;
 using BetBotPro.Views;
-using Betfair.ESASwagger.Client;
-using MathNet.Numerics.Statistics;
-using BetBotPro.Helpers.Conditions;
-using MathNet.Numerics.Distributions;
-using BetBotPro.Models.Entities;
 
 namespace BetBotPro.Models.Betdaq
 {
@@ -140,6 +121,7 @@ namespace BetBotPro.Models.Betdaq
 
         //store reference to user
         public User User { get; set; }
+        public string EventTypeId { get; set; }
 
         //Timing stats
         private Stopwatch timeResponseUK = new Stopwatch();

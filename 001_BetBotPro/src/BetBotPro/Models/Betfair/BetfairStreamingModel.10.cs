@@ -1,31 +1,13 @@
-using Betfair.ESAClient;
-using Betfair.ESAClient.Auth;
 using Betfair.ESAClient.Cache;
-using BetBotPro.Brokers;
-using BetBotPro.Enums;
-using BetBotPro.Helpers;
-using BetBotPro.Logging;
-using BetBotPro.Models.Betfair.BetDelay;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Models.Equibase;
-using BetBotPro.Researcher;
 using BetBotPro.Staking;
 using BetBotPro.ViewModels;
-using GBE_Data;
-using HtmlAgilityPack;
-using Newtonsoft.Json;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
-using System.Windows.Threading;
 using Order = Betfair.ESASwagger.Model.Order;
 
 namespace BetBotPro.Models.Betfair

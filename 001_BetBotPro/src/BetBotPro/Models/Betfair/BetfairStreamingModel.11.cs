@@ -2,35 +2,13 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Timers;
-using System.Windows;
-using System.Windows.Controls;
-using Betfair.ESAClient.Auth;
 using Betfair.ESAClient.Cache;
-using Betfair.ESAClient.Protocol;
-using Betfair.ESAClient.Streaming;
 using Betfair.ESASwagger.Model;
-using BetBotPro.DateTimeExtensions;
-using BetBotPro.GainControl;
-using BetBotPro.Model.Betfair;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
 using BetBotPro.Staking;
-using BetBotPro.ViewModels;
-using BetBotPro.ViewModels.Controls;
-using BetBotPro.ViewModels.Start;
-using GBE_Data;
-using GBE_Data.GBE_Data_BetFair;
-using GBE_Data.GBE_Data_Excel;
-using Microsoft.VisualBasic;
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.Wpf;
-using Newtonsoft.Json.Linq;
 using NLog;
-using Telerik.Windows.Controls;
-using static BetBotPro.ViewModels.Start.StartViewModel;
 
 
 namespace BetBotPro.Models.Betfair

@@ -1,21 +1,13 @@
-using Betfair.ESAClient;
 using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
-using BetBotPro.Helpers;
-using BetBotPro.Models.Bespoke;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Models.Users;
-using BetBotPro.Notifications;
 using BetBotPro.Settings;
-using Newtonsoft.Json;
 using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web;
 using MarketFilter = Betfair.ESASwagger.Model.MarketFilter;
 using PriceSize = Betfair.ESAClient.Cache.PriceSize;
 

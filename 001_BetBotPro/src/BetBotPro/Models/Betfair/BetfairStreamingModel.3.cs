@@ -3,27 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Timers;
-using System.Windows.Documents;
-using Betfair.ESAClient.Auth;
-using Betfair.ESAClient.Protocol;
 using Betfair.ESAClient.Cache;
-using Betfair.ESAClient.Streaming;
-using BetBotPro.Repository;
-using BetBotPro.Utils;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Models.Betfair.Methods.MOTS;
-using Betfair.ESASwagger.Api;
-using Betfair.ESASwagger.Model;
-using HtmlAgilityPack;
-using MathNet.Numerics.Optimization;
-using Microsoft.Web.WebView2.Core;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using NLog;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Data;
-using ConnectionState = Betfair.ESAClient.Protocol.ConnectionState;
 using Order = Betfair.ESASwagger.Model.Order;
 
 namespace BetBotPro.Models.Betfair
@@ -318,7 +300,7 @@ namespace BetBotPro.Models.Betfair
         }
 
         /// <summary>
-        /// Brings UKMarkets and activeEvents in line with the checked markets. Streaming is
+        /// Brings UKMarkets, activeEvents and todaysEvents in line with the checked markets. Streaming is
         /// refreshed only when a market is added or removed.
         /// </summary>
         public void UpdateCheckedMarkets(ConcurrentDictionary<string, string> checkedMarketsDict, List<string> userSelectedActiveMarkets)
@@ -337,6 +319,7 @@ namespace BetBotPro.Models.Betfair
 
             //clear activeEvents then update from checkedMarkets
             activeEvents.Clear();
+            todaysEvents.Clear();
             foreach (var item in checkedMarketsDict.ToArray())
             {
                 var marketID = item.Key;
@@ -351,6 +334,8 @@ namespace BetBotPro.Models.Betfair
                         // Several markets can share one event; it is stored once.
                         if (!activeEvents.TryGetValue(eventId, out var _))
                             activeEvents.AddOrUpdate(eventId, eventId, (key, oldValue) => eventId);
+                        if (mc.ActualMarketStartTime.Date == DateTime.UtcNow.Date)
+                            todaysEvents.Add(eventId);
 
                         //mark if the item has been selected by the user in the historic markets grid
                         var markedAsActive = userSelectedActiveMarkets.Contains(marketID);
@@ -383,6 +368,7 @@ namespace BetBotPro.Models.Betfair
         {
             // Remove all events
             activeEvents.Clear();
+            todaysEvents.Clear();
 
             // Remove all markets
             UKMarkets.Clear();

@@ -1,17 +1,13 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using Betfair.ESAClient.Cache;
 using Betfair.ESAClient.Protocol;
 using Betfair.ESASwagger.Model;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using Newtonsoft.Json;
 using NLog;
-using Telerik.Windows.Controls;
 
 namespace BetBotPro.Models.Betfair
 {
@@ -176,7 +172,7 @@ namespace BetBotPro.Models.Betfair
                         nextRaceStatus = timeNow.AddSeconds(10);
                     }
 
-                    Task.Run(RaceStatusRpcCommsUK);
+                    Task.Run(RaceStatus);
                 }
 
                 int lastTrapStallWinnerNumber = 0;
@@ -185,7 +181,7 @@ namespace BetBotPro.Models.Betfair
                 // none.
                 if (WinningTrapStallNumbersDict.Count > 0)
                 {
-                    WinningTrapStall winner = WinningTrapStallNumbersDict.ToArray().OrderByDescending(win => win.Value.RaceStartDatetime).Select(win => win.Value).FirstOrDefault();
+                    WinningTrapStall winner = WinningTrapStallNumbersDict.ToArray().OrderByDescending(win => win.Value.TimeStamp).Select(win => win.Value).FirstOrDefault();
 
                     if (winner != null)
                         lastTrapStallWinnerNumber = winner.TrapStall;

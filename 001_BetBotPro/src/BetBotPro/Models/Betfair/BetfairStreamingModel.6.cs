@@ -1,7 +1,5 @@
 using Betfair.ESAClient.Cache;
-using BetBotPro.Helpers;
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Properties;
 using BetBotPro.Settings;
 using BetBotPro.Staking;
 using BetBotPro.ViewModels;

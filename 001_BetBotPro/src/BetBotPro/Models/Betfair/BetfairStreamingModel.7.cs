@@ -7,9 +7,7 @@ using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.Staking;
 using BetBotPro.ViewModels;
-using BetBotPro.ViewModels.Helpers;
 using NLog;
 
 namespace BetBotPro.Models.Betfair

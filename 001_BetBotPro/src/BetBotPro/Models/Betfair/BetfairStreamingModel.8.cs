@@ -1,33 +1,16 @@
 using BetBotPro.Models.Betfair.Methods;
-using BetBotPro.Performance;
 using BetBotPro.Settings;
-using BetBotPro.ViewModels;
 using BetBotPro.Views;
 using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
-using Microsoft.Web.WebView2.Wpf;
-using Newtonsoft.Json;
 using NLog;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web;
-using System.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Docking;
-using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using Telerik.Windows.Persistence;
 using Telerik.Windows.Persistence.Services;
-using Betfair.ESASwagger.Client;
-using BFEX = BetfairInServices.BFEX;
-using BetBotPro.ViewModels.Helpers;
-using BetBotPro.Models.CustomException;
-using RaceCard = BetBotPro.Models.Betfair.Methods.RaceCard;
-using System.Windows.Controls;
 
 namespace BetBotPro.Models.Betfair
 {

@@ -1,19 +1,10 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using BetBotPro.LmtConnect.PlaceBet.Data;
-using BetBotPro.LmtConnect.PlaceBet.Models;
 using BetBotPro.Models.Betfair.Methods;
 using BetBotPro.Settings;
-using BetBotPro.Views;
-using BetBotProUI.Views;
-using Betfair.ESASwagger.Model;
 using NLog;
-using Telerik.Windows.Controls;
-using Color = System.Windows.Media.Color;
-using Control = System.Windows.Controls.Control;
 using DateTime = System.DateTime;
 using Order = Betfair.ESASwagger.Model.Order;
 

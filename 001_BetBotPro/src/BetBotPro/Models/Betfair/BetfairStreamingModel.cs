@@ -5,9 +5,7 @@ using BetBotPro.Views;
 using Betfair.ESAClient;
 using Betfair.ESAClient.Auth;
 using Betfair.ESAClient.Cache;
-using Betfair.ESAClient.Protocol;
 using Betfair.ESASwagger.Model;
-using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,7 +15,6 @@ using System.Linq;
 using System.Net;
 using System.Security;
 using System.Text;
-using System.Windows;
 using System.Windows.Threading;
 
 namespace BetBotPro.Models.Betfair
@@ -58,6 +55,7 @@ namespace BetBotPro.Models.Betfair
         private AppKeyAndSessionProvider sessionProvider { get; set; }
         private ClientCache ClientCache { get; set; }
         public User User { get; set; }
+        public string EventTypeId { get; set; }
 
         private readonly int port = 443;
         private string host = "stream-api.betfair.com";
@@ -66,6 +64,11 @@ namespace BetBotPro.Models.Betfair
         private DateTime lastMarketHealthUpdate { get; set; }
         private DateTime sessionStarted { get; set; }
         private ConcurrentDictionary<string, string> activeEvents { get; set; }
+        /// <summary>
+        /// Ids of the checked markets' events that start today (UTC); the main timer takes the
+        /// next event time from their markets.
+        /// </summary>
+        private HashSet<string> todaysEvents = new HashSet<string>();
         public ConcurrentDictionary<string, string> BetIdToSystem { get; set; }
 
         public ConcurrentDictionary<string, MarketSnap> MarketSnapDict { get; set; }

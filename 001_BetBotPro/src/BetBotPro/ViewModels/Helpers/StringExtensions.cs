@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 
 namespace BetBotPro.ViewModels.Helpers
@@ -19,5 +20,10 @@ namespace BetBotPro.ViewModels.Helpers
         /// trimmed.
         /// </summary>
         public static string RegexTextOnly(this string text) => Regex.Replace(System.Net.WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
+
+        /// <summary>
+        /// Whether value occurs in the text under the given comparison; false for a null text.
+        /// </summary>
+        public static bool ContainsExt(this string text, string value, StringComparison comparison) => text != null && text.IndexOf(value, comparison) >= 0;
     }
 }

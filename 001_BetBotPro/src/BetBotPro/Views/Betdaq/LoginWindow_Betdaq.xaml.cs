@@ -1,8 +1,6 @@
-using System.Windows;
 using System.Windows.Controls;
 using BetBotPro.Models;
 using BetBotPro.ViewModels;
-using BetBotPro.Settings;
 using Telerik.Windows.Controls;
 
 namespace BetBotPro.Views.Betdaq

@@ -1,48 +1,16 @@
-using Betfair.ESAClient.Auth;
 using Betfair.ESAClient.Cache;
 using Betfair.ESASwagger.Model;
-using WeldeRex.Models.Betfair.Methods;
-using Telerik.Windows.Data;
-using WeldeRex.Models.Simulation;
-using WeldeRex.Settings;
-using Betfair.ESAClient.Streaming.RequestResponse;
-using WeldeRex.Settings.SystemFoldersHelper;
-using WeldeRex.ViewModels.Helpers;
-using WeldeRex.Views.UserControls.OpenInPlay;
-using WeldeRex.Export;
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.Wpf;
+using BetBotPro.Models.Betfair.Methods;
+using BetBotPro.ViewModels.Helpers;
 using NLog;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
-using MathNet.Numerics.Statistics;
-using Newtonsoft.Json;
-using Telerik.Windows.Controls.Navigation;
-using System.Diagnostics.Eventing.Reader;
-using System.Diagnostics.PerformanceData;
-using System.Runtime.CompilerServices;
-using WeldeRex.Staking;
-using WinningTrapStall = WeldeRex.UI.OITBetShadesOfRed.WinningTrapStall;
-using System.Security.Cryptography;
-using System.Windows.Controls;
-using WeldeRex.Manual;
-using CalcEngine;
-using static Betfair.ESAClient.Cache.MarketSnap;
+using BetBotPro.Staking;
 using System.Threading.Tasks;
-using Betfair.ESAClient.Streaming;
-using Telerik.Windows.Controls;
-using System.Windows;
-using GBE_Data;
-using LOG_Lib;
-using WeldeRex.Services;
-using Telerik.Windows.Controls.GridView;
-using WeldeRex.WPF.Spreadsheet.UI.Dialogs;
-using BdEventLogger;
 
-namespace WeldeRex.Models.Betfair
+namespace BetBotPro.Models.Betfair
 {
     public partial class BetfairStreamingModel : IBaseModel
     {
@@ -64,15 +32,6 @@ namespace WeldeRex.Models.Betfair
                 MarketsLoaded = 0;
             }
         }
-        public ConcurrentDictionary<string, Methods.MarketCatalogue> MarketCatalogueDict { get; set; }
-
-        public ConcurrentDictionary<string, Settings.ControlSettings> SystemSettingsDict { get; set; }
-        public User User { get; set; }
-
-        public ConcurrentDictionary<string, string> BetIdToSystem { get; set; }
-        public ConcurrentDictionary<string, Order> OrdersByBetId { get; set; }
-        public ConcurrentDictionary<string, BetToPlace> BetsNotSettledDict { get; set; }
-        public ConcurrentDictionary<string, ClearedOrderSummary> ClearedOrdersDict { get; set; }
 
         private async Task ProvisionalResult(MarketSnap marketSnap, Settings.ControlSettings sys, MarketCatalogue marketCat, ConcurrentDictionary<long, int> marketCatRunnerDict)
         {
@@ -404,7 +363,6 @@ namespace WeldeRex.Models.Betfair
         /// Read when a market accumulator is created and again before each staking update. Until
         /// SetAustralianTax is called, it is zero.
         /// </summary>
-        double ausTax;
         public void SetAustralianTax(double australianTaxRate)
         {
             ausTax = australianTaxRate;
