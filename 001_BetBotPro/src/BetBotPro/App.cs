@@ -43,11 +43,15 @@ namespace BetBotPro
                     Current.Shutdown();
             }));
         }
+    }
 
-        /// <summary>
-        /// What Costura's weaver puts in the module initializer: assemblies embedded as resources
-        /// resolve before any other code of this assembly runs.
-        /// </summary>
+    /// <summary>
+    /// What Costura's weaver puts in the module initializer: assemblies embedded as resources
+    /// resolve before any other code of this assembly runs. Kept apart from App, so that loading
+    /// the assembly needs no WPF.
+    /// </summary>
+    internal static class CosturaModuleInitializer
+    {
         [ModuleInitializer]
         internal static void AttachAssemblyLoader()
         {
