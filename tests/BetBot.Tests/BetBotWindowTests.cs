@@ -79,6 +79,8 @@ namespace BetBot.Tests
         protected Window()
         {
             System.IO.Directory.CreateDirectory(Directory);
+            // The window's timers wait on it from pool threads; Mono adds pool threads slowly.
+            ThreadPool.SetMinThreads(64, 64);
             Settings1.Default.Reload();
             Settings1.Default.EXCHANGE = "BETFAIR";
             Settings1.Default.BET_TYPE = "L";

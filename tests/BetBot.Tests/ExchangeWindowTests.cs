@@ -17,7 +17,8 @@ namespace BetBot.Tests
     /// free port of 127.0.0.1, signed in on Betfair and Betdaq the way frmLogin's Login leaves the
     /// program once its licence check has passed, with the races loaded: two greyhound races, 201
     /// and 202, the favourite at 3.2, off a minute and a half after the stand-in starts and
-    /// resulted ten seconds later.
+    /// resulted ten seconds later. It runs in a test process of its own (the README's test
+    /// command): a window left by another collection shares the program's statics with it.
     /// </summary>
     public sealed class ExchangeWindow : Window
     {
@@ -38,7 +39,7 @@ namespace BetBot.Tests
             Settings1.Default.BetBot_betfair_uk_BFExchangeService = Server.Url + "betfair/uk";
             Settings1.Default.BETDAQ_BASEURL_COM = Server.Url + "betdaq/";
             Settings1.Default["SECONDS_GET_RESULTS"] = "2";
-            File.WriteAllText(Directory + "properties.conf", "RELIVE\t0\nMARKET\tG\nSIMULATION_MODE\t0\nSTAKE_PLAN_TYPE\tSTAKE_FIXED\nBET_TYPE\tL\nINITIAL_STAKE\t2.00\n");
+            File.WriteAllText(Directory + "properties.conf", "RELIVE\t0\nMARKET\tG\nWINNER_MARKET\t1\nSIMULATION_MODE\t0\nSTAKE_PLAN_TYPE\tSTAKE_FIXED\nBET_TYPE\tL\nINITIAL_STAKE\t2.00\n");
 
             LoginTask.username = "punter";
             LoginTask.password = "secret";

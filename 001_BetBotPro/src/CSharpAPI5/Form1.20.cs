@@ -69,7 +69,7 @@ namespace CSharpAPI5
                     foreach (GridRow row in mainGrid2.Rows.ToArray())
                     {
                         int marketId = int.Parse(row.Cells["0"]);
-                        if (!rowsmap.ContainsKey(marketId) || rowsmap[marketId].Cells[0].Value == null || closedMarkets.Contains(marketId))
+                        if (!rowsmap.ContainsKey(marketId) || rowsmap[marketId].Cells[0].Value == null || GetMarketStatus(marketId) == BetBot.betfair.UK.exchange.MarketStatusEnum.CLOSED)
                             continue;
                         if (Utilities.ToBST(Now()).Subtract(races_time[marketId.ToString()]).TotalMinutes < -double.Parse(Settings1.Default["MINUTES_BEFORE_PLACE_BET"].ToString(), culture_GB))
                             continue;
