@@ -142,7 +142,7 @@ namespace BetBot.Tests
             return true;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             // Closing the window would end the process: its timers and loop are stopped instead.
             foreach (FieldInfo timer in typeof(Form1).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(System.Timers.Timer)))

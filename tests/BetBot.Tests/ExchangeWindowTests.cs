@@ -64,7 +64,7 @@ namespace BetBot.Tests
             Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             base.Dispose();
             Server.Dispose();
