@@ -29,16 +29,13 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadWindow : Window
     {
-        private object header;
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(
+            "Header", typeof(object), typeof(RadWindow), new PropertyMetadata(null, OnHeaderChanged));
 
         public object Header
         {
-            get { return header; }
-            set
-            {
-                header = value;
-                Title = value?.ToString();
-            }
+            get { return GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
         }
 
         public event EventHandler<WindowPreviewClosedEventArgs> PreviewClosed;
@@ -57,6 +54,11 @@ namespace Telerik.Windows.Controls
                 e.Cancel = true;
             }
             base.OnClosing(e);
+        }
+
+        private static void OnHeaderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RadWindow)d).Title = e.NewValue?.ToString();
         }
 
         public static void Alert(object content)
