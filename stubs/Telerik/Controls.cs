@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -212,7 +213,12 @@ namespace Telerik.Windows.Controls
         public object WatermarkContent { get; set; }
     }
 
-    public class RadNumericUpDown : Control
+    /// <summary>
+    /// A text box that shows Value with NumberDecimalDigits decimals. An edited text is read when
+    /// the box loses focus: a number, rounded to NumberDecimalDigits and at least Minimum, becomes
+    /// Value, an empty text clears it, and a text that does not parse leaves Value as it was.
+    /// </summary>
+    public class RadNumericUpDown : TextBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(double?), typeof(RadNumericUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
@@ -223,15 +229,40 @@ namespace Telerik.Windows.Controls
             set { SetValue(ValueProperty, value); }
         }
 
-        public double Minimum { get; set; }
+        public double Minimum { get; set; } = double.MinValue;
 
-        public int NumberDecimalDigits { get; set; }
+        public int NumberDecimalDigits { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalDigits;
 
         public event EventHandler<RadRangeBaseValueChangedEventArgs> ValueChanged;
+
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            if (Text == ValueText())
+            {
+                return;
+            }
+            double number;
+            if (Text.Trim() == "")
+            {
+                Value = null;
+            }
+            else if (double.TryParse(Text, out number))
+            {
+                Value = Math.Max(Minimum, Math.Round(number, NumberDecimalDigits));
+            }
+            Text = ValueText();
+        }
+
+        private string ValueText()
+        {
+            return Value?.ToString("F" + NumberDecimalDigits) ?? "";
+        }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RadNumericUpDown upDown = (RadNumericUpDown)d;
+            upDown.Text = upDown.ValueText();
             upDown.ValueChanged?.Invoke(upDown, new RadRangeBaseValueChangedEventArgs((double?)e.NewValue));
         }
     }
