@@ -13,6 +13,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Data.DataFilter;
@@ -510,9 +511,17 @@ namespace Telerik.Windows.Controls
         public DataFilterViewModel ViewModel { get; }
     }
 
-    public class RadPropertyGrid : Control
+    /// <summary>
+    /// Lists the browsable public properties of Item, each with its name (or DisplayName) and an
+    /// editor bound to it: a check box for bool, a combo box for an enum, a text box otherwise; a
+    /// read-only property is shown and not edited. With AutoGeneratePropertyDefinitions false it
+    /// lists the PropertyDefinitions instead, each with its EditorTemplate on Item, else a text
+    /// box with its Binding.
+    /// </summary>
+    public class RadPropertyGrid : ContentControl
     {
-        public static readonly DependencyProperty ItemProperty = DependencyProperty.Register("Item", typeof(object), typeof(RadPropertyGrid));
+        public static readonly DependencyProperty ItemProperty = DependencyProperty.Register(
+            "Item", typeof(object), typeof(RadPropertyGrid), new PropertyMetadata(null, OnItemChanged));
 
         public object Item
         {
@@ -523,6 +532,78 @@ namespace Telerik.Windows.Controls
         public bool AutoGeneratePropertyDefinitions { get; set; } = true;
 
         public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new ObservableCollection<PropertyDefinition>();
+
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            ShowItem();
+        }
+
+        private static void OnItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RadPropertyGrid)d).ShowItem();
+        }
+
+        private void ShowItem()
+        {
+            StackPanel rows = new StackPanel { DataContext = Item };
+            if (Item != null && AutoGeneratePropertyDefinitions)
+            {
+                foreach (System.ComponentModel.PropertyDescriptor property in System.ComponentModel.TypeDescriptor.GetProperties(Item))
+                {
+                    if (property.IsBrowsable)
+                    {
+                        rows.Children.Add(Row(property.DisplayName, Editor(property)));
+                    }
+                }
+            }
+            else if (Item != null)
+            {
+                foreach (PropertyDefinition definition in PropertyDefinitions)
+                {
+                    FrameworkElement editor;
+                    if (definition.EditorTemplate != null)
+                    {
+                        editor = new ContentPresenter { Content = Item, ContentTemplate = definition.EditorTemplate };
+                    }
+                    else
+                    {
+                        editor = new TextBox();
+                        editor.SetBinding(TextBox.TextProperty, definition.Binding);
+                    }
+                    rows.Children.Add(Row(definition.DisplayName, editor));
+                }
+            }
+            Content = new PropertyGridPresenter { Content = new ScrollViewer { Content = rows, VerticalScrollBarVisibility = ScrollBarVisibility.Auto } };
+        }
+
+        private static DockPanel Row(string name, FrameworkElement editor)
+        {
+            DockPanel row = new DockPanel();
+            row.Children.Add(new TextBlock { Text = name, Width = 180 });
+            row.Children.Add(editor);
+            return row;
+        }
+
+        private static FrameworkElement Editor(System.ComponentModel.PropertyDescriptor property)
+        {
+            Binding binding = new Binding(property.Name) { Mode = property.IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay };
+            if (property.PropertyType == typeof(bool))
+            {
+                CheckBox checkBox = new CheckBox { IsEnabled = !property.IsReadOnly };
+                checkBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
+                return checkBox;
+            }
+            if (property.PropertyType.IsEnum)
+            {
+                ComboBox comboBox = new ComboBox { ItemsSource = Enum.GetValues(property.PropertyType), IsEnabled = !property.IsReadOnly };
+                comboBox.SetBinding(Selector.SelectedItemProperty, binding);
+                return comboBox;
+            }
+            TextBox textBox = new TextBox { IsReadOnly = property.IsReadOnly };
+            textBox.SetBinding(TextBox.TextProperty, binding);
+            return textBox;
+        }
     }
 
     public class DelegateCommand : ICommand
@@ -712,7 +793,10 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         public DataTemplate EditorTemplate { get; set; }
     }
 
-    public class PropertyGridPresenter : Control
+    /// <summary>
+    /// Holds a property grid's rows.
+    /// </summary>
+    public class PropertyGridPresenter : ContentControl
     {
     }
 
