@@ -408,25 +408,39 @@ namespace Telerik.Windows.Controls
     {
     }
 
+    /// <summary>
+    /// A grid column: the DataGrid column it shows as takes its header, width and read-only state.
+    /// </summary>
     public class GridViewColumn : FrameworkContentElement
     {
         private GridView.ColumnFilterDescriptor columnFilterDescriptor;
 
+        internal DataGridTextColumn DataGridColumn { get; } = new DataGridTextColumn();
+
         public string UniqueName { get; set; }
 
-        public object Header { get; set; }
-
-        public GridViewLength Width { get; set; } = GridViewLength.Auto;
-
-        /// <summary>
-        /// The stand-in lays out no columns: this is the width set in pixels, else 0.
-        /// </summary>
-        public double ActualWidth
+        public object Header
         {
-            get { return Width.Value; }
+            get { return DataGridColumn.Header; }
+            set { DataGridColumn.Header = value; }
         }
 
-        public bool IsReadOnly { get; set; }
+        public GridViewLength Width
+        {
+            get { return DataGridColumn.Width; }
+            set { DataGridColumn.Width = value.Value; }
+        }
+
+        public double ActualWidth
+        {
+            get { return DataGridColumn.ActualWidth; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return DataGridColumn.IsReadOnly; }
+            set { DataGridColumn.IsReadOnly = value; }
+        }
 
         public GridView.IColumnFilterDescriptor ColumnFilterDescriptor
         {
@@ -442,48 +456,64 @@ namespace Telerik.Windows.Controls
     public class GridViewBoundColumnBase : GridViewColumn
     {
         /// <summary>
-        /// The item's property named by UniqueName, or null when it has none.
+        /// The item's property named by UniqueName (its value under that key for a dictionary
+        /// item), or null when it has none.
         /// </summary>
         public object GetValueForItem(object item)
         {
+            object value = null;
+            if (item is IDictionary<string, object> values)
+            {
+                values.TryGetValue(UniqueName ?? "", out value);
+                return value;
+            }
             return item?.GetType().GetProperty(UniqueName ?? "")?.GetValue(item, null);
         }
     }
 
     /// <summary>
-    /// A column width in pixels. The sizing modes Auto and SizeToHeader carry no pixels.
+    /// A column width: Auto, SizeToHeader or pixels, held as the DataGrid column width.
     /// </summary>
     public struct GridViewLength
     {
-        private GridViewLength(double value)
+        private GridViewLength(DataGridLength value)
         {
             Value = value;
         }
 
         public static GridViewLength Auto
         {
-            get { return new GridViewLength(0); }
+            get { return new GridViewLength(DataGridLength.Auto); }
         }
 
         public static GridViewLength SizeToHeader
         {
-            get { return new GridViewLength(0); }
+            get { return new GridViewLength(DataGridLength.SizeToHeader); }
         }
 
-        public double Value { get; }
+        public DataGridLength Value { get; }
 
         public static implicit operator GridViewLength(double pixels)
         {
-            return new GridViewLength(pixels);
+            return new GridViewLength(new DataGridLength(pixels));
+        }
+
+        public static implicit operator GridViewLength(DataGridLength value)
+        {
+            return new GridViewLength(value);
         }
     }
 
     public class GridViewDataColumn : GridViewBoundColumnBase
     {
         /// <summary>
-        /// The binding that shows the column's value; the stand-in reads values by UniqueName.
+        /// The binding that shows the column's value in each row.
         /// </summary>
-        public System.Windows.Data.BindingBase DataMemberBinding { get; set; }
+        public BindingBase DataMemberBinding
+        {
+            get { return DataGridColumn.Binding; }
+            set { DataGridColumn.Binding = value; }
+        }
     }
 
     public class GridViewColumnCollection : ObservableCollection<GridViewColumn>
@@ -677,25 +707,101 @@ namespace Telerik.Windows.Controls.Docking
 
 namespace Telerik.Windows.Controls.GridView
 {
-    public class GridViewDataControl : MultiSelector
+    /// <summary>
+    /// A WPF DataGrid that shows its Columns. With AutoGenerateColumns it makes a column for each
+    /// property of the first item (each key of a dictionary item) whenever its items are reset or
+    /// it has none, and raises DataLoaded after each change of its items. It adds no new-item row.
+    /// </summary>
+    public class GridViewDataControl : DataGrid
     {
-        public bool IsReadOnly { get; set; }
+        public GridViewDataControl()
+        {
+            CanUserAddRows = false;
+            Columns.CollectionChanged += (sender, e) => ShowColumns();
+        }
 
         public bool ShowGroupPanel { get; set; }
 
-        public bool AutoGenerateColumns { get; set; } = true;
-
-        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
+        public new GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
 
         public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new CompositeFilterDescriptorCollection();
 
-        public GridViewCell CurrentCell { get; set; }
+        /// <summary>
+        /// The cell the DataGrid holds as current: its column and its row's item.
+        /// </summary>
+        public new GridViewCell CurrentCell
+        {
+            get
+            {
+                return new GridViewCell
+                {
+                    Column = Columns.FirstOrDefault(c => c.DataGridColumn == base.CurrentCell.Column),
+                    ParentRow = new GridViewRow { Item = base.CurrentCell.Item },
+                };
+            }
+        }
 
         public event EventHandler DataLoaded;
 
-        public event EventHandler<GridViewBeginningEditRoutedEventArgs> BeginningEdit;
+        public new event EventHandler<GridViewBeginningEditRoutedEventArgs> BeginningEdit;
 
         public event EventHandler<EditorCreatedEventArgs> FieldFilterEditorCreated;
+
+        protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
+        {
+            e.Cancel = true;
+        }
+
+        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (AutoGenerateColumns && (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset || Columns.Count == 0))
+            {
+                GenerateColumns();
+            }
+            DataLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
+        {
+            GridViewBeginningEditRoutedEventArgs args = new GridViewBeginningEditRoutedEventArgs();
+            BeginningEdit?.Invoke(this, args);
+            e.Cancel = args.Cancel == true;
+            base.OnBeginningEdit(e);
+        }
+
+        private void GenerateColumns()
+        {
+            object item = Items.Count > 0 ? Items[0] : null;
+            List<GridViewDataColumn> generated = new List<GridViewDataColumn>();
+            if (item is IDictionary<string, object> values)
+            {
+                generated.AddRange(values.Keys.Select(key => new GridViewDataColumn { UniqueName = key, Header = key, DataMemberBinding = new Binding(key) }));
+            }
+            else if (item != null)
+            {
+                generated.AddRange(System.ComponentModel.TypeDescriptor.GetProperties(item).Cast<System.ComponentModel.PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p =>
+                    new GridViewDataColumn { UniqueName = p.Name, Header = p.DisplayName, DataMemberBinding = new Binding(p.Name), IsReadOnly = p.IsReadOnly }));
+            }
+            // Columns that match the items already are kept, with their widths.
+            if (!generated.Select(c => c.UniqueName).SequenceEqual(Columns.Select(c => c.UniqueName)))
+            {
+                Columns.Clear();
+                foreach (GridViewDataColumn column in generated)
+                {
+                    Columns.Add(column);
+                }
+            }
+        }
+
+        private void ShowColumns()
+        {
+            base.Columns.Clear();
+            foreach (GridViewColumn column in Columns)
+            {
+                base.Columns.Add(column.DataGridColumn);
+            }
+        }
     }
 
     public class GridViewCell : ContentControl
