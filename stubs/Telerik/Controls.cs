@@ -1,9 +1,11 @@
-// Compile-level stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
-// the controls of Telerik.Windows.Controls and its sub-namespaces, with only the types and
-// members that BetBotPro, WeldeRex and their .xaml use. Each control derives from the nearest WPF
-// control. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer; themes,
-// desktop alerts, docking layouts and tree searches do nothing. It defines no ThemeName: that is
-// the program's own enum.
+// Stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve): the controls of
+// Telerik.Windows.Controls and its sub-namespaces, with only the types and members that BetBotPro,
+// WeldeRex and their .xaml use. Each control derives from the nearest WPF control, and each property
+// a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
+// RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
+// editor each. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer;
+// themes, desktop alerts, docking layouts, tree searches, grid filtering and the data filter editor
+// do nothing. It defines no ThemeName: that is the program's own enum.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

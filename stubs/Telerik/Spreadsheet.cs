@@ -1,4 +1,4 @@
-// Compile-level stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
+// Stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
 // the workbook model of Telerik.Windows.Documents.Spreadsheet that the Excel export fills, and
 // XlsxFormatProvider, which writes it as an .xlsx file through the Open XML SDK
 // (DocumentFormat.OpenXml): each worksheet with its cell values, a value that reads as a number as
