@@ -60,6 +60,13 @@ namespace BetBotPro.Views.Betdaq
                 // knowing the window type.
                 loginViewModel.CloseAction = () => this.Close();
             }
+
+            // The licence panel's Login button invokes it on its way to the login panel; this
+            // form has nothing to reset.
+            if (loginViewModel.ResetLoginAction == null)
+            {
+                loginViewModel.ResetLoginAction = () => { };
+            }
         }
     }
 }
