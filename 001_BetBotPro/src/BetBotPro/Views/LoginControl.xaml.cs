@@ -94,6 +94,9 @@ namespace BetBotPro.Views
             // the receiver only uses it as a trigger and ignores its content.
             await wpfBrowser.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(script1);
 
+            // The sign-in page opens only now, so the browser runs on the environment above and
+            // its first page already has the script.
+            ReloadUrl((string)((dynamic)this.DataContext).LoginViewModel.BetfairInteractiveURL);
         }
 
         /// <summary>
