@@ -22,8 +22,10 @@ namespace BetBotPro
             bool betdaq = args.Contains("Betdaq");
             BetBotProVersion.AppName = "BetBotPro";
             BetBotProVersion.ProductSku = "BBP1BQP";
-            BetBotProVersion.BetBotProPath = AppDomain.CurrentDomain.BaseDirectory;
             BetBotProVersion.AppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), betdaq ? "BetBotPro_BQ" : "BetBotPro", "Common") + Path.DirectorySeparatorChar;
+            // The debug package's data folder: the same folder, without the closing separator its
+            // path swap needs.
+            BetBotProVersion.BetBotProPath = Path.GetDirectoryName(BetBotProVersion.AppDataPath);
 
             var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             Window login = betdaq ? new LoginWindow_Betdaq() : new LoginWindow(Exchange.BetfairStreaming);
