@@ -330,6 +330,9 @@ namespace BetBotPro.Models.Betfair
                 {
                     if (MarketCatalogueDict.TryGetValue(marketID, out var mc))
                     {
+                        // The event type traded, whose cleared orders the main view adds to its
+                        // total; with several, the last market's.
+                        EventTypeId = mc.EventType.Id;
                         var eventId = mc.Event.Id;
                         // Several markets can share one event; it is stored once.
                         if (!activeEvents.TryGetValue(eventId, out var _))
