@@ -7,7 +7,8 @@ namespace BetBotPro.Models.Betfair
 {
     /// <summary>
     /// View model of one market-tree node: wraps the TreeNode, its children and the view's
-    /// expanded, selected and checked states. IsChecked is the node's own value.
+    /// expanded, selected and checked states. A tick or untick reaches every node below, and each
+    /// node above becomes true or false when its children agree and null when they differ.
     /// </summary>
     public class TreeNodeViewModel : NotifyPropertyBase
     {
@@ -35,7 +36,22 @@ namespace BetBotPro.Models.Betfair
         public bool? IsChecked
         {
             get { return treeNode.IsChecked; }
-            set { if (treeNode.IsChecked != value) { treeNode.IsChecked = value; OnPropertyChanged(PropertyOf<TreeNodeViewModel>.Resolve(x => x.IsChecked)); } }
+            set { SetIsChecked(value, true, true); }
+        }
+
+        private void SetIsChecked(bool? value, bool updateChildren, bool updateParent)
+        {
+            if (treeNode.IsChecked == value)
+                return;
+            treeNode.IsChecked = value;
+            if (updateChildren && value.HasValue)
+            {
+                foreach (TreeNodeViewModel child in Children)
+                    child.SetIsChecked(value, true, false);
+            }
+            if (updateParent && Parent != null)
+                Parent.SetIsChecked(Parent.Children.All(child => child.IsChecked == value) ? value : null, false, true);
+            OnPropertyChanged(PropertyOf<TreeNodeViewModel>.Resolve(x => x.IsChecked));
         }
 
         public bool IsExpanded
