@@ -1,9 +1,9 @@
 // Stand-in exchange server (stubs/ExchangeServer), not the real Betdaq: the ReadOnlyService and
 // SecureService operations that GBE_Data's agents and the WinForms program call, with GBE_Data's
 // own wire types (GBE_Data.GBE_API), on the shared exchange state. Betdaq shows the UK exchange's
-// races under the same market and selection ids: Horse Racing (100004) and Greyhound Racing
-// (100008), then "UK Racing" / "UK Greyhound Racing" (Irish likewise), the meeting, the race
-// ("HH:mm meeting", UK time) and its "Win Market". Sign-in is a plain stand-in: any username in the
+// races under market and selection ids of its own (Exchange.Betdaq): Horse Racing (100004) and
+// Greyhound Racing (100008), then "UK Racing" / "UK Greyhound Racing" (Irish likewise), the venue,
+// the race ("HH:mm venue", UK time) and its "Win Market". Sign-in is a plain stand-in: any username in the
 // ExternalApiHeader is an account. Polarity 1 backs, 2 lays.
 using System;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ namespace ExchangeServer
 
         public GetPricesResponse GetPrices(GetPricesRequest request, string user) => Ok(new GetPricesResponse
         {
-            Markets = (request.MarketIds ?? new long[0]).Select(id => exchange.Market((int)id, 1)).Where(m => m != null).Select(MarketItem).ToArray()
+            Markets = (request.MarketIds ?? new long[0]).Select(id => exchange.Betdaq.FirstOrDefault(m => m.Id == id)).Where(m => m != null).Select(MarketItem).ToArray()
         });
 
         public GetOddsLadderResponse GetOddsLadder(GetOddsLadderRequest request, string user) =>
@@ -64,7 +64,7 @@ namespace ExchangeServer
             var placed = new List<Bet>();
             foreach (PlaceOrderItem order in request.Orders ?? new PlaceOrderItem[0])
             {
-                Market market = exchange.Markets.FirstOrDefault(m => m.ExchangeId == 1 && m.Runners.Any(r => r.Id == order.SelectionId));
+                Market market = exchange.Betdaq.FirstOrDefault(m => m.Runners.Any(r => r.Id == order.SelectionId));
                 Bet bet = exchange.Place("BQ:" + user, market, market?.Runners.First(r => r.Id == order.SelectionId), order.Polarity == 2,
                     (double)order.Price, (double)order.Stake, "E", order.KeepInRunning, 0.01, out string error);
                 if (bet == null)
@@ -134,11 +134,11 @@ namespace ExchangeServer
             return orders.Length == 0 ? null : orders;
         }
 
-        /// <summary>The event tree of the UK exchange's races that are not settled yet.</summary>
+        /// <summary>The event tree of Betdaq's races that are not settled yet.</summary>
         private List<EventItem> Tree()
         {
             var tops = new List<EventItem>();
-            foreach (var type in exchange.Markets.Where(m => m.ExchangeId == 1 && !m.Settled).GroupBy(m => m.EventTypeId))
+            foreach (var type in exchange.Betdaq.Where(m => !m.Settled).GroupBy(m => m.EventTypeId))
             {
                 bool horses = type.Key == 7;
                 tops.Add(new EventItem
@@ -152,11 +152,11 @@ namespace ExchangeServer
                         Events = country.GroupBy(m => m.MeetingEventId).Select(meeting => new EventItem
                         {
                             EventId = meeting.Key,
-                            Name = meeting.First().Meeting,
+                            Name = meeting.First().Venue,
                             Events = meeting.Select(m => new EventItem
                             {
                                 EventId = 5000000 + m.Id,
-                                Name = ResultsFeed.UkTime(m.Start).ToString("HH:mm") + " " + m.Meeting,
+                                Name = ResultsFeed.UkTime(m.Start).ToString("HH:mm") + " " + m.Venue,
                                 Markets = new[] { MarketItem(m) }
                             }).ToArray()
                         }).ToArray()

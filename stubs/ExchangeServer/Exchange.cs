@@ -1,5 +1,6 @@
 // Stand-in exchange server (stubs/ExchangeServer), not the real Betfair or Betdaq: the state that
-// both exchanges' services share. Races, runners and their prices come from the races file; bets
+// both exchanges' services share. Races, runners and their prices come from the races file (Betdaq
+// shows the UK races again under its own ids and names, with its own offers); bets
 // are matched against the prices shown, lapse or wait at the off, and are settled, with the
 // wallets moved, once the race is resulted.
 using System;
@@ -91,7 +92,12 @@ namespace ExchangeServer
     {
         public const double StartingBalance = 1000;
         public const double MinimumStake = 2;
+        /// <summary>Betdaq's ids are its own: the Betfair id of the race or runner plus this.</summary>
+        public const int BetdaqIds = 7000000;
+        /// <summary>Betfair's markets, UK and AU.</summary>
         public readonly List<Market> Markets = new List<Market>();
+        /// <summary>Betdaq's markets: the UK races again, as Betdaq shows them.</summary>
+        public readonly List<Market> Betdaq = new List<Market>();
         public readonly List<Bet> Bets = new List<Bet>();
         public readonly List<Posting> Postings = new List<Posting>();
         private readonly Dictionary<string, double> balances = new Dictionary<string, double>();
@@ -134,28 +140,46 @@ namespace ExchangeServer
                 foreach (string r in f[8].Split('|'))
                 {
                     string[] idRest = r.Split(new[] { '=' }, 2), namePrice = idRest[1].Split('@');
-                    var runner = new Runner
-                    {
-                        Id = int.Parse(idRest[0]),
-                        Name = namePrice[0],
-                        Cloth = market.Runners.Count + 1,
-                        Price = double.Parse(namePrice[1], CultureInfo.InvariantCulture)
-                    };
-                    runner.LastPrice = runner.Price;
-                    double back = runner.Price, lay = runner.Price;
-                    for (int level = 1; level <= 3; level++)
-                    {
-                        lay = Ladder.Up(lay);
-                        runner.ToBack[back] = 100 * level;
-                        runner.ToLay[lay] = 100 * level;
-                        back = Ladder.Down(back);
-                    }
-                    runner.Traded[runner.Price] = Math.Round(3000 / runner.Price);
-                    market.Runners.Add(runner);
+                    market.Runners.Add(NewRunner(int.Parse(idRest[0]), namePrice[0], market.Runners.Count + 1, double.Parse(namePrice[1], CultureInfo.InvariantCulture)));
                 }
                 market.Winner = DrawWinner(market);
                 Markets.Add(market);
+                if (market.ExchangeId == 1)
+                    Betdaq.Add(BetdaqMarket(market));
             }
+        }
+
+        /// <summary>A runner with its offers: three levels each side of its starting price.</summary>
+        private static Runner NewRunner(int id, string name, int cloth, double price)
+        {
+            var runner = new Runner { Id = id, Name = name, Cloth = cloth, Price = price, LastPrice = price };
+            double back = price, lay = price;
+            for (int level = 1; level <= 3; level++)
+            {
+                lay = Ladder.Up(lay);
+                runner.ToBack[back] = 100 * level;
+                runner.ToLay[lay] = 100 * level;
+                back = Ladder.Down(back);
+            }
+            runner.Traded[price] = Math.Round(3000 / price);
+            return runner;
+        }
+
+        /// <summary>
+        /// The race as Betdaq shows it: its own market and selection ids (BetdaqIds + the Betfair
+        /// ones), greyhounds named by their trap ("Trap 1"), offers of its own, the same winner.
+        /// </summary>
+        private static Market BetdaqMarket(Market race)
+        {
+            var market = new Market
+            {
+                Id = BetdaqIds + race.Id, ExchangeId = race.ExchangeId, EventTypeId = race.EventTypeId, Country = race.Country, Meeting = race.Meeting, Venue = race.Venue,
+                Name = race.Name, CountryEventId = race.CountryEventId, MeetingEventId = race.MeetingEventId, Start = race.Start, Finish = race.Finish, Result = race.Result
+            };
+            foreach (Runner r in race.Runners)
+                market.Runners.Add(NewRunner(BetdaqIds + r.Id, race.EventTypeId == 4339 ? "Trap " + r.Cloth : r.Name, r.Cloth, r.Price));
+            market.Winner = market.Runners[race.Runners.IndexOf(race.Winner)];
+            return market;
         }
 
         private static int Id(Dictionary<string, int> ids, string key, int first)
@@ -257,7 +281,7 @@ namespace ExchangeServer
         public void Advance()
         {
             DateTime now = DateTime.UtcNow;
-            foreach (Market market in Markets)
+            foreach (Market market in Markets.Concat(Betdaq))
             {
                 List<Bet> open = Bets.Where(b => b.Market == market && !b.Profit.HasValue && b.Closed == null).ToList();
                 if (!market.Off && now >= market.Start)

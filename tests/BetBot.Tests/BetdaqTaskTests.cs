@@ -9,7 +9,7 @@ using Xunit;
 namespace BetBot.Tests
 {
     /// <summary>
-    /// The Betdaq task classes against the exchange stand-in (race 301, two runners at 3.0), through
+    /// The Betdaq task classes against the exchange stand-in (race 301, two runners at 3.0, under Betdaq's ids), through
     /// the agents and the secure service the login builds.
     /// </summary>
     public class BetdaqTaskTests : IDisposable
@@ -31,7 +31,7 @@ namespace BetBot.Tests
             PlaceBetTask_BQ.OnPlaceBet_BQ += handler;
             try
             {
-                new PlaceBetTask_BQ(Secure(), 301, selectionId, 0, "b", 1.01, 10, BettingExchangeType.UK, 2, 1.01, 0, false).PerformTask();
+                new PlaceBetTask_BQ(Secure(), ExchangeServer.Exchange.BetdaqIds + 301, selectionId, 0, "b", 1.01, 10, BettingExchangeType.UK, 2, 1.01, 0, false).PerformTask();
             }
             finally
             {
@@ -49,7 +49,7 @@ namespace BetBot.Tests
             GetMarketPricesTask_BQ.OnGetMarketPrices += handler;
             try
             {
-                new GetMarketPricesTask_BQ(new ReadonlyServiceAgent(server.Url + "betdaq/ReadOnlyService.asmx", "punter"), 301, true).PerformTask();
+                new GetMarketPricesTask_BQ(new ReadonlyServiceAgent(server.Url + "betdaq/ReadOnlyService.asmx", "punter"), ExchangeServer.Exchange.BetdaqIds + 301, true).PerformTask();
             }
             finally
             {
@@ -57,8 +57,8 @@ namespace BetBot.Tests
             }
 
             Assert.True(toplace);
-            Assert.Equal(301, raised.MarketId);
-            Assert.Equal(new long[] { 3011, 3012 }, raised.Selections.Select(s => s.Id));
+            Assert.Equal(ExchangeServer.Exchange.BetdaqIds + 301, raised.MarketId);
+            Assert.Equal(new long[] { ExchangeServer.Exchange.BetdaqIds + 3011, ExchangeServer.Exchange.BetdaqIds + 3012 }, raised.Selections.Select(s => s.Id));
             Assert.All(raised.Selections, s => Assert.Equal(3m, s.PricesFor[0].Odds));
         }
 
@@ -76,7 +76,7 @@ namespace BetBot.Tests
             GetMUBetsTask_BQ.OnGetMUBets_BQ += handler;
             try
             {
-                long first = Place(3011);
+                long first = Place(ExchangeServer.Exchange.BetdaqIds + 3011);
                 new GetMUBetsTask_BQ(agent, -1).PerformTask();
                 Assert.Equal("Matched 10@3", bets.Single(b => b.OrderId == first).Status + " " + bets[0].MatchedStake + "@" + bets[0].MatchedPrice);
                 long reached = next;
@@ -85,7 +85,7 @@ namespace BetBot.Tests
                 Assert.Null(bets);
                 Assert.Equal(reached, next);
 
-                long second = Place(3012);
+                long second = Place(ExchangeServer.Exchange.BetdaqIds + 3012);
                 new GetMUBetsTask_BQ(agent, reached).PerformTask();
                 Assert.Equal(second, bets.Single().OrderId);
                 Assert.True(next > reached);

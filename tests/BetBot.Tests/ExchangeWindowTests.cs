@@ -87,33 +87,25 @@ namespace BetBot.Tests
         }
 
         /// <summary>
-        /// The bot lays the favourite of the ticked race 201 on Betfair; a lay of the favourite of
-        /// race 202 at its shown price goes to Betdaq as a manual bet does. Each reaches the stand-in, is matched at the shown price,
-        /// shows in the matched bets the program asks for, and is settled into the log with the
-        /// stand-in's result once the race is resulted.
+        /// The bot lays the favourite of the ticked race 201 on Betfair: the bet reaches the
+        /// stand-in, is matched at the shown price, shows in the matched bets the program asks for,
+        /// and is settled into the log with the stand-in's result once the race is resulted. (A
+        /// Betdaq bet is the BOTH window's, BothExchangeWindowTests.)
         /// </summary>
         [Fact]
-        public void LiveBetsAreMatchedAndSettledInTheLog()
+        public void TheBotsBetIsMatchedAndSettledInTheLog()
         {
             string log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
             window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
             window.Click("StartButton");
             Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("MatchedBets\t201\t"))));
-            decimal shown = Form1._readonlyAgent.GetPrices(new long[] { 202 })[0].Selections.Single(s => s.Id == 2021).PricesAgainst[0].Odds;
-            Bot.PlaceBet(false, false, 202, 2021, "l", (double)shown, 2, 0, 0);
 
             Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
-            new GetBetHistoryTask_BQ(Form1._secure).PerformTask();
-            Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t202\t"))));
-
             string[] lines = File.ReadAllLines(log);
-            foreach (int market in new[] { 201, 202 })
-            {
-                var bet = window.Server.Exchange.Bets.Single(b => b.Market.Id == market);
-                Assert.Contains("PlaceFinal\t" + market + "\t" + bet.Id, lines);
-                Assert.Contains(lines, l => l.StartsWith("MatchedBets\t" + market + "\t") && l.Contains("|ML2.00@"));
-                Assert.Contains(lines, l => l.StartsWith("pl\t" + market + "\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
-            }
+            var bet = window.Server.Exchange.Bets.Single();
+            Assert.Contains("PlaceFinal\t201\t" + bet.Id, lines);
+            Assert.Contains(lines, l => l.StartsWith("MatchedBets\t201\t") && l.Contains("|ML2.00@"));
+            Assert.Contains(lines, l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
         }
     }
 }

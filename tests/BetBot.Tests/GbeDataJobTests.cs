@@ -60,11 +60,11 @@ namespace BetBot.Tests
             var secure = new SecureServiceAgent(server.Url + "betdaq/Secure/SecureService.asmx", "punter", "secret");
 
             Event horses = readOnly.GetEventSubTreeWithSelections(readOnly.GetTopLevelEvents().Single(e => e.Name == "Horse Racing").EventId);
-            Event race = horses.Events.Single(e => e.Name == "UK Racing").Events.Single(e => e.Name == "Chelt").Events.Single();
+            Event race = horses.Events.Single(e => e.Name == "UK Racing").Events.Single(e => e.Name == "Cheltenham").Events.Single();
             Market win = readOnly.GetPrices(new long[] { race.Markets.Single().MarketId }).Single();
             long[] handles = secure.PlaceOrdersNoReceipt(win.Selections.Select(s => new BetdaqBetToPlace { SelectionId = s.Id, Polarity = (byte)PolarityId.Yes, Stake = 10, Price = 1.01m }).ToList(), true);
             Bet[] open = secure.ListBootstrapOrders(out long sequenceNo);
-            Exception refused = Assert.ThrowsAny<Exception>(() => secure.PlaceOrdersNoReceipt(new[] { new BetdaqBetToPlace { SelectionId = 3011, Polarity = (byte)PolarityId.No, Stake = 10, Price = 500 } }.ToList(), true));
+            Exception refused = Assert.ThrowsAny<Exception>(() => secure.PlaceOrdersNoReceipt(new[] { new BetdaqBetToPlace { SelectionId = ExchangeServer.Exchange.BetdaqIds + 3011, Polarity = (byte)PolarityId.No, Stake = 10, Price = 500 } }.ToList(), true));
             Bet[] settled = StandIn.WaitFor(() => secure.ListOrdersChangedSince(sequenceNo), changed => changed != null && changed.Count(b => b.Status == OrderStatus.Settled) == 2);
             AccountBalances balances = secure.GetAccountBalances();
 
