@@ -20,11 +20,15 @@ namespace BetBot.Tests
     /// resulted ten seconds later. It runs in a test process of its own (the README's test
     /// command): a window left by another collection shares the program's statics with it.
     /// </summary>
-    public sealed class ExchangeWindow : Window
+    public class ExchangeWindow : Window
     {
         public readonly ExchangeServer.Server Server;
 
-        public ExchangeWindow()
+        public ExchangeWindow() : this("BETFAIR")
+        {
+        }
+
+        protected ExchangeWindow(string exchange)
         {
             File.WriteAllText(Directory + "races.txt",
                 "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
@@ -35,6 +39,7 @@ namespace BetBot.Tests
             probe.Stop();
             Server = new ExchangeServer.Server(port, Directory + "races.txt", 10.0 / 60);
             Server.Start();
+            Settings1.Default.EXCHANGE = exchange;
             Settings1.Default.BetBot_betfair_api_BFGlobalService = Server.Url + "betfair/global";
             Settings1.Default.BetBot_betfair_uk_BFExchangeService = Server.Url + "betfair/uk";
             Settings1.Default.BETDAQ_BASEURL_COM = Server.Url + "betdaq/";
@@ -60,8 +65,16 @@ namespace BetBot.Tests
             };
 
             Open();
+            BeforeLoad();
             Click("ReloadButton");
             Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
+        }
+
+        /// <summary>
+        /// What the window is given before its races are loaded.
+        /// </summary>
+        protected virtual void BeforeLoad()
+        {
         }
 
         public override void Dispose()

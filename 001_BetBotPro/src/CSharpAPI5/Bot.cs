@@ -1483,7 +1483,8 @@ namespace CSharpAPI5
             }
             else
             {
-                PlaceBetTask_BQ placetask = new PlaceBetTask_BQ(Form1._secure, marketId, selectionId,
+                // With BOTH the bet goes to the Betdaq runner paired with the Betfair one.
+                PlaceBetTask_BQ placetask = new PlaceBetTask_BQ(Form1._secure, marketId, Form1.betfair == null ? Form1.selectionsMap[selectionId].Value : selectionId,
                          0, bettype.ToLower(), price, Math.Round(stake, 2), BettingExchangeType.UK, Form1.minimumStake,
                                       price, WithdrawalSeqNo, Utilities.GetProperty("KEEP_BETS_INPLAY") == "1" ? true : false
                                       );

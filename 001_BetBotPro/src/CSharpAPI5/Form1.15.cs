@@ -298,7 +298,7 @@ namespace CSharpAPI5
                         // are skipped.
                         Thread.Sleep(500);
                         
-                        if (betfair == true)   // BETFAIR
+                        if (betfair != false)   // BETFAIR, or BOTH
                         {
                             if (mainGrid.Columns.Contains("exchange"))
                             {
@@ -311,7 +311,7 @@ namespace CSharpAPI5
                                 getMarketTaskThread.Start();
                             }
                         }
-                        else if (betfair == false)   // BETDAQ
+                        if (betfair == false || betfair == null && marketsMap.ContainsKey(marketId) && marketsMap[marketId] != null)   // BETDAQ, or with BOTH the Betdaq market paired with it
                         {
                             IApiTask getMarketTask = new GetMarketTask_BQ(_readonlyAgent, betfair == null ? marketsMap[marketId].Value : marketId);
                             Thread getMarketTaskThread = new Thread(getMarketTask.PerformTask);

@@ -384,8 +384,9 @@ namespace CSharpAPI5
 
         /// <summary>
         /// Loads the Betdaq races: the event tree of each sport that MARKET names (horses,
-        /// greyhounds) is written by IterateEvent into races_bq&lt;date&gt;.txt, then the grid is
-        /// filled from it as after a Betfair load.
+        /// greyhounds) is written by IterateEvent into races_bq&lt;date&gt;.txt, then, with BETDAQ, the
+        /// grid is filled from it as after a Betfair load (with BOTH the grid holds the Betfair
+        /// races, which their own load fills).
         /// </summary>
         private void GetEventTypesTask_OnGetEventTypes(ReadonlyServiceAgent _readonlyAgent)
         {
@@ -404,7 +405,8 @@ namespace CSharpAPI5
             {
                 Utilities.Exc(ex);
             }
-            Invoke(new MethodInvoker(ActAfterRaceReloadFromAPI));
+            if (betfair == false)
+                Invoke(new MethodInvoker(ActAfterRaceReloadFromAPI));
         }
     }
 }

@@ -798,6 +798,11 @@ namespace CSharpAPI5
                 marketsMap = new Dictionary<int, int?>();
                 marketsMap_rev = new Dictionary<int, int?>();
                 selectionsMap = new Dictionary<int, int?>();
+                // With BOTH the day's pairs are read again, as the program's start reads them.
+                if (betfair == null)
+                {
+                    ReadMapping();
+                }
 
                 countLossesInFibonacci = 0;
                 indexInFibonacci = 0;
