@@ -20,11 +20,15 @@ namespace BetBot.Tests
     /// resulted ten seconds later. It runs in a test process of its own (the README's test
     /// command): a window left by another collection shares the program's statics with it.
     /// </summary>
-    public sealed class ExchangeWindow : Window
+    public class ExchangeWindow : Window
     {
         public readonly ExchangeServer.Server Server;
 
-        public ExchangeWindow()
+        public ExchangeWindow() : this("BETFAIR")
+        {
+        }
+
+        protected ExchangeWindow(string exchange)
         {
             File.WriteAllText(Directory + "races.txt",
                 "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
@@ -35,6 +39,7 @@ namespace BetBot.Tests
             probe.Stop();
             Server = new ExchangeServer.Server(port, Directory + "races.txt", 10.0 / 60);
             Server.Start();
+            Settings1.Default.EXCHANGE = exchange;
             Settings1.Default.BetBot_betfair_api_BFGlobalService = Server.Url + "betfair/global";
             Settings1.Default.BetBot_betfair_uk_BFExchangeService = Server.Url + "betfair/uk";
             Settings1.Default.BETDAQ_BASEURL_COM = Server.Url + "betdaq/";
@@ -60,8 +65,16 @@ namespace BetBot.Tests
             };
 
             Open();
+            BeforeLoad();
             Click("ReloadButton");
             Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
+        }
+
+        /// <summary>
+        /// What the window is given before its races are loaded.
+        /// </summary>
+        protected virtual void BeforeLoad()
+        {
         }
 
         public override void Dispose()
@@ -87,33 +100,25 @@ namespace BetBot.Tests
         }
 
         /// <summary>
-        /// The bot lays the favourite of the ticked race 201 on Betfair; a lay of the favourite of
-        /// race 202 at its shown price goes to Betdaq as a manual bet does. Each reaches the stand-in, is matched at the shown price,
-        /// shows in the matched bets the program asks for, and is settled into the log with the
-        /// stand-in's result once the race is resulted.
+        /// The bot lays the favourite of the ticked race 201 on Betfair: the bet reaches the
+        /// stand-in, is matched at the shown price, shows in the matched bets the program asks for,
+        /// and is settled into the log with the stand-in's result once the race is resulted. (A
+        /// Betdaq bet is the BOTH window's, BothExchangeWindowTests.)
         /// </summary>
         [Fact]
-        public void LiveBetsAreMatchedAndSettledInTheLog()
+        public void TheBotsBetIsMatchedAndSettledInTheLog()
         {
             string log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
             window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
             window.Click("StartButton");
             Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("MatchedBets\t201\t"))));
-            decimal shown = Form1._readonlyAgent.GetPrices(new long[] { 202 })[0].Selections.Single(s => s.Id == 2021).PricesAgainst[0].Odds;
-            Bot.PlaceBet(false, false, 202, 2021, "l", (double)shown, 2, 0, 0);
 
             Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
-            new GetBetHistoryTask_BQ(Form1._secure).PerformTask();
-            Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t202\t"))));
-
             string[] lines = File.ReadAllLines(log);
-            foreach (int market in new[] { 201, 202 })
-            {
-                var bet = window.Server.Exchange.Bets.Single(b => b.Market.Id == market);
-                Assert.Contains("PlaceFinal\t" + market + "\t" + bet.Id, lines);
-                Assert.Contains(lines, l => l.StartsWith("MatchedBets\t" + market + "\t") && l.Contains("|ML2.00@"));
-                Assert.Contains(lines, l => l.StartsWith("pl\t" + market + "\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
-            }
+            var bet = window.Server.Exchange.Bets.Single();
+            Assert.Contains("PlaceFinal\t201\t" + bet.Id, lines);
+            Assert.Contains(lines, l => l.StartsWith("MatchedBets\t201\t") && l.Contains("|ML2.00@"));
+            Assert.Contains(lines, l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
         }
     }
 }
