@@ -1,7 +1,7 @@
 namespace BetBot
 {
     /// <summary>
-    /// The WinForms program's options. Each value is a user setting whose default lives in app.config.
+    /// The WinForms program's options. Each value is an application setting read from BetBot.exe.config (app.config); the code may still assign it at run time.
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     public sealed partial class Settings1 : global::System.Configuration.ApplicationSettingsBase
@@ -13,7 +13,7 @@ namespace BetBot
             get { return defaultInstance; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://api.betfair.com/global/v3/BFGlobalService")]
         public string BetBot_betfair_api_BFGlobalService
         {
@@ -21,7 +21,7 @@ namespace BetBot
             set { this["BetBot_betfair_api_BFGlobalService"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://api.betfair.com/exchange/v5/BFExchangeService")]
         public string BetBot_betfair_uk_BFExchangeService
         {
@@ -30,7 +30,7 @@ namespace BetBot
         }
     
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string AUTOSELECTALL_RELOAD
         {
@@ -38,7 +38,7 @@ namespace BetBot
             set { this["AUTOSELECTALL_RELOAD"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("10")]
         public string BACK_LAY_RATIO
         {
@@ -46,7 +46,7 @@ namespace BetBot
             set { this["BACK_LAY_RATIO"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("10.00")]
         public string BANK_PERCENTAGE_LIABILITY
         {
@@ -54,7 +54,7 @@ namespace BetBot
             set { this["BANK_PERCENTAGE_LIABILITY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("10.00")]
         public string BANK_PERCENTAGE_STAKE
         {
@@ -62,7 +62,7 @@ namespace BetBot
             set { this["BANK_PERCENTAGE_STAKE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.co.uk/v2.0/")]
         public string BETDAQ_BASEURL
         {
@@ -70,7 +70,7 @@ namespace BetBot
             set { this["BETDAQ_BASEURL"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.com/v2.0/")]
         public string BETDAQ_BASEURL_COM
         {
@@ -78,7 +78,7 @@ namespace BetBot
             set { this["BETDAQ_BASEURL_COM"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("100008")]
         public string BETDAQ_EVENT_TYPE_ID_GREYHOUNDS
         {
@@ -86,7 +86,7 @@ namespace BetBot
             set { this["BETDAQ_EVENT_TYPE_ID_GREYHOUNDS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("100004")]
         public string BETDAQ_EVENT_TYPE_ID_HORSERACING
         {
@@ -94,7 +94,7 @@ namespace BetBot
             set { this["BETDAQ_EVENT_TYPE_ID_HORSERACING"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("ReadOnlyService.asmx")]
         public string BETDAQ_READONLYURL
         {
@@ -102,7 +102,7 @@ namespace BetBot
             set { this["BETDAQ_READONLYURL"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("Secure/SecureService.asmx")]
         public string BETDAQ_SECUREURL
         {
@@ -110,7 +110,7 @@ namespace BetBot
             set { this["BETDAQ_SECUREURL"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string BETFAIR_CHARGES_LINK
         {
@@ -118,7 +118,7 @@ namespace BetBot
             set { this["BETFAIR_CHARGES_LINK"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string BET_INPLAY
         {
@@ -126,7 +126,7 @@ namespace BetBot
             set { this["BET_INPLAY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("L")]
         public string BET_TYPE
         {
@@ -134,7 +134,7 @@ namespace BetBot
             set { this["BET_TYPE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string BOT_VERSION
         {
@@ -142,7 +142,7 @@ namespace BetBot
             set { this["BOT_VERSION"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string BSP
         {
@@ -150,7 +150,7 @@ namespace BetBot
             set { this["BSP"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("16")]
         public string COMPETITIVENESS
         {
@@ -158,7 +158,7 @@ namespace BetBot
             set { this["COMPETITIVENESS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string COVER
         {
@@ -166,7 +166,7 @@ namespace BetBot
             set { this["COVER"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string DEBUG_MODE
         {
@@ -174,7 +174,7 @@ namespace BetBot
             set { this["DEBUG_MODE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string ENABLE_ACTIVATION
         {
@@ -182,7 +182,7 @@ namespace BetBot
             set { this["ENABLE_ACTIVATION"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("4339")]
         public string EVENT_TYPE_ID_GREYHOUNDS
         {
@@ -190,7 +190,7 @@ namespace BetBot
             set { this["EVENT_TYPE_ID_GREYHOUNDS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("7")]
         public string EVENT_TYPE_ID_HORSERACING
         {
@@ -198,7 +198,7 @@ namespace BetBot
             set { this["EVENT_TYPE_ID_HORSERACING"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("2")]
         public string EVENT_TYPE_ID_TENNIS
         {
@@ -206,7 +206,7 @@ namespace BetBot
             set { this["EVENT_TYPE_ID_TENNIS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("BETFAIR")]
         public string EXCHANGE
         {
@@ -214,7 +214,7 @@ namespace BetBot
             set { this["EXCHANGE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string EXTRASCENARIOS
         {
@@ -222,7 +222,7 @@ namespace BetBot
             set { this["EXTRASCENARIOS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string EXTRA_SCENARIOS_DETAILS
         {
@@ -230,7 +230,7 @@ namespace BetBot
             set { this["EXTRA_SCENARIOS_DETAILS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string FIBONACCI_REVERT_AFTER_WIN
         {
@@ -238,7 +238,7 @@ namespace BetBot
             set { this["FIBONACCI_REVERT_AFTER_WIN"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("12.00")]
         public string G_MAX_LAY_PRICE
         {
@@ -246,7 +246,7 @@ namespace BetBot
             set { this["G_MAX_LAY_PRICE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("3.00")]
         public string G_MIN_LAY_PRICE
         {
@@ -254,7 +254,7 @@ namespace BetBot
             set { this["G_MIN_LAY_PRICE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("2.00")]
         public string INITIAL_STAKE
         {
@@ -262,7 +262,7 @@ namespace BetBot
             set { this["INITIAL_STAKE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string LAST_DAY_RECOVERY
         {
@@ -270,7 +270,7 @@ namespace BetBot
             set { this["LAST_DAY_RECOVERY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("10.00")]
         public string LIABILITY_FIXED_AMOUNT
         {
@@ -278,7 +278,7 @@ namespace BetBot
             set { this["LIABILITY_FIXED_AMOUNT"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string LOSS_POT_RECOVER
         {
@@ -286,7 +286,7 @@ namespace BetBot
             set { this["LOSS_POT_RECOVER"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("G")]
         public string MARKET
         {
@@ -294,7 +294,7 @@ namespace BetBot
             set { this["MARKET"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("200.00")]
         public string MAXIMUM_LOSS
         {
@@ -302,7 +302,7 @@ namespace BetBot
             set { this["MAXIMUM_LOSS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("200.00")]
         public string MAXIMUM_PROFIT
         {
@@ -310,7 +310,7 @@ namespace BetBot
             set { this["MAXIMUM_PROFIT"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("13.00")]
         public string MAX_LAY_PRICE
         {
@@ -318,7 +318,7 @@ namespace BetBot
             set { this["MAX_LAY_PRICE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1000.00")]
         public string MAX_LIABILITY
         {
@@ -326,7 +326,7 @@ namespace BetBot
             set { this["MAX_LIABILITY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string MAX_LOSERS
         {
@@ -334,7 +334,7 @@ namespace BetBot
             set { this["MAX_LOSERS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("30")]
         public string MAX_NO_RUNNERS
         {
@@ -342,7 +342,7 @@ namespace BetBot
             set { this["MAX_NO_RUNNERS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("4")]
         public string MAX_PLACEWINNERS
         {
@@ -350,7 +350,7 @@ namespace BetBot
             set { this["MAX_PLACEWINNERS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string MAX_WINNERS
         {
@@ -358,7 +358,7 @@ namespace BetBot
             set { this["MAX_WINNERS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string MINIMIZE_TRAY
         {
@@ -366,7 +366,7 @@ namespace BetBot
             set { this["MINIMIZE_TRAY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string MINUTES_AFTER_START_SHOW_PRICES
         {
@@ -374,7 +374,7 @@ namespace BetBot
             set { this["MINUTES_AFTER_START_SHOW_PRICES"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string MINUTES_BEFORE_PLACE_BET
         {
@@ -382,7 +382,7 @@ namespace BetBot
             set { this["MINUTES_BEFORE_PLACE_BET"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("4.00")]
         public string MIN_LAY_PRICE
         {
@@ -390,7 +390,7 @@ namespace BetBot
             set { this["MIN_LAY_PRICE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string MIN_NO_RUNNERS
         {
@@ -398,7 +398,7 @@ namespace BetBot
             set { this["MIN_NO_RUNNERS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string MULTIPLE_SELECTIONS
         {
@@ -406,7 +406,7 @@ namespace BetBot
             set { this["MULTIPLE_SELECTIONS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string PLACE_MARKET
         {
@@ -414,7 +414,7 @@ namespace BetBot
             set { this["PLACE_MARKET"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1.01")]
         public string QUICK_RESULTS_CUTOFF_BF
         {
@@ -422,7 +422,7 @@ namespace BetBot
             set { this["QUICK_RESULTS_CUTOFF_BF"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1.01")]
         public string QUICK_RESULTS_CUTOFF_BQ
         {
@@ -430,7 +430,7 @@ namespace BetBot
             set { this["QUICK_RESULTS_CUTOFF_BQ"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("5")]
         public string RECOVERY_BETS
         {
@@ -438,7 +438,7 @@ namespace BetBot
             set { this["RECOVERY_BETS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("2")]
         public string RECOVERY_CIRCLES
         {
@@ -446,7 +446,7 @@ namespace BetBot
             set { this["RECOVERY_CIRCLES"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("20")]
         public string RECOVERY_PERCENTAGE
         {
@@ -454,7 +454,7 @@ namespace BetBot
             set { this["RECOVERY_PERCENTAGE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("UK_IRE_")]
         public string REGION
         {
@@ -462,7 +462,7 @@ namespace BetBot
             set { this["REGION"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string REGISTER_URL
         {
@@ -470,7 +470,7 @@ namespace BetBot
             set { this["REGISTER_URL"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("01/01/2000")]
         public string RELIVE_START_DAY
         {
@@ -478,7 +478,7 @@ namespace BetBot
             set { this["RELIVE_START_DAY"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string SCHEDULE_RELOAD
         {
@@ -486,7 +486,7 @@ namespace BetBot
             set { this["SCHEDULE_RELOAD"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("60")]
         public string SECONDS_BEFORE_PLACE_BET
         {
@@ -494,7 +494,7 @@ namespace BetBot
             set { this["SECONDS_BEFORE_PLACE_BET"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0.3")]
         public string SECONDS_BOT_TIMER
         {
@@ -502,7 +502,7 @@ namespace BetBot
             set { this["SECONDS_BOT_TIMER"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("60")]
         public string SECONDS_GET_RESULTS
         {
@@ -510,7 +510,7 @@ namespace BetBot
             set { this["SECONDS_GET_RESULTS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string SHOW_PRICES
         {
@@ -518,7 +518,7 @@ namespace BetBot
             set { this["SHOW_PRICES"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0.00")]
         public string SIGNIFICANT_DRIFT
         {
@@ -526,7 +526,7 @@ namespace BetBot
             set { this["SIGNIFICANT_DRIFT"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string SIMULATION_MODE
         {
@@ -534,7 +534,7 @@ namespace BetBot
             set { this["SIMULATION_MODE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("STAKE_FIXED")]
         public string STAKE_PLAN_TYPE
         {
@@ -542,7 +542,7 @@ namespace BetBot
             set { this["STAKE_PLAN_TYPE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string STAKE_RECOVERY_INCLUDE_STAKE
         {
@@ -550,7 +550,7 @@ namespace BetBot
             set { this["STAKE_RECOVERY_INCLUDE_STAKE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string START_BOT_AFTER_RELOAD
         {
@@ -558,7 +558,7 @@ namespace BetBot
             set { this["START_BOT_AFTER_RELOAD"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string TRAILING
         {
@@ -566,7 +566,7 @@ namespace BetBot
             set { this["TRAILING"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string UNSETTLED
         {
@@ -574,7 +574,7 @@ namespace BetBot
             set { this["UNSETTLED"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RSS_BETFAIR_AUS
         {
@@ -582,7 +582,7 @@ namespace BetBot
             set { this["URL_RSS_BETFAIR_AUS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RSS_RESULTS_GREYHOUNDS
         {
@@ -590,7 +590,7 @@ namespace BetBot
             set { this["URL_RSS_RESULTS_GREYHOUNDS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RSS_RESULTS_HORSERACING_OTHER
         {
@@ -598,7 +598,7 @@ namespace BetBot
             set { this["URL_RSS_RESULTS_HORSERACING_OTHER"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RSS_RESULTS_HORSERACING_UK
         {
@@ -606,7 +606,7 @@ namespace BetBot
             set { this["URL_RSS_RESULTS_HORSERACING_UK"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RSS_RESULTS_HORSERACING_US
         {
@@ -614,7 +614,7 @@ namespace BetBot
             set { this["URL_RSS_RESULTS_HORSERACING_US"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string USE_QUICK_RESULTS
         {
@@ -622,7 +622,7 @@ namespace BetBot
             set { this["USE_QUICK_RESULTS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("reset")]
         public string WHEN_CYCLES_MET
         {
@@ -630,7 +630,7 @@ namespace BetBot
             set { this["WHEN_CYCLES_MET"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("0")]
         public string WHICH_FAV
         {
@@ -638,7 +638,7 @@ namespace BetBot
             set { this["WHICH_FAV"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public string WINNER_MARKET
         {

@@ -7,7 +7,7 @@ namespace BetBot
     /// </summary>
     public sealed partial class Settings1
     {
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://www.sportinglife.com/racing/fast-results")]
         public string URL_RESULTS_SPORTINGLIFE
         {
@@ -15,7 +15,7 @@ namespace BetBot
             set { this["URL_RESULTS_SPORTINGLIFE"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RESULTS_THEDOGS
         {
@@ -23,7 +23,7 @@ namespace BetBot
             set { this["URL_RESULTS_THEDOGS"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RESULTS_TAB_RACING
         {
@@ -31,7 +31,7 @@ namespace BetBot
             set { this["URL_RESULTS_TAB_RACING"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string URL_RESULTS_TAB_GREYHOUNDS
         {

@@ -13,7 +13,7 @@ namespace BetBot.Properties
             get { return defaultInstance; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://api-au.betfair.com/exchange/v5/BFExchangeService")]
         public string BetBot_betfair_AU_exchange_BFExchangeService
         {
@@ -22,7 +22,7 @@ namespace BetBot.Properties
         }
     
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.com/v2.0/ReadOnlyService.asmx")]
         public string BetBot_com_betdaq_gbextrader_ReadOnlyService
         {
@@ -30,7 +30,7 @@ namespace BetBot.Properties
             set { this["BetBot_com_betdaq_gbextrader_ReadOnlyService"] = value; }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://gbextrader.betdaq.co.uk/v2.0/ReadOnlyService.asmx")]
         public string BetBot_uk_co_betdaq_gbextrader_ReadOnlyService
         {
