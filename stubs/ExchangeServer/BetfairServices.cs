@@ -17,6 +17,7 @@
 //   price~amount~type~depth, best first, the prices joined by '~'.
 // - getMarketTradedVolumeCompressed tradedVolume: one block a runner, each after ':': selection id~
 //   asian line id~actual SP~BSP back matched~BSP liability matched, then '|'-separated price~amount.
+// getMarketTradedVolume (one runner, not compressed) gives the same amounts as priceItems, lowest price first.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -168,6 +169,17 @@ namespace ExchangeServer
             {
                 tradedVolume = string.Concat(m.Runners.Select(r => ":" + string.Join("~", r.Id, 0, m.Off ? F(r.Price) : "0", 0, 0)
                     + string.Concat(r.Traded.Select(t => "|" + F(t.Key) + "~" + F(t.Value)))))
+            }, request);
+        }
+
+        public UK.GetMarketTradedVolumeResp getMarketTradedVolume(UK.GetMarketTradedVolumeReq request)
+        {
+            Wallet(request);
+            Runner r = Find(request.marketId).Runners.Single(x => x.Id == request.selectionId);
+            return Reply(new UK.GetMarketTradedVolumeResp
+            {
+                errorCode = UK.APIErrorEnum.OK,
+                priceItems = r.Traded.Select(t => new UK.VolumeInfo { odds = t.Key, totalMatchedAmount = t.Value }).ToArray()
             }, request);
         }
 

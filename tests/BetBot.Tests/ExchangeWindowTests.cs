@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using BetBot.betfair.GlobalService;
 using CSharpAPI5;
 using CSharpAPI5.Utils;
@@ -15,10 +16,11 @@ namespace BetBot.Tests
     /// <summary>
     /// The main window live (RELIVE=0) against the exchange stand-in (stubs/ExchangeServer) on a
     /// free port of 127.0.0.1, signed in on Betfair and Betdaq the way frmLogin's Login leaves the
-    /// program once its licence check has passed, with the races loaded: two greyhound races, 201
+    /// program once its licence check has passed, with the races loaded: greyhound races 201
     /// and 202, the favourite at 3.2, off a minute and a half after the stand-in starts and
-    /// resulted ten seconds later. It runs in a test process of its own (the README's test
-    /// command): a window left by another collection shares the program's statics with it.
+    /// resulted ten seconds later, and 203, off after half an hour. It runs in a test process of
+    /// its own (the README's test command): a window left by another collection shares the
+    /// program's statics with it.
     /// </summary>
     public sealed class ExchangeWindow : Window
     {
@@ -28,7 +30,8 @@ namespace BetBot.Tests
         {
             File.WriteAllText(Directory + "races.txt",
                 "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
-                "202;UK;4339;GBR;Romfd;Romford;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n");
+                "202;UK;4339;GBR;Romfd;Romford;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n" +
+                "203;UK;4339;GBR;Romfd;Romford;A3 480m;30;2031=1. Droopys Hill@3.2|2032=2. Ballymac Ace@3.8|2033=3. Coolavanny Rob@5.5|2034=4. Lenson Fox@7\n");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -114,6 +117,25 @@ namespace BetBot.Tests
                 Assert.Contains(lines, l => l.StartsWith("MatchedBets\t" + market + "\t") && l.Contains("|ML2.00@"));
                 Assert.Contains(lines, l => l.StartsWith("pl\t" + market + "\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
             }
+        }
+
+        /// <summary>
+        /// The Opening prices button asks for the prices of each race not yet closed and the traded
+        /// volume of its runners: the first price with 100 or more matched, here race 203's
+        /// starting prices, is written to opening.txt, and the race's row takes the colour of the
+        /// "Opening price" legend.
+        /// </summary>
+        [Fact]
+        public void OpeningPricesAreWrittenAndShown()
+        {
+            string opening = window.Directory + "opening.txt";
+            window.Click("openPricesButton");
+            Assert.True(Window.WaitFor(() => File.Exists(opening) && File.ReadAllLines(opening).Count(l => l.StartsWith("\"203\";")) == 4, 2));
+
+            string[] lines = File.ReadAllLines(opening);
+            Assert.Contains("\"203\";\"2031\";\"3.2\"", lines);
+            Assert.Contains("\"203\";\"2034\";\"7\"", lines);
+            Assert.Equal(window.Do(() => window.Find<Panel>("panel_openingprice").BackColor), window.Do(() => Form1.rowsmap[203].DefaultCellStyle.BackColor));
         }
     }
 }

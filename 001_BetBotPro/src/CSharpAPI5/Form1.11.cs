@@ -353,7 +353,7 @@ namespace CSharpAPI5
                 panel_active.BackColor = ColorActive;
                 panel_suspended.BackColor = ColorSuspended;
                 panel_placedbet.BackColor = ColorPlacedBet;
-                panel_openingprice.BackColor = ColorRunnerNames;
+                panel_openingprice.BackColor = ColorOpeningPrice;
 
                 ToolTip tooltipSmile = new ToolTip();
 
@@ -479,6 +479,13 @@ namespace CSharpAPI5
                 timerClock.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerClock);
                 timerClock.Interval = 10000;
                 timerClock.Start();
+
+                // The opening prices are gathered each minute of the 10:00 hour; GetOpeningPrices
+                // stops this timer while it asks for them.
+                timer = new System.Timers.Timer();
+                timer.Elapsed += delegate { GetOpeningPrices(); };
+                timer.Interval = 60000;
+                timer.Start();
 
                 timerFiveMinute = new System.Timers.Timer();
                 timerFiveMinute.Elapsed += new System.Timers.ElapsedEventHandler(OnTimerFiveMinute);

@@ -429,6 +429,8 @@ namespace CSharpAPI5
                             StreamWriter w = new StreamWriter("opening.txt", true);
                             w.Write(string.Format(culture_GB, "\"{0}\";\"{1}\";\"{2}\"\n", marketId, selectionId, openingPrice[marketId][selectionId]));
                             w.Close();
+                            // The row takes the colour of the "Opening price" legend.
+                            rowsmap[marketId].DefaultCellStyle.BackColor = ColorOpeningPrice;
                             return;
                         }
                     }

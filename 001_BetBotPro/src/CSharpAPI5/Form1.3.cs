@@ -261,10 +261,24 @@ public partial class Form1 : Form
 						row.DefaultCellStyle.BackColor = Color.White;
 					}
 				}
+				// GetOpeningPrices waits for these prices: the traded volume of each runner is asked
+				// for (its reply keeps the opening price) and the wait ends.
+				if (openPricesProcedureRunning && respUK != null && openingPrice.ContainsKey(num) && openingPrice[num] == null)
+				{
+					foreach (RunnerPrices runnerPrices4 in marketPrices.runnerPrices)
+					{
+						Utils.IApiTask apiTask2 = new Utils.GetMarketTradedVolume(num, runnerPrices4.selectionId, 1);
+						Thread thread2 = new Thread(apiTask2.PerformTask);
+						thread2.IsBackground = true;
+						thread2.Start();
+					}
+					openPriceContinue = true;
+				}
 			}
 			else if (marketStatusEnum == MarketStatusEnum.CLOSED)
 			{
 				((object)row.Cells["marketInfo"] as TextAndImageCell).Image = Utils.Utilities.OutputMarketStatusWithImages(MarketStatusEnum.CLOSED).image;
+				openPriceContinue = true;
 				if (!suspendedMarkets.Contains(num))
 				{
 					suspendedMarkets.Add(num);
