@@ -137,5 +137,27 @@ namespace BetBot.Tests
             Assert.Contains("\"203\";\"2034\";\"7\"", lines);
             Assert.Equal(window.Do(() => window.Find<Panel>("panel_openingprice").BackColor), window.Do(() => Form1.rowsmap[203].DefaultCellStyle.BackColor));
         }
+
+        /// <summary>
+        /// A race of the third result source (its pages served here: the exchange stand-in's feeds
+        /// do not carry them) reaches the window, which keeps it with the AU results that settling
+        /// and the other instances read, with as many winners as the market pays.
+        /// </summary>
+        [Fact]
+        public void AThirdSourceResultIsKeptWithTheAUResults()
+        {
+            using (var site = new TaskResponder())
+            {
+                site.Page("/tab", "<table></table>");
+                site.Page("/tabdogs", "<table><tr><td>Bendigo</td><td>5</td><td>03:15</td><td>Quick Dog, Slow Dog</td></tr></table>");
+                Settings1.Default["URL_RESULTS_TAB_RACING"] = site.Url + "tab";
+                Settings1.Default["URL_RESULTS_TAB_GREYHOUNDS"] = site.Url + "tabdogs";
+                new GetResultsTask_Tab("G", "R5 515m", "4005", new DateTime(2024, 3, 7, 3, 15, 0)).PerformTask();
+                Assert.True(Window.WaitFor(() => Form1.NonBF_AUSResults.ContainsKey(4005)));
+            }
+
+            Assert.Equal(new[] { "Quick Dog" }, Form1.NonBF_AUSResults[4005].Winner);
+            Assert.Equal(3, Form1.NonBF_AUSResults[4005].Source);
+        }
     }
 }

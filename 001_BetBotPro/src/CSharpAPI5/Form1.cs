@@ -562,11 +562,25 @@ namespace CSharpAPI5
 
         public void GetResultsTask_OnGetResults_NonBF(string marketId, Utils.Result result)
         {
+            GetResultsTask_OnGetResults_NonBF(marketId, result, NonBF_UKResults);
+        }
+
+        /// <summary>
+        /// A result of source 3 (AU races), kept in NonBF_AUSResults as sources 1 and 2 are kept in
+        /// NonBF_UKResults.
+        /// </summary>
+        public void GetResultsTask_OnGetResults_NonBF_AUS(string marketId, Utils.Result result)
+        {
+            GetResultsTask_OnGetResults_NonBF(marketId, result, NonBF_AUSResults);
+        }
+
+        private void GetResultsTask_OnGetResults_NonBF(string marketId, Utils.Result result, Dictionary<int, Utils.Result> nonBFResults)
+        {
             try
             {
                 if (this.InvokeRequired)
                 {
-                    this.Invoke(new GetResultsTask_SportingLife.OnGetResultsDelegate_SportingLife(GetResultsTask_OnGetResults_NonBF), new object[] { marketId, result });
+                    this.Invoke(new Action<string, Utils.Result, Dictionary<int, Utils.Result>>(GetResultsTask_OnGetResults_NonBF), new object[] { marketId, result, nonBFResults });
                 }
                 else
                 {
@@ -595,10 +609,10 @@ namespace CSharpAPI5
                         else
                             result.Winner = result.AllWinners.GetRange(0, 1);
 
-                        if (!NonBF_UKResults.ContainsKey(Int32.Parse(marketId)))
-                            NonBF_UKResults.Add(Int32.Parse(marketId), result);
+                        if (!nonBFResults.ContainsKey(Int32.Parse(marketId)))
+                            nonBFResults.Add(Int32.Parse(marketId), result);
                         else
-                            NonBF_UKResults[Int32.Parse(marketId)] = result;
+                            nonBFResults[Int32.Parse(marketId)] = result;
 
                         if (Pipe.IamServer)
                         {
@@ -629,10 +643,6 @@ namespace CSharpAPI5
             {
                 Utilities.Exc(e);
             }
-        }
-
-        public void GetResultsTask_OnGetResults_NonBF_AUS(string marketId, Utils.Result result)
-        {
         }
 
 
