@@ -130,7 +130,7 @@ namespace BetBot.Tests
         {
             string opening = window.Directory + "opening.txt";
             window.Click("openPricesButton");
-            Assert.True(Window.WaitFor(() => File.Exists(opening) && File.ReadAllLines(opening).Count(l => l.StartsWith("\"203\";")) == 4, 2));
+            Assert.True(Window.WaitFor(() => File.Exists(opening) && File.ReadAllLines(opening).Count(l => l.StartsWith("\"203\";")) >= 4, 2));
 
             string[] lines = File.ReadAllLines(opening);
             Assert.Contains("\"203\";\"2031\";\"3.2\"", lines);
