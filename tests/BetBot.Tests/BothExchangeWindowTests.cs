@@ -52,7 +52,7 @@ namespace BetBot.Tests
         {
             int betdaqRace = ExchangeServer.Exchange.BetdaqIds + 201, betdaqRunner = ExchangeServer.Exchange.BetdaqIds + 2011;
             string mapping = window.Directory + "mapping" + Utilities.GetDateSuffix() + ".txt", log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
-            Assert.Equal(new[] { "201", "202" }, Form1.mainGrid2.Rows.Select(r => r.Cells["marketId"]).OrderBy(id => id));
+            Assert.Equal(new[] { "201", "202", "203" }, Form1.mainGrid2.Rows.Select(r => r.Cells["marketId"]).OrderBy(id => id));
 
             Assert.True(Window.WaitFor(() => File.ReadAllText(mapping).Contains("\"selection\";\"2011\";\"" + betdaqRunner + "\"")));
             decimal shown = Form1._readonlyAgent.GetPrices(new long[] { betdaqRace })[0].Selections.Single(s => s.Id == betdaqRunner).PricesAgainst[0].Odds;
