@@ -107,7 +107,8 @@ namespace ExchangeServer
         /// <summary>
         /// Loads the races file: one race a line, "market id;UK or AU;event type id;country;meeting;
         /// venue;market name;minutes from now to the off;runners", runners "selection id=name@price"
-        /// joined by '|'. A race finishes halfway between its off and its result, minutesToResult after the off.
+        /// joined by '|', a runner's price on Betdaq after a second '@' where it differs. A race
+        /// finishes halfway between its off and its result, minutesToResult after the off.
         /// </summary>
         public Exchange(string racesFile, double minutesToResult)
         {
@@ -137,15 +138,17 @@ namespace ExchangeServer
                 market.Result = market.Start.AddMinutes(minutesToResult);
                 market.CountryEventId = Id(countries, market.EventTypeId + market.Country, 1000);
                 market.MeetingEventId = Id(meetings, market.EventTypeId + market.Country + market.Meeting, 2000);
+                var betdaqPrices = new List<double>();
                 foreach (string r in f[8].Split('|'))
                 {
                     string[] idRest = r.Split(new[] { '=' }, 2), namePrice = idRest[1].Split('@');
                     market.Runners.Add(NewRunner(int.Parse(idRest[0]), namePrice[0], market.Runners.Count + 1, double.Parse(namePrice[1], CultureInfo.InvariantCulture)));
+                    betdaqPrices.Add(double.Parse(namePrice[namePrice.Length - 1], CultureInfo.InvariantCulture));
                 }
                 market.Winner = DrawWinner(market);
                 Markets.Add(market);
                 if (market.ExchangeId == 1)
-                    Betdaq.Add(BetdaqMarket(market));
+                    Betdaq.Add(BetdaqMarket(market, betdaqPrices));
             }
         }
 
@@ -167,9 +170,10 @@ namespace ExchangeServer
 
         /// <summary>
         /// The race as Betdaq shows it: its own market and selection ids (BetdaqIds + the Betfair
-        /// ones), greyhounds named by their trap ("Trap 1"), offers of its own, the same winner.
+        /// ones), greyhounds named by their trap ("Trap 1"), offers of its own around its own prices,
+        /// the same winner.
         /// </summary>
-        private static Market BetdaqMarket(Market race)
+        private static Market BetdaqMarket(Market race, List<double> prices)
         {
             var market = new Market
             {
@@ -177,7 +181,7 @@ namespace ExchangeServer
                 Name = race.Name, CountryEventId = race.CountryEventId, MeetingEventId = race.MeetingEventId, Start = race.Start, Finish = race.Finish, Result = race.Result
             };
             foreach (Runner r in race.Runners)
-                market.Runners.Add(NewRunner(BetdaqIds + r.Id, race.EventTypeId == 4339 ? "Trap " + r.Cloth : r.Name, r.Cloth, r.Price));
+                market.Runners.Add(NewRunner(BetdaqIds + r.Id, race.EventTypeId == 4339 ? "Trap " + r.Cloth : r.Name, r.Cloth, prices[market.Runners.Count]));
             market.Winner = market.Runners[race.Runners.IndexOf(race.Winner)];
             return market;
         }

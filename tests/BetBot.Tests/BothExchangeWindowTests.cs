@@ -1,5 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using CSharpAPI5;
 using CSharpAPI5.Utils;
 using Xunit;
@@ -43,26 +46,51 @@ namespace BetBot.Tests
         /// <summary>
         /// Load Races filled the grid with the Betfair races, once. The program fetches the runners
         /// of both exchanges, pairs Betdaq's "Trap 1" with Betfair's "1. Swift Flyer" and writes the
-        /// pair into mapping&lt;day&gt;.txt; a manual lay of that runner (Bot.PlaceBet, as the bet button
-        /// calls it) goes, with BOTH, to Betdaq on the paired runner, is matched there and is settled
-        /// into the log under the Betfair race.
+        /// pair into mapping&lt;day&gt;.txt. Betdaq's prices of the paired race reach the program:
+        /// once race 201 is ticked, its favourite column lists the runner whose prices cross between
+        /// the exchanges, "1. Swift Flyer" (3.20 to back and 3.25 to lay on Betfair, 3.50 and 3.55
+        /// on Betdaq), with Betfair's lay and Betdaq's back price, then Betdaq's lay and Betfair's
+        /// back price; pressed in the races grid, it opens its selections grid with each runner's
+        /// prices on both exchanges. The runner's Betdaq back button and Place bet back it, with
+        /// BOTH, on Betdaq's paired runner, where it is matched at Betdaq's 3.50; its matched bet and
+        /// its settlement are logged under the Betfair race.
         /// </summary>
         [Fact]
-        public void AManualBetGoesToThePairedBetdaqRunnerAndIsSettled()
+        public void BetdaqsPricesShowBesideBetfairsAndAManualBetGoesToThePairedBetdaqRunner()
         {
-            int betdaqRace = ExchangeServer.Exchange.BetdaqIds + 201, betdaqRunner = ExchangeServer.Exchange.BetdaqIds + 2011;
+            int betdaqRunner = ExchangeServer.Exchange.BetdaqIds + 2011;
             string mapping = window.Directory + "mapping" + Utilities.GetDateSuffix() + ".txt", log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
             Assert.Equal(new[] { "201", "202" }, Form1.mainGrid2.Rows.Select(r => r.Cells["marketId"]).OrderBy(id => id));
-
             Assert.True(Window.WaitFor(() => File.ReadAllText(mapping).Contains("\"selection\";\"2011\";\"" + betdaqRunner + "\"")));
-            decimal shown = Form1._readonlyAgent.GetPrices(new long[] { betdaqRace })[0].Selections.Single(s => s.Id == betdaqRunner).PricesAgainst[0].Odds;
-            Bot.PlaceBet(false, false, 201, 2011, "l", (double)shown, 2, 0, 0);
+
+            window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
+            Assert.True(Window.WaitFor(() => window.Do(() => Form1.rowsmap[201].Cells["favourite"].Value as string) == "1. Swift Flyer[3.25|3.50][3.55|3.20]0"));
+            DataGridView races = window.Find<DataGridView>("mainGrid"), selections = window.Find<DataGridView>("selectionsGrid");
+            window.Do(() => ContentClick(races, Form1.rowsmap[201].Cells["marketId"]));
+            Func<DataGridViewRow> flyer = () => selections.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells["selectionId"].Value as string == "2011");
+            Assert.True(Window.WaitFor(() => window.Do(() => selections.Enabled && flyer()?.Cells["bq_back"].Value as string == "3.50")));
+            Assert.Equal("3.20", window.Do(() => flyer().Cells["bf_back"].Value));
+            window.Do(() => ContentClick(selections, flyer().Cells["bq_back"]));
+            window.Click("manualbet_confirm");
 
             Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
             var bet = window.Server.Exchange.Bets.Single();
             Assert.Equal(betdaqRunner, bet.Runner.Id);
-            Assert.Contains("PlaceFinal\t201\t" + bet.Id, File.ReadAllLines(log));
-            Assert.Contains(File.ReadAllLines(log), l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
+            Assert.Equal(3.5, bet.AveragePrice);
+            string[] lines = File.ReadAllLines(log);
+            Assert.Contains("PlaceFinal\t201\t" + bet.Id, lines);
+            Assert.Contains(lines, l => l.StartsWith("MatchedBets\t201\t") && l.Contains("|MB2.00@3.50"));
+            Assert.Contains(lines, l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
+        }
+
+        /// <summary>
+        /// A press on a cell's content, as the grid raises it for a mouse click there.
+        /// </summary>
+        private static bool ContentClick(DataGridView grid, DataGridViewCell cell)
+        {
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex) });
+            return true;
         }
     }
 }

@@ -16,9 +16,10 @@ namespace BetBot.Tests
     /// The main window live (RELIVE=0) against the exchange stand-in (stubs/ExchangeServer) on a
     /// free port of 127.0.0.1, signed in on Betfair and Betdaq the way frmLogin's Login leaves the
     /// program once its licence check has passed, with the races loaded: two greyhound races, 201
-    /// and 202, the favourite at 3.2, off a minute and a half after the stand-in starts and
-    /// resulted ten seconds later. It runs in a test process of its own (the README's test
-    /// command): a window left by another collection shares the program's statics with it.
+    /// and 202, the favourite at 3.2 (at 3.5 on Betdaq in 201), off a minute and a half after the
+    /// stand-in starts and resulted ten seconds later. It runs in a test process of its own (the
+    /// README's test command): a window left by another collection shares the program's statics
+    /// with it.
     /// </summary>
     public class ExchangeWindow : Window
     {
@@ -31,7 +32,7 @@ namespace BetBot.Tests
         protected ExchangeWindow(string exchange)
         {
             File.WriteAllText(Directory + "races.txt",
-                "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
+                "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2@3.5|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
                 "202;UK;4339;GBR;Romfd;Romford;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

@@ -115,11 +115,10 @@ namespace CSharpAPI5
                 this.selectionsGrid.Columns["bq_back"].HeaderText = "SP B";
                 if (Utilities.GetProperty("BET_TYPE") == "L")
                 {
-                    // betfair.Value throws when betfair is null, which is the state where both
-                    // exchanges are shown.
-                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
-                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
-                    bool value = Form1.betfair.Value;
+                    // With both exchanges (betfair null) the columns of both are shown.
+                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
+                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair != false;
+                    bool value = Form1.betfair == true;
                     if (value)
                     {
                         this.selectionsGrid.Columns["bq_back"].Visible = false;
@@ -133,9 +132,9 @@ namespace CSharpAPI5
                 }
                 else
                 {
-                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
-                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
-                    bool value = Form1.betfair.Value;
+                    this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair != false;
+                    this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
+                    bool value = Form1.betfair == true;
                     if (value)
                     {
                         this.selectionsGrid.Columns["bq_back"].Visible = false;
@@ -154,8 +153,8 @@ namespace CSharpAPI5
                 this.selectionsGrid.Columns["bf_back"].HeaderText = "B";
                 this.selectionsGrid.Columns["bq_lay"].HeaderText = "L";
                 this.selectionsGrid.Columns["bq_back"].HeaderText = "B";
-                this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair.Value;
-                bool value = Form1.betfair.Value;
+                this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
+                bool value = Form1.betfair == true;
                 if (value)
                 {
                     this.selectionsGrid.Columns["bq_back"].Visible = false;
@@ -166,7 +165,7 @@ namespace CSharpAPI5
                     this.selectionsGrid.Columns["bq_back"].Visible = true;
                     this.selectionsGrid.Columns["bq_lay"].Visible = true;
                 }
-                this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair.Value;
+                this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair != false;
             }
             // Row 0 is the Book % summary row inserted by ShowSelectionPrices; it is only styled
             // when at least one runner row follows it.

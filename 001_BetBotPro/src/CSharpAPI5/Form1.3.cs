@@ -84,6 +84,22 @@ public partial class Form1 : Form
 			{
 				num = (int)market.MarketId;
 			}
+			// With BOTH a Betdaq update of a paired race keeps its prices under its Betdaq id, where the
+			// race's readers look for them (AllPrices_BQ[marketsMap[race]]); its withdrawal sequence and
+			// the replies the race's selections grid waits for are the Betfair race's (marketsMap_rev).
+			if (!betfair.HasValue && market != null && marketsMap_rev.ContainsKey(num))
+			{
+				int race = marketsMap_rev[num].Value;
+				bool lay = Settings1.Default.BET_TYPE.ToLower() == "l";
+				WithdrawalSeqNo_BQ[race] = market.WithdrawalSeqNo;
+				AllPrices[num] = lay ? Utils.Utilities.BQ_GetAllLayPrices(market.Selections) : Utils.Utilities.BQ_GetAllBackPrices(market.Selections);
+				AllPrices2[num] = lay ? Utils.Utilities.BQ_GetAllBackPrices(market.Selections) : Utils.Utilities.BQ_GetAllLayPrices(market.Selections);
+				if (waitingforprices.ContainsKey(race) && --waitingforprices[race] == 0)
+				{
+					RePaintSelectionsGrid(race, enabled: true, pricesready: true);
+				}
+				return;
+			}
 			// Updates for markets without a grid row are dropped. Every later step indexes
 			// rowsmap, BFMarkets and the other maps by num.
 			if (!rowsmap.ContainsKey(num))

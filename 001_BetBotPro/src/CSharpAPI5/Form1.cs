@@ -325,6 +325,9 @@ namespace CSharpAPI5
             {
                 if (obets == null || obets.Count() == 0)
                     return;
+                // With BOTH the bets of a paired Betdaq market are its Betfair race's, as they were placed.
+                foreach (GBE_Data.DataObjects.Bet pairedBet in obets.Where(b => betfair == null && marketsMap_rev.ContainsKey((int)b.MarketId)))
+                    pairedBet.MarketId = marketsMap_rev[(int)pairedBet.MarketId].Value;
                 List<MUBet> mubets = null;
                 if (MUBetInSim != null)
                     mubets = new List<MUBet>(MUBetInSim);

@@ -208,6 +208,9 @@ namespace CSharpAPI5
                 RequestResults = new Dictionary<int, List<int>>();
                 AllPrices = new Dictionary<int, TimestampedPrices>();
                 AllPrices2 = new Dictionary<int, TimestampedPrices>();
+                // The _BQ names stay on the same dictionaries, as the window's start sets them.
+                AllPrices_BQ = AllPrices;
+                AllPrices2_BQ = AllPrices2;
                 marketEvents = new Dictionary<int, OrderedDictionary<DateTime, BetBot.betfair.UK.exchange.MarketStatusEnum>>();
 
                 // The date key is a four-digit year followed by a two-digit month and a two-digit
