@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using CSharpAPI5;
+using CSharpAPI5.Utils;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -132,6 +133,36 @@ namespace BetBot.Tests
 
         public void Click(string button) => Do(() => { ((Button)Form.Controls.Find(button, true).Single()).PerformClick(); return true; });
 
+        /// <summary>
+        /// Runs action on the window's thread while a timer there answers the dialog of that title
+        /// once it is shown.
+        /// </summary>
+        public void Answering(string title, Action<Form> answer, Action action) => Do(() =>
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == title && f.Visible);
+                if (dialog == null) return;
+                timer.Stop();
+                answer(dialog);
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+            return true;
+        });
+
+        /// <summary>
+        /// Chooses a plan in the Stake plan list with its tab shown, as a user does.
+        /// </summary>
+        public void ChooseStakePlan(string name) => Do(() =>
+        {
+            Find<TabControl>("tabControl1").SelectedTab = Find<TabPage>("tabPage3");
+            Find<ComboBox>("C_Stake_Plans").SelectedItem = name;
+            return true;
+        });
+
         public static bool WaitFor(Func<bool> done, int minutes = 1)
         {
             for (DateTime end = DateTime.Now.AddMinutes(minutes); !done(); Thread.Sleep(50))
@@ -169,6 +200,8 @@ namespace BetBot.Tests
             File.WriteAllText(Directory + "stake2.conf", properties + "INITIAL_STAKE\t2.00\n");
             File.WriteAllText(Directory + "stake4.conf", properties + "INITIAL_STAKE\t4.00\n");
             File.WriteAllText(Directory + "scenarios.txt", "stake2.conf\nstake4.conf\n");
+            // The second scenario's results list day one already.
+            File.WriteAllText(Directory + "stake4.conf.res", "stake4.conf\tstake4.conf:20240110\t-4.80\n");
             Open();
         }
 
@@ -226,14 +259,105 @@ namespace BetBot.Tests
         }
 
         /// <summary>
-        /// Form1_Load replayed both recorded days for each scenario of scenarios.txt with its
-        /// stake: day one wins 2.00 per unit and loses 4.40, day two loses both races.
+        /// Form1_Load replayed both recorded days for a scenario of scenarios.txt with its stake:
+        /// day one wins 2.00 per unit and loses 4.40, day two loses both races.
         /// </summary>
         [Fact]
         public void TheStartReplaysEachScenarioOverTheRecordedDays()
         {
             Assert.Equal(new[] { "stake2.conf\tstake2.conf:20240110\t-2.40", "stake2.conf\tstake2.conf:20240111\t-8.80" }, File.ReadAllLines(window.Directory + "stake2.conf.res"));
+        }
+
+        /// <summary>
+        /// The start reads the results file of a scenario that has one, and adds to it the days
+        /// it did not list.
+        /// </summary>
+        [Fact]
+        public void TheStartAddsToAScenariosResultsTheDaysTheyDoNotListYet()
+        {
             Assert.Equal(new[] { "stake4.conf\tstake4.conf:20240110\t-4.80", "stake4.conf\tstake4.conf:20240111\t-17.60" }, File.ReadAllLines(window.Directory + "stake4.conf.res"));
+        }
+
+        [Fact]
+        public void LoadStrategyBringsTheStrategysValuesIntoTheSettingsAndThePanel()
+        {
+            string strategy = window.Directory + "stake.strategy";
+            File.WriteAllText(strategy, "INITIAL_STAKE\t2.50\nCONS_WINNERS\t7\n");
+            var load = window.Do(() => window.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Single(m => m.Name == "loadToolStripMenuItem"));
+            try
+            {
+                IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+                // The file name is typed into the dialog's one editable box, and Open pressed.
+                window.Answering("Open", dialog =>
+                {
+                    All(dialog).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = strategy;
+                    All(dialog).OfType<Button>().Single(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                }, load.PerformClick);
+
+                Assert.Equal("2.50", Settings1.Default.INITIAL_STAKE);
+                Assert.Equal("2.50", window.Do(() => window.Find<ComboBox>("C_INITIAL_STAKE").SelectedItem));
+                Assert.Equal("7", window.Do(() => window.Find<ComboBox>("CONS_WINNERS").SelectedItem));
+            }
+            finally
+            {
+                window.Do(() => window.Find<ComboBox>("CONS_WINNERS").SelectedItem = "5");
+            }
+        }
+
+        [Fact]
+        public void Lay14AndLay88CanBeChosenAndShowTheirSettings()
+        {
+            try
+            {
+                window.ChooseStakePlan("Lay 1-4");
+                Assert.Equal("LAY14", Utilities.GetProperty("STAKE_PLAN_TYPE"));
+                Assert.True(window.Do(() => window.Find<ComboBox>("C_INITIAL_STAKE").Visible));
+
+                window.ChooseStakePlan("Lay88");
+                Assert.Equal("LAY88", Utilities.GetProperty("STAKE_PLAN_TYPE"));
+                Assert.True(window.Do(() => window.Find<ComboBox>("stake_plan_lay88_perc").Visible));
+                Assert.Equal("% of loss:", window.Do(() => window.Find<Label>("stake_plan_lay88_l_stake_percentage").Text));
+            }
+            finally
+            {
+                window.ChooseStakePlan("Fixed stake");
+            }
+        }
+
+        /// <summary>
+        /// With no sequence saved, each step multiplies the plan's own initial stake by 1.
+        /// </summary>
+        [Fact]
+        public void CustomMultiplierShowsItsInitialStakeAndStakesIt()
+        {
+            try
+            {
+                window.ChooseStakePlan("Custom Multiplier");
+                var initial = window.Do(() => (NumericUpDown)((Control)Form1.StakePlans["CUSTOMMULTIPLIER"]).Controls["stake_plan_custommultiplier_initialstake"]);
+                Assert.True(window.Do(() => initial.Visible));
+
+                window.Do(() => initial.Value = 3);
+
+                Assert.Equal("£3.00", window.Do(() => window.Find<Label>("NEXT_STAKE").Text));
+            }
+            finally
+            {
+                window.ChooseStakePlan("Fixed stake");
+            }
+        }
+
+        [Fact]
+        public void ResetLeavesTheChosenDayWithEachStakePlanListedOnce()
+        {
+            string day = new DateTime(2024, 1, 10).ToString("D", Form1.culture_GB);
+            window.Do(() => window.Find<ComboBox>("datechooser").SelectedItem = day);
+            string[] plans = window.Do(() => window.Find<ComboBox>("C_Stake_Plans").Items.Cast<string>().ToArray());
+
+            window.Answering("Confirm Bot Reset", dialog => dialog.DialogResult = DialogResult.Yes, () => window.Click("resetButton"));
+
+            Assert.Equal(plans, window.Do(() => window.Find<ComboBox>("C_Stake_Plans").Items.Cast<string>().ToArray()));
+            Assert.Equal(day, window.Do(() => window.Find<ComboBox>("datechooser").SelectedItem));
+            Assert.Equal(new DateTime(2024, 1, 10), Form1.selected_date);
         }
 
         [Fact]

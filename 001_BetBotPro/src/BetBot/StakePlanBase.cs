@@ -133,11 +133,14 @@ namespace BetBot
                 ValueChanged(sender, e);
         }
 
-        /// <summary>Internal values (I_*) that are already known are overwritten.</summary>
+        /// <summary>
+        /// Internal values (I_*) that are already known are taken as import takes them, so the
+        /// plan's stake follows the stored option Form1 hands over.
+        /// </summary>
         public void set(KeyValuePair<string, string> kvp)
         {
             if (i_reports.Contains(kvp.Key) && report.ContainsKey(kvp.Key))
-                report[kvp.Key] = kvp.Value;
+                import(kvp);
         }
 
         /// <summary>

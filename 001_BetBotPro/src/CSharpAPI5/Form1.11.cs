@@ -533,7 +533,7 @@ namespace CSharpAPI5
                         // rl_sc_with_results, so a scenario replayed again adds no duplicates.
                         if (File.Exists(scenariocols[0] + ".res"))
                         {
-                            StringReader rl_results = new StringReader(new StreamReader(scenariocols[0] + ".res").ReadToEnd());
+                            StringReader rl_results = new StringReader(File.ReadAllText(scenariocols[0] + ".res"));
                             while (rl_results != null)
                             {
                                 String rslt_res_line = rl_results.ReadLine();

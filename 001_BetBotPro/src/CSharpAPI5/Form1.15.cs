@@ -228,9 +228,11 @@ namespace CSharpAPI5
                     Settings1.Default["BANK_PERCENTAGE_LIABILITY"] = "10.00";
                     Settings1.Default["SECONDS_BEFORE_PLACE_BET"] = "60";
 
-                    // The defaults are written first, so InitilizeSettings reloads the controls
-                    // from them.
-                    InitilizeSettings();
+                    // The plans start afresh and the controls are reloaded from the stored
+                    // options, as the start leaves them; the defaults above stand for options
+                    // not stored.
+                    foreach (var plan in StakePlans.Values) plan.reset();
+                    ReloadSettings();
 
                     next_stake_bet = double.Parse(Settings1.Default["INITIAL_STAKE"].ToString(), culture_GB);
                     next_stake_betAU = double.Parse(Settings1.Default["INITIAL_STAKE"].ToString(), culture_GB);
@@ -264,6 +266,7 @@ namespace CSharpAPI5
                     placedBets = new List<int>();
                     placedBetsSelections = new List<int>();
                     placedBetsSelectionsTree = new Dictionary<int, List<int>>();
+                    MUBetInSim = null;
                     if (timer != null)
                     {
                         timer.Start();
@@ -843,15 +846,16 @@ namespace CSharpAPI5
 
         /// <summary>
         /// x is 1-based and is shifted to a 0-based index. A custom sequence is '|'-separated.
-        /// Positions past its end reuse the last value, and an unparsable entry gives 1. For
-        /// example, "1|1|2|3" with x = 6 uses index 5, which is past the end, so it returns 3.
+        /// Positions past its end reuse the last value, and an unparsable entry, or no sequence
+        /// saved, gives 1. For example, "1|1|2|3" with x = 6 uses index 5, which is past the
+        /// end, so it returns 3.
         /// </summary>
         public static int MultipleStake(int x, bool iscustom)
         {
             x--;
             if (iscustom)
             {
-                string s = Utilities.readProperty("FIBONACCI_CUSTOM_SEQ");
+                string s = Utilities.readProperty("FIBONACCI_CUSTOM_SEQ") ?? "";
                 string[] values = s.Split('|');
                 int p = 0;
                 if(values.Length > x)

@@ -614,9 +614,9 @@ namespace CSharpAPI5
             stake_bank_percentage.SelectedIndex = stake_bank_percentage.Items.IndexOf(Settings1.Default.BANK_PERCENTAGE_STAKE.ToString());
             stake_bank_liability_percentage.SelectedIndex = stake_bank_liability_percentage.Items.IndexOf(Settings1.Default.BANK_PERCENTAGE_LIABILITY.ToString());
             stake_liability_amount.SelectedIndex = stake_liability_amount.Items.IndexOf(Settings1.Default.LIABILITY_FIXED_AMOUNT.ToString());
+            C_LOSS_POT_RECOVER.SelectedIndex = C_LOSS_POT_RECOVER.Items.IndexOf(Settings1.Default.LOSS_POT_RECOVER.ToString());
             // Numeric settings are parsed and written back in UK format with two decimals, so they
             // match the list items' text.
-            C_LOSS_POT_RECOVER.SelectedIndex = C_LOSS_POT_RECOVER.Items.IndexOf(Double.Parse(Settings1.Default.LOSS_POT_RECOVER, culture_GB).ToString("0.00", culture_GB));
             C_INITIAL_STAKE.SelectedIndex = C_INITIAL_STAKE.Items.IndexOf(Double.Parse(Settings1.Default.INITIAL_STAKE, culture_GB).ToString("0.00", culture_GB));
             C_UNSETTLED.SelectedIndex = C_UNSETTLED.Items.IndexOf(int.Parse(Settings1.Default.UNSETTLED, culture_GB).ToString());
             C_MAXIMUM_LOSS.SelectedIndex = C_MAXIMUM_LOSS.Items.IndexOf(Double.Parse(Settings1.Default.MAXIMUM_LOSS, culture_GB).ToString("0.00", culture_GB));
@@ -632,6 +632,8 @@ namespace CSharpAPI5
             C_MAXIMUM_PROFIT.SelectedIndex = C_MAXIMUM_PROFIT.Items.IndexOf(Double.Parse(Settings1.Default.MAXIMUM_PROFIT, culture_GB).ToString("0.00", culture_GB));
             C_MAX_LOSERS.SelectedIndex = C_MAX_LOSERS.Items.IndexOf(Settings1.Default.MAX_LOSERS);
             C_MAX_WINNERS.SelectedIndex = C_MAX_WINNERS.Items.IndexOf(Settings1.Default.MAX_WINNERS);
+            CONS_WINNERS.SelectedIndex = int.Parse(GetProperty("CONS_WINNERS"));
+            CONS_LOSERS.SelectedIndex = int.Parse(GetProperty("CONS_LOSERS"));
             // The saved seconds value is turned into its display text through seconds2string. A
             // value with no entry there throws.
             C_SECONDS_BEFORE_PLACE_BET.SelectedIndex = C_SECONDS_BEFORE_PLACE_BET.Items.IndexOf(seconds2string[int.Parse(Settings1.Default.SECONDS_BEFORE_PLACE_BET)]);

@@ -234,6 +234,20 @@ namespace CSharpAPI5
         }
 
         /// <summary>
+        /// Brings properties.conf into the typed settings and the controls, as the start reads
+        /// them: after a strategy is loaded, a scenario is put in place or the bot is reset.
+        /// </summary>
+        private void ReloadSettings()
+        {
+            foreach (KeyValuePair<string, string> property in Utilities.readAllProperties())
+            {
+                if (typeof(Settings1).GetProperty(property.Key) != null)
+                    Settings1.Default[property.Key] = property.Value;
+            }
+            RefreshUISettings();
+        }
+
+        /// <summary>
         /// Replays, with the settings of the scenario that Form1_Load has just put in place
         /// (rl_scenario), each day of the date chooser from the oldest on that its results file
         /// (rl_scenario + ".res") does not list yet: the day is loaded, its races are selected,
@@ -242,12 +256,7 @@ namespace CSharpAPI5
         /// </summary>
         private void MoveToNext()
         {
-            foreach (KeyValuePair<string, string> property in Utilities.readAllProperties())
-            {
-                if (typeof(Settings1).GetProperty(property.Key) != null)
-                    Settings1.Default[property.Key] = property.Value;
-            }
-            RefreshUISettings();
+            ReloadSettings();
             for (int i = datechooser.Items.Count - 1; i > 0; i--)
             {
                 string date = DateTime.Parse(datechooser.Items[i].ToString(), culture_GB).ToString("yyyyMMdd");

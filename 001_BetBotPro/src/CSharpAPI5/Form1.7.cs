@@ -527,9 +527,9 @@ namespace CSharpAPI5
 						stake_recovery_include_stake.Visible = false;
 						bank_upwards_only.Visible = false;
 						// A plan that is a user control is hosted in groupBox3 at (5, 35) and
-						// brings its own stake inputs, so the initial stake is hidden. Other plans
-						// reuse the controls in OptionsGroup that they list, minus the ones listed
-						// as disabled.
+						// brings its own stake inputs, so the initial stake is hidden. Every plan
+						// then shows the controls it lists, in OptionsGroup or its own, minus the
+						// ones listed as disabled.
 						if (StakePlans[entry.Value.code] is BetBot.StakePlanBase)
 						{
 							groupBox3.Controls.Add(StakePlans[entry.Value.code] as BetBot.StakePlanBase);
@@ -537,11 +537,8 @@ namespace CSharpAPI5
 							(StakePlans[entry.Value.code] as BetBot.StakePlanBase).Enable();
 							C_INITIAL_STAKE.Visible = false;
 						}
-						else
-						{
-							Utilities.EnableStakePlanControls(OptionsGroup, StakePlans[entry.Value.code].controls, StakePlans[entry.Value.code].disabled);
-							StakePlans[entry.Value.code].PostEnable();
-						}
+						Utilities.EnableStakePlanControls(OptionsGroup, StakePlans[entry.Value.code].controls, StakePlans[entry.Value.code].disabled);
+						StakePlans[entry.Value.code].PostEnable();
 
 						Settings1.Default.STAKE_PLAN_TYPE = entry.Key;
 						Dictionary<string, string> properties = new Dictionary<string, string>();
@@ -597,10 +594,7 @@ namespace CSharpAPI5
 		private void loadToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			Utilities.LoadStrategy(null, this);
-			// The loaded strategy is read back into the properties before the UI is refreshed from
-			// them.
-			Utilities.readAllProperties("", true);
-			RefreshUISettings();
+			ReloadSettings();
 		}
 
 

@@ -1360,12 +1360,20 @@ namespace CSharpAPI5
                     this.max_liability.Items.Add((i.ToString("0.00", culture_GB)));
                 }
 
-                // Every control name a plan declares gets a default of "0". myproperties.Add
-                // throws if two plans declare the same control or a name is already present, for
-                // example a results source key.
+                // Every control name a plan declares gets a default of "0", but a plan that is a
+                // control registers its own inputs, their first values being the defaults, and
+                // they show the stored ones. myproperties.Add throws if two plans declare the
+                // same control or a name is already present, for example a results source key.
                 foreach (var stake_plan in StakePlans)
                 {
-                    if (stake_plan.Value.controls != null)
+                    if (stake_plan.Value is StakePlanBase planControl)
+                    {
+                        foreach (string control in planControl.controls)
+                        {
+                            Utilities.AddNewProperty(planControl, new Dictionary<string, string> { { control, Utilities.GetControlValue(planControl.Controls[control]) } }, new Dictionary<string, string>());
+                        }
+                    }
+                    else if (stake_plan.Value.controls != null)
                     {
                         foreach (string control in stake_plan.Value.controls)
                         {

@@ -106,8 +106,8 @@ namespace CSharpAPI5.Utils
 
         /// <summary>
         /// Registers options named after controls of form: a key missing from properties.conf is
-        /// stored with its default, and the control of that name shows the stored value. An
-        /// empty value shows the placeholder from shown instead.
+        /// stored with its default, and the input of that name shows the stored value (a label
+        /// or group keeps its text). An empty value shows the placeholder from shown instead.
         /// </summary>
         public static void AddNewProperty(Control form, Dictionary<string, string> defaults, Dictionary<string, string> shown)
         {
@@ -183,8 +183,8 @@ namespace CSharpAPI5.Utils
         }
 
         /// <summary>
-        /// Among the "stake_plan_" controls under parent, shows those in controls and disables
-        /// those in disabled.
+        /// Among the "stake_plan_" controls under parent, shows those in controls (none when it
+        /// is null: a plan with no controls of its own) and disables those in disabled.
         /// </summary>
         public static void EnableStakePlanControls(Control parent, string[] controls, string[] disabled)
         {
@@ -192,7 +192,7 @@ namespace CSharpAPI5.Utils
             {
                 if (control.Name.StartsWith("stake_plan_"))
                 {
-                    control.Visible = controls.Contains(control.Name);
+                    control.Visible = controls != null && controls.Contains(control.Name);
                     control.Enabled = !disabled.Contains(control.Name);
                 }
                 EnableStakePlanControls(control, controls, disabled);
@@ -213,7 +213,7 @@ namespace CSharpAPI5.Utils
             }
         }
 
-        private static string GetControlValue(Control control)
+        public static string GetControlValue(Control control)
         {
             if (control is CheckBox) return ((CheckBox)control).Checked ? "1" : "0";
             if (control is RadioButton) return ((RadioButton)control).Checked ? "1" : "0";
@@ -239,7 +239,7 @@ namespace CSharpAPI5.Utils
                 if (DateTime.TryParse(value, culture_GB, DateTimeStyles.None, out time)) ((DateTimePicker)control).Value = time;
             }
             else if (control is ComboBox && ((ComboBox)control).Items.Contains(value)) ((ComboBox)control).SelectedItem = value;
-            else control.Text = value;
+            else if (control is TextBoxBase) control.Text = value;
         }
 
         #endregion
