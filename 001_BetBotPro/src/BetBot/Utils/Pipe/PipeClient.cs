@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
@@ -24,6 +25,7 @@ namespace PipeClient
 
         private NamedPipeClientStream stream;
         private BinaryWriter writer;
+        private readonly BlockingCollection<string> outbox = new BlockingCollection<string>();
 
         /// <summary>
         /// Connects to a server on PipeName, waiting at most a second; without one, Connected
@@ -43,6 +45,7 @@ namespace PipeClient
             writer = new BinaryWriter(stream);
             Connected = true;
             new Thread(Read) { IsBackground = true }.Start();
+            new Thread(Write) { IsBackground = true }.Start();
         }
 
         private void Read()
@@ -67,15 +70,35 @@ namespace PipeClient
         }
 
         /// <summary>
-        /// Throws IOException when the server has gone.
+        /// Writes the queued messages in turn; a server that stops reading holds up this thread
+        /// only.
+        /// </summary>
+        private void Write()
+        {
+            try
+            {
+                foreach (string message in outbox.GetConsumingEnumerable())
+                {
+                    writer.Write(message);
+                    writer.Flush();
+                }
+            }
+            catch (IOException)
+            {
+                // The server has gone.
+            }
+            Connected = false;
+        }
+
+        /// <summary>
+        /// Queues the message for the writing thread, so a sender never waits on the other
+        /// instance. Throws IOException once the server has gone.
         /// </summary>
         public void SendMessage(string message)
         {
-            lock (writer)
-            {
-                writer.Write(Process.GetCurrentProcess().Id + ":::" + message);
-                writer.Flush();
-            }
+            if (!Connected)
+                throw new IOException("The pipe's server has gone.");
+            outbox.Add(Process.GetCurrentProcess().Id + ":::" + message);
         }
     }
 }

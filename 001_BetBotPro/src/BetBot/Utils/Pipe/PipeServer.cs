@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -23,6 +25,7 @@ namespace PipeServer
         public bool Running { get; private set; }
 
         private readonly List<Client> clients = new List<Client>();
+        private readonly BlockingCollection<string> outbox = new BlockingCollection<string>();
 
         /// <summary>
         /// One connected client.
@@ -42,6 +45,7 @@ namespace PipeServer
             NamedPipeServerStream stream = NewStream();
             Running = true;
             new Thread(() => ListenForClients(stream)) { IsBackground = true }.Start();
+            new Thread(Write) { IsBackground = true }.Start();
         }
 
         private NamedPipeServerStream NewStream()
@@ -90,25 +94,40 @@ namespace PipeServer
         }
 
         /// <summary>
-        /// Sends the message to every connected client.
+        /// Writes each queued message to the clients connected when it is taken; a client that
+        /// stops reading holds up this thread only.
         /// </summary>
-        public void SendMessage(string message)
+        private void Write()
         {
-            lock (clients)
+            foreach (string message in outbox.GetConsumingEnumerable())
             {
-                foreach (Client client in clients)
+                Client[] receivers;
+                lock (clients)
+                {
+                    receivers = clients.ToArray();
+                }
+                foreach (Client client in receivers)
                 {
                     try
                     {
-                        client.Writer.Write(Process.GetCurrentProcess().Id + ":::" + message);
+                        client.Writer.Write(message);
                         client.Writer.Flush();
                     }
-                    catch (IOException)
+                    catch (Exception e) when (e is IOException || e is ObjectDisposedException)
                     {
                         // A client that has gone is dropped by its reading thread.
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Queues the message for every connected client, so a sender never waits on the other
+        /// instances.
+        /// </summary>
+        public void SendMessage(string message)
+        {
+            outbox.Add(Process.GetCurrentProcess().Id + ":::" + message);
         }
     }
 }
