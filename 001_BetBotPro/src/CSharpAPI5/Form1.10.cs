@@ -380,10 +380,11 @@ namespace CSharpAPI5
         // The GB culture is set before the controls are built. Parsing and formatting on this
         // thread then use GB rules.
         Thread.CurrentThread.CurrentCulture = Form1.culture_GB;
-        this.InitializeComponent();
-        this.registerToolStripMenuItem.Visible = BetBot.Settings1.Default.ENABLE_ACTIVATION == "1";
+        // The split button is in the form before the designer's controls, so it is scaled to the
+        // screen's font with them and lies in their row under the grid, next to Invert, where a
+        // wider font leaves its arrow clear of Reset.
         this.export_button = new wyDay.Controls.SplitButton();
-        this.export_button.Location = new Point(471, 674);
+        this.export_button.Location = new Point(442, 674);
         this.export_button.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
         this.export_button.Name = "export_button";
         this.export_button.Size = new Size(89, 25);
@@ -398,6 +399,8 @@ namespace CSharpAPI5
         this.export_button.ShowSplit = true;
         this.export_button.Visible = true;
         this.Controls.Add((Control) this.export_button);
+        this.InitializeComponent();
+        this.registerToolStripMenuItem.Visible = BetBot.Settings1.Default.ENABLE_ACTIVATION == "1";
         if (BetBot.Settings1.Default["MARKET"].ToString().StartsWith("G"))
           this.MarketName = "Greyhound - Todays Card";
         else if (BetBot.Settings1.Default["MARKET"].ToString().StartsWith("H"))

@@ -15,11 +15,14 @@ namespace CSharpAPI5
             this.Text = "About";
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             this.StartPosition = FormStartPosition.CenterParent;
-            this.ClientSize = new Size(324, 290);
             Label version = new Label() { Text = "BetBotPRO " + Settings1.Default.BOT_VERSION, AutoSize = true, Location = new Point(10, 10) };
             RegistrationPanel registration = new RegistrationPanel() { Title = "Registration", Location = new Point(10, 35) };
             registration.ShowRegistration();
-            Button close = new Button() { Text = "Close", DialogResult = DialogResult.OK, Location = new Point(234, 260) };
+            // The panel has scaled itself to the screen's font: Close goes under it, and the
+            // dialog is sized to hold both.
+            Button close = new Button() { Text = "Close", DialogResult = DialogResult.OK };
+            close.Location = new Point(registration.Right - close.Width, registration.Bottom + 2);
+            this.ClientSize = new Size(registration.Right + 10, close.Bottom + 10);
             this.Controls.AddRange(new Control[] { version, registration, close });
             this.AcceptButton = close;
         }
