@@ -1,17 +1,21 @@
-// Compile-level stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
-// the controls of Telerik.Windows.Controls and its sub-namespaces, with only the types and
-// members that BetBotPro, WeldeRex and their .xaml use. Each control derives from the nearest WPF
-// control. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer; themes,
-// desktop alerts, docking layouts and tree searches do nothing. It defines no ThemeName: that is
-// the program's own enum.
+// Stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve): the controls of
+// Telerik.Windows.Controls and its sub-namespaces, with only the types and members that BetBotPro,
+// WeldeRex and their .xaml use. Each control derives from the nearest WPF control, and each property
+// a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
+// RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
+// editor each. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer;
+// themes, desktop alerts, docking layouts, tree searches, grid filtering and the data filter editor
+// do nothing. It defines no ThemeName: that is the program's own enum.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls.Data.DataFilter;
@@ -29,16 +33,13 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadWindow : Window
     {
-        private object header;
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(
+            "Header", typeof(object), typeof(RadWindow), new PropertyMetadata(null, OnHeaderChanged));
 
         public object Header
         {
-            get { return header; }
-            set
-            {
-                header = value;
-                Title = value?.ToString();
-            }
+            get { return GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
         }
 
         public event EventHandler<WindowPreviewClosedEventArgs> PreviewClosed;
@@ -57,6 +58,11 @@ namespace Telerik.Windows.Controls
                 e.Cancel = true;
             }
             base.OnClosing(e);
+        }
+
+        private static void OnHeaderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RadWindow)d).Title = e.NewValue?.ToString();
         }
 
         public static void Alert(object content)
@@ -210,7 +216,12 @@ namespace Telerik.Windows.Controls
         public object WatermarkContent { get; set; }
     }
 
-    public class RadNumericUpDown : Control
+    /// <summary>
+    /// A text box that shows Value with NumberDecimalDigits decimals. An edited text is read when
+    /// the box loses focus: a number, rounded to NumberDecimalDigits and at least Minimum, becomes
+    /// Value, an empty text clears it, and a text that does not parse leaves Value as it was.
+    /// </summary>
+    public class RadNumericUpDown : TextBox
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
             "Value", typeof(double?), typeof(RadNumericUpDown), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
@@ -221,15 +232,40 @@ namespace Telerik.Windows.Controls
             set { SetValue(ValueProperty, value); }
         }
 
-        public double Minimum { get; set; }
+        public double Minimum { get; set; } = double.MinValue;
 
-        public int NumberDecimalDigits { get; set; }
+        public int NumberDecimalDigits { get; set; } = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalDigits;
 
         public event EventHandler<RadRangeBaseValueChangedEventArgs> ValueChanged;
+
+        protected override void OnLostKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnLostKeyboardFocus(e);
+            if (Text == ValueText())
+            {
+                return;
+            }
+            double number;
+            if (Text.Trim() == "")
+            {
+                Value = null;
+            }
+            else if (double.TryParse(Text, out number))
+            {
+                Value = Math.Max(Minimum, Math.Round(number, NumberDecimalDigits));
+            }
+            Text = ValueText();
+        }
+
+        private string ValueText()
+        {
+            return Value?.ToString("F" + NumberDecimalDigits) ?? "";
+        }
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RadNumericUpDown upDown = (RadNumericUpDown)d;
+            upDown.Text = upDown.ValueText();
             upDown.ValueChanged?.Invoke(upDown, new RadRangeBaseValueChangedEventArgs((double?)e.NewValue));
         }
     }
@@ -374,25 +410,39 @@ namespace Telerik.Windows.Controls
     {
     }
 
+    /// <summary>
+    /// A grid column: the DataGrid column it shows as takes its header, width and read-only state.
+    /// </summary>
     public class GridViewColumn : FrameworkContentElement
     {
         private GridView.ColumnFilterDescriptor columnFilterDescriptor;
 
+        internal DataGridTextColumn DataGridColumn { get; } = new DataGridTextColumn();
+
         public string UniqueName { get; set; }
 
-        public object Header { get; set; }
-
-        public GridViewLength Width { get; set; } = GridViewLength.Auto;
-
-        /// <summary>
-        /// The stand-in lays out no columns: this is the width set in pixels, else 0.
-        /// </summary>
-        public double ActualWidth
+        public object Header
         {
-            get { return Width.Value; }
+            get { return DataGridColumn.Header; }
+            set { DataGridColumn.Header = value; }
         }
 
-        public bool IsReadOnly { get; set; }
+        public GridViewLength Width
+        {
+            get { return DataGridColumn.Width; }
+            set { DataGridColumn.Width = value.Value; }
+        }
+
+        public double ActualWidth
+        {
+            get { return DataGridColumn.ActualWidth; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return DataGridColumn.IsReadOnly; }
+            set { DataGridColumn.IsReadOnly = value; }
+        }
 
         public GridView.IColumnFilterDescriptor ColumnFilterDescriptor
         {
@@ -408,48 +458,64 @@ namespace Telerik.Windows.Controls
     public class GridViewBoundColumnBase : GridViewColumn
     {
         /// <summary>
-        /// The item's property named by UniqueName, or null when it has none.
+        /// The item's property named by UniqueName (its value under that key for a dictionary
+        /// item), or null when it has none.
         /// </summary>
         public object GetValueForItem(object item)
         {
+            object value = null;
+            if (item is IDictionary<string, object> values)
+            {
+                values.TryGetValue(UniqueName ?? "", out value);
+                return value;
+            }
             return item?.GetType().GetProperty(UniqueName ?? "")?.GetValue(item, null);
         }
     }
 
     /// <summary>
-    /// A column width in pixels. The sizing modes Auto and SizeToHeader carry no pixels.
+    /// A column width: Auto, SizeToHeader or pixels, held as the DataGrid column width.
     /// </summary>
     public struct GridViewLength
     {
-        private GridViewLength(double value)
+        private GridViewLength(DataGridLength value)
         {
             Value = value;
         }
 
         public static GridViewLength Auto
         {
-            get { return new GridViewLength(0); }
+            get { return new GridViewLength(DataGridLength.Auto); }
         }
 
         public static GridViewLength SizeToHeader
         {
-            get { return new GridViewLength(0); }
+            get { return new GridViewLength(DataGridLength.SizeToHeader); }
         }
 
-        public double Value { get; }
+        public DataGridLength Value { get; }
 
         public static implicit operator GridViewLength(double pixels)
         {
-            return new GridViewLength(pixels);
+            return new GridViewLength(new DataGridLength(pixels));
+        }
+
+        public static implicit operator GridViewLength(DataGridLength value)
+        {
+            return new GridViewLength(value);
         }
     }
 
     public class GridViewDataColumn : GridViewBoundColumnBase
     {
         /// <summary>
-        /// The binding that shows the column's value; the stand-in reads values by UniqueName.
+        /// The binding that shows the column's value in each row.
         /// </summary>
-        public System.Windows.Data.BindingBase DataMemberBinding { get; set; }
+        public BindingBase DataMemberBinding
+        {
+            get { return DataGridColumn.Binding; }
+            set { DataGridColumn.Binding = value; }
+        }
     }
 
     public class GridViewColumnCollection : ObservableCollection<GridViewColumn>
@@ -477,9 +543,17 @@ namespace Telerik.Windows.Controls
         public DataFilterViewModel ViewModel { get; }
     }
 
-    public class RadPropertyGrid : Control
+    /// <summary>
+    /// Lists the browsable public properties of Item, each with its name (or DisplayName) and an
+    /// editor bound to it: a check box for bool, a combo box for an enum, a text box otherwise; a
+    /// read-only property is shown and not edited. With AutoGeneratePropertyDefinitions false it
+    /// lists the PropertyDefinitions instead, each with its EditorTemplate on Item, else a text
+    /// box with its Binding.
+    /// </summary>
+    public class RadPropertyGrid : ContentControl
     {
-        public static readonly DependencyProperty ItemProperty = DependencyProperty.Register("Item", typeof(object), typeof(RadPropertyGrid));
+        public static readonly DependencyProperty ItemProperty = DependencyProperty.Register(
+            "Item", typeof(object), typeof(RadPropertyGrid), new PropertyMetadata(null, OnItemChanged));
 
         public object Item
         {
@@ -490,6 +564,78 @@ namespace Telerik.Windows.Controls
         public bool AutoGeneratePropertyDefinitions { get; set; } = true;
 
         public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new ObservableCollection<PropertyDefinition>();
+
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            ShowItem();
+        }
+
+        private static void OnItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RadPropertyGrid)d).ShowItem();
+        }
+
+        private void ShowItem()
+        {
+            StackPanel rows = new StackPanel { DataContext = Item };
+            if (Item != null && AutoGeneratePropertyDefinitions)
+            {
+                foreach (System.ComponentModel.PropertyDescriptor property in System.ComponentModel.TypeDescriptor.GetProperties(Item))
+                {
+                    if (property.IsBrowsable)
+                    {
+                        rows.Children.Add(Row(property.DisplayName, Editor(property)));
+                    }
+                }
+            }
+            else if (Item != null)
+            {
+                foreach (PropertyDefinition definition in PropertyDefinitions)
+                {
+                    FrameworkElement editor;
+                    if (definition.EditorTemplate != null)
+                    {
+                        editor = new ContentPresenter { Content = Item, ContentTemplate = definition.EditorTemplate };
+                    }
+                    else
+                    {
+                        editor = new TextBox();
+                        editor.SetBinding(TextBox.TextProperty, definition.Binding);
+                    }
+                    rows.Children.Add(Row(definition.DisplayName, editor));
+                }
+            }
+            Content = new PropertyGridPresenter { Content = new ScrollViewer { Content = rows, VerticalScrollBarVisibility = ScrollBarVisibility.Auto } };
+        }
+
+        private static DockPanel Row(string name, FrameworkElement editor)
+        {
+            DockPanel row = new DockPanel();
+            row.Children.Add(new TextBlock { Text = name, Width = 180 });
+            row.Children.Add(editor);
+            return row;
+        }
+
+        private static FrameworkElement Editor(System.ComponentModel.PropertyDescriptor property)
+        {
+            Binding binding = new Binding(property.Name) { Mode = property.IsReadOnly ? BindingMode.OneWay : BindingMode.TwoWay };
+            if (property.PropertyType == typeof(bool))
+            {
+                CheckBox checkBox = new CheckBox { IsEnabled = !property.IsReadOnly };
+                checkBox.SetBinding(ToggleButton.IsCheckedProperty, binding);
+                return checkBox;
+            }
+            if (property.PropertyType.IsEnum)
+            {
+                ComboBox comboBox = new ComboBox { ItemsSource = Enum.GetValues(property.PropertyType), IsEnabled = !property.IsReadOnly };
+                comboBox.SetBinding(Selector.SelectedItemProperty, binding);
+                return comboBox;
+            }
+            TextBox textBox = new TextBox { IsReadOnly = property.IsReadOnly };
+            textBox.SetBinding(TextBox.TextProperty, binding);
+            return textBox;
+        }
     }
 
     public class DelegateCommand : ICommand
@@ -563,25 +709,101 @@ namespace Telerik.Windows.Controls.Docking
 
 namespace Telerik.Windows.Controls.GridView
 {
-    public class GridViewDataControl : MultiSelector
+    /// <summary>
+    /// A WPF DataGrid that shows its Columns. With AutoGenerateColumns it makes a column for each
+    /// property of the first item (each key of a dictionary item) whenever its items are reset or
+    /// it has none, and raises DataLoaded after each change of its items. It adds no new-item row.
+    /// </summary>
+    public class GridViewDataControl : DataGrid
     {
-        public bool IsReadOnly { get; set; }
+        public GridViewDataControl()
+        {
+            CanUserAddRows = false;
+            Columns.CollectionChanged += (sender, e) => ShowColumns();
+        }
 
         public bool ShowGroupPanel { get; set; }
 
-        public bool AutoGenerateColumns { get; set; } = true;
-
-        public GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
+        public new GridViewColumnCollection Columns { get; } = new GridViewColumnCollection();
 
         public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new CompositeFilterDescriptorCollection();
 
-        public GridViewCell CurrentCell { get; set; }
+        /// <summary>
+        /// The cell the DataGrid holds as current: its column and its row's item.
+        /// </summary>
+        public new GridViewCell CurrentCell
+        {
+            get
+            {
+                return new GridViewCell
+                {
+                    Column = Columns.FirstOrDefault(c => c.DataGridColumn == base.CurrentCell.Column),
+                    ParentRow = new GridViewRow { Item = base.CurrentCell.Item },
+                };
+            }
+        }
 
         public event EventHandler DataLoaded;
 
-        public event EventHandler<GridViewBeginningEditRoutedEventArgs> BeginningEdit;
+        public new event EventHandler<GridViewBeginningEditRoutedEventArgs> BeginningEdit;
 
         public event EventHandler<EditorCreatedEventArgs> FieldFilterEditorCreated;
+
+        protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
+        {
+            e.Cancel = true;
+        }
+
+        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (AutoGenerateColumns && (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset || Columns.Count == 0))
+            {
+                GenerateColumns();
+            }
+            DataLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
+        {
+            GridViewBeginningEditRoutedEventArgs args = new GridViewBeginningEditRoutedEventArgs();
+            BeginningEdit?.Invoke(this, args);
+            e.Cancel = args.Cancel == true;
+            base.OnBeginningEdit(e);
+        }
+
+        private void GenerateColumns()
+        {
+            object item = Items.Count > 0 ? Items[0] : null;
+            List<GridViewDataColumn> generated = new List<GridViewDataColumn>();
+            if (item is IDictionary<string, object> values)
+            {
+                generated.AddRange(values.Keys.Select(key => new GridViewDataColumn { UniqueName = key, Header = key, DataMemberBinding = new Binding(key) }));
+            }
+            else if (item != null)
+            {
+                generated.AddRange(System.ComponentModel.TypeDescriptor.GetProperties(item).Cast<System.ComponentModel.PropertyDescriptor>().Where(p => p.IsBrowsable).Select(p =>
+                    new GridViewDataColumn { UniqueName = p.Name, Header = p.DisplayName, DataMemberBinding = new Binding(p.Name), IsReadOnly = p.IsReadOnly }));
+            }
+            // Columns that match the items already are kept, with their widths.
+            if (!generated.Select(c => c.UniqueName).SequenceEqual(Columns.Select(c => c.UniqueName)))
+            {
+                Columns.Clear();
+                foreach (GridViewDataColumn column in generated)
+                {
+                    Columns.Add(column);
+                }
+            }
+        }
+
+        private void ShowColumns()
+        {
+            base.Columns.Clear();
+            foreach (GridViewColumn column in Columns)
+            {
+                base.Columns.Add(column.DataGridColumn);
+            }
+        }
     }
 
     public class GridViewCell : ContentControl
@@ -679,7 +901,10 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         public DataTemplate EditorTemplate { get; set; }
     }
 
-    public class PropertyGridPresenter : Control
+    /// <summary>
+    /// Holds a property grid's rows.
+    /// </summary>
+    public class PropertyGridPresenter : ContentControl
     {
     }
 
