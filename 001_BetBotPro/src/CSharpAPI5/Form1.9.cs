@@ -5,6 +5,7 @@ namespace CSharpAPI5
     using BetBot.Stake_Plans;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Drawing;
     using System.Windows.Forms;
     using CSharpAPI5.Utils;
@@ -1368,10 +1369,7 @@ namespace CSharpAPI5
                 {
                     if (stake_plan.Value is StakePlanBase planControl)
                     {
-                        foreach (string control in planControl.controls)
-                        {
-                            Utilities.AddNewProperty(planControl, new Dictionary<string, string> { { control, Utilities.GetControlValue(planControl.Controls[control]) } }, new Dictionary<string, string>());
-                        }
+                        Utilities.AddNewProperty(planControl, planControl.controls.ToDictionary(control => control, control => Utilities.GetControlValue(planControl.Controls[control])), new Dictionary<string, string>());
                     }
                     else if (stake_plan.Value.controls != null)
                     {
