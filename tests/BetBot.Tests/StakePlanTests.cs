@@ -82,6 +82,17 @@ namespace BetBot.Tests
         }
 
         [Fact]
+        public void Lay88ResumedFromAZeroStakeAddsTheInitialStakeOnTheFirstLoss()
+        {
+            IStake_Plan plan = new Lay88();
+            plan.init_stake = 2;
+            plan.import(Kvp("I_Stake", "0.00"));
+
+            Assert.Equal(2, plan.stake);
+            Assert.Equal(4, StakeAfter(plan, -3.8));
+        }
+
+        [Fact]
         public void TargetProfitBacksToWinTheInitialStakePlusTheLossWhileRecoveringIt()
         {
             IStake_Plan plan = new TargetProfit();

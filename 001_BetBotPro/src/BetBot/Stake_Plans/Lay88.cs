@@ -202,8 +202,8 @@ namespace BetBot.Stake_Plans
         public bool addPL(double pl)
         {
             bool plcalculated = false;
-            // The first result starts counting from the initial stake.
-            if (cur_stake == null) cur_stake = istake;
+            // The first result starts counting from the initial stake (a null or zero current stake, as the getter reads it).
+            if (cur_stake == null || cur_stake == 0) cur_stake = istake;
             if (pl < 0)
             {
                 cur_stake += istake;
