@@ -24,8 +24,9 @@ namespace BetBotPro
             BetBotProVersion.ProductSku = "BBP1BQP";
             BetBotProVersion.AppDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), betdaq ? "BetBotPro_BQ" : "BetBotPro", "Common") + Path.DirectorySeparatorChar;
             // The debug package's data folder: the same folder, without the closing separator its
-            // path swap needs.
+            // path swap needs. NLog.config writes the logs to its Logs folder.
             BetBotProVersion.BetBotProPath = Path.GetDirectoryName(BetBotProVersion.AppDataPath);
+            global::NLog.GlobalDiagnosticsContext.Set("BetBotProPath", BetBotProVersion.BetBotProPath);
 
             var app = new App { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             Window login = betdaq ? new LoginWindow_Betdaq() : new LoginWindow(Exchange.BetfairStreaming);
