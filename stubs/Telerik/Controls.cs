@@ -319,7 +319,8 @@ namespace Telerik.Windows.Controls
         private bool isActive;
 
         /// <summary>
-        /// Making a pane active raises ActivePaneChanged on the docking that holds it.
+        /// Making a pane active selects its tab and raises ActivePaneChanged on the docking that
+        /// holds it.
         /// </summary>
         public bool IsActive
         {
@@ -329,6 +330,7 @@ namespace Telerik.Windows.Controls
                 isActive = value;
                 if (value)
                 {
+                    IsSelected = true;
                     DependencyObject parent = LogicalTreeHelper.GetParent(this);
                     while (parent != null && !(parent is RadDocking))
                     {
