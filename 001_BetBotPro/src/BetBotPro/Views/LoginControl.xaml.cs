@@ -3,6 +3,7 @@ using NLog;
 using BetBotPro.ViewModels.Helpers;
 using Newtonsoft.Json;
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -97,6 +98,13 @@ namespace BetBotPro.Views
             // The sign-in page opens only now, so the browser runs on the environment above and
             // its first page already has the script.
             ReloadUrl((string)((dynamic)this.DataContext).LoginViewModel.BetfairInteractiveURL);
+            // Another endpoint chosen later opens that region's sign-in page, whose cookie
+            // NavigationCompleted then looks for.
+            ((INotifyPropertyChanged)((dynamic)this.DataContext).LoginViewModel).PropertyChanged += (s, a) =>
+            {
+                if (a.PropertyName == "BetfairInteractiveURL")
+                    ReloadUrl((string)((dynamic)s).BetfairInteractiveURL);
+            };
         }
 
         /// <summary>
