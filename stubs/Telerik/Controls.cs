@@ -3,9 +3,10 @@
 // WeldeRex and their .xaml use. Each control derives from the nearest WPF control, and each property
 // a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
 // RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
-// editor each. Dialogs (Alert, Confirm) are WPF message boxes, so callers get a modal answer;
-// themes, desktop alerts, docking layouts, tree searches, grid filtering and the data filter editor
-// do nothing. It defines no ThemeName: that is the program's own enum.
+// editor each. A grid's column distinct-value filters filter the QueryableCollectionView it shows;
+// RadDataFilter edits a list of conditions (it filters no Source). Dialogs (Alert, Confirm) are WPF
+// message boxes, so callers get a modal answer; themes, desktop alerts, docking layouts, tree
+// searches and column field filters do nothing. It defines no ThemeName: that is the program's own enum.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -529,11 +530,19 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    public class RadDataFilter : Control
+    /// <summary>
+    /// Edits its FilterDescriptors: And or Or (their LogicalOperator), a button that adds a
+    /// condition and, for each condition, a member (a property of Source's items), an operator, a
+    /// value and a button that removes it. The value is the text typed made the member's type
+    /// (invariant culture), or none while the text is not one. Source itself is not filtered.
+    /// </summary>
+    public class RadDataFilter : ContentControl
     {
         public RadDataFilter()
         {
             ViewModel = new DataFilterViewModel(FilterDescriptors);
+            FilterDescriptors.CollectionChanged += (sender, e) => ShowConditions();
+            ShowConditions();
         }
 
         public System.Collections.IEnumerable Source { get; set; }
@@ -541,6 +550,59 @@ namespace Telerik.Windows.Controls
         public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new CompositeFilterDescriptorCollection();
 
         public DataFilterViewModel ViewModel { get; }
+
+        private void ShowConditions()
+        {
+            ComboBox logicalOperator = new ComboBox { ItemsSource = Enum.GetValues(typeof(FilterCompositionLogicalOperator)) };
+            logicalOperator.SetBinding(Selector.SelectedItemProperty, new Binding(nameof(FilterDescriptors.LogicalOperator)) { Source = FilterDescriptors, Mode = BindingMode.TwoWay });
+            Button add = new Button { Content = "Add condition" };
+            add.Click += (sender, e) => FilterDescriptors.Add(new FilterDescriptor { Member = Members().FirstOrDefault()?.Name });
+            StackPanel rows = new StackPanel();
+            rows.Children.Add(new StackPanel { Orientation = Orientation.Horizontal, Children = { logicalOperator, add } });
+            foreach (FilterDescriptor condition in FilterDescriptors)
+            {
+                rows.Children.Add(ConditionRow(condition));
+            }
+            Content = new ScrollViewer { Content = rows, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+        }
+
+        private StackPanel ConditionRow(FilterDescriptor condition)
+        {
+            ComboBox member = new ComboBox { ItemsSource = Members().Select(p => p.Name).ToList(), SelectedItem = condition.Member, Width = 150 };
+            ComboBox filterOperator = new ComboBox { ItemsSource = Enum.GetValues(typeof(FilterOperator)), SelectedItem = condition.Operator, Width = 170 };
+            TextBox value = new TextBox { Text = Convert.ToString(condition.Value, CultureInfo.InvariantCulture), Width = 100 };
+            Button remove = new Button { Content = "Remove" };
+            member.SelectionChanged += (sender, e) =>
+            {
+                condition.Member = (string)member.SelectedItem;
+                SetConditionValue(condition, value.Text);
+            };
+            filterOperator.SelectionChanged += (sender, e) => condition.Operator = (FilterOperator)filterOperator.SelectedItem;
+            value.TextChanged += (sender, e) => SetConditionValue(condition, value.Text);
+            remove.Click += (sender, e) => FilterDescriptors.Remove(condition);
+            return new StackPanel { Orientation = Orientation.Horizontal, Children = { member, filterOperator, value, remove } };
+        }
+
+        private void SetConditionValue(FilterDescriptor condition, string text)
+        {
+            System.Reflection.PropertyInfo property = Members().FirstOrDefault(p => p.Name == condition.Member);
+            try
+            {
+                condition.Value = System.ComponentModel.TypeDescriptor.GetConverter(property?.PropertyType ?? typeof(string)).ConvertFromInvariantString(text);
+            }
+            catch (Exception)
+            {
+                condition.Value = null;
+            }
+        }
+
+        /// <summary>
+        /// The public properties of Source's first item.
+        /// </summary>
+        private System.Reflection.PropertyInfo[] Members()
+        {
+            return Source?.Cast<object>().FirstOrDefault()?.GetType().GetProperties() ?? new System.Reflection.PropertyInfo[0];
+        }
     }
 
     /// <summary>
@@ -720,6 +782,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             CanUserAddRows = false;
             Columns.CollectionChanged += (sender, e) => ShowColumns();
+            FilterDescriptors.CollectionChanged += (sender, e) => FilterItemsSource();
         }
 
         public bool ShowGroupPanel { get; set; }
@@ -752,6 +815,12 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
         {
             e.Cancel = true;
+        }
+
+        protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue)
+        {
+            base.OnItemsSourceChanged(oldValue, newValue);
+            FilterItemsSource();
         }
 
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -793,6 +862,27 @@ namespace Telerik.Windows.Controls.GridView
                 {
                     Columns.Add(column);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives a QueryableCollectionView source the columns' distinct-value filters (each a
+        /// column's values Or'ed, the columns And'ed), so it and the rows shown from it keep the
+        /// items that pass. Done when the source is set and when FilterDescriptors change or
+        /// resume their notifications.
+        /// </summary>
+        private void FilterItemsSource()
+        {
+            QueryableCollectionView view = ItemsSource as QueryableCollectionView;
+            if (view != null)
+            {
+                view.FilterDescriptors.SuspendNotifications();
+                view.FilterDescriptors.Clear();
+                foreach (GridViewColumn column in Columns.Where(c => c.ColumnFilterDescriptor.DistinctFilter.DistinctValues.Any()))
+                {
+                    view.FilterDescriptors.Add(column.ColumnFilterDescriptor);
+                }
+                view.FilterDescriptors.ResumeNotifications();
             }
         }
 
@@ -840,9 +930,10 @@ namespace Telerik.Windows.Controls.GridView
     }
 
     /// <summary>
-    /// Holds a column's filter settings; the stand-in filters no rows with them.
+    /// Holds a column's filter settings. An item passes when its value in the column is one of the
+    /// distinct values; FieldFilter filters nothing.
     /// </summary>
-    public class ColumnFilterDescriptor : IColumnFilterDescriptor
+    public class ColumnFilterDescriptor : IColumnFilterDescriptor, IItemFilter
     {
         public ColumnFilterDescriptor(GridViewColumn column)
         {
@@ -854,6 +945,11 @@ namespace Telerik.Windows.Controls.GridView
         public DistinctValuesFilterDescriptor DistinctFilter { get; } = new DistinctValuesFilterDescriptor();
 
         public FieldFilterDescriptor FieldFilter { get; } = new FieldFilterDescriptor();
+
+        bool IItemFilter.Passes(object item)
+        {
+            return DistinctFilter.Passes(((GridViewBoundColumnBase)Column).GetValueForItem(item));
+        }
     }
 }
 

@@ -1,13 +1,15 @@
 // Compile-level stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve):
-// the filter descriptors and collection view of Telerik.Windows.Data that BetBotPro uses. They
-// hold the filter settings the program writes, but filter no rows: a QueryableCollectionView
-// shows every item of its source.
+// the filter descriptors and collection view of Telerik.Windows.Data that BetBotPro uses. A
+// QueryableCollectionView shows the items of its source that pass its FilterDescriptors (the
+// conditions of a data filter, the distinct values of grid columns), joined by their
+// LogicalOperator. Column field filters (FieldFilter) are held but filter nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 
 namespace Telerik.Windows.Data
@@ -16,8 +18,24 @@ namespace Telerik.Windows.Data
     {
     }
 
+    /// <summary>
+    /// A filter descriptor that tests items: each of the stand-in's own does.
+    /// </summary>
+    internal interface IItemFilter
+    {
+        bool Passes(object item);
+    }
+
     public enum FilterOperator
     {
+        IsEqualTo,
+        IsNotEqualTo,
+        IsLessThan,
+        IsLessThanOrEqualTo,
+        IsGreaterThan,
+        IsGreaterThanOrEqualTo,
+        Contains,
+        StartsWith,
     }
 
     public enum LogicalFilterOperator
@@ -34,9 +52,14 @@ namespace Telerik.Windows.Data
     {
     }
 
-    public class CompositeFilterDescriptorCollection : Collection<IFilterDescriptor>, INotifyPropertyChanged
+    /// <summary>
+    /// Filter descriptors joined by LogicalOperator. A change of the items is announced as a
+    /// reset, at once or, between SuspendNotifications and ResumeNotifications, once by the latter.
+    /// </summary>
+    public class CompositeFilterDescriptorCollection : Collection<IFilterDescriptor>, INotifyPropertyChanged, INotifyCollectionChanged
     {
         private FilterCompositionLogicalOperator logicalOperator;
+        private int suspended;
 
         public FilterCompositionLogicalOperator LogicalOperator
         {
@@ -50,17 +73,110 @@ namespace Telerik.Windows.Data
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
+
         public event EventHandler<ItemChangedEventArgs<IFilterDescriptor>> ItemChanged;
 
-        /// <summary>
-        /// Nothing is filtered, so there are no notifications to hold back.
-        /// </summary>
         public void SuspendNotifications()
         {
+            suspended++;
         }
 
         public void ResumeNotifications()
         {
+            suspended--;
+            OnChanged();
+        }
+
+        /// <summary>
+        /// True when item passes every filter descriptor (And) or one of them (Or), or there are none.
+        /// </summary>
+        internal bool Passes(object item)
+        {
+            if (Count == 0)
+            {
+                return true;
+            }
+            return LogicalOperator == FilterCompositionLogicalOperator.And
+                ? this.All(descriptor => ((IItemFilter)descriptor).Passes(item))
+                : this.Any(descriptor => ((IItemFilter)descriptor).Passes(item));
+        }
+
+        protected override void InsertItem(int index, IFilterDescriptor item)
+        {
+            base.InsertItem(index, item);
+            OnChanged();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            OnChanged();
+        }
+
+        protected override void SetItem(int index, IFilterDescriptor item)
+        {
+            base.SetItem(index, item);
+            OnChanged();
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            OnChanged();
+        }
+
+        private void OnChanged()
+        {
+            if (suspended == 0)
+            {
+                CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
+    }
+
+    /// <summary>
+    /// A condition on an item: its property Member compared with Value by Operator. The value is
+    /// first made the property's type; Contains and StartsWith compare the two as text, ignoring case.
+    /// </summary>
+    public class FilterDescriptor : IFilterDescriptor, IItemFilter
+    {
+        public string Member { get; set; }
+
+        public FilterOperator Operator { get; set; }
+
+        public object Value { get; set; }
+
+        bool IItemFilter.Passes(object item)
+        {
+            object actual = item.GetType().GetProperty(Member)?.GetValue(item, null);
+            string actualText = Convert.ToString(actual, CultureInfo.InvariantCulture);
+            string valueText = Convert.ToString(Value, CultureInfo.InvariantCulture);
+            if (Operator == FilterOperator.Contains)
+            {
+                return actualText.IndexOf(valueText, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+            if (Operator == FilterOperator.StartsWith)
+            {
+                return actualText.StartsWith(valueText, StringComparison.OrdinalIgnoreCase);
+            }
+            object value = actual != null && Value != null ? Convert.ChangeType(Value, actual.GetType(), CultureInfo.InvariantCulture) : Value;
+            int order = Comparer.Default.Compare(actual, value);
+            switch (Operator)
+            {
+                case FilterOperator.IsEqualTo:
+                    return order == 0;
+                case FilterOperator.IsNotEqualTo:
+                    return order != 0;
+                case FilterOperator.IsLessThan:
+                    return order < 0;
+                case FilterOperator.IsLessThanOrEqualTo:
+                    return order <= 0;
+                case FilterOperator.IsGreaterThan:
+                    return order > 0;
+                default:
+                    return order >= 0;
+            }
         }
     }
 
@@ -76,6 +192,15 @@ namespace Telerik.Windows.Data
         public void AddDistinctValue(object value)
         {
             distinctValues.Add(value);
+        }
+
+        /// <summary>
+        /// True when value is one of the distinct values, compared as text (so "" matches null).
+        /// </summary>
+        internal bool Passes(object value)
+        {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            return distinctValues.Any(distinct => Convert.ToString(distinct, CultureInfo.InvariantCulture) == text);
         }
     }
 
@@ -106,7 +231,9 @@ namespace Telerik.Windows.Data
     }
 
     /// <summary>
-    /// A view of every item of its source, passing on the source's collection changes.
+    /// A view of the items of its source that pass its FilterDescriptors. A change of the filters
+    /// is announced as a reset, and so is a change of the source while it is filtered; with no
+    /// filters the source's changes are passed on as they are.
     /// </summary>
     public class QueryableCollectionView : IEnumerable, INotifyCollectionChanged
     {
@@ -117,8 +244,10 @@ namespace Telerik.Windows.Data
             this.source = source;
             if (source is INotifyCollectionChanged notifying)
             {
-                notifying.CollectionChanged += (sender, e) => CollectionChanged?.Invoke(this, e);
+                notifying.CollectionChanged += (sender, e) => CollectionChanged?.Invoke(this, FilterDescriptors.Count == 0 ? e : new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
+            FilterDescriptors.CollectionChanged += (sender, e) => CollectionChanged?.Invoke(this, e);
+            FilterDescriptors.PropertyChanged += (sender, e) => CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -127,12 +256,17 @@ namespace Telerik.Windows.Data
 
         public int ItemCount
         {
-            get { return source.Cast<object>().Count(); }
+            get { return Items().Count(); }
         }
 
         public IEnumerator GetEnumerator()
         {
-            return source.GetEnumerator();
+            return Items().GetEnumerator();
+        }
+
+        private IEnumerable<object> Items()
+        {
+            return source.Cast<object>().Where(FilterDescriptors.Passes);
         }
     }
 }
