@@ -4,7 +4,7 @@
 // a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
 // RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
 // editor each. A grid's column distinct-value filters filter the QueryableCollectionView it shows;
-// RadDataFilter edits a list of conditions (it filters no Source). Dialogs (Alert, Confirm) are WPF
+// RadDataFilter edits a list of conditions, which filter a Source that is a view. Dialogs (Alert, Confirm) are WPF
 // message boxes, so callers get a modal answer; themes, desktop alerts, docking layouts, tree
 // searches and column field filters do nothing. It defines no ThemeName: that is the program's own enum.
 using System;
@@ -534,14 +534,20 @@ namespace Telerik.Windows.Controls
     /// Edits its FilterDescriptors: And or Or (their LogicalOperator), a button that adds a
     /// condition and, for each condition, a member (a property of Source's items), an operator, a
     /// value and a button that removes it. The value is the text typed made the member's type
-    /// (invariant culture), or none while the text is not one. Source itself is not filtered.
+    /// (invariant culture), or none while the text is not one. A Source that is a view (a grid's
+    /// Items) shows the items that pass the conditions.
     /// </summary>
     public class RadDataFilter : ContentControl
     {
         public RadDataFilter()
         {
             ViewModel = new DataFilterViewModel(FilterDescriptors);
-            FilterDescriptors.CollectionChanged += (sender, e) => ShowConditions();
+            FilterDescriptors.CollectionChanged += (sender, e) =>
+            {
+                ShowConditions();
+                FilterSource();
+            };
+            FilterDescriptors.PropertyChanged += (sender, e) => FilterSource();
             ShowConditions();
         }
 
@@ -576,9 +582,18 @@ namespace Telerik.Windows.Controls
             {
                 condition.Member = (string)member.SelectedItem;
                 SetConditionValue(condition, value.Text);
+                ConditionChanged();
             };
-            filterOperator.SelectionChanged += (sender, e) => condition.Operator = (FilterOperator)filterOperator.SelectedItem;
-            value.TextChanged += (sender, e) => SetConditionValue(condition, value.Text);
+            filterOperator.SelectionChanged += (sender, e) =>
+            {
+                condition.Operator = (FilterOperator)filterOperator.SelectedItem;
+                ConditionChanged();
+            };
+            value.TextChanged += (sender, e) =>
+            {
+                SetConditionValue(condition, value.Text);
+                ConditionChanged();
+            };
             remove.Click += (sender, e) => FilterDescriptors.Remove(condition);
             return new StackPanel { Orientation = Orientation.Horizontal, Children = { member, filterOperator, value, remove } };
         }
@@ -593,6 +608,23 @@ namespace Telerik.Windows.Controls
             catch (Exception)
             {
                 condition.Value = null;
+            }
+        }
+
+        private void ConditionChanged()
+        {
+            FilterSource();
+            FilterDescriptors.OnItemChanged();
+        }
+
+        /// <summary>
+        /// A Source that is a view keeps the items that pass the conditions.
+        /// </summary>
+        private void FilterSource()
+        {
+            if (Source is System.ComponentModel.ICollectionView view)
+            {
+                view.Filter = FilterDescriptors.Passes;
             }
         }
 

@@ -54,7 +54,8 @@ namespace Telerik.Windows.Data
 
     /// <summary>
     /// Filter descriptors joined by LogicalOperator. A change of the items is announced as a
-    /// reset, at once or, between SuspendNotifications and ResumeNotifications, once by the latter.
+    /// reset and a change of Count, at once or, between SuspendNotifications and
+    /// ResumeNotifications, once by the latter.
     /// </summary>
     public class CompositeFilterDescriptorCollection : Collection<IFilterDescriptor>, INotifyPropertyChanged, INotifyCollectionChanged
     {
@@ -131,7 +132,16 @@ namespace Telerik.Windows.Data
             if (suspended == 0)
             {
                 CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Count)));
             }
+        }
+
+        /// <summary>
+        /// Announces that a condition of the collection was edited.
+        /// </summary>
+        internal void OnItemChanged()
+        {
+            ItemChanged?.Invoke(this, new ItemChangedEventArgs<IFilterDescriptor>());
         }
     }
 
