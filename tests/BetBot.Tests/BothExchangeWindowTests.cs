@@ -10,21 +10,13 @@ using Xunit;
 namespace BetBot.Tests
 {
     /// <summary>
-    /// The live window of ExchangeWindow with EXCHANGE = BOTH, signed in on both exchanges, given the
-    /// day's pairs of the Betfair races 201 and 202 with their Betdaq markets: the "market" rows of
-    /// mapping&lt;day&gt;.txt that the program reads (nothing in it writes them; README). It runs in a
-    /// test process of its own (the README's test command).
+    /// The live window of ExchangeWindow with EXCHANGE = BOTH, signed in on both exchanges. It runs
+    /// in a test process of its own (the README's test command).
     /// </summary>
     public sealed class BothExchangeWindow : ExchangeWindow
     {
         public BothExchangeWindow() : base("BOTH")
         {
-        }
-
-        protected override void BeforeLoad()
-        {
-            File.WriteAllLines(Directory + "mapping" + Utilities.GetDateSuffix() + ".txt",
-                new[] { 201, 202 }.Select(race => "\"market\";\"" + race + "\";\"" + (ExchangeServer.Exchange.BetdaqIds + race) + "\""));
         }
     }
 
@@ -44,10 +36,11 @@ namespace BetBot.Tests
         }
 
         /// <summary>
-        /// Load Races filled the grid with the Betfair races, once. The program fetches the runners
-        /// of both exchanges, pairs Betdaq's "Trap 1" with Betfair's "1. Swift Flyer" and writes the
-        /// pair into mapping&lt;day&gt;.txt. Betdaq's prices of the paired race reach the program:
-        /// once race 201 is ticked, its favourite column lists the runner whose prices cross between
+        /// Load Races filled the grid with the Betfair races, once, and the program paired race 201
+        /// with its Betdaq market in mapping&lt;day&gt;.txt (Romford's, not Hove's off at the same
+        /// time). It fetches the runners of both exchanges, pairs Betdaq's "Trap 1" with Betfair's
+        /// "1. Swift Flyer" and writes that pair there too. Betdaq's prices of the paired race reach
+        /// the program: once race 201 is ticked, its favourite column lists the runner whose prices cross between
         /// the exchanges, "1. Swift Flyer" (3.20 to back and 3.25 to lay on Betfair, 3.50 and 3.55
         /// on Betdaq), with Betfair's lay and Betdaq's back price, then Betdaq's lay and Betfair's
         /// back price; pressed in the races grid, it opens its selections grid with each runner's
@@ -60,7 +53,8 @@ namespace BetBot.Tests
         {
             int betdaqRunner = ExchangeServer.Exchange.BetdaqIds + 2011;
             string mapping = window.Directory + "mapping" + Utilities.GetDateSuffix() + ".txt", log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
-            Assert.Equal(new[] { "201", "202", "203" }, Form1.mainGrid2.Rows.Select(r => r.Cells["marketId"]).OrderBy(id => id));
+            Assert.Equal(new[] { "201", "202", "203" }, window.Do(() => Form1.mainGrid2.Rows.Select(r => r.Cells["marketId"]).OrderBy(id => id).ToArray()));
+            Assert.True(Window.WaitFor(() => File.Exists(mapping) && File.ReadAllText(mapping).Contains("\"market\";\"201\";\"" + (ExchangeServer.Exchange.BetdaqIds + 201) + "\"")));
             Assert.True(Window.WaitFor(() => File.ReadAllText(mapping).Contains("\"selection\";\"2011\";\"" + betdaqRunner + "\"")));
 
             window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);

@@ -17,10 +17,10 @@ namespace BetBot.Tests
     /// The main window live (RELIVE=0) against the exchange stand-in (stubs/ExchangeServer) on a
     /// free port of 127.0.0.1, signed in on Betfair and Betdaq the way frmLogin's Login leaves the
     /// program once its licence check has passed, with the races loaded: greyhound races 201
-    /// and 202, the favourite at 3.2 (at 3.5 on Betdaq in 201), off a minute and a half after the
-    /// stand-in starts and resulted ten seconds later, and 203, off after half an hour. It runs in
-    /// a test process of its own (the README's test command): a window left by another collection
-    /// shares the program's statics with it.
+    /// (Romford) and 202 (Hove), the favourite at 3.2 (at 3.5 on Betdaq in 201), off a minute and
+    /// a half after the stand-in starts and resulted ten seconds later, and 203 (Romford), off after
+    /// half an hour. It runs in a test process of its own (the README's test command): a window left
+    /// by another collection shares the program's statics with it.
     /// </summary>
     public class ExchangeWindow : Window
     {
@@ -34,7 +34,7 @@ namespace BetBot.Tests
         {
             File.WriteAllText(Directory + "races.txt",
                 "201;UK;4339;GBR;Romfd;Romford;A1 480m;1.5;2011=1. Swift Flyer@3.2@3.5|2012=2. Misty Larch@3.8|2013=3. Fire Height@5.5|2014=4. Kilara Lad@7\n" +
-                "202;UK;4339;GBR;Romfd;Romford;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n" +
+                "202;UK;4339;GBR;Hove;Hove;A2 480m;1.5;2021=1. Jaxon Bolt@3.2|2022=2. King Turbo@3.8|2023=3. Tyrur Rita@5.5|2024=4. Savana Pearl@7\n" +
                 "203;UK;4339;GBR;Romfd;Romford;A3 480m;30;2031=1. Droopys Hill@3.2|2032=2. Ballymac Ace@3.8|2033=3. Coolavanny Rob@5.5|2034=4. Lenson Fox@7\n");
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -68,16 +68,8 @@ namespace BetBot.Tests
             };
 
             Open();
-            BeforeLoad();
             Click("ReloadButton");
             Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
-        }
-
-        /// <summary>
-        /// What the window is given before its races are loaded.
-        /// </summary>
-        protected virtual void BeforeLoad()
-        {
         }
 
         public override void Dispose()
@@ -114,7 +106,9 @@ namespace BetBot.Tests
             string log = window.Directory + "log" + Utilities.GetDateSuffix() + ".txt";
             window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
             window.Click("StartButton");
-            Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("MatchedBets\t201\t"))));
+            // The bot bets shortly before the off: the wait lasts until a minute past it.
+            int toTheOff = (int)Math.Ceiling((window.Server.Exchange.Markets.Single(m => m.Id == 201).Start - DateTime.UtcNow).TotalMinutes);
+            Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("MatchedBets\t201\t")), Math.Max(toTheOff, 0) + 1));
 
             Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
             string[] lines = File.ReadAllLines(log);

@@ -152,5 +152,23 @@ namespace BetBot.Tests
             Assert.Equal(new[] { "marketId;winner", "101;1. Dog\\; Trap", "102;" }, File.ReadAllLines("data20240305.txt"));
             Assert.Contains("<th>Market</th><th>Winner</th>", File.ReadAllText("data20240305.xls"));
         }
+
+        /// <summary>
+        /// The mapping pass (EXCHANGE = BOTH) where two Betdaq markets share a Betfair race's start:
+        /// Romford's goes with "Romfd", and a race whose venue both hold (Monmore's win and place
+        /// markets) is left unpaired.
+        /// </summary>
+        [Fact]
+        public void ATieOfBetdaqMarketsIsDecidedByTheVenueOrLeftUnpaired()
+        {
+            string day = Utilities.GetDateSuffix(), race = "\"{0}\";\"{1}\";\"14/12/2026 {2}:00\";\" \";\"G\";\"UK\";\"1\"\n";
+            File.WriteAllText("races" + day + ".txt", string.Format(race, 101, "Romfd", "14:51") + string.Format(race, 102, "Monm", "15:00"));
+            File.WriteAllText("races_bq" + day + ".txt", string.Format(race, 7000109, "14:51 Hove", "14:51") + string.Format(race, 7000101, "14:51 Romford", "14:51")
+                + string.Format(race, 7000102, "15:00 Monmore", "15:00") + string.Format(race, 7000108, "15:00 Monmore (Place)", "15:00"));
+
+            ExchangesMapping.Map();
+
+            Assert.Equal(new[] { "\"market\";\"101\";\"7000101\"" }, File.ReadAllLines("mapping" + day + ".txt"));
+        }
     }
 }

@@ -283,6 +283,7 @@ namespace CSharpAPI5
                 DataTable dt = ReadRacesFromFile(false);
                 if (betfair == null)
                 {
+                    ExchangesMapping.Map();
                     ReadMapping();
                 }
 

@@ -568,6 +568,9 @@ namespace CSharpAPI5
         public static string stri = "";
         static bool readallprops = true;
         static int counteventtypes = 0;
+        // With BOTH, the races loads (Betfair, Betdaq) not yet done: the later to end pairs the races,
+        // and the runners are fetched once both are done, with the pairs known.
+        static int racesLoadsRunning = 0;
 
         private static string[] timeservers = new string[] {
 			"0.europe.pool.ntp.org",

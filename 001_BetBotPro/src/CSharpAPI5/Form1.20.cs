@@ -60,7 +60,7 @@ namespace CSharpAPI5
                         else
                             Invoke(new StopButton_ClickDelegate(StopButton_Click), null, null);
                     }
-                    if (!relive && !runnerNamesProcedureRunning && mainGrid2.Rows.Exists(r => !AllRunners.ContainsKey(int.Parse(r.Cells["0"]))))
+                    if (!relive && !runnerNamesProcedureRunning && racesLoadsRunning <= 0 && mainGrid2.Rows.Exists(r => !AllRunners.ContainsKey(int.Parse(r.Cells["0"]))))
                     {
                         runnerNamesProcedureRunning = true;
                         threadNames = new Thread(GetRunnerNames) { IsBackground = true };
@@ -416,6 +416,8 @@ namespace CSharpAPI5
             }
             if (betfair == false)
                 Invoke(new MethodInvoker(ActAfterRaceReloadFromAPI));
+            else
+                Invoke(new MethodInvoker(delegate { if (racesLoadsRunning == 1) { ExchangesMapping.Map(); ReadMapping(); } racesLoadsRunning--; }));
         }
     }
 }

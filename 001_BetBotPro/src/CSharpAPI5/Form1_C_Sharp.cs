@@ -657,6 +657,7 @@ namespace CSharpAPI5
                 }
                 if (detailed == false)
                 {
+                    racesLoadsRunning = betfair == null ? 2 : 0;
                     // betfair is a nullable bool. True loads through GetEventTypesTask, false
                     // through the _readonlyAgent handler, and null starts both.
                     if (betfair == true || betfair == null)
@@ -801,10 +802,14 @@ namespace CSharpAPI5
                 marketsMap = new Dictionary<int, int?>();
                 marketsMap_rev = new Dictionary<int, int?>();
                 selectionsMap = new Dictionary<int, int?>();
-                // With BOTH the day's pairs are read again, as the program's start reads them.
+                // With BOTH the day's pairs are read again, as the program's start reads them; the
+                // later of the Betfair and Betdaq loads first pairs the day's races.
                 if (betfair == null)
                 {
+                    if (racesLoadsRunning <= 1)
+                        ExchangesMapping.Map();
                     ReadMapping();
+                    racesLoadsRunning--;
                 }
 
                 countLossesInFibonacci = 0;
