@@ -69,7 +69,9 @@ namespace BetBot.Tests
 
             Open();
             Click("ReloadButton");
-            Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202)));
+            // The load pumps the window's messages while it fills the grid, with Start disabled
+            // until it ends: a press before that is lost.
+            Assert.True(WaitFor(() => Form1.rowsmap.ContainsKey(201) && Form1.rowsmap.ContainsKey(202) && Do(() => Find<Button>("StartButton").Enabled)));
         }
 
         public override void Dispose()
