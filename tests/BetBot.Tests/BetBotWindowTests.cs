@@ -82,6 +82,10 @@ namespace BetBot.Tests
             System.IO.Directory.CreateDirectory(Directory);
             // The window's timers wait on it from pool threads; Mono adds pool threads slowly.
             ThreadPool.SetMinThreads(64, 64);
+            // With no sound device, Mono's sounds never end and each spins a core for the rest of
+            // the run (the window sounds a market's opening): ALSA plays to a null device instead.
+            File.WriteAllText(Directory + "null-sound.conf", "pcm.!default { type null }\n");
+            Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Directory + "null-sound.conf");
             Settings1.Default.Reload();
             Settings1.Default.EXCHANGE = "BETFAIR";
             Settings1.Default.BET_TYPE = "L";
