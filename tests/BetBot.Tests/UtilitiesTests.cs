@@ -155,20 +155,20 @@ namespace BetBot.Tests
 
         /// <summary>
         /// The mapping pass (EXCHANGE = BOTH) where two Betdaq markets share a Betfair race's start:
-        /// Romford's goes with "Romfd", and a race whose venue both hold (Monmore's win and place
-        /// markets) is left unpaired.
+        /// Romford's goes with "Romfd", and Monmore's win and place markets (both at its venue) go
+        /// with the race's own win and place markets by their number of winners.
         /// </summary>
         [Fact]
-        public void ATieOfBetdaqMarketsIsDecidedByTheVenueOrLeftUnpaired()
+        public void ATieOfBetdaqMarketsIsDecidedByTheVenueAndTheNumberOfWinners()
         {
-            string day = Utilities.GetDateSuffix(), race = "\"{0}\";\"{1}\";\"14/12/2026 {2}:00\";\" \";\"G\";\"UK\";\"1\"\n";
-            File.WriteAllText("races" + day + ".txt", string.Format(race, 101, "Romfd", "14:51") + string.Format(race, 102, "Monm", "15:00"));
-            File.WriteAllText("races_bq" + day + ".txt", string.Format(race, 7000109, "14:51 Hove", "14:51") + string.Format(race, 7000101, "14:51 Romford", "14:51")
-                + string.Format(race, 7000102, "15:00 Monmore", "15:00") + string.Format(race, 7000108, "15:00 Monmore (Place)", "15:00"));
+            string day = Utilities.GetDateSuffix(), race = "\"{0}\";\"{1}\";\"14/12/2026 {2}:00\";\" \";\"G\";\"UK\";\"{3}\"\n";
+            File.WriteAllText("races" + day + ".txt", string.Format(race, 101, "Romfd", "14:51", 1) + string.Format(race, 102, "Monm", "15:00", 1) + string.Format(race, 103, "Monm (Place)", "15:00", 2));
+            File.WriteAllText("races_bq" + day + ".txt", string.Format(race, 7000109, "14:51 Hove", "14:51", 1) + string.Format(race, 7000101, "14:51 Romford", "14:51", 1)
+                + string.Format(race, 7000102, "15:00 Monmore", "15:00", 1) + string.Format(race, 7000108, "15:00 Monmore (Place)", "15:00", 2));
 
             ExchangesMapping.Map();
 
-            Assert.Equal(new[] { "\"market\";\"101\";\"7000101\"" }, File.ReadAllLines("mapping" + day + ".txt"));
+            Assert.Equal(new[] { "\"market\";\"101\";\"7000101\"", "\"market\";\"102\";\"7000102\"", "\"market\";\"103\";\"7000108\"" }, File.ReadAllLines("mapping" + day + ".txt"));
         }
     }
 }

@@ -22,7 +22,8 @@ namespace CSharpAPI5.Utils
         /// <summary>
         /// For the selected day whose races&lt;day&gt;.txt (Betfair) and races_bq&lt;day&gt;.txt (Betdaq)
         /// are both there: each Betfair race with no "market" row in mapping&lt;day&gt;.txt yet is
-        /// paired with the Betdaq market that has its start time, sport and region; where more than
+        /// paired with the Betdaq market that has its start time, sport, region and number of winners
+        /// (so a win market goes with a win market, a place market with a place market); where more than
         /// one has them, with the one whose name holds the first three letters of the race's name
         /// (its venue), and with none where that still leaves more than one. Each pair is appended
         /// as the "market" row that ReadMapping reads.
@@ -41,7 +42,7 @@ namespace CSharpAPI5.Utils
                     if (pairs.Select().Any(p => p[0].Equals("market") && p[1].Equals(race[0])))
                         continue;
                     string venue = race[1].ToString().Substring(0, Math.Min(3, race[1].ToString().Length));
-                    DataRow[] fits = markets.Where(m => m[2].Equals(race[2]) && m[4].Equals(race[4]) && m[5].Equals(race[5])).ToArray();
+                    DataRow[] fits = markets.Where(m => m[2].Equals(race[2]) && m[4].Equals(race[4]) && m[5].Equals(race[5]) && m[6].Equals(race[6])).ToArray();
                     if (fits.Length > 1)
                         fits = fits.Where(m => m[1].ToString().IndexOf(venue, StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
                     if (fits.Length == 1)
