@@ -3,10 +3,11 @@
 // WeldeRex and their .xaml use. Each control derives from the nearest WPF control, and each property
 // a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
 // RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
-// editor each. A grid's column distinct-value filters filter the QueryableCollectionView it shows;
+// editor each. A grid column's filter (distinct values, field conditions) is in the grid's
+// FilterDescriptors while active, and they filter the QueryableCollectionView it shows;
 // RadDataFilter edits a list of conditions, which filter a Source that is a view. Dialogs (Alert, Confirm) are WPF
 // message boxes, so callers get a modal answer; themes, desktop alerts, docking layouts, tree
-// searches and column field filters do nothing. It defines no ThemeName: that is the program's own enum.
+// searches do nothing. It defines no ThemeName: that is the program's own enum.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -422,6 +423,11 @@ namespace Telerik.Windows.Controls
 
         internal DataGridTextColumn DataGridColumn { get; } = new DataGridTextColumn();
 
+        /// <summary>
+        /// The grid whose Columns hold this column.
+        /// </summary>
+        internal GridView.GridViewDataControl DataControl { get; set; }
+
         public string UniqueName { get; set; }
 
         public object Header
@@ -452,8 +458,12 @@ namespace Telerik.Windows.Controls
             get { return columnFilterDescriptor ?? (columnFilterDescriptor = new GridView.ColumnFilterDescriptor(this)); }
         }
 
+        /// <summary>
+        /// Drops the column's filter, and takes it out of its grid's FilterDescriptors.
+        /// </summary>
         public void ClearFilters()
         {
+            DataControl?.FilterDescriptors.Remove(columnFilterDescriptor);
             columnFilterDescriptor = null;
         }
     }
@@ -900,10 +910,10 @@ namespace Telerik.Windows.Controls.GridView
         }
 
         /// <summary>
-        /// Gives a QueryableCollectionView source the columns' distinct-value filters (each a
-        /// column's values Or'ed, the columns And'ed), so it and the rows shown from it keep the
-        /// items that pass. Done when the source is set and when FilterDescriptors change or
-        /// resume their notifications.
+        /// Gives a QueryableCollectionView source the grid's FilterDescriptors (among them each
+        /// column's active filter; all And'ed), so it and the rows shown from it keep the items
+        /// that pass. Done when the source is set and when FilterDescriptors change or resume
+        /// their notifications.
         /// </summary>
         private void FilterItemsSource()
         {
@@ -912,9 +922,9 @@ namespace Telerik.Windows.Controls.GridView
             {
                 view.FilterDescriptors.SuspendNotifications();
                 view.FilterDescriptors.Clear();
-                foreach (GridViewColumn column in Columns.Where(c => c.ColumnFilterDescriptor.DistinctFilter.DistinctValues.Any()))
+                foreach (IFilterDescriptor filter in FilterDescriptors)
                 {
-                    view.FilterDescriptors.Add(column.ColumnFilterDescriptor);
+                    view.FilterDescriptors.Add(filter);
                 }
                 view.FilterDescriptors.ResumeNotifications();
             }
@@ -925,6 +935,7 @@ namespace Telerik.Windows.Controls.GridView
             base.Columns.Clear();
             foreach (GridViewColumn column in Columns)
             {
+                column.DataControl = this;
                 base.Columns.Add(column.DataGridColumn);
             }
         }
@@ -965,13 +976,17 @@ namespace Telerik.Windows.Controls.GridView
 
     /// <summary>
     /// Holds a column's filter settings. An item passes when its value in the column is one of the
-    /// distinct values; FieldFilter filters nothing.
+    /// distinct values (if any are chosen) and passes FieldFilter. Once a distinct value is added
+    /// or a field condition gets a value, the descriptor is in its column's grid's FilterDescriptors.
     /// </summary>
     public class ColumnFilterDescriptor : IColumnFilterDescriptor, IItemFilter
     {
         public ColumnFilterDescriptor(GridViewColumn column)
         {
             Column = column;
+            DistinctFilter.Changed += ShowInGrid;
+            FieldFilter.Filter1.Changed += ShowInGrid;
+            FieldFilter.Filter2.Changed += ShowInGrid;
         }
 
         public GridViewColumn Column { get; }
@@ -982,7 +997,29 @@ namespace Telerik.Windows.Controls.GridView
 
         bool IItemFilter.Passes(object item)
         {
-            return DistinctFilter.Passes(((GridViewBoundColumnBase)Column).GetValueForItem(item));
+            object value = ((GridViewBoundColumnBase)Column).GetValueForItem(item);
+            return (!DistinctFilter.DistinctValues.Any() || DistinctFilter.Passes(value)) && FieldFilter.Passes(value);
+        }
+
+        /// <summary>
+        /// Puts the descriptor in its column's grid's FilterDescriptors while it is active, and
+        /// takes it out when it is not.
+        /// </summary>
+        private void ShowInGrid()
+        {
+            CompositeFilterDescriptorCollection gridFilters = Column.DataControl?.FilterDescriptors;
+            bool active = DistinctFilter.DistinctValues.Any() || FieldFilter.Filter1.IsActive || FieldFilter.Filter2.IsActive;
+            if (gridFilters != null && active != gridFilters.Contains(this))
+            {
+                if (active)
+                {
+                    gridFilters.Add(this);
+                }
+                else
+                {
+                    gridFilters.Remove(this);
+                }
+            }
         }
     }
 }

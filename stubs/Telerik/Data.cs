@@ -2,7 +2,7 @@
 // the filter descriptors and collection view of Telerik.Windows.Data that BetBotPro uses. A
 // QueryableCollectionView shows the items of its source that pass its FilterDescriptors (the
 // conditions of a data filter, the distinct values of grid columns), joined by their
-// LogicalOperator. Column field filters (FieldFilter) are held but filter nothing.
+// LogicalOperator; a grid column's filter passes its distinct values and its active field filters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -40,6 +40,8 @@ namespace Telerik.Windows.Data
 
     public enum LogicalFilterOperator
     {
+        And,
+        Or,
     }
 
     public enum FilterCompositionLogicalOperator
@@ -159,20 +161,29 @@ namespace Telerik.Windows.Data
 
         bool IItemFilter.Passes(object item)
         {
-            object actual = item.GetType().GetProperty(Member)?.GetValue(item, null);
+            return Compare(item.GetType().GetProperty(Member)?.GetValue(item, null), Operator, Value, false);
+        }
+
+        /// <summary>
+        /// True when actual stands to value (made actual's type) as filterOperator says; Contains and
+        /// StartsWith compare them as text, ignoring case unless isCaseSensitive.
+        /// </summary>
+        internal static bool Compare(object actual, FilterOperator filterOperator, object value, bool isCaseSensitive)
+        {
             string actualText = Convert.ToString(actual, CultureInfo.InvariantCulture);
-            string valueText = Convert.ToString(Value, CultureInfo.InvariantCulture);
-            if (Operator == FilterOperator.Contains)
+            string valueText = Convert.ToString(value, CultureInfo.InvariantCulture);
+            StringComparison comparison = isCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            if (filterOperator == FilterOperator.Contains)
             {
-                return actualText.IndexOf(valueText, StringComparison.OrdinalIgnoreCase) >= 0;
+                return actualText.IndexOf(valueText, comparison) >= 0;
             }
-            if (Operator == FilterOperator.StartsWith)
+            if (filterOperator == FilterOperator.StartsWith)
             {
-                return actualText.StartsWith(valueText, StringComparison.OrdinalIgnoreCase);
+                return actualText.StartsWith(valueText, comparison);
             }
-            object value = actual != null && Value != null ? Convert.ChangeType(Value, actual.GetType(), CultureInfo.InvariantCulture) : Value;
-            int order = Comparer.Default.Compare(actual, value);
-            switch (Operator)
+            object converted = actual != null && value != null ? Convert.ChangeType(value, actual.GetType(), CultureInfo.InvariantCulture) : value;
+            int order = Comparer.Default.Compare(actual, converted);
+            switch (filterOperator)
             {
                 case FilterOperator.IsEqualTo:
                     return order == 0;
@@ -199,9 +210,15 @@ namespace Telerik.Windows.Data
             get { return distinctValues; }
         }
 
+        /// <summary>
+        /// Raised when a distinct value is added.
+        /// </summary>
+        internal event Action Changed;
+
         public void AddDistinctValue(object value)
         {
             distinctValues.Add(value);
+            Changed?.Invoke();
         }
 
         /// <summary>
@@ -221,10 +238,23 @@ namespace Telerik.Windows.Data
         public OperatorValueFilterDescriptor Filter2 { get; } = new OperatorValueFilterDescriptor();
 
         public LogicalFilterOperator LogicalOperator { get; set; }
+
+        /// <summary>
+        /// True when value passes the active conditions (both under And, one under Or), or none is active.
+        /// </summary>
+        internal bool Passes(object value)
+        {
+            OperatorValueFilterDescriptor[] active = new[] { Filter1, Filter2 }.Where(filter => filter.IsActive).ToArray();
+            return active.Length == 0 || (LogicalOperator == LogicalFilterOperator.And
+                ? active.All(filter => FilterDescriptor.Compare(value, filter.Operator, filter.Value, filter.IsCaseSensitive))
+                : active.Any(filter => FilterDescriptor.Compare(value, filter.Operator, filter.Value, filter.IsCaseSensitive)));
+        }
     }
 
     public class OperatorValueFilterDescriptor
     {
+        private object value;
+
         /// <summary>
         /// A condition is active once it has a value.
         /// </summary>
@@ -235,9 +265,22 @@ namespace Telerik.Windows.Data
 
         public FilterOperator Operator { get; set; }
 
-        public object Value { get; set; }
+        /// <summary>
+        /// Setting it raises Changed.
+        /// </summary>
+        public object Value
+        {
+            get { return value; }
+            set
+            {
+                this.value = value;
+                Changed?.Invoke();
+            }
+        }
 
         public bool IsCaseSensitive { get; set; }
+
+        internal event Action Changed;
     }
 
     /// <summary>
