@@ -245,9 +245,8 @@ namespace Telerik.Windows.Data
         internal bool Passes(object value)
         {
             OperatorValueFilterDescriptor[] active = new[] { Filter1, Filter2 }.Where(filter => filter.IsActive).ToArray();
-            return active.Length == 0 || (LogicalOperator == LogicalFilterOperator.And
-                ? active.All(filter => FilterDescriptor.Compare(value, filter.Operator, filter.Value, filter.IsCaseSensitive))
-                : active.Any(filter => FilterDescriptor.Compare(value, filter.Operator, filter.Value, filter.IsCaseSensitive)));
+            Func<OperatorValueFilterDescriptor, bool> passes = filter => FilterDescriptor.Compare(value, filter.Operator, filter.Value, filter.IsCaseSensitive);
+            return active.Length == 0 || (LogicalOperator == LogicalFilterOperator.And ? active.All(passes) : active.Any(passes));
         }
     }
 
