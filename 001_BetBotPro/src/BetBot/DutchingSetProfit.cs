@@ -190,7 +190,7 @@ namespace BetBot
 
                 // A zero book means no prices were usable. Otherwise perc is a percentage, so a
                 // book of 0.75 is compared as 75 against the 120 default.
-                if (p == 0 || p > this.perc)
+                if (p == 0 || p >= 100.0 || p > this.perc)
                 {
                     res[Form1.NO_BET_DUTCHING_OUTSIDE_BOOK] = false;
                     return res;
