@@ -20,6 +20,7 @@ namespace BetBot
                                                                                              { "7523", "Regular Time Match Odds" }, { "7524", "." },  { "61420", "" }, {"468328", "." }, { "998917", "" },
                                                                                              { "2152880", "." } };
         public enum Appearance { INACTIVE, ACTIVE, HIDDEN };
+        private int pendingExpansions = 0;
 
         public FormMarkets()
         {
@@ -123,7 +124,7 @@ namespace BetBot
             foreach (var ettypeentry in etypes)
             {
                 // Only sports with nothing cached are requested. The completion step adds markets
-                // from this same list.
+                // from every sport in etypes, cached or fetched.
                 if (Form1.AllMarkets.ContainsKey(ettypeentry) && Form1.AllMarkets[ettypeentry].Count == 0)
                     tofetch.Add(int.Parse(ettypeentry));
             }
@@ -139,7 +140,7 @@ namespace BetBot
             };
             WinformsAsyncHelper.ExecuteAsync(this, tempdel, delegate ()
             {
-                foreach (var eventtype in tofetch)
+                foreach (var eventtype in etypes)
                 {
                     if (Form1.AllMarkets.ContainsKey(eventtype.ToString()))
                     {
@@ -191,8 +192,13 @@ namespace BetBot
             {
                 GetAllMarketsBothExchanges(new int?[] { int.Parse(tn.Name) });
             };
+            pendingExpansions++;
+            Loadbutton.Enabled = false;
             WinformsAsyncHelper.ExecuteAsync(treeView1, tempdel, pnode, delegate (TreeNode node)
             {
+                pendingExpansions--;
+                if (pendingExpansions == 0 && Cancelbutton.Enabled)
+                    Loadbutton.Enabled = true;
                 if (node.Nodes.ContainsKey("-1"))
                 {
                     node.Nodes.RemoveByKey("-1");
