@@ -212,7 +212,7 @@ namespace BetBot
 
         public static bool IsAvailable(InstanceInfo info) // can be loaded
         {
-            if (info != null)
+            if (info != null && !string.IsNullOrEmpty(info.Directory))
             {
                 string path = InstanceInfo.GetAbsolutePath(info.Directory);
                 if (info != null && Directory.Exists(path))
