@@ -344,6 +344,7 @@ namespace BetBot
             schedule_reload_at_profit.TabIndex = 10;
             schedule_reload_at_profit.Text = "Reload races after profit target hit";
             schedule_reload_at_profit.UseVisualStyleBackColor = true;
+            schedule_reload_at_profit.CheckedChanged += new EventHandler(check_after_profit_CheckedChanged);
             schedule_reload_at_loss.AutoSize = true;
             schedule_reload_at_loss.Location = new System.Drawing.Point(12, 58);
             schedule_reload_at_loss.Name = "schedule_reload_at_loss";
@@ -351,6 +352,7 @@ namespace BetBot
             schedule_reload_at_loss.TabIndex = 11;
             schedule_reload_at_loss.Text = "Reload races after stop loss hit";
             schedule_reload_at_loss.UseVisualStyleBackColor = true;
+            schedule_reload_at_loss.CheckedChanged += new EventHandler(check_after_loss_CheckedChanged);
             label1.AutoSize = true;
             label1.Location = new System.Drawing.Point(160, 136);
             label1.Name = "label1";
