@@ -415,6 +415,7 @@ namespace BetBot.Stake_Plans
                 {
                     report["I_WINNERS"] = "0";
                     report["I_WIN_TO_REINVEST"] = "0";
+                    report["I_INCLUDE_LOSS"] = "0.00";
                     loss = 0;
                 }
             }
