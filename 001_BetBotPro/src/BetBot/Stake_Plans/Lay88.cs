@@ -146,7 +146,10 @@ namespace BetBot.Stake_Plans
             // Only keys that already exist as internal "I_" entries can be overwritten; other keys
             // are ignored.
             if (i_reports.Contains(kvp.Key) && report.ContainsKey(kvp.Key))
+            {
                 report[kvp.Key] = kvp.Value;
+                if (kvp.Key == "I_PERC") perc = double.Parse(kvp.Value, Form1.culture_GB);
+            }
         }
         public double[] sel_prices { protected get; set; }
         public double[] sel_stakes { get; protected set; }
