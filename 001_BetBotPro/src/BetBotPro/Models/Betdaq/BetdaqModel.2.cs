@@ -111,7 +111,7 @@ namespace BetBotPro.Models.Betdaq
                             SystemName = "",
                             SystemDisplayName = "",
                             EventDetails = "",
-                            UniqueId = timeNow.ToString() + mb.Status.ToString()
+                            UniqueId = timeNow.ToString() + mb.MarketId + mb.Status.ToString()
                         };
 
                         MarketEventsDict.AddOrUpdate(mEvent.UniqueId, mEvent, (key, oldValue) => mEvent);
@@ -139,7 +139,7 @@ namespace BetBotPro.Models.Betdaq
                             SystemName = "",
                             SystemDisplayName = "",
                             EventDetails = "",
-                            UniqueId = timeNow.ToString() + "INPLAY"
+                            UniqueId = timeNow.ToString() + mb.MarketId + "INPLAY"
                         };
 
                         MarketEventsDict.AddOrUpdate(mEvent.UniqueId, mEvent, (key, oldValue) => mEvent);

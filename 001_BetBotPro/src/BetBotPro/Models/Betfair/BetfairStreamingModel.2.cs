@@ -188,7 +188,7 @@ namespace BetBotPro.Models.Betfair
                                 SystemName = "",
                                 SystemDisplayName = "",
                                 EventDetails = "",
-                                UniqueId = marketSnap.Updated.ToString() + marketSnap.MarketDefinition.Status.ToString()
+                                UniqueId = marketSnap.Updated.ToString() + marketSnap.MarketId + marketSnap.MarketDefinition.Status.ToString()
                             };
                             MarketEvents mEvent = newEvent;
                             MarketEventsDict.AddOrUpdate(mEvent.UniqueId, mEvent, (key, oldValue) => mEvent);
@@ -219,7 +219,7 @@ namespace BetBotPro.Models.Betfair
                                         SystemName = "",
                                         SystemDisplayName = "",
                                         EventDetails = "",
-                                        UniqueId = marketSnap.Updated.ToString() + "INPLAY"
+                                        UniqueId = marketSnap.Updated.ToString() + marketSnap.MarketId + "INPLAY"
                                     };
                                     MarketEvents mEvent = newEvent;
                                     MarketEventsDict.AddOrUpdate(mEvent.UniqueId, mEvent, (key, oldValue) => mEvent);
