@@ -280,7 +280,8 @@ namespace BetBotPro.Models.Betdaq
                                     // so all systems share the same non-live starting balance.
                                     foreach (ControlSettings setting in SystemSettingsDict.ToArray().Select(x => x.Value).ToList())
                                     {
-                                        totalPLCum += Convert.ToDouble(setting.StakingPlan.StakingProgress.StakingStats.PLCum);
+                                        if (setting.StakingPlan != null && setting.StakingPlan.StakingProgress != null && setting.StakingPlan.StakingProgress.StakingStats != null)
+                                            totalPLCum += Convert.ToDouble(setting.StakingPlan.StakingProgress.StakingStats.PLCum);
                                     }
                                     targetBalance.SessionStartingBalance = Math.Round(User.TotalBalance + (double)totalPLCum, 2);
                                 }

@@ -586,7 +586,7 @@ namespace BetBotPro.Models.Betdaq
                                         string checkForReserve = "";
                                         if ((marketCatalogue.Runners[runnerIndexValue].Metadata != null) && (marketCatalogue.Runners[runnerIndexValue].Metadata.ContainsKey("JOCKEY_NAME")))
                                         {
-                                            checkForReserve = (marketCatalogue.Runners[runnerIndexValue].Metadata["JOCKEY_NAME"]).ToLower();
+                                            checkForReserve = marketCatalogue.Runners[runnerIndexValue].Metadata["JOCKEY_NAME"]?.ToLower() ?? "";
                                         }
                                         skipReservesGood = !(checkForRes.Contains("(res)")) && !(checkForReserve.Contains("reserve"));
                                         if (skipReservesGood)
@@ -765,7 +765,7 @@ namespace BetBotPro.Models.Betdaq
                     // bet passed.
                     BetToPlace betChanceOfWinning = new BetToPlace();
                     if (betLogic.BetsToPlaceList.Count > 0)
-                        betChanceOfWinning = currentSortedBetsToPlaceList.OrderByDescending(x => x.Size).First();
+                        betChanceOfWinning = betLogic.BetsToPlaceList.OrderByDescending(x => x.Size).First();
                     betLogic.SysCond.BSPLiability = bspLiability;
 
 
@@ -831,7 +831,7 @@ namespace BetBotPro.Models.Betdaq
 
                     betLogic.SysCond.MaxBookOfSelections = bookOfSelections <= system.MaxBookOfSelections;
 
-                    if (system.StakingPlan.StakingProgress != null && system.StakingPlan.StakingProgress.StakingStats != null)
+                    if (system.StakingPlan != null && system.StakingPlan.StakingProgress != null && system.StakingPlan.StakingProgress.StakingStats != null)
                     {
                         if (system.TrailingStop)
                         {
@@ -918,7 +918,8 @@ namespace BetBotPro.Models.Betdaq
                         double aggregateProfitLoss = 0;
                         foreach (ControlSettings cs in SystemSettingsDict.ToArray().Select(x => x.Value).ToList())
                         {
-                            aggregateProfitLoss += cs.StakingPlan.StakingProgress.StakingStats.PLCum;
+                            if (cs.StakingPlan != null && cs.StakingPlan.StakingProgress != null && cs.StakingPlan.StakingProgress.StakingStats != null)
+                                aggregateProfitLoss += cs.StakingPlan.StakingProgress.StakingStats.PLCum;
                         }
 
                         if (targetBalance.SessionStartingBalance == null)
