@@ -91,15 +91,15 @@ namespace BetBotPro.Models.Betdaq
 
         /// <summary>
         /// Worst-case result for one system: its current orders plus the bets still queued for it.
-        /// Runners are keyed by selection id alone, so all of the system's orders are pooled as one
-        /// set of runners. Unlike the method above, the result is not rounded.
+        /// Runners are keyed by market and selection id, and the worst outcome of each market is
+        /// added. Unlike the method above, the result is not rounded.
         /// </summary>
         private double CalculateLiabilityPerSystem(string systemName, List<BetToPlace> betsToPlaceList)
         {
             double returnValue = 0;
             try
             {
-                var localLiabilityPerMarketRunnerDict = new Dictionary<long, ProfitAndLossRunner>();
+                var localLiabilityPerMarketRunnerDict = new Dictionary<(string, long), ProfitAndLossRunner>();
                 // ToArray takes a snapshot, so the concurrent dictionaries may change while this
                 // runs.
                 var systemBetIdList = BetIdToSystem.ToArray().Where(x => x.Value == systemName).Select(x => x.Key).ToList();
@@ -114,10 +114,10 @@ namespace BetBotPro.Models.Betdaq
                         // only this branch counts them.
                         if (x.SizeRemaining.GetValueOrDefault(0) > 0)
                         {
-                            if (!localLiabilityPerMarketRunnerDict.TryGetValue((long)x.SelectionId, out ProfitAndLossRunner profitAndLossRunner))
+                            if (!localLiabilityPerMarketRunnerDict.TryGetValue((x.MarketId, (long)x.SelectionId), out ProfitAndLossRunner profitAndLossRunner))
                             {
                                 profitAndLossRunner = new ProfitAndLossRunner();
-                                localLiabilityPerMarketRunnerDict.Add((long)x.SelectionId, profitAndLossRunner);
+                                localLiabilityPerMarketRunnerDict.Add((x.MarketId, (long)x.SelectionId), profitAndLossRunner);
                             }
                             if (x.Side == Side.LAY)
                             {
@@ -132,10 +132,10 @@ namespace BetBotPro.Models.Betdaq
                         }
                         if (x.SizeMatched.GetValueOrDefault(0) > 0)
                         {
-                            if (!localLiabilityPerMarketRunnerDict.TryGetValue((long)x.SelectionId, out ProfitAndLossRunner profitAndLossRunner))
+                            if (!localLiabilityPerMarketRunnerDict.TryGetValue((x.MarketId, (long)x.SelectionId), out ProfitAndLossRunner profitAndLossRunner))
                             {
                                 profitAndLossRunner = new ProfitAndLossRunner();
-                                localLiabilityPerMarketRunnerDict.Add((long)x.SelectionId, profitAndLossRunner);
+                                localLiabilityPerMarketRunnerDict.Add((x.MarketId, (long)x.SelectionId), profitAndLossRunner);
                             }
                             if (x.Side == Side.LAY)
                             {
@@ -155,10 +155,10 @@ namespace BetBotPro.Models.Betdaq
                 {
                     foreach (var control in betsToPlaceList)
                     {
-                        if (!localLiabilityPerMarketRunnerDict.TryGetValue(control.SelectionId, out ProfitAndLossRunner profitAndLossRunner))
+                        if (!localLiabilityPerMarketRunnerDict.TryGetValue((control.MarketId, control.SelectionId), out ProfitAndLossRunner profitAndLossRunner))
                         {
                             profitAndLossRunner = new ProfitAndLossRunner();
-                            localLiabilityPerMarketRunnerDict.Add(control.SelectionId, profitAndLossRunner);
+                            localLiabilityPerMarketRunnerDict.Add((control.MarketId, control.SelectionId), profitAndLossRunner);
                         }
                         if (control.Side == Side.LAY)
                         {
@@ -174,18 +174,22 @@ namespace BetBotPro.Models.Betdaq
                     }
                 }
 
-                var localifLoseTotal = localLiabilityPerMarketRunnerDict.Values.Sum(x => x.ifLose);
-                // The starting value is the outcome where none of the runners wins.
-                returnValue = localifLoseTotal;
-                foreach (var control in localLiabilityPerMarketRunnerDict.Values)
+                foreach (var market in localLiabilityPerMarketRunnerDict.GroupBy(x => x.Key.Item1))
                 {
-                    // Same outcome test as above: the sum of all lose figures, with this runner's
-                    // lose figure replaced by its win figure.
-                    var ifWinAtThis = localifLoseTotal + control.ifWin - control.ifLose;
-                    if (ifWinAtThis < returnValue)
+                    var localifLoseTotal = market.Sum(x => x.Value.ifLose);
+                    // The starting value is the outcome where none of the runners wins.
+                    var worstifLose = localifLoseTotal;
+                    foreach (var control in market.Select(x => x.Value))
                     {
-                        returnValue = ifWinAtThis;
+                        // Same outcome test as above: the sum of all lose figures, with this runner's
+                        // lose figure replaced by its win figure.
+                        var ifWinAtThis = localifLoseTotal + control.ifWin - control.ifLose;
+                        if (ifWinAtThis < worstifLose)
+                        {
+                            worstifLose = ifWinAtThis;
+                        }
                     }
+                    returnValue += worstifLose;
                 }
             }
             catch (Exception exc)
@@ -260,12 +264,8 @@ namespace BetBotPro.Models.Betdaq
 
         private DateTime ConvertBetdaqTimeToUTCTime(DateTime betdaqTime)
         {
-            // UK time is "GMT Standard Time" on Windows and "Europe/London" elsewhere (Mono).
-            TimeZoneInfo timeUkZone = TimeZoneInfo.FindSystemTimeZoneById(Environment.OSVersion.Platform == PlatformID.Win32NT ? "GMT Standard Time" : "Europe/London");
-            // The input is read as machine-local time. ConvertTime returns the UK wall-clock value
-            // with Kind Unspecified, and ToUniversalTime then treats that value as local. On a
-            // machine set to UK time, the result is the input turned into UTC.
-            return TimeZoneInfo.ConvertTime(betdaqTime, TimeZoneInfo.Local, timeUkZone).ToUniversalTime();
+            // A UTC input is kept; local or unspecified input is read as machine-local time.
+            return betdaqTime.ToUniversalTime();
         }
 
         /// <summary>
