@@ -359,7 +359,7 @@ namespace BetBotPro.Models.Betdaq
                                                                             // all digits and hyphens are removed. For example,
                                                                             // "O'Reilly (IRE)" becomes "OReilly", matching the
                                                                             // Betdaq name with apostrophes stripped.
-                                                                            string trimmedRunnerName = Regex.Replace(runnerNode.InnerText.Replace("'", "").Split('(')[0], @"[\d-]+", string.Empty).Trim();
+                                                                            string trimmedRunnerName = Regex.Replace(WebUtility.HtmlDecode(runnerNode.InnerText).Replace("'", "").Split('(')[0], @"[\d-]+", string.Empty).Trim();
 
                                                                             foreach (Runner runner in marketBook.Runners)
                                                                             {
@@ -416,7 +416,7 @@ namespace BetBotPro.Models.Betdaq
                                             string eventName = timeEventName[1];
                                             HtmlAgilityPack.HtmlDocument htmlDoc = new HtmlAgilityPack.HtmlDocument();                                            
                                             htmlDoc.LoadHtml(response);
-                                            HtmlAgilityPack.HtmlNodeCollection htmlNodes = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='fixtures-grouped-by-meeting']").SelectNodes(".//div[contains(@class, 'country-filters-filter-')]");
+                                            HtmlAgilityPack.HtmlNodeCollection htmlNodes = htmlDoc.DocumentNode.SelectSingleNode("//div[@id='fixtures-grouped-by-meeting']")?.SelectNodes(".//div[contains(@class, 'country-filters-filter-')]");
 
                                             if (htmlNodes != null)
                                             {
@@ -461,7 +461,7 @@ namespace BetBotPro.Models.Betdaq
                                                                                     Match match = Regex.Match(firstLevelNodes[0].InnerText.RegexTextOnly(), @"\d+");
                                                                                     if (match.Success && Convert.ToInt32(match.Value) <= marketBook.NumberOfWinners)
                                                                                     {
-                                                                                        string trimmedRunnerName = Regex.Replace(firstLevelNodes[2].InnerText.Replace("'", "").Split('(')[0], @"[\d-]+", string.Empty).Trim();
+                                                                                        string trimmedRunnerName = Regex.Replace(WebUtility.HtmlDecode(firstLevelNodes[2].InnerText).Replace("'", "").Split('(')[0], @"[\d-]+", string.Empty).Trim();
 
                                                                                         foreach (Runner runner in marketBook.Runners)
                                                                                         {
