@@ -42,15 +42,22 @@ namespace BetBotPro.Models.Betdaq
                             newOrders = true;
                             // Update with confirmed result instead of provisional.
                             ClearedOrdersDict.AddOrUpdate(cos.BetId, cos, (key, oldValue) => cos);
-                            // Each bet id is counted once per market. If the provisional result
-                            // was already counted, this call leaves the market totals as they
-                            // were.
+                            // Each bet id is counted once per market. The provisional result is
+                            // taken out of the market totals first, so this call counts the
+                            // confirmed result.
+                            if (calculateMarketCommissionDict.TryGetValue(cos.MarketId, out CalculateMarketCommission pmc) && pmc.BetIdsProcessed.Remove(cos.BetId))
+                            {
+                                pmc.Profit -= os.Profit;
+                                if (os.Profit > 0.0)
+                                {
+                                    pmc.WinningProfitOnly -= os.Profit;
+                                }
+                            }
                             CalculateMarketCommission(cos);
                             if (calculateMarketCommissionDict.TryGetValue(cos.MarketId, out CalculateMarketCommission mc))
                             {
-                                // This holds the entry for the last bet handled. The same object
-                                // is passed to every staking plan update below, whatever its
-                                // market.
+                                // This holds the entry for the last bet handled. Each staking
+                                // plan update below looks up the entry for its own market.
                                 marketCommission = mc;
                             }
                             // Bets with no system mapping are stored and given commission, but
@@ -125,6 +132,10 @@ namespace BetBotPro.Models.Betdaq
                                     // This flag is written onto the shared entry before each call,
                                     // so each plan sees its own IncludeCommission setting when it
                                     // is called.
+                                    if (calculateMarketCommissionDict.TryGetValue(marketId, out CalculateMarketCommission groupMc))
+                                    {
+                                        marketCommission = groupMc;
+                                    }
                                     marketCommission.CommissionActive = settings.IncludeCommission;
                                     await settings.StakingPlan.UpdateResult(groupBetList, marketCommission);
                                 }

@@ -440,6 +440,16 @@ namespace BetBotPro.Models.Betfair
                                     //new final result
                                     ClearedOrdersDict.AddOrUpdate(co.BetId, co, (key, oldValue) => co);
 
+                                    // The provisional result is taken out of the market totals first, so this call counts the
+                                    // confirmed result.
+                                    if (calculateMarketCommissionDict.TryGetValue(co.MarketId, out CalculateMarketCommission pmc) && pmc.BetIdsProcessed.Remove(co.BetId))
+                                    {
+                                        pmc.Profit -= clearedOrder.Profit;
+                                        if (clearedOrder.Profit > 0)
+                                        {
+                                            pmc.WinningProfitOnly -= clearedOrder.Profit;
+                                        }
+                                    }
                                     CalculateMarketCommission(co);
 
                                     // Relies on CalculateMarketCommission(co) having added this
