@@ -402,7 +402,7 @@ namespace BetBotPro.Models.Betdaq
         /// </summary>
         public User DisposeAndRetainUser()
         {
-            closing = false;
+            closing = true;
 
             mainTimer.Stop();
             resultsSearchTimer.Stop();

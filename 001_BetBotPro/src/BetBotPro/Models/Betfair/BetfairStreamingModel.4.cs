@@ -369,7 +369,7 @@ namespace BetBotPro.Models.Betfair
             }
             finally
             {
-                mainTimer.Start();
+                if (!closing) mainTimer.Start();
             }
         }
 

@@ -116,6 +116,7 @@ namespace BetBotPro.Models.Betfair
         private int clearedOrderIntervalMS = 10000; // 10 sec Betfair restriction
 
         private DispatcherTimer mainTimer = new DispatcherTimer();     // Main UI timer object
+        private bool closing = false;
         private DispatcherTimer keepAliveTimer = new DispatcherTimer();    // Keep alive timer object
         private DispatcherTimer streamHealthTimer = new DispatcherTimer();
 
@@ -469,7 +470,7 @@ namespace BetBotPro.Models.Betfair
         public User DisposeAndRetainUser()
         {
             // Cleanly dispose of all necessary objects
-
+            closing = true;
             mainTimer.Stop();
             clearedOrdersTimer.Stop();
             streamHealthTimer.Stop();
