@@ -156,24 +156,24 @@ namespace BetBotPro.Models.Betdaq
                 // Floor(x + 0.5) picks the nearest multiple of the step, halves going up. For
                 // 1.999: 199.9 + 0.5 = 200.4, floor 200, result 2.00, which sits outside the band
                 // that was tested.
-                return (Math.Floor((p / 0.01) + 0.5) * 0.01);
+                return Math.Round(Math.Floor((p / 0.01) + 0.5) * 0.01, 2);
             }
             else if (p < 3.00)
             {
-                return (Math.Floor((p / 0.02) + 0.5) * 0.02);
+                return Math.Round(Math.Floor((p / 0.02) + 0.5) * 0.02, 2);
             }
             else if (p < 4.00)
             {
-                return (Math.Floor((p / 0.05) + 0.5) * 0.05);
+                return Math.Round(Math.Floor((p / 0.05) + 0.5) * 0.05, 2);
             }
             else if (p < 6.00)
             {
                 // For 5.17: 51.7 + 0.5 = 52.2, floor 52, times 0.1 gives 5.2.
-                return (Math.Floor((p / 0.10) + 0.5) * 0.1);
+                return Math.Round(Math.Floor((p / 0.10) + 0.5) * 0.1, 2);
             }
             else if (p < 10.00)
             {
-                return (Math.Floor((p / 0.20) + 0.5) * 0.2);
+                return Math.Round(Math.Floor((p / 0.20) + 0.5) * 0.2, 2);
             }
             else if (p < 20.00)
             {

@@ -121,7 +121,7 @@ namespace BetBotPro.Models.Betfair.Methods
             else return 1000;
 
 
-            return Math.Floor(p / increment + 0.5) * increment;
+            return Math.Round(Math.Floor(p / increment + 0.5) * increment, 2);
         }
         /// <summary>
         /// Applies single steps one at a time, so each step uses the band of the price it has
