@@ -510,9 +510,9 @@ namespace BetBotPro.Models.Betfair
                                     // Commission is split by this bet's share of the market's
                                     // winning profit. With a winning profit of 100, commission of
                                     // 5 and a bet profit of 40, it takes 2. The market tax amount
-                                    // is then subtracted in full.
+                                    // is split by the same share.
                                     commission = clearedOrder.Profit / marketComm.WinningProfitOnly * marketComm.CommissionAmount;
-                                    tax = marketComm.AustralianTaxAmount;
+                                    tax = clearedOrder.Profit / marketComm.WinningProfitOnly * marketComm.AustralianTaxAmount;
                                 }
 
                                 if (ClearedOrdersDict.TryGetValue(co.BetId, out ClearedOrderSummary tPlacedOrder))
