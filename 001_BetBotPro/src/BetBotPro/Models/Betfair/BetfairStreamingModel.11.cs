@@ -187,9 +187,9 @@ namespace BetBotPro.Models.Betfair
                         {
                             // Commission is shared in proportion to profit. Profit 20 with
                             // WinningProfitOnly 50 and CommissionAmount 2.5 gives 1.0. Each
-                            // winning order takes the whole AustralianTaxAmount.
+                            // winning order takes the same share of AustralianTaxAmount.
                             commission = co.Profit / calc.WinningProfitOnly * calc.CommissionAmount;
-                            australianTax = calc.AustralianTaxAmount;
+                            australianTax = co.Profit / calc.WinningProfitOnly * calc.AustralianTaxAmount;
                         }
                     }
                     if (ClearedOrdersDict.TryGetValue(co.BetId, out ClearedOrderSummary zco))
