@@ -66,7 +66,8 @@ namespace BetBotPro.Models.Betfair
                     order.Value.MarketId = orderMarketSnap.MarketId;
                     order.Value.SelectionId = orderMarketRunnerSnap.RunnerId.SelectionId;
 
-                    OrdersByBetId.AddOrUpdate(betid, order.Value, (key, oldValue) => order.Value);
+                    if (!CancelledOrdersByBetId.ContainsKey(betid))
+                        OrdersByBetId.AddOrUpdate(betid, order.Value, (key, oldValue) => order.Value);
 
                     billedBetIds.Add(betid);
 
@@ -234,7 +235,7 @@ namespace BetBotPro.Models.Betfair
                                         searchedOrder.Avp = searchedOrder.BetSimAveragePriceMatched;
                                         searchedOrder.Updated = currentMarketSnap.Updated;
                                         NLog.Log(LogLevel.Info, String.Format("BSP LAY SimBetMatching: BspReconciled:{0} StartingPriceBack:{1} currentRunnerDefinition:{2}"
-                                            , currentMarketSnap.MarketDefinition.BspReconciled.GetValueOrDefault(false), currentRunnerDefinition.Prices.StartingPriceBack[0].ToString(), currentRunnerDefinition.Definition.ToString()), "Logs");
+                                            , currentMarketSnap.MarketDefinition.BspReconciled.GetValueOrDefault(false), (currentRunnerDefinition.Prices.StartingPriceBack.Count > 0 ? currentRunnerDefinition.Prices.StartingPriceBack[0].ToString() : ""), currentRunnerDefinition.Definition.ToString()), "Logs");
                                     }
                                 }
                             }
