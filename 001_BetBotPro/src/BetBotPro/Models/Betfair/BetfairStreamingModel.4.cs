@@ -266,7 +266,8 @@ namespace BetBotPro.Models.Betfair
                                     double backTestOffset = 0;
                                     foreach (ControlSettings set in SystemSettingsDict.ToArray().Select(set => set.Value).ToList())
                                     {
-                                        backTestOffset += set.StakingPlan.StakingProgress.StakingStats.PLCum;
+                                        if (set.StakingPlan != null && set.StakingPlan.StakingProgress != null && set.StakingPlan.StakingProgress.StakingStats != null)
+                                            backTestOffset += set.StakingPlan.StakingProgress.StakingStats.PLCum;
                                     }
 
                                     targetBalance.SessionStartingBalance = Math.Round(User.TotalBalance + backTestOffset, 2);

@@ -325,7 +325,7 @@ namespace BetBotPro.Models.Betfair
                         int selectionNum = i + 1;
                         if (betsToPlace.Contains(selectionNum))
                         {
-                            _ = selectionIdMap[marketSnap.MarketRunners[i].RunnerId.SelectionId];
+                            _ = selectionIdMap.TryGetValue(marketSnap.MarketRunners[i].RunnerId.SelectionId, out _);
                             string manualDictKey = marketSnap.MarketId + marketSnap.MarketRunners[i].RunnerId.SelectionId.ToString();
                             // Only runners the user has picked by hand (keyed by market id plus
                             // selection id) survive. The ManualSelection flag is reset to 0 for
@@ -453,7 +453,7 @@ namespace BetBotPro.Models.Betfair
                         for (int i = 0; i < marketSnap.MarketRunners.Count; i++)
                         {
                             long selectionId = marketSnap.MarketRunners[i].RunnerId.SelectionId;
-                            int rCatalogIndex = selectionIdMap[selectionId];
+                            if (!selectionIdMap.TryGetValue(selectionId, out int rCatalogIndex)) continue;
 
                             if (marketCatalogue.EventType.Name.Contains("Greyhound"))
                             {
@@ -488,7 +488,7 @@ namespace BetBotPro.Models.Betfair
                     for (int i = 0; i < marketSnap.MarketRunners.Count; i++)
                     {
                         long selectionId = marketSnap.MarketRunners[i].RunnerId.SelectionId;
-                        int rCatalogIndex = selectionIdMap[selectionId];
+                        if (!selectionIdMap.TryGetValue(selectionId, out int rCatalogIndex)) continue;
 
                         if (marketCatalogue.EventType.Name.Contains("Greyhound"))
                         {
@@ -556,7 +556,7 @@ namespace BetBotPro.Models.Betfair
                         for (int i = 0; i < marketSnap.MarketRunners.Count; i++)
                         {
                             long selectionId = marketSnap.MarketRunners[i].RunnerId.SelectionId;
-                            int rCatalogIndex = selectionIdMap[selectionId];
+                            if (!selectionIdMap.TryGetValue(selectionId, out int rCatalogIndex)) continue;
 
                             if (marketCatalogue.EventType.Name.Contains("Greyhound"))
                             {
@@ -757,7 +757,7 @@ namespace BetBotPro.Models.Betfair
                         string jockeyNameLower = "";
                         if (runner.Metadata != null && runner.Metadata.ContainsKey("JOCKEY_NAME"))
                         {
-                            jockeyNameLower = runner.Metadata["JOCKEY_NAME"].ToLower();
+                            jockeyNameLower = runner.Metadata["JOCKEY_NAME"]?.ToLower() ?? "";
                         }
 
                         if (!(runnernameLower.Contains("(res)") || jockeyNameLower.Contains("reserve")))
@@ -1134,7 +1134,7 @@ namespace BetBotPro.Models.Betfair
 
                 // Every loss, profit, win and streak limit here is strict. When StakingStats is
                 // null these conditions keep their initial values.
-                if (system.StakingPlan.StakingProgress != null && system.StakingPlan.StakingProgress.StakingStats != null)
+                if (system.StakingPlan != null && system.StakingPlan.StakingProgress != null && system.StakingPlan.StakingProgress.StakingStats != null)
                 {
                     var balance = system.StakingPlan.StakingProgress.StakingStats.Balance;
                     if (system.TrailingStop)
@@ -1220,7 +1220,8 @@ namespace BetBotPro.Models.Betfair
 
                     foreach (var item in paperBets)
                     {
-                        totalSP += item.StakingPlan.StakingProgress.StakingStats.PLCum;
+                        if (item.StakingPlan != null && item.StakingPlan.StakingProgress != null && item.StakingPlan.StakingProgress.StakingStats != null)
+                            totalSP += item.StakingPlan.StakingProgress.StakingStats.PLCum;
                     }
                     if (targetBalance.SessionStartingBalance == null)
                     {
