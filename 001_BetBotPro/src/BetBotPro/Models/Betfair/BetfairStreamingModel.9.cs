@@ -96,9 +96,12 @@ namespace BetBotPro.Models.Betfair
             IList<PlaceInstruction> instructions = new List<PlaceInstruction>();
             bool placeMinBet = false;
             List<int> belowMinIndex = new List<int>();
+            List<int> instructionBetIndex = new List<int>();
+            int betPosition = -1;
             int instructionCounter = 0;
             foreach (var bet in bets)
             {
+                betPosition++;
                 if (bet.Size >= MinBetSizeOverride)
                 {
                     if (bet.OrderType == OrderType.LIMIT)
@@ -140,10 +143,10 @@ namespace BetBotPro.Models.Betfair
                         customerRef++;
                         instructionCounter++;
                         instructions.Add(instruction);
+                        instructionBetIndex.Add(betPosition);
                     }
                     else if (bet.OrderType == OrderType.LIMIT_ON_CLOSE)
                     {
-                        placeMinBet = false;
                         PlaceInstruction instruction = new PlaceInstruction();
                         instruction.SelectionId = bet.SelectionId;
                         instruction.Handicap = 0;
@@ -161,6 +164,7 @@ namespace BetBotPro.Models.Betfair
                         customerRef++;
                         instructionCounter++;
                         instructions.Add(instruction);
+                        instructionBetIndex.Add(betPosition);
                     }
                 }
             }
@@ -221,9 +225,9 @@ namespace BetBotPro.Models.Betfair
                 {
                     ReplaceInstruction replaceInstruction = new ReplaceInstruction();
                     replaceInstruction.BetId = pReport.InstructionReports[index].BetId;
-                    // belowMinIndex holds instruction positions. They index both the place report
-                    // and bets here.
-                    replaceInstruction.NewPrice = Math.Round(bets[index].Price, 2);
+                    // belowMinIndex holds instruction positions. They index the place report, and
+                    // instructionBetIndex maps them to bets.
+                    replaceInstruction.NewPrice = Math.Round(bets[instructionBetIndex[index]].Price, 2);
                     replaceInstructions.Add(replaceInstruction);
                 }
 
@@ -251,20 +255,21 @@ namespace BetBotPro.Models.Betfair
             {
                 // A below-min bet takes its id from the replace report, because replacing creates
                 // a new bet id.
-                if (belowMinIndex.Contains(i))
+                var instrIndex = instructionBetIndex.IndexOf(i);
+                if (belowMinIndex.Contains(instrIndex))
                 {
-                    var k = belowMinIndex.IndexOf(i);
+                    var k = belowMinIndex.IndexOf(instrIndex);
                     if (rReport != null && rReport.InstructionReports.Count > k)
                     {
                         bets[i].BetId = rReport.InstructionReports[k].PlaceInstructionReport.BetId;
                         index2++;
                     }
                 }
-                else
+                else if (instrIndex >= 0)
                 {
-                    // Report entries are read by bet position, which lines up only when each bet
-                    // produced one instruction.
-                    bets[i].BetId = pReport.InstructionReports[i].BetId;
+                    // Report entries are read by the instruction position of the bet; skipped
+                    // bets have no entry.
+                    bets[i].BetId = pReport.InstructionReports[instrIndex].BetId;
                 }
 
                 if (bets[i].BetId != null)
