@@ -291,6 +291,7 @@ namespace BetBotPro.Models.Betfair
             args["marketIds"] = marketIds;
             args["runnerIds"] = runnerIds;
             args["betIds"] = betIds;
+            args["side"] = side;
             args["settledDateRange"] = settledDateRange;
             args["groupBy"] = groupBy;
             args["includeItemDescription"] = includeItemDescription;
