@@ -2632,6 +2632,8 @@ namespace BetBotPro.Settings
                     #region Insert New Settings
 
                     // Opening the old path after the move creates a new, empty database file.
+                    try
+                    {
                     using (SQLiteConnection conn = new SQLiteConnection(connectionString))
                     {
                         conn.Open();
@@ -2742,10 +2744,21 @@ namespace BetBotPro.Settings
                             }
 
                             // All inserts into the new file commit together. An exception before
-                            // this point leaves them uncommitted while the old file stays renamed
-                            // as the backup.
+                            // this point leaves them uncommitted, and the catch below puts the old
+                            // file back under the settings name.
                             transaction.Commit();
                         }
+                    }
+                    }
+                    catch
+                    {
+                        // The new file is incomplete, so the old file is put back under its own name.
+                        if (File.Exists(settingsFilePath))
+                        {
+                            File.Delete(settingsFilePath);
+                        }
+                        File.Move(backupFilePath, settingsFilePath);
+                        throw;
                     }
                     #endregion Insert New Settings
 
