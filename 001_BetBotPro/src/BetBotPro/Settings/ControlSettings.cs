@@ -1806,7 +1806,7 @@ namespace BetBotPro.Settings
 
             // Hooks the wallet callback only when the plan has none. A freshly built plan always
             // gets it, and a plan that already reports elsewhere is not rewired.
-            if (StakingPlan.UpdateAndSaveSimWalletAction == null)
+            if (StakingPlan != null && StakingPlan.UpdateAndSaveSimWalletAction == null)
             {
                 StakingPlan.UpdateAndSaveSimWalletAction = (x, y) => UpdateAndSaveSimWallet(x, y);
             }
@@ -2173,7 +2173,7 @@ namespace BetBotPro.Settings
                     break;
             }
 
-            if (StakingPlan.UpdateAndSaveSimWalletAction == null)
+            if (StakingPlan != null && StakingPlan.UpdateAndSaveSimWalletAction == null)
             {
                 StakingPlan.UpdateAndSaveSimWalletAction = (x, y) => UpdateAndSaveSimWallet(x, y);
             }
