@@ -289,18 +289,18 @@ namespace BetBotPro.Staking
                                 }
                                 else
 								{
-                                    var a = System.Math.Pow(stakingPlanArgs.AccumulatorStake_MinimumOdds, stakingPlanArgs.AccumulatorStake_WinnerBets) - 1 - lastBetResult.AcummToRecover;
+                                    var a = stakingPlanArgs.AccumulatorStake_InitialStake * (System.Math.Pow(stakingPlanArgs.AccumulatorStake_MinimumOdds, stakingPlanArgs.AccumulatorStake_WinnerBets) - 1) - lastBetResult.AcummToRecover;
                                     if (a <= 0)
                                     {
                                         betCalc.BaseSize = stakingPlanArgs.AccumulatorStake_InitialStake;
                                     }
                                     else
 									{
-                                        // Here the target is not scaled by InitialStake and is
-                                        // divided by the full price. For example, odds 2, n 3 and
-                                        // AcummToRecover 4 give a = 3, and at price 3 the stake is
-                                        // 1.
-                                        betCalc.BaseSize = a / betCalc.BasePrice;
+                                        // The target is scaled by InitialStake and divided by the
+                                        // price minus one. For example, InitialStake 1, odds 2, n 3
+                                        // and AcummToRecover 4 give a = 3, and at price 3 the stake
+                                        // is 1.5.
+                                        betCalc.BaseSize = a / (betCalc.BasePrice - 1);
                                     }
                                 }
                             }
