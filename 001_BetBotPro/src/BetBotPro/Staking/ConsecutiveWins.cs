@@ -113,7 +113,7 @@ namespace BetBotPro.Staking
                         ToRecoverInCycle = 0,  // remaining amount to recover in current cycle
                         RecoveryBets = 0,  // number of bets during recovery
 
-                        StakeMultiplier = stakingPlanArgs.ConsecutiveWinsSequenceList.First(),
+                        StakeMultiplier = stakingPlanArgs.ConsecutiveWinsSequenceList.DefaultIfEmpty(1.0).First(),
                         StakeMultiplierIndex = 0,
                         StakeMultiplierConsecWins = 0,
                     };

@@ -111,7 +111,7 @@ namespace BetBotPro.Staking
                     ToRecoverTotal = 0, // This is the amount that needs to be recovered
                     ToRecoverInCycle = 0, // When the cycle starts, this is the amount of ToRecoverTotal that needs to be recovered in the cycle
                     RecoveryBets = 0, // The total number of bets within the current recovery cycle
-                    StakeMultiplier = this.stakingPlanArgs.CustomMultiplierSequenceList.First() //Stakes to share out.
+                    StakeMultiplier = this.stakingPlanArgs.CustomMultiplierSequenceList.DefaultIfEmpty(1).First() //Stakes to share out.
                 };
                 this.StakingProgress.BetResults = new List<BetResult>();
                 this.StakingProgress.BetResults.Add(betResult);
@@ -602,7 +602,7 @@ namespace BetBotPro.Staking
                 // held. With [1, 2, 4]: 0 losses gives 1, 2 losses give 4, and 5 losses give 4.
                 if (betResult.LossesConsec +1> this.stakingPlanArgs.CustomMultiplierSequenceList.Count)
                 {
-                    betResult.StakeMultiplier = this.stakingPlanArgs.CustomMultiplierSequenceList.Last();
+                    betResult.StakeMultiplier = this.stakingPlanArgs.CustomMultiplierSequenceList.DefaultIfEmpty(1).Last();
                 }
                 else
                 {
