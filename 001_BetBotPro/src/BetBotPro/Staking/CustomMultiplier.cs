@@ -491,6 +491,7 @@ namespace BetBotPro.Staking
                 betResult.BetNo = this.StakingProgress.BetsPlaced[index].BetNo;
                 betResult.Side = cosFirst.Side;
                 betResult.BetsInResult = clearedOrderSummaryList.Count();
+                betResult.BetId = cosFirst.BetId;
                 if (betResult.BetsInResult == 1)
                 {
                     betResult.BetId = clearedOrderSummaryList[0].BetId;
