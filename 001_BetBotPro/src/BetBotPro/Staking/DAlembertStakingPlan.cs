@@ -386,8 +386,9 @@ namespace BetBotPro.Staking
             betResultNew.Side = cosFirst.Side;
             betResultNew.BetsInResult = clearedOrderSummaryList.Count;
 
-            // Dutch results are stored without the BetId set here, so the re-settlement lookup in
-            // UpdateResult does not find them.
+            // Every result stores the first leg's BetId, so the re-settlement lookup in
+            // UpdateResult finds dutch results as well as single ones.
+            betResultNew.BetId = cosFirst.BetId;
             if (betResultNew.BetsInResult == 1)
             {
                 betResultNew.BetId = clearedOrderSummaryList[0].BetId;
