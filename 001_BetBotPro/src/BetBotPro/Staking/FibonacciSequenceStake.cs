@@ -312,7 +312,8 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 int foundIndex = StakingProgress.BetResults.FindIndex(
-                    p => p.BetId == clearedOrderSummaryList.First().BetId);
+                    p => p.BetId == clearedOrderSummaryList.First().BetId
+                        || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (foundIndex > -1)
                 {
