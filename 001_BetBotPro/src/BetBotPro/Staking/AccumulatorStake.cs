@@ -103,13 +103,16 @@ namespace BetBotPro.Staking
             AccumulatorStakeArgs keepStartingBalance = stakingPlanArgs;
             stakingPlanArgs = args as AccumulatorStakeArgs;
             // Any change in starting balance is refused: the old value is kept, and the latest
-            // balance and its min and max are reset to it.
+            // balance and its min and max are reset to it while no bet has settled.
             if (System.Math.Abs(keepStartingBalance.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
             {
                 stakingPlanArgs.StartingBalance = keepStartingBalance.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = keepStartingBalance.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = keepStartingBalance.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = keepStartingBalance.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = keepStartingBalance.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = keepStartingBalance.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = keepStartingBalance.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)

@@ -140,13 +140,16 @@ namespace BetBotPro.Staking
                 var oldstakingPlanArgs = stakingPlanArgs;
                 stakingPlanArgs = args as ConsecutiveWinsArgs;
                 // A changed starting balance is not taken up. The old value is kept, and the last
-                // result's balance, min and max are set to it.
+                // result's balance, min and max are set to it while no bet has settled.
                 if (Math.Abs(oldstakingPlanArgs.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
                 {
                     stakingPlanArgs.StartingBalance = oldstakingPlanArgs.StartingBalance;
-                    StakingProgress.BetResults.Last().Balance = oldstakingPlanArgs.StartingBalance;
-                    StakingProgress.BetResults.Last().BalanceMin = oldstakingPlanArgs.StartingBalance;
-                    StakingProgress.BetResults.Last().BalanceMax = oldstakingPlanArgs.StartingBalance;
+                    if (StakingProgress.BetResults.Count == 1)
+                    {
+                        StakingProgress.BetResults.Last().Balance = oldstakingPlanArgs.StartingBalance;
+                        StakingProgress.BetResults.Last().BalanceMin = oldstakingPlanArgs.StartingBalance;
+                        StakingProgress.BetResults.Last().BalanceMax = oldstakingPlanArgs.StartingBalance;
+                    }
                 }
 
                 BuildConsecutiveWinsSequenceList();

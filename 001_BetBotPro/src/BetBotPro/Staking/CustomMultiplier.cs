@@ -140,13 +140,16 @@ namespace BetBotPro.Staking
 
             // A changed StartingBalance is not taken up. The previous value is put back into the
             // new args, and the latest result's Balance, BalanceMin and BalanceMax are reset to
-            // it. previousArgs is only set once ResetStaking has run.
+            // it while no bet has settled. previousArgs is only set once ResetStaking has run.
             if(Math.Abs(previousArgs.StartingBalance - this.stakingPlanArgs.StartingBalance) > 0)
             {
                 this.stakingPlanArgs.StartingBalance = previousArgs.StartingBalance;
-                this.StakingProgress.BetResults.Last().Balance = previousArgs.StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMin = previousArgs.StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMax = previousArgs.StartingBalance;
+                if (this.StakingProgress.BetResults.Count == 1)
+                {
+                    this.StakingProgress.BetResults.Last().Balance = previousArgs.StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMin = previousArgs.StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMax = previousArgs.StartingBalance;
+                }
             }
 
             // The new args bring their own sequence string, so the list is rebuilt from it.

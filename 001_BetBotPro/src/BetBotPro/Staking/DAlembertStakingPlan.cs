@@ -111,13 +111,16 @@ namespace BetBotPro.Staking
             var lastStakeArgs = stakingPlanArgs;
             stakingPlanArgs = args as DAlembertStakingPlanArgs;
             // StartingBalance is not taken from the new args; the previous value is kept and
-            // written back to the last result.
+            // written back to the last result while no bet has settled.
             if (Math.Abs(lastStakeArgs.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
             {
                 stakingPlanArgs.StartingBalance = lastStakeArgs.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = lastStakeArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = lastStakeArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = lastStakeArgs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = lastStakeArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = lastStakeArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = lastStakeArgs.StartingBalance;
+                }
             }
             if (stakingPlanArgs.RecordBets)
             {

@@ -118,15 +118,18 @@ namespace BetBotPro.Staking
             stakingPlanArgs = args as FibonacciSequenceStakeArgs;
 
             // A changed starting balance is not accepted. The previous value is kept, and the
-            // latest result's Balance, BalanceMin and BalanceMax are set back to it. ResetStaking
+            // latest result's Balance, BalanceMin and BalanceMax are set back to it while no bet has settled. ResetStaking
             // must have run first so that previousSettings is not null.
             if (Math.Abs(previousSettings.StartingBalance - stakingPlanArgs.StartingBalance) > 0.00)
             {
                 stakingPlanArgs.StartingBalance = previousSettings.StartingBalance;
 
-                StakingProgress.BetResults.Last().Balance = previousSettings.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = previousSettings.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = previousSettings.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = previousSettings.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = previousSettings.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = previousSettings.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)

@@ -127,9 +127,12 @@ namespace BetBotPro.Staking
             {
                 // Changed Starting Balance
                 stakingPlanArgs.StartingBalance = oldargs.StartingBalance; // Restore Old Setting
-                StakingProgress.BetResults.Last().Balance = oldargs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldargs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldargs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = oldargs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = oldargs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = oldargs.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)

@@ -111,9 +111,12 @@ namespace BetBotPro.Staking
             if (Math.Abs(oldStakingPlanArgs.StartingBalance - stakingPlanArgs.StartingBalance) > 0.00)
             {
                 stakingPlanArgs.StartingBalance = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldStakingPlanArgs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = oldStakingPlanArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = oldStakingPlanArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = oldStakingPlanArgs.StartingBalance;
+                }
             }
             if (stakingPlanArgs.RecordBets)
                 NLog.Log(LogLevel.Info, $"ChangeSettings Lay88 Staking Plan: instanceName={instanceName} : systemName=System{stakingPlanArgs.SystemIndex} : initialStake={stakingPlanArgs.InitialStake} : percStake={stakingPlanArgs.PercStake} : startingBalance={stakingPlanArgs.StartingBalance}", nameof(Staking));

@@ -109,15 +109,18 @@ namespace BetBotPro.Staking
             stakingPlanArgs = args as Lay1to4StakingPlanArgs;
 
             // A changed starting balance is not applied. The old value is put back into the args
-            // and written into the latest result's balance, min and max. ResetStaking must have
+            // and written into the latest result's balance, min and max while no bet has settled. ResetStaking must have
             // run first so that the old args exist.
             if (Math.Abs(oldArgs.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
             {
                 stakingPlanArgs.StartingBalance = oldArgs.StartingBalance;
 
-                StakingProgress.BetResults.Last().Balance = oldArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldArgs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = oldArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = oldArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = oldArgs.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)

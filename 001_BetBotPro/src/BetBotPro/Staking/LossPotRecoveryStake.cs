@@ -150,9 +150,12 @@ namespace BetBotPro.Staking
                 stakingPlanArgs.StartingBalance = argsOriginal.StartingBalance;
 
                 // set new starting balance in staking plan
-                StakingProgress.BetResults.Last().Balance = argsOriginal.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = argsOriginal.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = argsOriginal.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = argsOriginal.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = argsOriginal.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = argsOriginal.StartingBalance;
+                }
             }
 
             // log changes to staking plan

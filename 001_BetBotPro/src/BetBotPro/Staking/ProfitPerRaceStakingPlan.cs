@@ -106,13 +106,16 @@ namespace BetBotPro.Staking
             var oldargs = stakingPlanArgs;
             stakingPlanArgs = args as ProfitPerRaceStakingPlanArgs;
             // A new StartingBalance is ignored. When it differs, the old value is kept and written
-            // over the latest result's balance, minimum and maximum.
+            // over the latest result's balance, minimum and maximum while no bet has settled.
             if (Math.Abs(oldargs.StartingBalance - stakingPlanArgs.StartingBalance) > 0.0)
             {
                 stakingPlanArgs.StartingBalance = oldargs.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = oldargs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldargs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldargs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = oldargs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = oldargs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = oldargs.StartingBalance;
+                }
             }
             if (stakingPlanArgs.RecordBets)
             {

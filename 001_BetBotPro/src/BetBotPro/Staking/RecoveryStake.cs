@@ -123,15 +123,18 @@ namespace BetBotPro.Staking
             RecoveryStakeArgs prevArgs = this.stakingPlanArgs;
             this.stakingPlanArgs = args as RecoveryStakeArgs;
             // A changed starting balance is ignored. The args keep the old value, and the last
-            // result's balance, minimum and maximum are set back to it. ResetStaking must have run
+            // result's balance, minimum and maximum are set back to it while no bet has settled. ResetStaking must have run
             // first so prevArgs is set.
             if (Math.Abs(((RecoveryStakeArgs)prevArgs).StartingBalance - stakingPlanArgs.StartingBalance) > 0.0)
             {
                 // Starting Balance has changed - keep the original starting balance
                 stakingPlanArgs.StartingBalance = ((RecoveryStakeArgs)prevArgs).StartingBalance;
-                this.StakingProgress.BetResults.Last().Balance = ((RecoveryStakeArgs)prevArgs).StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMin = ((RecoveryStakeArgs)prevArgs).StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMax = ((RecoveryStakeArgs)prevArgs).StartingBalance;
+                if (this.StakingProgress.BetResults.Count == 1)
+                {
+                    this.StakingProgress.BetResults.Last().Balance = ((RecoveryStakeArgs)prevArgs).StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMin = ((RecoveryStakeArgs)prevArgs).StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMax = ((RecoveryStakeArgs)prevArgs).StartingBalance;
+                }
             }
 
             if(this.stakingPlanArgs.RecordBets)

@@ -122,15 +122,18 @@ namespace BetBotPro.Staking
             this.stakingPlanArgs = args as RecoveryStake2Args;
 
             // When the new arguments carry a different StartingBalance, the old value is kept. The
-            // latest result's Balance, BalanceMin and BalanceMax are then reset to it, so the next
+            // latest result's Balance, BalanceMin and BalanceMax are then reset to it while no bet has settled, so the next
             // result chains from that figure. ResetStaking must have run first.
             if (Math.Abs(existingArgs.StartingBalance - this.stakingPlanArgs.StartingBalance) > 0)
             {
                 this.stakingPlanArgs.StartingBalance = existingArgs.StartingBalance;
 
-                StakingProgress.BetResults.Last().Balance = existingArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = existingArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = existingArgs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = existingArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = existingArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = existingArgs.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)

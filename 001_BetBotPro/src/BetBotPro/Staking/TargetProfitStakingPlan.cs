@@ -111,16 +111,19 @@ namespace BetBotPro.Staking
         {
             // ResetStaking must have run first. The starting balance cannot change mid-run: a new
             // value is reverted, and the last result's balance, minimum and maximum are set back
-            // to the old starting balance.
+            // to the old starting balance while no bet has settled.
             var oldStakingPlanArgs = stakingPlanArgs;
             stakingPlanArgs = args as TargetProfitStakingPlanArgs;
 
             if (Math.Abs(oldStakingPlanArgs.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
             {
                 stakingPlanArgs.StartingBalance = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldStakingPlanArgs.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldStakingPlanArgs.StartingBalance;
+                if (StakingProgress.BetResults.Count == 1)
+                {
+                    StakingProgress.BetResults.Last().Balance = oldStakingPlanArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMin = oldStakingPlanArgs.StartingBalance;
+                    StakingProgress.BetResults.Last().BalanceMax = oldStakingPlanArgs.StartingBalance;
+                }
             }
 
             if (stakingPlanArgs.RecordBets)
