@@ -381,6 +381,7 @@ namespace BetBotPro.Staking
             result.BetNo = StakingProgress.BetsPlaced[index].BetNo;
             result.Side = cosFirst.Side;
             result.BetsInResult = clearedOrderSummaryList.Count;
+            result.BetId = cosFirst.BetId;
             if (result.BetsInResult == 1)
             {
                 result.BetId = clearedOrderSummaryList[0].BetId;
