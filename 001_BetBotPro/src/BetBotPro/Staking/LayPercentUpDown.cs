@@ -296,7 +296,8 @@ namespace BetBotPro.Staking
                 // A result for this BetId already exists, so that entry and all later ones are
                 // rebuilt in their original order. CalculateResult chains each new entry off the
                 // last one in BetResults.
-                var index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId
+                    || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(o => o.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (index > -1)
                 {
