@@ -398,6 +398,7 @@ namespace BetBotPro.Staking
             betResult.BetNo = StakingProgress.BetsPlaced[betCalcIndex].BetNo;
             betResult.Side = cosFirst.Side;
             betResult.BetsInResult = clearedOrderSummaryList.Count;
+            betResult.BetId = cosFirst.BetId;
 
             if (betResult.BetsInResult == 1)
             {
