@@ -361,7 +361,8 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 // Only the first order's BetId is matched.
-                Int32 positionOfCurrentBet = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                Int32 positionOfCurrentBet = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId
+                    || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(o => o.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (positionOfCurrentBet > -1)
                 {
