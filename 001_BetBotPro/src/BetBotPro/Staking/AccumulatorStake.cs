@@ -371,7 +371,7 @@ namespace BetBotPro.Staking
             {
                 // Results are matched by the first cleared order's BetId. A list with no orders
                 // throws here.
-                int indexBetResultFound = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int indexBetResultFound = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (indexBetResultFound > -1)
                 {
                     // The list is copied before being cleared because CalculateResult chains from

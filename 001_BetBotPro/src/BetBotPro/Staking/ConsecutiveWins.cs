@@ -393,7 +393,7 @@ namespace BetBotPro.Staking
 
             using (await _mutex.LockAsync())
             {
-                var resultIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var resultIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (resultIndex > -1)
                 {
                     // Copied before clearing, because CalculateResult appends to BetResults and

@@ -339,7 +339,7 @@ namespace BetBotPro.Staking
             {
                 // A BetId already in the results means this is a resettlement. Only single-bet
                 // results carry a BetId, so a repeated dutch is appended as new.
-                var x = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var x = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (x > -1)
                 {

@@ -217,7 +217,7 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 // Find the first betId in the betResults
-                var resultIndex = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var resultIndex = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 // A settled result whose first BetId is already in BetResults is recalculated in
                 // place. Every result after it is rebuilt in order, because each new result builds

@@ -237,7 +237,7 @@ namespace BetBotPro.Staking
             BetResult betResult = new BetResult();
             using (await _mutex.LockAsync())
             {
-                int index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (index > -1)
                 {
                     //we need to recalculate - remove

@@ -270,7 +270,7 @@ namespace BetBotPro.Staking
             {
                 // Results with more than one leg store no BetId, so only single-bet results can
                 // match here.
-                int idx = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int idx = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (idx > -1)
                 {
                     List<BetResult> backupBetResults = StakingProgress.BetResults.ToList();

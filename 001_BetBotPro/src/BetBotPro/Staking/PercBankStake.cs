@@ -258,7 +258,7 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 // Check if ClearedOrderSummary bet is not in order returned from Betfair
-                int index = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int index = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 // A BetId already in BetResults means this result is being settled again or out of
                 // order. Every later result builds on the one before it (PLCum, Balance,
                 // BalanceMin/Max, streaks), so the list is cut back to that point and rebuilt in

@@ -297,7 +297,7 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 //This is to redo calcs if result comes in out of order
-                int resultForBetIdIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int resultForBetIdIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (resultForBetIdIndex > -1)
                 {

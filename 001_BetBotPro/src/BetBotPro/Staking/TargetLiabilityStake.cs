@@ -281,7 +281,7 @@ namespace BetBotPro.Staking
             {
                 // Only the first cleared order's BetId is used to find an existing result row, and
                 // the same holds for the match in CalculateResult.
-                int index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int index = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (index > -1)
                 {
                     // first copy the rows before, but not including this row
