@@ -365,7 +365,7 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 // if bet has already been calculated, recalculate future bets from this point
-                var existingResult = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var existingResult = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(o => o.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (existingResult > -1)
                 {
