@@ -327,7 +327,10 @@ namespace BetBotPro.Staking
                 // When this BetId already has a result, results from that point are rebuilt in
                 // order, because each result chains its balance, streaks and recovery amount from
                 // the one before it.
-                int pos = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var firstBetId = clearedOrderSummaryList.First().BetId;
+                int pos = StakingProgress.BetResults.FindIndex(p => p.BetId == firstBetId ||
+                    (p.BetId == null && p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Count > 0 &&
+                     p.ClearedOrderSummaryList.First().BetId == firstBetId));
                 if (pos > -1)
                 {
                     // Snapshot taken before Clear, because the rebuild appends back into the same
