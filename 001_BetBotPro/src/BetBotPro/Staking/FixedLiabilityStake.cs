@@ -472,7 +472,13 @@ namespace BetBotPro.Staking
                 // Credits the matched share of the planned recovery, rounded up to the cent: 15
                 // settled of a 20 total with 10 planned gives 7.50. A positive total ensures some
                 // order has profit >= 0, and only the first such leg's size is used.
-                var rec = Math.Ceiling(clearedOrderSummaryList.First(o => o.Profit >= 0).SizeSettled / StakingProgress.BetsPlaced[indexBetCalc].TotalSize * StakingProgress.BetsPlaced[indexBetCalc].RecoveryIfBetWins * 100) / 100;
+                var cosWinner = clearedOrderSummaryList.First(o => o.Profit >= 0);
+                int winnerCalcIndex = StakingProgress.BetsPlaced.FindIndex(p => p.BetId == cosWinner.BetId);
+                if (winnerCalcIndex == -1)
+                {
+                    winnerCalcIndex = indexBetCalc;
+                }
+                var rec = Math.Ceiling(cosWinner.SizeSettled / StakingProgress.BetsPlaced[winnerCalcIndex].TotalSize * StakingProgress.BetsPlaced[winnerCalcIndex].RecoveryIfBetWins * 100) / 100;
                 betResult.Recovered = rec;
             }
             else if (plTotal < 0)

@@ -341,7 +341,7 @@ namespace BetBotPro.Staking
                 // If this bet id already has a result (a re-settlement), history is cut back to
                 // just before it and every later result is replayed in order. Each result builds
                 // its running totals on the one before it.
-                int index = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int index = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.BetId == null && p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (index > -1)
                 {
                     // The copy must be taken before Clear so the later results can still be
@@ -447,7 +447,13 @@ namespace BetBotPro.Staking
                 // settled, rounded up to the cent. For example, 8 settled of 10 planned with a
                 // target of 5 gives 4.00. Since totalPL > 0 here, at least one leg has Profit >=
                 // 0.
-                double betToRecover = Math.Ceiling((clearedOrderSummaryList.First(o => o.Profit >= 0).SizeSettled / this.StakingProgress.BetsPlaced[betPlacedIndex].TotalSize) * this.StakingProgress.BetsPlaced[betPlacedIndex].RecoveryIfBetWins * 100.0) / 100.0;
+                ClearedOrderSummary cosWinner = clearedOrderSummaryList.First(o => o.Profit >= 0);
+                int winnerPlacedIndex = this.StakingProgress.BetsPlaced.FindIndex(p => p.BetId == cosWinner.BetId);
+                if (winnerPlacedIndex == -1)
+                {
+                    winnerPlacedIndex = betPlacedIndex;
+                }
+                double betToRecover = Math.Ceiling((cosWinner.SizeSettled / this.StakingProgress.BetsPlaced[winnerPlacedIndex].TotalSize) * this.StakingProgress.BetsPlaced[winnerPlacedIndex].RecoveryIfBetWins * 100.0) / 100.0;
                 betResult.Recovered = betToRecover;
             }
             else if (totalPL < 0)
