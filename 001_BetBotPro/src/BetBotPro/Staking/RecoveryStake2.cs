@@ -327,7 +327,7 @@ namespace BetBotPro.Staking
                 // entries are replayed from their stored summaries. Each result chains off the
                 // last stored one, so the replay order must be kept. The returned value is the
                 // replaced entry's new result.
-                int indexFound = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                int indexFound = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (indexFound > -1)
                 {
                     List<BetResult> tempResults = StakingProgress.BetResults.ToList();
