@@ -365,7 +365,7 @@ namespace BetBotPro.Staking
             using (await _mutex.LockAsync())
             {
                 //recalc if older bets found
-                var olderBetResultIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var olderBetResultIndex = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (olderBetResultIndex > -1)
                 {
