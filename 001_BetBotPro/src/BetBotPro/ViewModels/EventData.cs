@@ -101,7 +101,7 @@ namespace BetBotPro.ViewModels
         private string raceStatus;
         public string RaceStatus { get => raceStatus; set { if (raceStatus != value) { raceStatus = value; OnPropertyChanged(PropertyOf<EventData>.Resolve(x => x.RaceStatus)); OnPropertyChanged(PropertyOf<EventData>.Resolve(x => x.RaceStatusDisplay)); } } }
         private string inplay;
-        public string Inplay { get => inplay; set { if (inplay != value) { inplay = value; OnPropertyChanged(PropertyOf<EventData>.Resolve(x => x.Inplay)); } } }
+        public string Inplay { get => inplay; set { if (inplay != value) { inplay = value; OnPropertyChanged(PropertyOf<EventData>.Resolve(x => x.Inplay)); OnPropertyChanged(PropertyOf<EventData>.Resolve(x => x.RaceStatusDisplay)); } } }
         /// <summary>
         /// Inplay must be non-null before this is read, or Length throws. A non-empty Inplay is
         /// shown unless the race status is RESULT or FINALRESULT, which always take precedence.
