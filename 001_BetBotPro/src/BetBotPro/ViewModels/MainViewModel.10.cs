@@ -410,9 +410,9 @@ namespace BetBotPro.ViewModels
                     int systemIndexKey = sortedSettings[i].SystemIndex;
 
                     // The column key is the trimmed short name. If a strategy with a lower
-                    // SystemIndex has the same short name, the index is appended. For example, two
+                    // SystemIndex has the same short name once sanitised, the index is appended. For example, two
                     // strategies named "Fav" with indexes 3 and 7 get the keys "Fav" and "Fav7".
-                    int countIntSame = sortedSettings.Where(x => x.SystemIndex < systemIndexKey && x.SystemDisplayNameShort.Trim().Equals(systemNameShort)).Count();
+                    int countIntSame = sortedSettings.Where(x => x.SystemIndex < systemIndexKey && Regex.Replace(x.SystemDisplayNameShort.Trim(), @"[^a-zA-Z0-9 -]", "_", RegexOptions.IgnoreCase).Equals(Regex.Replace(systemNameShort, @"[^a-zA-Z0-9 -]", "_", RegexOptions.IgnoreCase))).Count();
 
                     string systemNameShortKey = systemNameShort;
 
@@ -460,7 +460,7 @@ namespace BetBotPro.ViewModels
                         string systemNameShort = sortedSettings[i].SystemDisplayNameShort.Trim();
                         int systemIndexKey = sortedSettings[i].SystemIndex;
 
-                        int countIntSame = sortedSettings.Where(x => x.SystemIndex < systemIndexKey && x.SystemDisplayNameShort.Trim().Equals(systemNameShort)).Count();
+                        int countIntSame = sortedSettings.Where(x => x.SystemIndex < systemIndexKey && Regex.Replace(x.SystemDisplayNameShort.Trim(), @"[^a-zA-Z0-9 -]", "_", RegexOptions.IgnoreCase).Equals(Regex.Replace(systemNameShort, @"[^a-zA-Z0-9 -]", "_", RegexOptions.IgnoreCase))).Count();
 
                         string systemNameShortKey = systemNameShort;
 
