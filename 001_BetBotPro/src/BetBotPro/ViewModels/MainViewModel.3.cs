@@ -96,7 +96,7 @@ namespace BetBotPro.ViewModels
                     if (filtersCheckedText.Contains("[empty]"))
                     {
                         marketList = from x in marketList
-                                     where filtersChecked.Any(x.EventName.Equals) || string.IsNullOrWhiteSpace(x.EventName)
+                                     where string.IsNullOrWhiteSpace(x.EventName) || filtersChecked.Any(x.EventName.Equals)
                                      select x;
                     }
                     else
