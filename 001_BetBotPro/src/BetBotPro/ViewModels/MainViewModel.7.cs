@@ -71,8 +71,9 @@ namespace BetBotPro.ViewModels
                             listToDelete = LiveDataSource.Where(item => EventDataSelectedItem.MarketId != item.MarketId).ToList();
                         }
                         // The first row belongs to this market, but the row count differs from the
-                        // runner count, so every current row is marked. Marked rows are still
-                        // matched and updated in the loop below and are only removed after it.
+                        // runner count, so every current row is marked. Marked rows are not
+                        // matched in the loop below, so every runner gets a new row, and the
+                        // marked rows are removed after it.
                         if (LiveDataSource.Count > 0 && LiveDataSource.First().MarketId == marketSnap.MarketId && LiveDataSource.Count != marketSnap.MarketRunners.Count)
                         {
                             listToDelete = LiveDataSource.ToList();
@@ -189,7 +190,7 @@ namespace BetBotPro.ViewModels
                                 }
                             }
 
-                            var liveData1 = LiveDataSource.FirstOrDefault(x => x.UniqueId == id);
+                            var liveData1 = LiveDataSource.FirstOrDefault(x => x.UniqueId == id && !listToDelete.Contains(x));
                             if (liveData1 != null)
                             {
                                 // A row is skipped when the snapshot is not newer than the last
@@ -609,8 +610,8 @@ namespace BetBotPro.ViewModels
                         }
                     }
 
-                    // Deletions are applied after the runner loop, so rows marked for removal can
-                    // still be found by UniqueId during this pass.
+                    // Deletions are applied after the runner loop. Rows marked for removal are not
+                    // matched by UniqueId during this pass.
                     if (listToDelete.Count > 0)
                     {
                         LiveDataSource.Remove(listToDelete);
