@@ -119,9 +119,10 @@ namespace BetBotPro.ViewModels
                                             // replaces the earlier one.
                                             runnerIndexDict.AddOrUpdate(mcd.Runners[i].SelectionId, i, (key, oldValue) => i);
                                         }
-                                        int runnerIndex = runnerIndexDict[cos.SelectionId];
-
-                                        runnerName = mcd.Runners[runnerIndex].RunnerName;
+                                        if (runnerIndexDict.TryGetValue(cos.SelectionId, out int runnerIndex))
+                                        {
+                                            runnerName = mcd.Runners[runnerIndex].RunnerName;
+                                        }
                                     }
 
 
@@ -324,9 +325,10 @@ namespace BetBotPro.ViewModels
                                     {
                                         runnerIndexDict.AddOrUpdate(mcd.Runners[i].SelectionId, i, (key, oldValue) => i);
                                     }
-                                    int runnerIndex = runnerIndexDict[cos.SelectionId];
-
-                                    runnerName = mcd.Runners[runnerIndex].RunnerName;
+                                    if (runnerIndexDict.TryGetValue(cos.SelectionId, out int runnerIndex))
+                                    {
+                                        runnerName = mcd.Runners[runnerIndex].RunnerName;
+                                    }
                                 }
 
 

@@ -408,13 +408,10 @@ namespace BetBotPro.ViewModels
                                                 indexDictTemp.AddOrUpdate(mCatalogueBet.Runners[i].SelectionId, i, (key, oldValue) => i);
                                             }
 
-                                            // The indexer requires the bet's SelectionId to be
-                                            // among the catalogue runners. Otherwise it throws,
-                                            // and the outer catch ends this refresh.
-                                            int runnerIndex = indexDictTemp[bet.Value.SelectionId];
-
+                                            // A bet whose SelectionId is not among the catalogue
+                                            // runners is shown with an empty runner name.
                                             newMatching.System = systemName.Trim();
-                                            newMatching.Runner = mCatalogueBet.Runners[runnerIndex].RunnerName;
+                                            newMatching.Runner = indexDictTemp.TryGetValue(bet.Value.SelectionId, out int runnerIndex) ? mCatalogueBet.Runners[runnerIndex].RunnerName : "";
                                             newMatching.Side = bet.Value.Side.ToString();
                                             newMatching.Price = bet.Value.PriceSize.Price;
                                             newMatching.Size = bet.Value.PriceSize.Size;
