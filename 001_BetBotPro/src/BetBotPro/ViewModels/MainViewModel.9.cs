@@ -100,10 +100,9 @@ namespace BetBotPro.ViewModels
                                         (key, oldValue) => index);
                                 }
 
-                                // If the order's selection is not in the catalogue, the indexer
-                                // throws KeyNotFoundException. The outer catch logs it and the
-                                // whole refresh, removals included, is abandoned.
-                                int runnerListPos = runnerIndex[clearedOrderSummary.SelectionId];
+                                // If the order's selection is not in the catalogue, the order is
+                                // shown with an empty runner name and the rest of the refresh goes on.
+                                string runnerName = runnerIndex.TryGetValue(clearedOrderSummary.SelectionId, out int runnerListPos) ? marketCatalogue.Runners[runnerListPos].RunnerName : "";
 
                                 // These defaults apply to bets with no system mapping: blank names
                                 // and gross profit.
@@ -137,7 +136,7 @@ namespace BetBotPro.ViewModels
                                     clearedOrderData.System = systemName;
                                     clearedOrderData.SystemDisplayName = systemDisplayName;
                                     clearedOrderData.BetId = clearedOrderSummary.BetId;
-                                    clearedOrderData.Runner = marketCatalogue.Runners[runnerListPos].RunnerName;
+                                    clearedOrderData.Runner = runnerName;
                                     clearedOrderData.Price = clearedOrderSummary.PriceMatched;
                                     clearedOrderData.Size = clearedOrderSummary.SizeSettled;
                                     clearedOrderData.SizeCancelled = clearedOrderSummary.SizeCancelled;
@@ -184,7 +183,7 @@ namespace BetBotPro.ViewModels
                                         System = systemName,
                                         SystemDisplayName = systemDisplayName,
                                         BetId = clearedOrderSummary.BetId,
-                                        Runner = marketCatalogue.Runners[runnerListPos].RunnerName,
+                                        Runner = runnerName,
                                         Price = clearedOrderSummary.PriceMatched,
                                         Size = clearedOrderSummary.SizeSettled,
                                         SizeCancelled = clearedOrderSummary.SizeCancelled,
@@ -281,10 +280,9 @@ namespace BetBotPro.ViewModels
                                 (key, oldValue) => index);
                         }
 
-                        // An unknown selection throws here. The catch sits outside the loop, so
-                        // the caller gets only the rows built before the failure, still sorted by
-                        // date.
-                        int runnerListPos = runnerIndex[clearedOrderSummary.SelectionId];
+                        // An order whose selection is not in the catalogue gets an empty runner name, and the
+                        // remaining orders are still built.
+                        string runnerName = runnerIndex.TryGetValue(clearedOrderSummary.SelectionId, out int runnerListPos) ? marketCatalogue.Runners[runnerListPos].RunnerName : "";
 
                         string systemName = "";
                         string systemDisplayName = "";
@@ -307,7 +305,7 @@ namespace BetBotPro.ViewModels
                             System = systemName,
                             SystemDisplayName = systemDisplayName,
                             BetId = clearedOrderSummary.BetId,
-                            Runner = marketCatalogue.Runners[runnerListPos].RunnerName,
+                            Runner = runnerName,
                             Price = clearedOrderSummary.PriceMatched,
                             Size = clearedOrderSummary.SizeSettled,
                             SizeCancelled = clearedOrderSummary.SizeCancelled,
