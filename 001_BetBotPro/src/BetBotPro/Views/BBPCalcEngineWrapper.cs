@@ -18,11 +18,10 @@ namespace BetBotPro.Views
     {
         private CalcEngine.CalcEngine _ce = new CalcEngine.CalcEngine();
         /// <summary>
-        /// Static because the static MatchIndex and FilterIndex callbacks read it. Every new
-        /// wrapper replaces it, so all instances then query the runners of the most recently
-        /// constructed one.
+        /// Read by the MatchIndex and FilterIndex callbacks. Each wrapper holds its own, so every
+        /// instance queries the runners it was constructed with.
         /// </summary>
-        private static ExtraScenarios2Market _dataContext;
+        private ExtraScenarios2Market _dataContext;
         private CultureInfo _cultureInfo = new CultureInfo("en-gb");
 
         public BBPCalcEngineWrapper(List<Runners> runners)
@@ -97,7 +96,7 @@ namespace BetBotPro.Views
         /// Returns the Index of the runner whose field exactly equals the value, or -1. Nullable
         /// fields without a value never match.
         /// </summary>
-        private static object MatchIndex(List<CalcEngine.Expression> p)
+        private object MatchIndex(List<CalcEngine.Expression> p)
         {
             string variableName = (string)p[0];
 
@@ -286,7 +285,7 @@ namespace BetBotPro.Views
         /// Filters runners with field, operator and value, sorts the matches by sortBy, and returns
         /// the Index of the match at position n, or -1.
         /// </summary>
-        private static object FilterIndex(List<CalcEngine.Expression> p)
+        private object FilterIndex(List<CalcEngine.Expression> p)
         {
             string variableName = (string)p[0];
             string propertyOperator = (string)p[1];
