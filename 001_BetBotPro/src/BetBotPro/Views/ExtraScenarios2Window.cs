@@ -55,6 +55,11 @@ namespace BetBotPro.Views
         private Dictionary<string, ExtraScenarios2FormulaItem> _combinedFormulaeDict = new ();
 
         /// <summary>
+        /// Set while a save runs again after the user has agreed to overwrite an existing name.
+        /// </summary>
+        private bool _overwriteConfirmed;
+
+        /// <summary>
         /// savedFilter and savedName preselect the matching entry when both match a known formula.
         /// </summary>
         public ExtraScenarios2Window(MainViewModel viewModel, string savedFilter, string savedName)
@@ -218,9 +223,9 @@ namespace BetBotPro.Views
             }
 
             //if duplicate name exists then raise a popup to confirm overwrite
-            if (_savedFormulaeDict.ContainsKey(ExtraScenarios2Name.Text))
+            if (_savedFormulaeDict.ContainsKey(ExtraScenarios2Name.Text) && !_overwriteConfirmed)
             {
-                bool overwrite = false;
+                // The confirmation saves again from its Closed callback.
                 RadWindow.Confirm(new DialogParameters
                 {
                     Content = "Formula with same name already exists, do you want to overwrite it?",
@@ -229,19 +234,19 @@ namespace BetBotPro.Views
                     {
                         if ((args.DialogResult!.HasValue) && (args.DialogResult!.Value))
                         {
-                            overwrite = true;
-                        }
-                        else
-                        {
-                            overwrite = false;
+                            _overwriteConfirmed = true;
+                            try
+                            {
+                                SaveFormula_Click(sender, e);
+                            }
+                            finally
+                            {
+                                _overwriteConfirmed = false;
+                            }
                         }
                     }
                 });
-
-                if (!overwrite)
-                {
-                    return;
-                }
+                return;
             }
 
             // User formulas are deletable; built-ins are created with false.
