@@ -277,9 +277,8 @@ namespace CSharpAPI5
                     IncreaseProgressBar("Reading races from file ...");
                 }));
 
-                // ReadRacesFromFile returns null on any exception. In that case dt.Columns below
-                // throws and is caught by the outer handler, which leaves the rest of startup
-                // undone.
+                // ReadRacesFromFile returns null on any exception. In that case the grids below
+                // are left unbound and the rest of startup still goes on.
                 DataTable dt = ReadRacesFromFile(false);
                 if (betfair == null)
                 {
@@ -295,7 +294,7 @@ namespace CSharpAPI5
                 // At least two columns, id and name, are needed before the grids are bound. An
                 // empty or missing race file yields too few columns, so the grids are left
                 // unbound.
-                if (dt.Columns.Count >= 2)
+                if (dt != null && dt.Columns.Count >= 2)
                 {
                     InitializeDataTable(dt);
 

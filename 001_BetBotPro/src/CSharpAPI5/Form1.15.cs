@@ -207,7 +207,7 @@ namespace CSharpAPI5
 
                     // The race table is rebuilt after the files are deleted, so it no longer shows
                     // the removed activity.
-                    DataTable dt = ReadRacesFromFile(false);
+                    DataTable dt = ReadRacesFromFile(false) ?? new DataTable();
                     InitializeDataTable(dt);
 
                     mainGrid.DataSource = dt.DefaultView;

@@ -573,7 +573,7 @@ namespace CSharpAPI5
 					CalculateNextStake_Global();
 				}
 
-				var dataTable = ReadRacesFromFile(false);
+				var dataTable = ReadRacesFromFile(false) ?? new System.Data.DataTable();
 				InitializeDataTable(dataTable);
 				// Sorting needs at least two rows, and the startTime column is first converted to
 				// a sortable form.
