@@ -42,7 +42,7 @@ namespace CSharpAPI5
                             row.Cells[0].Value = true;
                             // lastracechecked keeps the ticked race with the latest start time. A
                             // value of 0 means none has been chosen yet.
-                            if (lastracechecked == 0 || DateTime.Parse(rowsmap[tmpmarketId].Cells["startTime"].Value.ToString(), culture_GB).Subtract(DateTime.Parse(rowsmap[lastracechecked].Cells["startTime"].Value.ToString())).TotalMinutes > 0)
+                            if (lastracechecked == 0 || DateTime.Parse(rowsmap[tmpmarketId].Cells["startTime"].Value.ToString(), culture_GB).Subtract(DateTime.Parse(rowsmap[lastracechecked].Cells["startTime"].Value.ToString(), culture_GB)).TotalMinutes > 0)
                             {
                                 lastracechecked = tmpmarketId;
                             }
