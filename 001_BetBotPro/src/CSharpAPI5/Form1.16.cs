@@ -347,12 +347,15 @@ namespace CSharpAPI5
 								stakeAU = new double?(double.Parse(Settings1.Default.INITIAL_STAKE, culture_GB) * (includeStake ? countLossesInRecovery + 2 : 1) - (loss + CalcCommission(loss, CommissionCondition.OnlyInLive)));
 							}
 						}
-						else if (lastPLCalculation)
+						else
 						{
 							stake = double.Parse(Settings1.Default.INITIAL_STAKE, culture_GB);
 							stakeAU = new double?(double.Parse(Settings1.Default.INITIAL_STAKE, culture_GB));
-							check_recovery.Checked = false;
-							text_recovery.Text = "Recovery";
+							if (lastPLCalculation)
+							{
+								check_recovery.Checked = false;
+								text_recovery.Text = "Recovery";
+							}
 						}
 
 						if (lastPLCalculation)
@@ -365,7 +368,7 @@ namespace CSharpAPI5
 					}
 				}
 
-				if (type != STAKE_LIABILITY || type != STAKE_BANK_LIABILITY || type != STAKE_RENSATIX)
+				if (type != STAKE_LIABILITY && type != STAKE_BANK_LIABILITY && type != STAKE_RENSATIX)
 				{
 					var day = selected_date.Year.ToString("0000") + selected_date.Month.ToString("00") + selected_date.Day.ToString("00");
 					var lastStakes = Utilities.ReadNextStake(selected_date);
@@ -656,10 +659,20 @@ namespace CSharpAPI5
 					{
 						try
 						{
-							thread = new Thread(OnTimer);
-							thread.SetApartmentState(ApartmentState.STA);
-							thread.IsBackground = true;
-							thread.Start();
+							if (thread.IsAlive)
+							{
+								if ((thread.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+								{
+									thread.Resume();
+								}
+							}
+							else
+							{
+								thread = new Thread(OnTimer);
+								thread.SetApartmentState(ApartmentState.STA);
+								thread.IsBackground = true;
+								thread.Start();
+							}
 						}
 						catch (Exception ex2)
 						{
@@ -681,7 +694,14 @@ namespace CSharpAPI5
 					{
 						try
 						{
-							threadNames.Start();
+							if ((threadNames.ThreadState & ThreadState.Unstarted) != 0)
+							{
+								threadNames.Start();
+							}
+							else if ((threadNames.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) != 0)
+							{
+								threadNames.Resume();
+							}
 						}
 						catch (Exception ex3)
 						{
