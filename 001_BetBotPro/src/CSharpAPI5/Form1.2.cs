@@ -383,6 +383,8 @@ namespace CSharpAPI5
 
                 if (taskMarketDataUK.respUK != null)
                 {
+                    this.Invoke((MethodInvoker)delegate
+                    {
                     foreach (KeyValuePair<int, CSharpAPI5.Utils.BFMarket> item in CSharpAPI5.Utils.Utilities.ParseGetAllMarketsResp(taskMarketDataUK.respUK.marketData))
                     {
                         // Entries already present are overwritten, so the latest reply wins when
@@ -396,6 +398,7 @@ namespace CSharpAPI5
                             Form1.BFMarkets[item.Key] = item.Value;
                         }
                     }
+                    });
                 }
             }
 
@@ -408,6 +411,8 @@ namespace CSharpAPI5
                 taskMarketDataAU.PerformTask();
                 if (taskMarketDataAU.respAU != null)
                 {
+                    this.Invoke((MethodInvoker)delegate
+                    {
                     foreach (KeyValuePair<int, CSharpAPI5.Utils.BFMarket> item in CSharpAPI5.Utils.Utilities.ParseGetAllMarketsResp(taskMarketDataAU.respAU.marketData))
                     {
                         if (!Form1.BFMarkets.ContainsKey(item.Key))
@@ -419,6 +424,7 @@ namespace CSharpAPI5
                             Form1.BFMarkets[item.Key] = item.Value;
                         }
                     }
+                    });
                 }
             }
 
