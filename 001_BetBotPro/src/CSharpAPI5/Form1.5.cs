@@ -55,6 +55,7 @@ namespace CSharpAPI5
 						res = Regex.Replace(Regex.Replace(result.Winner[j].Replace("'", "").Replace(".", "").ToLower(), "\\d", "").Trim(), "\\s+", " ");
 					}
 
+					bool exactMatch = AllRunners[marketId].Values.Any(v => LooseRunnerName(result, j, v) == res);
 					foreach(KeyValuePair<int, string> item in AllRunners[marketId])
 					{
 
@@ -75,10 +76,10 @@ namespace CSharpAPI5
 							_name = Regex.Replace(Regex.Replace(item.Value.Replace("'", "").Replace(".", "").ToLower(), "\\d", "").Trim(), "\\s+", " ");
 						}
 
-						// The match is a substring test in either direction and the first runner
-						// that matches wins. An empty res matches every runner, so the first
-						// runner in AllRunners would be taken.
-						if(_name.Contains(res) || res.Contains(_name))
+						// An exact name match is preferred; only when no runner matches exactly is a
+						// substring test in either direction used, and the first runner that matches
+						// wins. Empty names never match.
+						if(res != "" && _name != "" && (_name == res || (!exactMatch && (_name.Contains(res) || res.Contains(_name)))))
 						{
 							// The published name is replaced with the exchange runner name, so the
 							// text written to the grid uses exchange spelling.
@@ -165,6 +166,19 @@ namespace CSharpAPI5
 			races_resultsource[marketId.ToString()] = result.Source;
 
 			return;
+		}
+
+		private static string LooseRunnerName(CSharpAPI5.Utils.Result result, int j, string value)
+		{
+			if(result.Source == 1 && result.Winner[j].Contains("."))
+			{
+				return value;
+			}
+			if(result.Source == 2 || value.ToLower().Contains("trap"))
+			{
+				return value.Trim();
+			}
+			return Regex.Replace(Regex.Replace(value.Replace("'", "").Replace(".", "").ToLower(), "\\d", "").Trim(), "\\s+", " ");
 		}
 
 		/// <summary>
