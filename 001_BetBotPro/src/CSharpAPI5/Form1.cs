@@ -126,12 +126,13 @@ namespace CSharpAPI5
                         if (aevent.Events != null && aevent.Events.Length > 0)
                         {
                             // The writer is closed before recursing because the nested call opens
-                            // the same file for appending; the later Close call at the end of this
-                            // method is then made on an already-closed writer.
+                            // the same file for appending; it is reopened once the nested call
+                            // returns so later sibling events can still be written.
                             Thread.Sleep(200);
                             if (sw != null)
                                 sw.Close();
                             IterateEvent(aevent, sport, region, (depth + 1));
+                            sw = new StreamWriter((sport == "T" ? "matches_bq" : "races_bq") + file + ".txt", true); // append file
 
                         }
                 }
@@ -260,7 +261,7 @@ namespace CSharpAPI5
                                                     }
                                                 }
                                                 // Match where Trap = Number, or by name
-                                                else if ((runnersName_bq.Value.Contains("Trap") && runner_betex.Value.Substring(0, runner_betex.Value.IndexOf(".")) == (runnersName_bq.Value.Replace("Trap", "").Trim()))
+                                                else if ((runnersName_bq.Value.Contains("Trap") && runner_betex.Value.IndexOf(".") >= 0 && runner_betex.Value.Substring(0, runner_betex.Value.IndexOf(".")) == (runnersName_bq.Value.Replace("Trap", "").Trim()))
                                                     || (runnersName_bq.Value.ToLower().Replace("\'", "").Contains(runner_betex.Value.ToLower().Replace("\'", "").Trim())))
                                                 {
                                                     if (!selectionsMap.ContainsKey(runner_betex.Key))
