@@ -36,8 +36,7 @@ namespace CSharpAPI5
         {
             try
             {
-                // Set while settings are being rewritten. It is cleared only once the properties
-                // are written.
+                // Set while settings are being rewritten. It is cleared when the method ends.
                 lock_properties = true;
                 Settings1.Default.REGION = "";
                 if (r_us.Checked)
@@ -60,7 +59,7 @@ namespace CSharpAPI5
                 {
                     Settings1.Default.REGION += "UK_";
                 }
-                if (r_rsa.Checked)
+                if (r_rsa.Checked && betfair != false)
                 {
                     Settings1.Default.REGION += "RSA_";
                 }
@@ -115,7 +114,7 @@ namespace CSharpAPI5
                 }
                 // The results-source checkboxes follow the regions: source0 for any region,
                 // source3 for AU or NZL, and source2 only for UK with greyhounds.
-                if (r_us.Checked || r_uk.Checked || r_rsa.Checked || r_ire.Checked || r_fra.Checked || r_uae.Checked)
+                if (r_us.Checked || r_uk.Checked || r_rsa.Checked || r_ire.Checked || r_fra.Checked || r_uae.Checked || r_sin.Checked)
                 {
                     source0_results.Checked = true;
                 }
@@ -437,7 +436,7 @@ namespace CSharpAPI5
                 }
                 // REGION is built as codes that each end in '_'. The last '_' is trimmed before
                 // saving, so "US_UK_" becomes "US_UK".
-                if (Settings1.Default.REGION.ToString().LastIndexOf('_') == Settings1.Default.REGION.ToString().Length - 1)
+                if (Settings1.Default.REGION.ToString().EndsWith("_"))
                 {
                     Settings1.Default.REGION = Settings1.Default.REGION.Substring(0, Settings1.Default.REGION.Length - 1);
                 }
@@ -618,6 +617,10 @@ namespace CSharpAPI5
             {
                 // Any exception skips the remaining steps, including the final property write.
                 Utils.Utilities.Exc(ex);
+            }
+            finally
+            {
+                lock_properties = false;
             }
         }
 
