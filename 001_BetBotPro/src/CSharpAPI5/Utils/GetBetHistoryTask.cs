@@ -80,11 +80,11 @@ namespace CSharpAPI5.Utils
                 // shorter or empty page ends the loop.
                 while(pagenum == -1 || pagenum == 100)
                 {
+                    int page_start = start_record + 1;
                     if (m_exchange == BettingExchangeType.UK)
                     {
-                        // S must stay first because it updates start_record, which the L request
-                        // in the same pass then uses. A full first S page sets start_record to 99,
-                        // so L is asked from record 100.
+                        // S updates start_record for the next pass; L in the same pass is asked
+                        // from the same record as S, so the first pass asks L from record 0.
                         BetStatusEnum[] betstatuses = new BetStatusEnum[] { BetStatusEnum.S, BetStatusEnum.V, BetStatusEnum.L };
 
                         foreach (BetStatusEnum status in betstatuses)
@@ -118,7 +118,7 @@ namespace CSharpAPI5.Utils
                             }
                             else
                             {
-                                getBetHistoryReq.startRecord = start_record + 1;
+                                getBetHistoryReq.startRecord = page_start;
                             }
                             getBetHistoryReq.locale = "en_GB";
 
@@ -206,7 +206,7 @@ namespace CSharpAPI5.Utils
                             }
                             else
                             {
-                                getBetHistoryReq.startRecord = start_record + 1;
+                                getBetHistoryReq.startRecord = page_start;
                             }
                             getBetHistoryReq.locale = "en_GB";
 
