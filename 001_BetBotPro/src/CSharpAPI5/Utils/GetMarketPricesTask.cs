@@ -66,8 +66,9 @@ namespace CSharpAPI5.Utils
                         OnGetMarketPrices(null, res, null, m_toplace);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utilities.Exc(ex);
             }
         }
 

@@ -34,8 +34,9 @@ namespace CSharpAPI5.Utils
                 if (OnGetMarketPrices != null)
                     OnGetMarketPrices(null, null, markets.Length > 0 ? markets[0] : null, m_toplace);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utilities.Exc(ex);
             }
         }
 
