@@ -75,8 +75,9 @@ namespace CSharpAPI5.Utils
 						OnGetMarket(null, res, null, silkTask != null ? silkTask.respAU : null);
 				}
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utilities.Exc(ex);
             }
         }
 

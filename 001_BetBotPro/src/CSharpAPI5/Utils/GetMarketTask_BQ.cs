@@ -32,8 +32,9 @@ namespace CSharpAPI5.Utils
                 if (OnGetMarket_BQ != null)
                     OnGetMarket_BQ(markets.Length > 0 ? markets[0] : null, m_marketID);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utilities.Exc(ex);
             }
         }
 
