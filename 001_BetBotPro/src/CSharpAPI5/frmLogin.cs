@@ -63,6 +63,8 @@ namespace CSharpAPI5
 
         public static System.Net.WebProxy webProxy;
 
+        private string configuredExchange = null;
+
         public frmLogin()
 		{
 			try
@@ -921,7 +923,11 @@ namespace CSharpAPI5
 
                     // When both exchanges are offered, the radio choice narrows EXCHANGE to the
                     // chosen value. Every check below reads the narrowed value.
-                    if (Settings1.Default.EXCHANGE == "BOTH")
+                    if (configuredExchange == null)
+                    {
+                        configuredExchange = Settings1.Default.EXCHANGE;
+                    }
+                    if (configuredExchange == "BOTH")
                     {
                         if (this.radio_exchange_betfair.Checked)
                         {
