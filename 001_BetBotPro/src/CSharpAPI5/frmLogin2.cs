@@ -450,9 +450,9 @@ namespace CSharpAPI5
             try
             {
                 // When EXCHANGE is "BOTH", the radio choice overwrites the setting, so every
-                // branch below sees only the exchange picked for this login. Once it is narrowed
-                // to one exchange, a later click keeps that value.
-                if (BetBot.Settings1.Default.EXCHANGE == "BOTH")
+                // branch below sees only the exchange picked for this login. The Both radio is
+                // shown only in both-exchange mode, so a later click reads the radio choice again.
+                if (BetBot.Settings1.Default.EXCHANGE == "BOTH" || radio_exchange_both.Visible)
                 {
                     if (radio_exchange_betfair.Checked)
                         BetBot.Settings1.Default.EXCHANGE = "BETFAIR";
