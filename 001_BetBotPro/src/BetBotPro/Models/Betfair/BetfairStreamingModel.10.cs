@@ -505,7 +505,7 @@ namespace BetBotPro.Models.Betfair
                                 double commission = 0d;
                                 double tax = 0d;
 
-                                if (clearedOrder.Profit > 0 && calculateMarketCommissionDict.TryGetValue(co.MarketId, out CalculateMarketCommission marketComm))
+                                if (clearedOrder.Profit > 0 && calculateMarketCommissionDict.TryGetValue(co.MarketId, out CalculateMarketCommission marketComm) && marketComm.WinningProfitOnly > 0)
                                 {
                                     // Commission is split by this bet's share of the market's
                                     // winning profit. With a winning profit of 100, commission of

@@ -183,7 +183,7 @@ namespace BetBotPro.Models.Betfair
                     // Orders with zero or negative profit carry no commission or tax.
                     if (co.Profit > 0)
                     {
-                        if (calculateMarketCommissionDict.TryGetValue(co.MarketId, out CalculateMarketCommission calc))
+                        if (calculateMarketCommissionDict.TryGetValue(co.MarketId, out CalculateMarketCommission calc) && calc.WinningProfitOnly > 0)
                         {
                             // Commission is shared in proportion to profit. Profit 20 with
                             // WinningProfitOnly 50 and CommissionAmount 2.5 gives 1.0. Each

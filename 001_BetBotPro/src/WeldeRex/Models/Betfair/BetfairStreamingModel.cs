@@ -228,12 +228,12 @@ namespace BetBotPro.Models.Betfair
                                     {
                                     // This bet's share of the market commission is computed from
                                     // the winning profit accumulated so far, which already
-                                    // includes this bet. The divisor is therefore non-zero
-                                    // whenever Profit is positive. Example: Profit 30,
+                                    // includes this bet unless it was counted earlier. A zero
+                                    // divisor gives no commission share. Example: Profit 30,
                                     // WinningProfitOnly 30, CommissionAmount 1.5 gives commission
                                     // 1.5.
-                                    commission = clearedOrder.Profit / cmc.WinningProfitOnly * cmc.CommissionAmount;
-                                    tax = cmc.AustralianTaxAmount;
+                                    commission = cmc.WinningProfitOnly > 0 ? clearedOrder.Profit / cmc.WinningProfitOnly * cmc.CommissionAmount : 0;
+                                    tax = cmc.WinningProfitOnly > 0 ? clearedOrder.Profit / cmc.WinningProfitOnly * cmc.AustralianTaxAmount : 0;
                                     }
                                 }
                                 if (ClearedOrdersDict.TryGetValue(clearedOrder.BetId, out ClearedOrderSummary cos))
