@@ -120,9 +120,12 @@ namespace BetBotPro.Staking
             if (Math.Abs(origSPA.StartingBalance - this.stakingPlanArgs.StartingBalance) > 0.00)
             {
                 this.stakingPlanArgs.StartingBalance = origSPA.StartingBalance;
-                this.StakingProgress.BetResults.Last().Balance = origSPA.StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMin = origSPA.StartingBalance;
-                this.StakingProgress.BetResults.Last().BalanceMax = origSPA.StartingBalance;
+                if (this.StakingProgress.BetResults.Count <= 1)
+                {
+                    this.StakingProgress.BetResults.Last().Balance = origSPA.StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMin = origSPA.StartingBalance;
+                    this.StakingProgress.BetResults.Last().BalanceMax = origSPA.StartingBalance;
+                }
             }
 
             if (this.stakingPlanArgs.RecordBets)
@@ -277,7 +280,7 @@ namespace BetBotPro.Staking
             BetResult returnResult = new BetResult();
             using (await _mutex.LockAsync())
             {
-                var betResultIdx = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var betResultIdx = this.StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (betResultIdx > -1)
                 {

@@ -381,7 +381,7 @@ namespace BetBotPro.Staking
                 // every later result is replayed from its stored orders and commission so that
                 // balance, streaks and targets chain again. Only single-bet results carry a BetId,
                 // so dutched settlements never match and are always appended.
-                var indexCOS = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId);
+                var indexCOS = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (indexCOS > -1)
                 {
