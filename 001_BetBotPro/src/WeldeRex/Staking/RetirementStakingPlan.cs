@@ -179,9 +179,6 @@ namespace BetBotPro.Staking
             else if (Math.Abs(oldSettings.StartingBalance - stakingPlanArgs.StartingBalance) > 0)
             {
                 stakingPlanArgs.StartingBalance = oldSettings.StartingBalance;
-                StakingProgress.BetResults.Last().Balance = oldSettings.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMin = oldSettings.StartingBalance;
-                StakingProgress.BetResults.Last().BalanceMax = oldSettings.StartingBalance;
             }
 
             if (stakingPlanArgs.RecordBets)
