@@ -354,6 +354,8 @@ namespace BetBotPro.ViewModels
         {
             // Only active runners of the selected market that have ManualBet ticked are sent. When
             // none are ticked, no call is made.
+            if (EventDataSelectedItem == null)
+                return;
             var selectedRunners = LiveDataSource.Where(item => EventDataSelectedItem.MarketId == item.MarketId &&
                                                               (item.RunnerStatus == RunnerStatus.ACTIVE.ToString() || item.RunnerStatus == RunnerDefinition.StatusEnum.Active.ToString()) && 
                                                                item.ManualBet)
