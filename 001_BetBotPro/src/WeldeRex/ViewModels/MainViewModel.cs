@@ -260,6 +260,7 @@ namespace BetBotPro.ViewModels
                                 matchingItem.Bets = betSummary;
                             }
 
+                            bool profitLossChanged = matchingItem.ProfitLoss != profitLoss;
                             // ProfitLoss is written only once settled orders exist. A row with
                             // none keeps its previous value.
                             if (clearedBetsCount > 0)
@@ -272,7 +273,7 @@ namespace BetBotPro.ViewModels
 
                             if (clearedBetsCount > 0)
                             {
-                                if (matchingItem.ProfitLoss != profitLoss)
+                                if (profitLossChanged)
                                 {
                                     matchingItem.ProfitLoss = profitLoss;
                                     // The alert fires only when desktop alerts are on and winners
