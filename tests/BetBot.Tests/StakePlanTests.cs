@@ -145,6 +145,24 @@ namespace BetBot.Tests
         }
 
         [Fact]
+        public void AccumulatorsBackAdjustedLastLegRecoversALossOnlyInTheChainAfterIt()
+        {
+            IStake_Plan plan = new AccumulatorsBack();
+            plan.init_stake = 10;
+            plan.import(Kvp("I_MIN_ODDS", "2.00"));
+            plan.import(Kvp("I_ADJUST_LAST_BET", "1"));
+            plan.sel_price = 2;
+
+            StakeAfter(plan, -10, 20, 40);
+            plan.set(Kvp("REQUEST_STAKE", "1"));
+            // the chain's return at odds 2, 10 * (2^3 - 1), plus the loss, over the last leg's profit
+            Assert.Equal(40, plan.stake, 6);
+            StakeAfter(plan, 80, 20, 40);
+            plan.set(Kvp("REQUEST_STAKE", "1"));
+            Assert.Equal(35, plan.stake, 6);
+        }
+
+        [Fact]
         public void CustomMultiplierStepsThroughTheEditedSequenceOnLossesAndRestartsOnAWin()
         {
             var editor = new FibonacciForm();
@@ -191,6 +209,8 @@ namespace BetBot.Tests
 
             Assert.Equal(20, plan.stake, 6);
             Assert.True(plan.Check(new object[] { new[] { 2.0, 4.0 }, 0 })[Form1.NO_BET_DUTCHING_OUTSIDE_BOOK]);
+            // a book of 100% or more can give no stakes, even under the limit
+            Assert.False(plan.Check(new object[] { new[] { 1.8, 2.0 }, 0 })[Form1.NO_BET_DUTCHING_OUTSIDE_BOOK]);
             plan.import(Kvp("I_PERC", "70.00"));
             Assert.False(plan.Check(new object[] { new[] { 2.0, 4.0 }, 0 })[Form1.NO_BET_DUTCHING_OUTSIDE_BOOK]);
         }

@@ -28,5 +28,12 @@ namespace BetBotPro.Tests
             Assert.Equal(nudgedDown, system.MaxOdds, 6);
             Assert.Equal(tickBelow, system.MaxOddsTickIncrement, 6);
         }
+
+        [Fact]
+        public void APriceOnTheBetdaqLadderRoundsToItselfExactly()
+        {
+            var ladder = new BetBotPro.Models.Betdaq.BetdaqPriceIncrements();
+            Assert.Equal(new[] { 1.15, 5.3 }, new[] { ladder.RoundtoNearestTick(1.15), ladder.RoundtoNearestTick(5.3) });
+        }
     }
 }

@@ -82,6 +82,59 @@ namespace BetBotPro.Tests
             Assert.Equal(nextStake, next, 2);
         }
 
+        [Theory]
+        [InlineData("PercBankStake")]
+        [InlineData("CustomMultiplier")]
+        public void ADutchSettledTwiceCountsOnce(string plan)
+        {
+            var system = new SystemSettings(Exchange.Betfair, 1000, SettingsDb.NewInstance()).CurrentControlSettings;
+            system.BetType = "Back";
+            system.StakingPlanSelected = plan;
+            system.StakingPlan.CalcBet(new List<BetToPlace>
+            {
+                new BetToPlace { BetId = "1", MarketId = "1.1", SelectionId = 7, Price = 3.0, Side = Side.BACK },
+                new BetToPlace { BetId = "2", MarketId = "1.1", SelectionId = 8, Price = 4.0, Side = Side.BACK },
+            });
+            var settled = new List<ClearedOrderSummary>
+            {
+                new ClearedOrderSummary { BetId = "1", MarketId = "1.1", Side = Side.BACK, PriceMatched = 3.0, SizeSettled = 2, Profit = 4 },
+                new ClearedOrderSummary { BetId = "2", MarketId = "1.1", Side = Side.BACK, PriceMatched = 4.0, SizeSettled = 2, Profit = -2 },
+            };
+            var start = system.StakingPlan.StakingProgress.StakingStats.Balance;
+            system.StakingPlan.UpdateResult(settled, new CalculateMarketCommission { MarketId = "1.1" }).Wait();
+            system.StakingPlan.UpdateResult(settled, new CalculateMarketCommission { MarketId = "1.1" }).Wait();
+
+            Assert.Equal(2, system.StakingPlan.StakingProgress.BetResults.Count);
+            Assert.Equal(start + 2, system.StakingPlan.StakingProgress.BetResults.Last().Balance, 6);
+        }
+
+        /// <summary>
+        /// The simulator wallet follows the plan's balance, and a setting change hands the plan
+        /// that wallet as its starting balance: the settled profit stays.
+        /// </summary>
+        [Theory]
+        [InlineData("FixedLiabilityStake", "Lay")]
+        [InlineData("RetirementStakingPlan", "Back")]
+        public void ASettingChangeAfterASettledBetKeepsItsProfit(string plan, string betType)
+        {
+            var system = new SystemSettings(Exchange.Betfair, 1000, SettingsDb.NewInstance()).CurrentControlSettings;
+            system.BetType = betType;
+            system.StakingPlanSelected = plan;
+            var side = betType == "Lay" ? Side.LAY : Side.BACK;
+            var size = Bet(system.StakingPlan, "1", 3.0, side);
+            system.StakingPlan.UpdateResult(new List<ClearedOrderSummary>
+            {
+                new ClearedOrderSummary { BetId = "1", MarketId = "1.1", Side = side, PriceMatched = 3.0, SizeSettled = size, Profit = -size },
+            }, new CalculateMarketCommission { MarketId = "1.1" }).Wait();
+            var balance = system.StakingPlan.StakingProgress.BetResults.Last().Balance;
+
+            system.RealWalletAmount = balance;
+            system.FixedLiabilityStake_Stake = 4;
+
+            Assert.Equal(1000 - size, balance, 6);
+            Assert.Equal(balance, system.StakingPlan.StakingProgress.BetResults.Last().Balance, 6);
+        }
+
         private static double Bet(IStakingPlan plan, string betId, double price, Side side)
         {
             var bet = new BetToPlace { BetId = betId, MarketId = "1." + betId, SelectionId = 7, Price = price, Side = side };

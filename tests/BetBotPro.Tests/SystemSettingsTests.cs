@@ -29,5 +29,16 @@ namespace BetBotPro.Tests
             Assert.All(loaded, s => Assert.Equal(5, s.FixedStake));
             Assert.Single(new SystemSettings(Exchange.Betfair, 1000, SettingsDb.NewInstance()).SystemControlSettings);
         }
+
+        [Fact]
+        public void AnUnknownStakingPlanLeavesTheSystemWithoutAPlanAndItsSettingsStillChange()
+        {
+            var system = new ControlSettings(Exchange.Betfair, 1000, SettingsDb.NewInstance());
+            system.StakingPlanSelected = "NoSuchPlan";
+            system.FixedStake = 5;
+
+            Assert.Null(system.StakingPlan);
+            Assert.Equal(5, system.FixedStake);
+        }
     }
 }
