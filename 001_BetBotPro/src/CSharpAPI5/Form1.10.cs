@@ -131,7 +131,7 @@ namespace CSharpAPI5
         // Index 0 is today, so the newest day with a closing marker wins over older days.
         for (int index = 0; index <= 5; ++index)
         {
-          DateTime dateTime2 = dateTime1.AddDays((double) -index);
+          DateTime dateTime2 = dateTime1.AddDays(-index);
           string str1 = dateTime2.Year.ToString("0000") + dateTime2.Month.ToString("00") + dateTime2.Day.ToString("00");
           flag = false;
           // This is reset for each day. The values read from one day's file never depend on how an
@@ -376,7 +376,7 @@ namespace CSharpAPI5
         if (Utilities.GetProperty("BOTNAME") == "BSB")
           Form1.bsb = true;
         Form1.dbp = true;
-        this.Icon = (Icon) null;
+        this.Icon = null;
         // The GB culture is set before the controls are built. Parsing and formatting on this
         // thread then use GB rules.
         Thread.CurrentThread.CurrentCulture = Form1.culture_GB;
@@ -519,7 +519,7 @@ namespace CSharpAPI5
         DateTime now = Utilities.ToBST(DateTime.Now);
         for (int index = 1; index <= 30; ++index)
         {
-          DateTime dateTime = now.AddDays((double) -index);
+          DateTime dateTime = now.AddDays(-index);
           str2 = dateTime.Year.ToString("0000") + dateTime.Month.ToString("00") + dateTime.Day.ToString("00");
           if (File.Exists("log" + str2 + ".txt"))
           {

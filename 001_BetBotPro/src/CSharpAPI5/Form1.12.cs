@@ -106,8 +106,7 @@ namespace CSharpAPI5
         {
             // BSP switches the headers to starting price labels; the column visibility rules are
             // the same in both branches.
-            bool flag = Utilities.GetProperty("BSP") == "1";
-            if (flag)
+            if (Utilities.GetProperty("BSP") == "1")
             {
                 this.selectionsGrid.Columns["bf_lay"].HeaderText = "SP L";
                 this.selectionsGrid.Columns["bf_back"].HeaderText = "SP B";
@@ -118,8 +117,7 @@ namespace CSharpAPI5
                     // With both exchanges (betfair null) the columns of both are shown.
                     this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
                     this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair != false;
-                    bool value = Form1.betfair == true;
-                    if (value)
+                    if (Form1.betfair == true)
                     {
                         this.selectionsGrid.Columns["bq_back"].Visible = false;
                         this.selectionsGrid.Columns["bq_lay"].Visible = false;
@@ -134,8 +132,7 @@ namespace CSharpAPI5
                 {
                     this.selectionsGrid.Columns["bf_lay"].Visible = Form1.betfair != false;
                     this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
-                    bool value = Form1.betfair == true;
-                    if (value)
+                    if (Form1.betfair == true)
                     {
                         this.selectionsGrid.Columns["bq_back"].Visible = false;
                         this.selectionsGrid.Columns["bq_lay"].Visible = false;
@@ -154,8 +151,7 @@ namespace CSharpAPI5
                 this.selectionsGrid.Columns["bq_lay"].HeaderText = "L";
                 this.selectionsGrid.Columns["bq_back"].HeaderText = "B";
                 this.selectionsGrid.Columns["bf_back"].Visible = Form1.betfair != false;
-                bool value = Form1.betfair == true;
-                if (value)
+                if (Form1.betfair == true)
                 {
                     this.selectionsGrid.Columns["bq_back"].Visible = false;
                     this.selectionsGrid.Columns["bq_lay"].Visible = false;
@@ -169,8 +165,7 @@ namespace CSharpAPI5
             }
             // Row 0 is the Book % summary row inserted by ShowSelectionPrices; it is only styled
             // when at least one runner row follows it.
-            bool flag2 = this.selectionsGrid.Rows.Count <= 1;
-            if (!flag2)
+            if (this.selectionsGrid.Rows.Count > 1)
             {
                 DataGridViewRow dataGridViewRow = this.selectionsGrid.Rows[0];
                 dataGridViewRow.DefaultCellStyle.BackColor = Color.Black;
@@ -189,71 +184,64 @@ namespace CSharpAPI5
         /// </summary>
         public void ShowSelectionPrices(int marketId)
         {
-            bool flag = !Form1.AllRunners.ContainsKey(marketId);
-            if (!flag)
+            if (Form1.AllRunners.ContainsKey(marketId))
             {
                 int num = 0;
-                Dictionary<int, double> dictionary = new Dictionary<int, double>();
-                Dictionary<int, double> dictionary2 = new Dictionary<int, double>();
-                Dictionary<int, double> dictionary3 = new Dictionary<int, double>();
-                Dictionary<int, double> dictionary4 = new Dictionary<int, double>();
-                bool flag2 = Form1.AllPrices.ContainsKey(marketId);
-                if (flag2)
+                Dictionary<int, double> bfLayPrices = new Dictionary<int, double>();
+                Dictionary<int, double> bfBackPrices = new Dictionary<int, double>();
+                Dictionary<int, double> bqLayPrices = new Dictionary<int, double>();
+                Dictionary<int, double> bqBackPrices = new Dictionary<int, double>();
+                if (Form1.AllPrices.ContainsKey(marketId))
                 {
                     // For lay betting the two price tables swap columns, so the grid column
                     // meaning follows BET_TYPE rather than the table name.
-                    bool flag3 = Settings1.Default.BET_TYPE.ToLower() == "l";
-                    if (flag3)
+                    if (Settings1.Default.BET_TYPE.ToLower() == "l")
                     {
-                        dictionary = Form1.AllPrices[marketId];
-                        dictionary2 = Form1.AllPrices2[marketId];
+                        bfLayPrices = Form1.AllPrices[marketId];
+                        bfBackPrices = Form1.AllPrices2[marketId];
                     }
                     else
                     {
-                        dictionary = Form1.AllPrices2[marketId];
-                        dictionary2 = Form1.AllPrices[marketId];
+                        bfLayPrices = Form1.AllPrices2[marketId];
+                        bfBackPrices = Form1.AllPrices[marketId];
                     }
                 }
                 // A null betfair means both exchanges are used; the second exchange prices are
                 // looked up through the linked market id in marketsMap.
                 if (!Form1.betfair.HasValue)
                 {
-                    bool flag8 = Form1.marketsMap.ContainsKey(marketId);
-                    if (flag8)
+                    if (Form1.marketsMap.ContainsKey(marketId))
                     {
-                        bool flag3 = Settings1.Default.BET_TYPE.ToLower() == "l";
-                        if (flag3)
+                        if (Settings1.Default.BET_TYPE.ToLower() == "l")
                         {
-                            dictionary3 = Form1.AllPrices[Form1.marketsMap[marketId].Value];
+                            bqLayPrices = Form1.AllPrices[Form1.marketsMap[marketId].Value];
                         }
                         else
                         {
-                            dictionary3 = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
+                            bqLayPrices = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
                         }
-                        bool flag4 = Settings1.Default.BET_TYPE.ToLower() == "l";
 
-                        if (flag4)
+                        if (Settings1.Default.BET_TYPE.ToLower() == "l")
                         {
-                            dictionary4 = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
+                            bqBackPrices = Form1.AllPrices2[Form1.marketsMap[marketId].Value];
                         }
                         else
                         {
-                            dictionary4 = Form1.AllPrices[Form1.marketsMap[marketId].Value];
+                            bqBackPrices = Form1.AllPrices[Form1.marketsMap[marketId].Value];
                         }
                     }
                 }
                 else if (Form1.betfair == false)
                 {
-                    bool flag9 = Settings1.Default.BET_TYPE.ToLower() == "l";
-                    if (flag9)
+                    if (Settings1.Default.BET_TYPE.ToLower() == "l")
                     {
-                        dictionary3 = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
-                        dictionary4 = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
+                        bqLayPrices = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
+                        bqBackPrices = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
                     }
                     else
                     {
-                        dictionary3 = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
-                        dictionary4 = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
+                        bqLayPrices = (AllPrices2.ContainsKey(marketId) ? Form1.AllPrices2[marketId] : new Dictionary<int, double>());
+                        bqBackPrices = (AllPrices.ContainsKey(marketId) ? Form1.AllPrices[marketId] : new Dictionary<int, double>());
                     }
                 }
                 using (Dictionary<int, string>.Enumerator enumerator = Form1.AllRunners[marketId].GetEnumerator())
@@ -263,27 +251,24 @@ namespace CSharpAPI5
                         KeyValuePair<int, string> current = enumerator.Current;
                         string runnerName = Form1.AllRunners[marketId][current.Key];
                         bool? flag5 = null;
-                        bool flag6 = Form1.selectionsToPlace.ContainsKey(marketId) && Form1.selectionsToPlace[marketId].Contains(current.Key);
-                        if (flag6)
+                        if (Form1.selectionsToPlace.ContainsKey(marketId) && Form1.selectionsToPlace[marketId].Contains(current.Key))
                         {
                             flag5 = true;
                         }
-                        bool? flag3 = Form1.betfair;
-                        bool flag7 = true;
                         // With both exchanges, second exchange prices are keyed by the linked
                         // selection id from selectionsMap; with one exchange the runner id is used
                         // directly.
-                        if ((flag3.GetValueOrDefault() == flag7 & flag3.HasValue) || !Form1.betfair.HasValue)
+                        if (Form1.betfair != false)
                         {
                             this.selectionsGrid.Rows.Add(new object[]
                             {
                                 current.Key.ToString(),
                                 marketId.ToString(),
                                 runnerName,
-                                dictionary2.ContainsKey(current.Key) ? dictionary2[current.Key].ToString("0.00", Form1.culture_GB) : "",
-                                dictionary.ContainsKey(current.Key) ? dictionary[current.Key].ToString("0.00", Form1.culture_GB) : "",
-                                (Form1.selectionsMap.ContainsKey(current.Key) && dictionary4.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? dictionary4[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
-                                (Form1.selectionsMap.ContainsKey(current.Key) && dictionary3.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? dictionary3[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
+                                bfBackPrices.ContainsKey(current.Key) ? bfBackPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                bfLayPrices.ContainsKey(current.Key) ? bfLayPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                (Form1.selectionsMap.ContainsKey(current.Key) && bqBackPrices.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? bqBackPrices[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
+                                (Form1.selectionsMap.ContainsKey(current.Key) && bqLayPrices.ContainsKey(Form1.selectionsMap[current.Key].Value)) ? bqLayPrices[Form1.selectionsMap[current.Key].Value].ToString("0.00", Form1.culture_GB) : "",
                                 flag5
                             });
                             num += this.selectionsGrid.Rows[this.selectionsGrid.Rows.Count - 1].Height;
@@ -295,10 +280,10 @@ namespace CSharpAPI5
                                 current.Key.ToString(),
                                 marketId.ToString(),
                                 runnerName,
-                                dictionary2.ContainsKey(current.Key) ? dictionary2[current.Key].ToString("0.00", Form1.culture_GB) : "",
-                                dictionary.ContainsKey(current.Key) ? dictionary[current.Key].ToString("0.00", Form1.culture_GB) : "",
-                                dictionary4.ContainsKey(current.Key) ? dictionary4[current.Key].ToString("0.00", Form1.culture_GB) : "",
-                                dictionary3.ContainsKey(current.Key) ? dictionary3[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                bfBackPrices.ContainsKey(current.Key) ? bfBackPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                bfLayPrices.ContainsKey(current.Key) ? bfLayPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                bqBackPrices.ContainsKey(current.Key) ? bqBackPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
+                                bqLayPrices.ContainsKey(current.Key) ? bqLayPrices[current.Key].ToString("0.00", Form1.culture_GB) : "",
                                 flag5
                             });
                             num += this.selectionsGrid.Rows[this.selectionsGrid.Rows.Count - 1].Height;
@@ -308,8 +293,8 @@ namespace CSharpAPI5
                 // The book percentage uses the first exchange tables when betfair is true and the
                 // second otherwise; a result of 0 shows as an empty cell. For example 0.985 prints
                 // as 98.5 %.
-                double bookPercentage = Utilities.GetBookPercentage(((Form1.betfair == true) ? dictionary2 : dictionary4));
-                double bookPercentage2 = Utilities.GetBookPercentage(((Form1.betfair == true) ? dictionary : dictionary3));
+                double bookPercentage = Utilities.GetBookPercentage(((Form1.betfair == true) ? bfBackPrices : bqBackPrices));
+                double bookPercentage2 = Utilities.GetBookPercentage(((Form1.betfair == true) ? bfLayPrices : bqLayPrices));
                 this.selectionsGrid.Rows.Insert(0, new object[]
                 {
                     "0",
@@ -344,14 +329,12 @@ namespace CSharpAPI5
                 }
                 // Reads the setting default value, not the saved user value; when it is not "1" no
                 // price fetch is started.
-                bool flag = Settings1.Default.Properties["SHOW_PRICES"]
-                    .DefaultValue.ToString() != "1";
-                if (flag)
+                if (Settings1.Default.Properties["SHOW_PRICES"]
+                    .DefaultValue.ToString() != "1")
                 {
                     pricesready = true;
                 }
-                bool flag2 = !pricesready && !Form1.relive;
-                if (flag2)
+                if (!pricesready && !Form1.relive)
                 {
                     // The entry is replaced so the count reflects the current request; 2 means two
                     // exchange replies are awaited, 1 means one.
@@ -367,9 +350,7 @@ namespace CSharpAPI5
                     {
                         waitingforprices.Add(marketId, (short)1);
                     }
-                    bool? flag3 = Form1.betfair;
-                    bool flag4 = true;
-                    if ((flag3.GetValueOrDefault() == flag4 & flag3.HasValue) || !Form1.betfair.HasValue)
+                    if (Form1.betfair != false)
                     {
                         // The relive task runs on the calling thread, while the live tasks run on
                         // background threads so the UI is not blocked.
@@ -388,9 +369,7 @@ namespace CSharpAPI5
                             thread.Start();
                         }
                     }
-                    flag3 = Form1.betfair;
-                    flag4 = false;
-                    if ((flag3.GetValueOrDefault() == flag4 & flag3.HasValue) || !Form1.betfair.HasValue)
+                    if (Form1.betfair != true)
                     {
                         // With both exchanges the second exchange is queried by the linked market
                         // id, so marketsMap must hold the market.
@@ -405,8 +384,7 @@ namespace CSharpAPI5
                 {
                     // A ready price update clears the wait entry; the grid is redrawn in both
                     // cases from the prices held so far.
-                    bool flag5 = pricesready && waitingforprices.ContainsKey(marketId);
-                    if (flag5)
+                    if (pricesready && waitingforprices.ContainsKey(marketId))
                     {
                         waitingforprices.Remove(marketId);
                     }
@@ -414,20 +392,17 @@ namespace CSharpAPI5
                 this.selectionsGrid.Rows.Clear();
                 this.ShowSelectionPrices(marketId);
                 this.selectionsGrid.Enabled = enabled;
-                bool flag6 = this.tabControl1.SelectedIndex != 1;
-                if (flag6)
+                if (this.tabControl1.SelectedIndex != 1)
                 {
                     this.tabControl1.SelectTab(1);
                 }
-                bool flag7 = highlightid.HasValue;
-                if (flag7)
+                if (highlightid.HasValue)
                 {
                     foreach (DataGridViewRow obj in (IEnumerable)this.selectionsGrid.Rows)
                     {
                         // Any row whose SelectionID matches is highlighted; the Book % row uses
                         // "0" as its id.
-                        bool flag8 = obj.Cells["SelectionID"].Value.ToString() == highlightid.ToString();
-                        if (flag8)
+                        if (obj.Cells["SelectionID"].Value.ToString() == highlightid.ToString())
                         {
                             obj.DefaultCellStyle.BackColor = Color.Yellow;
                         }
@@ -454,8 +429,7 @@ namespace CSharpAPI5
                     // The file is truncated and refilled with the ticked races on every call, so
                     // it always holds the full current state rather than a log of changes.
                     dataGridViewRow.Cells["active"].Style.BackColor = Color.White;
-                    bool flag = dataGridViewRow.Cells["active"].Value != null;
-                    if (flag)
+                    if (dataGridViewRow.Cells["active"].Value != null)
                     {
                         streamWriter.Write(string.Format("\"{0}\";\"{1}\";\"{2}\";\"{3}\"\n", new object[]
                         {
@@ -488,12 +462,10 @@ namespace CSharpAPI5
                 {
                     DataGridViewRow dataGridViewRow = this.mainGrid.Rows[i];
                     dataGridViewRow.Cells["active"].Style.BackColor = Color.White;
-                    bool flag = dataGridViewRow.Cells["marketId"].Value != null;
-                    if (flag)
+                    if (dataGridViewRow.Cells["marketId"].Value != null)
                     {
                         int key = int.Parse(dataGridViewRow.Cells["marketId"].Value.ToString());
-                        bool flag2 = Form1.selectionsToPlace.ContainsKey(key);
-                        if (flag2)
+                        if (Form1.selectionsToPlace.ContainsKey(key))
                         {
                             // Stays true while no runner line was written, so a market with an
                             // empty list in selectionsToPlace does not get the blue marker.
@@ -511,8 +483,7 @@ namespace CSharpAPI5
                             }
                             // Blue marks a race that has chosen runners but is not itself ticked;
                             // a ticked race keeps the white background set above.
-                            bool flag4 = !flag3 && dataGridViewRow.Cells["active"].Value == null;
-                            if (flag4)
+                            if (!flag3 && dataGridViewRow.Cells["active"].Value == null)
                             {
                                 dataGridViewRow.Cells["active"].Style.BackColor = Color.LightSkyBlue;
                             }
@@ -532,8 +503,7 @@ namespace CSharpAPI5
             try
             {
                 string text = "";
-                bool flag = File.Exists("bets.txt");
-                if (flag)
+                if (File.Exists("bets.txt"))
                 {
                     StreamReader streamReader = new StreamReader("bets.txt");
                     text = streamReader.ReadToEnd();
@@ -554,19 +524,16 @@ namespace CSharpAPI5
                     {
                         // A line with a non-blank fourth field is a runner line; any other line is
                         // a whole-race line written by UpdateActiveRaces.
-                        bool flag2 = dataTable.Rows[j].ItemArray.Length >= 4 && dataTable.Rows[j].ItemArray[3].ToString().Trim() != "";
-                        if (flag2)
+                        if (dataTable.Rows[j].ItemArray.Length >= 4 && dataTable.Rows[j].ItemArray[3].ToString().Trim() != "")
                         {
                             int key = int.Parse(dataTable.Rows[j].ItemArray[0].ToString());
-                            bool flag3 = key == int.Parse(this.mainGrid.Rows[i].Cells["marketId"].Value.ToString());
-                            if (flag3)
+                            if (key == int.Parse(this.mainGrid.Rows[i].Cells["marketId"].Value.ToString()))
                             {
                                 this.mainGrid.Rows[i].Cells["active"].Style.BackColor = Color.LightSkyBlue;
                             }
                             // Runners are gathered per market with duplicates skipped, so reading
                             // the same file twice leaves selectionsToPlace unchanged.
-                            bool flag4 = !Form1.selectionsToPlace.ContainsKey(key);
-                            if (flag4)
+                            if (!Form1.selectionsToPlace.ContainsKey(key))
                             {
                                 // Runner lists are filled even for markets not shown in the grid,
                                 // since this runs inside the row loop but does not depend on a
@@ -574,8 +541,7 @@ namespace CSharpAPI5
                                 Form1.selectionsToPlace.Add(key, new List<int>());
                             }
                             int item = int.Parse(dataTable.Rows[j].ItemArray[3].ToString());
-                            bool flag5 = !Form1.selectionsToPlace[key].Contains(item);
-                            if (flag5)
+                            if (!Form1.selectionsToPlace[key].Contains(item))
                             {
                                 Form1.selectionsToPlace[key].Add(item);
                             }
@@ -585,8 +551,7 @@ namespace CSharpAPI5
                             // Compares the cell value with the parsed string through Equals, so a
                             // match needs the cell to hold a string; a numeric cell value would
                             // never tick the race.
-                            bool flag6 = this.mainGrid.Rows[i].Cells["marketId"].Value != null && this.mainGrid.Rows[i].Cells["marketId"].Value.Equals(dataTable.Rows[j].ItemArray[0].ToString());
-                            if (flag6)
+                            if (this.mainGrid.Rows[i].Cells["marketId"].Value != null && this.mainGrid.Rows[i].Cells["marketId"].Value.Equals(dataTable.Rows[j].ItemArray[0].ToString()))
                             {
                                 this.mainGrid.Rows[i].Cells["active"].Value = true;
                             }

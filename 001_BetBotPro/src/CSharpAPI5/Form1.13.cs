@@ -20,38 +20,33 @@ namespace CSharpAPI5
 		{
 			List<MUBet> list = new List<MUBet>();
 			StringReader stringReader = null;
-			string str = "";
+			string logText = "";
 			if (!Form1.relive)
 			{
-				int year = Form1.selected_date.Year;
-				string str2 = year.ToString("0000");
-				int month = Form1.selected_date.Month;
-				string str3 = month.ToString("00");
-				int day = Form1.selected_date.Day;
-				string text = str2 + str3 + day.ToString("00");
+				string dayKey = Form1.selected_date.Year.ToString("0000") + Form1.selected_date.Month.ToString("00") + Form1.selected_date.Day.ToString("00");
 				// With no log for the day, the method returns before anything is reset, so the
 				// previous bets and maps stay in place.
-				if (!File.Exists("log" + text + ".txt"))
+				if (!File.Exists("log" + dayKey + ".txt"))
 				{
 					return;
 				}
-				StreamReader streamReader = new StreamReader("log" + text + ".txt");
-				str = streamReader.ReadToEnd();
+				StreamReader streamReader = new StreamReader("log" + dayKey + ".txt");
+				logText = streamReader.ReadToEnd();
 				streamReader.Close();
 			}
 			else
 			{
-				str = Form1.rl_log;
+				logText = Form1.rl_log;
 			}
-			stringReader = new StringReader(str);
+			stringReader = new StringReader(logText);
 			Form1.selectionBets = new Dictionary<int, string>();
 			string text2 = "";
 			// Keep the previous market set, so only markets that are new since the last replay get
 			// summary lines and result requests.
 			Dictionary<int, string> dictionary = Form1.matchedBets;
 			Form1.matchedBets = new Dictionary<int, string>();
-			int num = 0;
-			int num2 = 0;
+			int lastRunnerId = 0;
+			int lastMarketId = 0;
 			for (;;)
 			{
 				string text3 = stringReader.ReadLine();
@@ -64,71 +59,69 @@ namespace CSharpAPI5
 				// side and an optional M/U status.
 				if (array[0].Equals("Place") && array.Length > 2)
 				{
-					int num3 = int.Parse(array[1]);
-					int num4 = int.Parse(array[3]);
-					double num5 = double.Parse(array[4], Form1.culture_GB);
-					double num6 = double.Parse(array[5], Form1.culture_GB);
-					string text4 = "";
+					int marketId = int.Parse(array[1]);
+					int runnerId = int.Parse(array[3]);
+					double price = double.Parse(array[4], Form1.culture_GB);
+					double size = double.Parse(array[5], Form1.culture_GB);
+					string side = "";
 					if (array.Length > 6)
 					{
-						text4 = array[6];
+						side = array[6];
 					}
 					// A missing status means matched. A missing or unknown side becomes a lay
 					// further down.
-					string text5 = "M";
+					string status = "M";
 					if (array.Length > 7)
 					{
-						text5 = array[7];
+						status = array[7];
 					}
 					// With COVER on, an unmatched entry counts as matched once the recorded price
 					// for that selection has gone past the bet price. For a lay that means the
 					// recorded price is below the bet price; for a back it means the recorded
 					// price is above it.
-					if (text5 == "U" && Settings1.Default.COVER != "0" && Form1.AllMinMaxPrices.ContainsKey(num3) && Form1.AllMinMaxPrices[num3].ContainsKey(num4))
+					if (status == "U" && Settings1.Default.COVER != "0" && Form1.AllMinMaxPrices.ContainsKey(marketId) && Form1.AllMinMaxPrices[marketId].ContainsKey(runnerId))
 					{
-						if (text4 == "L" && Form1.AllMinMaxPrices[num3][num4] < num5 || text4 == "B" && Form1.AllMinMaxPrices[num3][num4] > num5)
+						if (side == "L" && Form1.AllMinMaxPrices[marketId][runnerId] < price || side == "B" && Form1.AllMinMaxPrices[marketId][runnerId] > price)
 						{
-							text5 = "M";
+							status = "M";
 						}
 					}
-					string text6 = "";
-					if (Form1.runnersNames.ContainsKey(num4))
+					string runnerName = "";
+					if (Form1.runnersNames.ContainsKey(runnerId))
 					{
-						text6 = Form1.runnersNames[num4];
+						runnerName = Form1.runnersNames[runnerId];
 					}
-					if (!Form1.matchedBets.ContainsKey(num3))
+					if (!Form1.matchedBets.ContainsKey(marketId))
 					{
-						Form1.matchedBets.Add(num3, "");
+						Form1.matchedBets.Add(marketId, "");
 					}
-					if (!Form1.selectionBets.ContainsKey(num3))
+					if (!Form1.selectionBets.ContainsKey(marketId))
 					{
-						Form1.selectionBets.Add(num3, text6);
+						Form1.selectionBets.Add(marketId, runnerName);
 					}
-					else if (!Form1.selectionBets[num3].Contains(text6))
+					else if (!Form1.selectionBets[marketId].Contains(runnerName))
 					{
-						Dictionary<int, string> dictionary2 = Form1.selectionBets;
-						int key = num3;
-						dictionary2[key] = dictionary2[key] + " | " + text6;
+						Form1.selectionBets[marketId] += " | " + runnerName;
 					}
-					string text7 = "";
-					if (Form1.matchedBets[num3] != "")
+					string betSummary = "";
+					if (Form1.matchedBets[marketId] != "")
 					{
-						text7 = Form1.matchedBets[num3] + " | ";
+						betSummary = Form1.matchedBets[marketId] + " | ";
 					}
-					text7 = text7 + ((num4 == num && num3 == num2) ? "" : ("," + (Form1.runnersNames.ContainsKey(num4) ? Form1.runnersNames[num4] : "?"))) + "|" + text5 + text4 + num6.ToString("0.00", Form1.culture_GB) + "@" + num5.ToString("0.00", Form1.culture_GB);
-					if (text7.StartsWith(","))
+					betSummary = betSummary + ((runnerId == lastRunnerId && marketId == lastMarketId) ? "" : ("," + (Form1.runnersNames.ContainsKey(runnerId) ? Form1.runnersNames[runnerId] : "?"))) + "|" + status + side + size.ToString("0.00", Form1.culture_GB) + "@" + price.ToString("0.00", Form1.culture_GB);
+					if (betSummary.StartsWith(","))
 					{
-						text7 = text7.Substring(1);
+						betSummary = betSummary.Substring(1);
 					}
-					Form1.matchedBets[num3] = text7;
+					Form1.matchedBets[marketId] = betSummary;
 					MUBet item = new MUBet();
-					item.marketId = num3;
-					item.price = num5;
-					item.selectionId = num4;
-					item.size = num6;
+					item.marketId = marketId;
+					item.price = price;
+					item.selectionId = runnerId;
+					item.size = size;
 					// Replayed bets have no exchange id, so every one gets -1.
 					item.betId = -1L;
-					if (text5 == "M")
+					if (status == "M")
 					{
 						item.betStatus = BetStatusEnum.M;
 					}
@@ -136,7 +129,7 @@ namespace CSharpAPI5
 					{
 						item.betStatus = BetStatusEnum.U;
 					}
-					if (text4 == "B")
+					if (side == "B")
 					{
 						item.betType = BetTypeEnum.B;
 					}
@@ -145,15 +138,15 @@ namespace CSharpAPI5
 						item.betType = BetTypeEnum.L;
 					}
 					list.Add(item);
-					num = num4;
-					num2 = num3;
-					if (!Form1.placedBetsSelectionsTree.ContainsKey(num3))
+					lastRunnerId = runnerId;
+					lastMarketId = marketId;
+					if (!Form1.placedBetsSelectionsTree.ContainsKey(marketId))
 					{
-						Form1.placedBetsSelectionsTree.Add(num3, new List<int>());
+						Form1.placedBetsSelectionsTree.Add(marketId, new List<int>());
 					}
-					if (!Form1.placedBetsSelectionsTree[num3].Contains(num4))
+					if (!Form1.placedBetsSelectionsTree[marketId].Contains(runnerId))
 					{
-						Form1.placedBetsSelectionsTree[num3].Add(num4);
+						Form1.placedBetsSelectionsTree[marketId].Add(runnerId);
 					}
 				}
 			}
@@ -205,14 +198,9 @@ namespace CSharpAPI5
 			Form1.MUBetInSim = list.ToArray();
 			if (text2 != "")
 			{
-				int year = Form1.selected_date.Year;
-				string str4 = year.ToString("0000");
-				int month = Form1.selected_date.Month;
-				string str5 = month.ToString("00");
-				int day = Form1.selected_date.Day;
-				string text8 = str4 + str5 + day.ToString("00");
+				string dayKey = Form1.selected_date.Year.ToString("0000") + Form1.selected_date.Month.ToString("00") + Form1.selected_date.Day.ToString("00");
 				// The summary lines go to the same day's log that was just read.
-				Utilities.write(text2, "log" + text8 + ".txt");
+				Utilities.write(text2, "log" + dayKey + ".txt");
 			}
 		}
 
