@@ -229,7 +229,7 @@ namespace BetBot.Tests
 
             Assert.Equal(3, rensatix.GetStake(1, 500).Value, 6);
             Assert.Null(rensatix.GetStake(2, 500));
-            rensatix.ManageReasons(9, 2, ref highlight, rensatix.Check1(2));
+            rensatix.ManageReasons(9, 2, ref highlight, rensatix.IsPriceInBand(2));
             Assert.Equal(Form1.NO_BET_RENSATIX_STAKE_PRICE, highlight[9][2].Single().Type);
         }
     }

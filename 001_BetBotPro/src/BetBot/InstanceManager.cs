@@ -27,14 +27,14 @@ namespace BetBot
         }
         public bool UpdateInfo(Dictionary<string, string> dict, bool savetofile)
         {
-            if (dict.ContainsKey("NAME")) Name = S(dict["NAME"]);
+            if (dict.ContainsKey("NAME")) Name = ToSettingsValue(dict["NAME"]);
             // The stored value is a tick count written by SaveInstance, so a non-numeric entry
             // throws here and ReadFile falls back to an empty InstanceInfo.
-            if (dict.ContainsKey("LASTUSE")) LastUse = new DateTime(long.Parse(S(dict["LASTUSE"])));
-            if (dict.ContainsKey("ACCOUNT")) Account = S(dict["ACCOUNT"]);
+            if (dict.ContainsKey("LASTUSE")) LastUse = new DateTime(long.Parse(ToSettingsValue(dict["LASTUSE"])));
+            if (dict.ContainsKey("ACCOUNT")) Account = ToSettingsValue(dict["ACCOUNT"]);
             if (dict.ContainsKey("DIRECTORY"))
             {
-                Directory = S(dict["DIRECTORY"]);
+                Directory = ToSettingsValue(dict["DIRECTORY"]);
                 // Returns false before saving, so a settings file that points at a missing folder
                 // is never rewritten.
                 if (!System.IO.Directory.Exists(GetAbsolutePath(Directory)))
@@ -51,7 +51,7 @@ namespace BetBot
         /// Tabs and newlines become spaces because the settings file is line and tab based; null or
         /// empty input gives an empty string.
         /// </summary>
-        public static string S(string s)
+        public static string ToSettingsValue(string s)
         {
             if (string.IsNullOrEmpty(s)) return "";
             return s.Replace("\t", " ").Replace("\n"," ");
@@ -61,10 +61,10 @@ namespace BetBot
         {
             Dictionary<string, string> dict = new Dictionary<string, string>()
             {
-                { "NAME", S(Name) },
+                { "NAME", ToSettingsValue(Name) },
                 { "LASTUSE", LastUse.Ticks.ToString() },
-                { "ACCOUNT", S(Account) },
-                { "DIRECTORY", S(Directory) }
+                { "ACCOUNT", ToSettingsValue(Account) },
+                { "DIRECTORY", ToSettingsValue(Directory) }
             };
             Utilities.writeProperties(dict, false, InstanceManager.common_directory + InstanceCommonName);
         }
@@ -155,7 +155,7 @@ namespace BetBot
             // Empty names fall back to Untitled, the only name that gets automatic numbering
             // instead of being refused.
             if (string.IsNullOrEmpty(name)) name = DEFAULT_NAME;
-            name = InstanceInfo.S(name);
+            name = InstanceInfo.ToSettingsValue(name);
             InstanceInfo info = Instances.Find(i => i.Name == name);
             if (info != null)
             {
@@ -226,7 +226,7 @@ namespace BetBot
 
         public InstanceInfo LoadInstance(string name)
         {
-            name = InstanceInfo.S(name);
+            name = InstanceInfo.ToSettingsValue(name);
             InstanceInfo info = Instances.Find(i => i.Name == name);
             return LoadInstance(info);
         }

@@ -240,7 +240,7 @@ namespace BetBot
             // Every request with Source 0 is marked answered by one list, so the timer stops
             // polling them.
             ResultsManager.ClientRequests.Where(
-                     p => (p.Key as RequestResult).Source == 0).ToList().ForEach(p => (p.Key as RequestResult).ServerResult = true);
+                     p => (p.Key as RequestResult).Source == (int)ResultSource.MARKETTREE).ToList().ForEach(p => (p.Key as RequestResult).ServerResult = true);
             
                 Pipe.SendMessage("RESBF:::" + SerilizeList<Result>(rr));
         }

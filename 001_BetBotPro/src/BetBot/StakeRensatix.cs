@@ -34,7 +34,7 @@ namespace BetBot
         }
 
         /// <summary>True when the selection's price lies in one of the bands.</summary>
-        public bool Check1(int selectionId)
+        public bool IsPriceInBand(int selectionId)
         {
             return BankPercentage(selectionId) != null;
         }

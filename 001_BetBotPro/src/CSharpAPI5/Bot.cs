@@ -566,7 +566,7 @@ namespace CSharpAPI5
                                                                     // Under the DBP strategy at index 5, a price outside
                                                                     // the limits skips the selection silently instead of
                                                                     // recording a reason.
-                                                                    if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[5])
+                                                                    if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.FIRST_SELECTION_STRATEGY])
                                                                         continue;
                                                                     Form1.highlight_bet = Utilities.AddHighlightReason(market_ID, selectionId, Form1.NO_BET_MAX_LAY_PRICE, Form1.highlight_bet);
                                                                 }
@@ -576,7 +576,7 @@ namespace CSharpAPI5
                                                                 }
                                                                 if (Form1.AllPrices[market_ID][selectionId] < double.Parse(Settings1.Default["G_MIN_LAY_PRICE"].ToString(), culture_GB))
                                                                 {
-                                                                    if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[5])
+                                                                    if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.FIRST_SELECTION_STRATEGY])
                                                                         continue;
                                                                     Form1.highlight_bet = Utilities.AddHighlightReason(market_ID, selectionId, Form1.NO_BET_MIN_LAY_PRICE, Form1.highlight_bet);
                                                                 }
@@ -603,7 +603,7 @@ namespace CSharpAPI5
                                                                 {
                                                                     if (Form1.AllPrices[market_ID][selectionId] > double.Parse(Settings1.Default["MAX_LAY_PRICE"].ToString(), culture_GB))
                                                                     {
-                                                                        if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[5])
+                                                                        if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.FIRST_SELECTION_STRATEGY])
                                                                             continue;
                                                                         Form1.highlight_bet = Utilities.AddHighlightReason(market_ID, selectionId, Form1.NO_BET_MAX_LAY_PRICE, Form1.highlight_bet);
 
@@ -614,7 +614,7 @@ namespace CSharpAPI5
                                                                     }
                                                                     if (Form1.AllPrices[market_ID][selectionId] < double.Parse(Settings1.Default["MIN_LAY_PRICE"].ToString(), culture_GB))
                                                                     {
-                                                                        if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[5])
+                                                                        if (Form1.dbp_strategy_names.Length >= 6 && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.FIRST_SELECTION_STRATEGY])
                                                                             continue;
                                                                         Form1.highlight_bet = Utilities.AddHighlightReason(market_ID, selectionId, Form1.NO_BET_MIN_LAY_PRICE, Form1.highlight_bet);
 
@@ -628,8 +628,8 @@ namespace CSharpAPI5
                                                         }
                                                         if (Settings1.Default.STAKE_PLAN_TYPE == "STAKE_RENSATIX")
                                                         {
-                                                            StakeRensatix sm = new StakeRensatix(Form1.AllPrices[market_ID]);
-                                                            sm.ManageReasons(market_ID, selectionId, ref Form1.highlight_bet, sm.Check1(selectionId));
+                                                            StakeRensatix rensatix = new StakeRensatix(Form1.AllPrices[market_ID]);
+                                                            rensatix.ManageReasons(market_ID, selectionId, ref Form1.highlight_bet, rensatix.IsPriceInBand(selectionId));
                                                         }
                                                         // The back/lay ratio check is skipped for BSP and
                                                         // when BACK_LAY_RATIO is "0". In that case any
@@ -1073,7 +1073,7 @@ namespace CSharpAPI5
                                     }
                                     else if (Settings1.Default.STAKE_PLAN_TYPE == "STAKE_RENSATIX")
                                     {
-                                        StakeRensatix sm = new StakeRensatix(highest_lay_prices);
+                                        StakeRensatix rensatix = new StakeRensatix(highest_lay_prices);
                                         double bank = 0;
                                         if (Settings1.Default["SIMULATION_MODE"].ToString() == "1")
                                         {
@@ -1084,7 +1084,7 @@ namespace CSharpAPI5
                                             bank = respUK != null || market != null ? Form1.account : Form1.accountAU;
                                         }
                                         // A null stake from StakeRensatix skips the selection.
-                                        Nullable<double> mariastake = sm.GetStake(selection_id, bank);
+                                        Nullable<double> mariastake = rensatix.GetStake(selection_id, bank);
                                         if (mariastake == null)
                                         {
                                             Utilities.write("No rensatix stake\n", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
@@ -1135,7 +1135,7 @@ namespace CSharpAPI5
                                     // Under the DBP strategy at index 4, for lays, the size of the
                                     // last won P/L is added to the stake of the runner in the same
                                     // trap.
-                                    if (Form1.dbp && !((bool?)Form1.betfair == false) && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[4] && Settings1.Default.BET_TYPE.ToLower() == "l")
+                                    if (Form1.dbp && !((bool?)Form1.betfair == false) && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.ALL_TRAP_STRATEGY] && Settings1.Default.BET_TYPE.ToLower() == "l")
                                     {
                                         KeyValuePair<int, double> r = Utilities.DBP_GetLatestWonPL();
                                         if (Utilities.GetTrapFromName(Form1.AllRunners[market_ID][selection_id]) == r.Key)
@@ -1220,7 +1220,7 @@ namespace CSharpAPI5
                                         }
                                         else
                                         {
-                                            Form1.highlight_bet = Utilities.RemoveReasons(Form1.highlight_bet, market_ID, selection_id, -106);
+                                            Form1.highlight_bet = Utilities.RemoveReasons(Form1.highlight_bet, market_ID, selection_id, -Form1.NO_BET_INVALID_SIZE);
                                         }
 
                                         // A below-minimum stake is placed as minimumStake + stake,
@@ -1249,7 +1249,7 @@ namespace CSharpAPI5
                                             }
                                         }
                                     }
-                                    Form1.highlight_bet = Utilities.RemoveReasons(Form1.highlight_bet, market_ID, selection_id, -107);
+                                    Form1.highlight_bet = Utilities.RemoveReasons(Form1.highlight_bet, market_ID, selection_id, -Form1.NO_BET_INSUFFICIENT_FUNDS);
 
 
                                     if (Form1.placedBetsSelections.Contains(selection_id) &&
@@ -1395,7 +1395,7 @@ namespace CSharpAPI5
                                         }
                                         // Under the sequence strategy, each placement moves on to
                                         // the next trap.
-                                        if (Form1.dbp && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[1])//SEQUENCE
+                                        if (Form1.dbp && Utilities.GetProperty("DBP_STRATEGIES") == Form1.dbp_strategy_names[(int)Form1.Strategies.TRAP_SEQUENCE_SELECTION])//SEQUENCE
                                         {
                                             Form1.dbp_cur_trap_in_seq++;
                                             Utilities.write("DBP_SEQUENCE_TRAP\t" + market_ID + "\t" + Form1.dbp_cur_trap_in_seq + "\n", null);

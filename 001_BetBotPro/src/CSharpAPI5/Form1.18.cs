@@ -262,7 +262,7 @@ namespace CSharpAPI5
 								// bet size is shown.
 								result.tooltip += (betfair != true || !(Settings1.Default.BSP == "1")) ? (((betfair == false) ? ("\tMinimum bet size is " + Utilities.ShowWithCurrency(minimumStake, currency)) : "") + "\t\n\n") : ((!(Settings1.Default.BET_TYPE.ToLower() != "b")) ? ("\t\n\n\tMinimum bet size is " + Utilities.ShowWithCurrency(minimumStake, currency)) : ("\t\n\n\tMinimum lay bet liability is " + Utilities.ShowWithCurrency(minimumBSPLayLiability, currency) + ". A bet placed with liability " + Utilities.ShowWithCurrency(Utilities.FindMaximumValue(last_liability[num2]).Value, currency)));
 							}
-							if (dbp && list.Exists((Reason r) => r.Type == NO_BET_TRAP_ZERO) && Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[2])
+							if (dbp && list.Exists((Reason r) => r.Type == NO_BET_TRAP_ZERO) && Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.LAST_TRAP_SELECTION])
 							{
 								// The length check avoids a negative Substring start. Only the
 								// last five characters are shown.

@@ -451,7 +451,7 @@ public partial class Form1 : Form
 				GBE_Data.DataObjects.Selection[] array3 = null;
 				// The favourite-based selection is used unless DBP is on with a strategy other
 				// than the first one. In that case DBP_SelectRunners chooses the runners instead.
-				if (!dbp || Utils.Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[0])
+				if (!dbp || Utils.Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.NO_STRATEGY])
 				{
 					if (respUK != null || respAU != null)
 					{

@@ -674,7 +674,7 @@ namespace CSharpAPI5
 
                         if (dbp && dbp_winnertraps != "" && GetProperty("DBP_STRATEGIES") != "No strategy")
                         {
-                            if (dbp_strategy_names.Length < 6 || (GetProperty("DBP_STRATEGIES") != dbp_strategy_names[5]))
+                            if (dbp_strategy_names.Length < 6 || (GetProperty("DBP_STRATEGIES") != dbp_strategy_names[(int)Strategies.FIRST_SELECTION_STRATEGY]))
                             {
                                 dbp_lastwintrap = dbp_winnertraps;
                                 trapssequence.Text = dbp_lastwintrap;

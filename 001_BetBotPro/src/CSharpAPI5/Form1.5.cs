@@ -611,12 +611,12 @@ namespace CSharpAPI5
 				return null;
 			}
 
-			if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[2])
+			if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.LAST_TRAP_SELECTION])
 			{
 				int sel_trap = 0;
 				if(Utilities.GetProperty("DBP_STRATEGIES") != "No strategy")
 				{
-					if(dbp_strategy_names.Length < 6 || Utilities.GetProperty("DBP_STRATEGIES") != dbp_strategy_names[5])
+					if(dbp_strategy_names.Length < 6 || Utilities.GetProperty("DBP_STRATEGIES") != dbp_strategy_names[(int)Strategies.FIRST_SELECTION_STRATEGY])
 					{
 						trapssequence.Text = dbp_lastwintrap;
 					}
@@ -686,7 +686,7 @@ namespace CSharpAPI5
 			}
 			else
 			{
-				if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[1])
+				if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.TRAP_SEQUENCE_SELECTION])
 				{
 					// DBP_SEQUENCE_TRAP
 					List<int[]> _s = Utilities.ParseGridValues(Utilities.GetProperty("DBP_SEQUENCE_TRAP"), 2);
@@ -735,7 +735,7 @@ namespace CSharpAPI5
 					}
 				}
 				else
-					if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[3])
+					if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.MULTIPLE_TRAP_SELECTION])
 				{
 					List<int[]> _s = Utilities.ParseGridValues(Utilities.GetProperty("DBP_MULTIPLE_TRAPS"), 8);
 					List<object> _l = new List<object>();
@@ -790,7 +790,7 @@ namespace CSharpAPI5
 				}
 				else
 				/* FAV1 */
-				if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[5])
+				if(Utilities.GetProperty("DBP_STRATEGIES") == dbp_strategy_names[(int)Strategies.FIRST_SELECTION_STRATEGY])
 				{
 					int[] selectionIds = null;
 					// Favourites are checked in rank order, and the first one whose price is

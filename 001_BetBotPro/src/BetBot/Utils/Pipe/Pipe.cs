@@ -231,19 +231,19 @@ namespace BetBot.Utils.Pipe
 										// Otherwise the request is registered once. A repeated
 										// request clears its ServerResult and adds this sender's
 										// id (segment[0]) to the list if it is not already there.
-										IClientRequests IRP = ResultsManager.IsAllreadyRequested(Request);
-										if (IRP == null)
+										IClientRequests existingRequest = ResultsManager.IsAllreadyRequested(Request);
+										if (existingRequest == null)
 										{
 											ResultsManager.ClientRequests.Add(Request, new List<string>());
-											IRP = Request;
+											existingRequest = Request;
 										}
 										else
 										{
-											(IRP as RequestResult).ServerResult = null;
+											(existingRequest as RequestResult).ServerResult = null;
 										}
-										if (!ResultsManager.ClientRequests[IRP].Contains(segment[0]))
+										if (!ResultsManager.ClientRequests[existingRequest].Contains(segment[0]))
 										{
-											ResultsManager.ClientRequests[IRP].Add(segment[0]);
+											ResultsManager.ClientRequests[existingRequest].Add(segment[0]);
 										}
 									}
 								}
