@@ -870,8 +870,7 @@ namespace BetBotPro.Settings
 
             // Casts the stored integer straight to ThemeName. SaveSettings writes 0 for Dark and 1
             // for any other name.
-            var theme = (ThemeName)Convert.ToInt32(dtAppSettings.Rows[0]["Theme"]);
-            return theme;
+            return (ThemeName)Convert.ToInt32(dtAppSettings.Rows[0]["Theme"]);
         }
 
         /// <summary>
@@ -929,8 +928,7 @@ namespace BetBotPro.Settings
                 }
             }
 
-            var data = dtAppSettings.Rows[0]["BetfairEndPoint"].ToString();
-            return data;
+            return dtAppSettings.Rows[0]["BetfairEndPoint"].ToString();
         }
 
         /// <summary>
@@ -989,8 +987,7 @@ namespace BetBotPro.Settings
                 }
             }
 
-            var data = dtAppSettings.Rows[0]["BetdaqEndPoint"].ToString();
-            return data;
+            return dtAppSettings.Rows[0]["BetdaqEndPoint"].ToString();
         }
 
         /// <summary>
@@ -2167,12 +2164,12 @@ namespace BetBotPro.Settings
 
                 // Only the first row's version is checked. All instances and all tables are
                 // rewritten together on the strength of that one comparison.
-                string employeeAssemblyVersion = dtResult.Rows[0]["AssemblyVersion"].ToString();
+                string storedAssemblyVersion = dtResult.Rows[0]["AssemblyVersion"].ToString();
                 string currentAssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
                 // The versions are compared as text, not ordered, so any difference counts,
                 // including running an older build against a newer file.
-                if (employeeAssemblyVersion != currentAssemblyVersion)
+                if (storedAssemblyVersion != currentAssemblyVersion)
                 {
                     //Load Settings Data
                     DataTable dtInstances = new DataTable();

@@ -395,9 +395,9 @@ namespace BetBotPro.ViewModels
                 isReset = true;
                 systemColumnCount = 0;
                 ConditionsDataSource.Clear();
-                IDictionary<string, object> expo = new ExpandoObject();
-                expo.Add("Reason", "");
-                ConditionsDataSource.Add(expo);
+                IDictionary<string, object> conditionRow = new ExpandoObject();
+                conditionRow.Add("Reason", "");
+                ConditionsDataSource.Add(conditionRow);
                 return;
             }
             else
@@ -433,9 +433,9 @@ namespace BetBotPro.ViewModels
                     {
                         systemColumnCount = 0;
                         ConditionsDataSource.Clear();
-                        IDictionary<string, object> expo = new ExpandoObject();
-                        expo.Add("Reason", "");
-                        ConditionsDataSource.Add(expo);
+                        IDictionary<string, object> conditionRow = new ExpandoObject();
+                        conditionRow.Add("Reason", "");
+                        ConditionsDataSource.Add(conditionRow);
                         break;
                     }
                 }
@@ -487,19 +487,19 @@ namespace BetBotPro.ViewModels
                     // GetReasonNames.
                     foreach (var reasonName in GetReasonNames())
                     {
-                        IDictionary<string, object> expo = new ExpandoObject();
+                        IDictionary<string, object> conditionRow = new ExpandoObject();
 
-                        expo.Add("Reason", reasonName);
+                        conditionRow.Add("Reason", reasonName);
 
                         foreach (string lookupKey in sortedLookups)
                         {
                             // Every cell starts as false. The (bool) casts below need a bool in
                             // every cell. Two keys that are equal after sanitising would make Add
                             // throw.
-                            expo.Add(lookupKey, false);
+                            conditionRow.Add(lookupKey, false);
                         }
 
-                        ConditionsDataSource.Add(expo);
+                        ConditionsDataSource.Add(conditionRow);
                     }
                 }
 
@@ -519,9 +519,9 @@ namespace BetBotPro.ViewModels
                         {
                             systemColumnCount = 0;
                             ConditionsDataSource.Clear();
-                            IDictionary<string, object> expo = new ExpandoObject();
-                            expo.Add("Reason", "");
-                            ConditionsDataSource.Add(expo);
+                            IDictionary<string, object> conditionRow = new ExpandoObject();
+                            conditionRow.Add("Reason", "");
+                            ConditionsDataSource.Add(conditionRow);
                             // Stops here because only the placeholder row is left, and indexing
                             // rows 1 to 34 would fail.
                             break;

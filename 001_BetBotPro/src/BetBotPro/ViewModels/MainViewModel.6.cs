@@ -18,17 +18,15 @@ namespace BetBotPro.ViewModels
         {
             try
             {
-                string test;
                 // A market whose download failed once is never retried; its id stays in
                 // failedSilkDictionary.
-                if (this.failedSilkDictionary.TryGetValue(marketCatalogue.MarketId, out test))
+                if (this.failedSilkDictionary.TryGetValue(marketCatalogue.MarketId, out _))
                 {
                     return;
                 }
-                string testb;
                 // The request entry only guards against overlapping calls for the same market. It
                 // is added before the first await so a concurrent call sees it.
-                if (!betdaqSilkDownloadRequest.TryGetValue(marketCatalogue.MarketId, out testb))
+                if (!betdaqSilkDownloadRequest.TryGetValue(marketCatalogue.MarketId, out _))
                 {
                     this.betdaqSilkDownloadRequest.AddOrUpdate(marketCatalogue.MarketId, marketCatalogue.MarketId, (key, oldValue) => marketCatalogue.MarketId);
                     string marketStartDate = marketCatalogue.MarketStartTime.ToString("yyyyMMdd");
@@ -65,8 +63,7 @@ namespace BetBotPro.ViewModels
             {
                 // Runs on every path, including the early return, so the in-flight marker never
                 // outlives the call.
-                string test;
-                this.betdaqSilkDownloadRequest.TryRemove(marketCatalogue.MarketId, out test);
+                this.betdaqSilkDownloadRequest.TryRemove(marketCatalogue.MarketId, out _);
             }
         }
 

@@ -109,10 +109,10 @@ namespace BetBotPro.Views
             // switch leaves propertyOperatorExpression null, and Expression.Lambda then throws.
             Expression propertyEx = Expression.Property(expCandidate, variableName);
 
-            Expression e1 = null;
-            Expression e2 = null;
-            Expression e3 = null;
-            Expression e4 = null;
+            Expression hasValueExpr = null;
+            Expression valueExpr = null;
+            Expression constantExpr = null;
+            Expression equalsExpr = null;
             Expression propertyOperatorExpression = null;
 
             // The field name is matched ignoring case. Numeric arguments arrive as double and are
@@ -121,7 +121,7 @@ namespace BetBotPro.Views
             {
                 case "index":
                     // constantExpressionInt and constantExpressionString are declared here and in
-                    // the marketname case. Like e1 to e4, they are shared by later cases through
+                    // the marketname case. Like hasValueExpr to equalsExpr, they are shared by later cases through
                     // switch-block scope.
                     Expression constantExpressionInt = Expression.Constant((int)(double)p[1], typeof(int));
                     propertyOperatorExpression = Expression.Equal(propertyEx, constantExpressionInt);
@@ -160,47 +160,47 @@ namespace BetBotPro.Views
                     break;
                 case "sortpriority":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
                     // AndAlso short-circuits, so Value is only read when HasValue is true, and a
                     // runner with no value never matches. Every case of this shape needs the
                     // property to be double?, because Expression.Equal throws when a double
                     // constant meets another type.
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "backprice":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "backsize":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "layprice":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "laysize":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "rank":
                     constantExpressionInt = Expression.Constant((int)(double)p[1], typeof(int));
@@ -208,54 +208,54 @@ namespace BetBotPro.Views
                     break;
                 case "clothnumber":
                      /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "stalldraw":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);                 
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);                 
                     break;
                 case "percentagemoney":
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "lastpricetraded":
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "bsp":
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "money":
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
                 case "totalmatched":
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[1], typeof(double));
-                    e4 = Expression.Equal(e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[1], typeof(double));
+                    equalsExpr = Expression.Equal(valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, equalsExpr);
                     break;
             }
 
@@ -306,8 +306,8 @@ namespace BetBotPro.Views
             Expression propertyEx = Expression.Property(expCandidate, variableName);
             
             Expression property1 = null;
-            Expression e3 = null;
-            Expression e4 = null;
+            Expression constantExpr = null;
+            Expression comparisonExpr = null;
             Expression propertyOperatorExpression = null;
 
             switch (variableName.ToLower())
@@ -346,43 +346,43 @@ namespace BetBotPro.Views
                     break;
                 case "sortpriority":
                     /* prop has value == true && */
-                    Expression e1 = Expression.Property(propertyEx, "HasValue");
-                    Expression e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    Expression hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    Expression valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "backprice":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "backsize":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "layprice":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "laysize":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "rank":
                     property1 = Expression.Constant((int)(double)p[2], typeof(int));
@@ -390,59 +390,59 @@ namespace BetBotPro.Views
                     break;
                 case "clothnumber":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "stalldraw":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "percentagemoney":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "lastpricetraded":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "bsp":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);                   
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);                   
                     break;
                 case "money":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
                 case "totalmatched":
                     /* prop has value == true && */
-                    e1 = Expression.Property(propertyEx, "HasValue");
-                    e2 = Expression.Property(propertyEx, "Value");
-                    e3 = Expression.Constant((double)p[2], typeof(double));
-                    e4 = GetPropertyOperatorExpression(propertyOperator, e2, e3);
-                    propertyOperatorExpression = Expression.AndAlso(e1, e4);
+                    hasValueExpr = Expression.Property(propertyEx, "HasValue");
+                    valueExpr = Expression.Property(propertyEx, "Value");
+                    constantExpr = Expression.Constant((double)p[2], typeof(double));
+                    comparisonExpr = GetPropertyOperatorExpression(propertyOperator, valueExpr, constantExpr);
+                    propertyOperatorExpression = Expression.AndAlso(hasValueExpr, comparisonExpr);
                     break;
             }
 

@@ -292,8 +292,7 @@ namespace BetBotPro.Views
             {
                 mainViewModel.MarketSettings.GetFilterAsStringDelegate = () =>
                 {
-                    var filterString = GetGridFilter();
-                    return filterString;
+                    return GetGridFilter();
                 };
             }
 

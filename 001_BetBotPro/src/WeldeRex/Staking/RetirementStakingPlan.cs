@@ -224,15 +224,14 @@ namespace BetBotPro.Staking
             var countBets = betsToCalc.Count;
 
             Matrix<double> matStakes = null;
-            var one = 0.0;
+            var recoveryAmount = 0.0;
             if (side == Side.LAY)
             {
-                var temp = one;
                 var baseMatrixLay = new double[countBets, 1];
                 // Length equals countBets here, because the array has one column.
                 for (var j = 0; j < baseMatrixLay.Length; j++)
                 {
-                    baseMatrixLay[j, 0] = temp;
+                    baseMatrixLay[j, 0] = recoveryAmount;
                 }
                 matStakes = MathNet.Numerics.LinearAlgebra.Double.DenseMatrix.OfArray(baseMatrixLay);
             }
@@ -248,7 +247,7 @@ namespace BetBotPro.Staking
                 var baseMatrix1D = new double[countBets, 1];
                 for (var i = 0; i < countBets; i++)
                 {
-                    baseMatrix1D[i, 0] = one;
+                    baseMatrix1D[i, 0] = recoveryAmount;
                     for (var j = 0; j < countBets; j++)
                     {
                         if (j == i)
@@ -281,7 +280,7 @@ namespace BetBotPro.Staking
                 return betCalcList;
             }
 
-            var realImumRecoveryLiabilty = double.MaxValue;
+            var smallestTotalSize = double.MaxValue;
 
             // Every leg of one call shares the same BetNo.
             var nextBetNo = prevBetCalc.BetNo + 1;
@@ -325,12 +324,12 @@ namespace BetBotPro.Staking
                 }
 
                 // This tracks the smallest TotalSize across the legs.
-                if (betCalc.TotalSize < realImumRecoveryLiabilty)
+                if (betCalc.TotalSize < smallestTotalSize)
                 {
-                    realImumRecoveryLiabilty = betCalc.TotalSize;
+                    smallestTotalSize = betCalc.TotalSize;
                 }
 
-                betCalc.RecoveryIfBetWins = one;
+                betCalc.RecoveryIfBetWins = recoveryAmount;
 
                 betCalcList.Add(betCalc);
 
@@ -351,7 +350,7 @@ namespace BetBotPro.Staking
 
             // If any leg is under 0.01, the whole list becomes one placeholder. Legs already added
             // to BetsPlaced above stay there.
-            if (realImumRecoveryLiabilty < 0.01)
+            if (smallestTotalSize < 0.01)
             {
                 betCalcList.Clear();
 

@@ -319,9 +319,9 @@ namespace BetBotPro.Models.Betdaq
 
             var tempMarketsPerRequest = (maxMarketsPerMinute - (weightPerMarket * 0)) / (milliSecPerMinute / refreshRate);
 
-            if (tempMarketsPerRequest > 8)
+            if (tempMarketsPerRequest > maxMarketsPerRequest)
             {
-                tempMarketsPerRequest = 8;
+                tempMarketsPerRequest = maxMarketsPerRequest;
             }
             // The cast truncates toward zero, so a budget below one market per request gives 0,
             // and UpdateMarketBookUK then polls no catalogue markets.

@@ -263,7 +263,6 @@ namespace BetBotPro.Models.Betdaq
         /// </summary>
         private double CalcMarketCommission(ClearedOrderSummary clearedOrderSummary, double? userDiscountRate)
         {
-            double d;
             double disc = userDiscountRate ?? 0.0;
             double commissionRate = 0.05;
             if (MarketCatalogueDict != null && MarketCatalogueDict.TryGetValue(clearedOrderSummary.MarketId, out MarketCatalogue mc))
@@ -275,14 +274,12 @@ namespace BetBotPro.Models.Betdaq
                     disc = 0.0;
                 }
             }
-            d = commissionRate * (1.0 - disc / 100.0);
-            return d;
+            return commissionRate * (1.0 - disc / 100.0);
         }
 
 
         private double CalcMarketCommission(string marketId, double? userDiscountRate)
         {
-            double d;
             double disc = userDiscountRate ?? 0.0;
             double commissionRate = 0.05;
             if (MarketCatalogueDict != null && MarketCatalogueDict.TryGetValue(marketId, out MarketCatalogue mc))
@@ -293,8 +290,7 @@ namespace BetBotPro.Models.Betdaq
                     disc = 0.0;
                 }
             }
-            d = commissionRate * (1.0 - disc / 100.0);
-            return d;
+            return commissionRate * (1.0 - disc / 100.0);
         }
 
         /// <summary>
@@ -351,7 +347,7 @@ namespace BetBotPro.Models.Betdaq
                 }
                 // The next update time is set before the request, so a failed request also waits
                 // 10 seconds.
-                nextAccountUpdate = now.AddSeconds(10);
+                nextAccountUpdate = now.AddSeconds(maxAccountUpdateSec);
                 try
                 {
                     NLog.Log(LogLevel.Info, $"Session:{sessionStarted} ProcessId: {_currentProcessId} User.SecureAgent.GetAccountBalances", "APICallLog");

@@ -192,28 +192,28 @@ namespace BetBotPro.Models.Betfair
                             australianTax = co.Profit / calc.WinningProfitOnly * calc.AustralianTaxAmount;
                         }
                     }
-                    if (ClearedOrdersDict.TryGetValue(co.BetId, out ClearedOrderSummary zco))
+                    if (ClearedOrdersDict.TryGetValue(co.BetId, out ClearedOrderSummary storedOrder))
                     {
-                        zco.ProfitAfterCommission = co.Profit - commission - australianTax;
+                        storedOrder.ProfitAfterCommission = co.Profit - commission - australianTax;
                     }
                 }
-                ConcurrentDictionary<string, List<ClearedOrderSummary>> t = new ConcurrentDictionary<string, List<ClearedOrderSummary>>();
+                ConcurrentDictionary<string, List<ClearedOrderSummary>> ordersByMarketSystem = new ConcurrentDictionary<string, List<ClearedOrderSummary>>();
                 foreach (ClearedOrderSummary o in simClearedOrders)
                 {
                     // A null SystemName concatenates as empty, so orders with no system are
                     // grouped per market alone.
                     string key = o.MarketId + o.SystemName;
-                    if (t.TryGetValue(key, out List<ClearedOrderSummary> co))
-                        co.Add(o);
+                    if (ordersByMarketSystem.TryGetValue(key, out List<ClearedOrderSummary> groupOrders))
+                        groupOrders.Add(o);
                     else
                     {
                         List<ClearedOrderSummary> temp = new List<ClearedOrderSummary>();
                         temp.Add(o);
-                        t.AddOrUpdate(key, temp, (k, oldValue) => temp);
+                        ordersByMarketSystem.AddOrUpdate(key, temp, (k, oldValue) => temp);
                     }
                 }
                 // Send to strategy
-                foreach (List<ClearedOrderSummary> s in t.ToArray().Select(x => x.Value).ToList())
+                foreach (List<ClearedOrderSummary> s in ordersByMarketSystem.ToArray().Select(x => x.Value).ToList())
                 {
                     string systemName = s.First().SystemName;
                     // Groups with no system name, or with no settings entry, reach no staking

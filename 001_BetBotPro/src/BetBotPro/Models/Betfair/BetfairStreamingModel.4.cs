@@ -141,17 +141,13 @@ namespace BetBotPro.Models.Betfair
 
                     foreach (KeyValuePair<string, SystemConditionsMonitor> cond in ConditionsDict.ToArray())
                     {
-                        MarketSnap _unity;
-
-                        if (!MarketSnapDict.TryGetValue(cond.Value.MarketId, out _unity))
+                        if (!MarketSnapDict.TryGetValue(cond.Value.MarketId, out _))
                         {
                             SystemConditionsMonitor removedCondition;
                             ConditionsDict.TryRemove(cond.Value.UniqueId, out removedCondition);
                         }
 
-                        ControlSettings _unity2;
-
-                        if (!SystemSettingsDict.TryGetValue(cond.Value.System, out _unity2))
+                        if (!SystemSettingsDict.TryGetValue(cond.Value.System, out _))
                         {
                             SystemConditionsMonitor removedCondition;
                             ConditionsDict.TryRemove(cond.Value.UniqueId, out removedCondition);
@@ -165,11 +161,11 @@ namespace BetBotPro.Models.Betfair
                     // pool and is not awaited, so a slow call can overlap the next one.
                     if (nextRaceStatusUseFast)
                     {
-                        nextRaceStatus = timeNow.AddSeconds(1);
+                        nextRaceStatus = timeNow.AddSeconds(nextRaceStatusFastSeconds);
                     }
                     else
                     {
-                        nextRaceStatus = timeNow.AddSeconds(10);
+                        nextRaceStatus = timeNow.AddSeconds(nextRaceStatusSlowSeconds);
                     }
 
                     Task.Run(RaceStatus);
@@ -205,12 +201,12 @@ namespace BetBotPro.Models.Betfair
                 {
                     foreach (ControlSettings settings in SystemSettingsDict.ToArray().Select(set => set.Value).ToList())
                     {
-                        ControlSettings _unity;
+                        ControlSettings currentSettings;
 
                         // Settings may have been removed since the snapshot was taken. Only
                         // systems still present are handled, and the current dictionary value is
                         // used.
-                        if (SystemSettingsDict.TryGetValue(settings.SystemName, out _unity))
+                        if (SystemSettingsDict.TryGetValue(settings.SystemName, out currentSettings))
                         {
                             //targetBalance
                             TargetBalance targetBalance;
@@ -233,17 +229,17 @@ namespace BetBotPro.Models.Betfair
 
                                 if (targetBalance.TargetBalanceAmount == null)
                                 {
-                                    targetBalance.TargetBalanceAmount = Math.Round(_unity.BankIncrease, 2);
+                                    targetBalance.TargetBalanceAmount = Math.Round(currentSettings.BankIncrease, 2);
                                 }
 
                                 if (targetBalance.TargetBalancePerc == null)
                                 {
-                                    if (_unity.BankPercIncrease > 0)
+                                    if (currentSettings.BankPercIncrease > 0)
                                     {
                                         // Abs keeps the added amount non-negative. A start of 1000
                                         // at 5 percent gives 50 and a target of 1050. A start of
                                         // -200 at 5 percent gives 10 and a target of -190.
-                                        double balToAdd = Math.Abs(targetBalance.SessionStartingBalance.Value * (_unity.BankPercIncrease / 100));
+                                        double balToAdd = Math.Abs(targetBalance.SessionStartingBalance.Value * (currentSettings.BankPercIncrease / 100));
 
                                         targetBalance.TargetBalancePerc = Math.Round(targetBalance.SessionStartingBalance.Value + balToAdd, 2);
                                     }
@@ -275,14 +271,14 @@ namespace BetBotPro.Models.Betfair
 
                                 if (targetBalance.TargetBalanceAmount == null)
                                 {
-                                    targetBalance.TargetBalanceAmount = Math.Round(_unity.BankIncrease, 2);
+                                    targetBalance.TargetBalanceAmount = Math.Round(currentSettings.BankIncrease, 2);
                                 }
 
                                 if (targetBalance.TargetBalancePerc == null)
                                 {
-                                    if (_unity.BankPercIncrease > 0)
+                                    if (currentSettings.BankPercIncrease > 0)
                                     {
-                                        double balToAdd = Math.Abs(targetBalance.SessionStartingBalance.Value * (_unity.BankPercIncrease / 100));
+                                        double balToAdd = Math.Abs(targetBalance.SessionStartingBalance.Value * (currentSettings.BankPercIncrease / 100));
 
                                         targetBalance.TargetBalancePerc = Math.Round(targetBalance.SessionStartingBalance.Value + balToAdd, 2);
                                     }
@@ -302,24 +298,24 @@ namespace BetBotPro.Models.Betfair
                                 {
                                     // Math.Round with no mode rounds halves to even, so 2.5 shows
                                     // as 2 and 3.5 as 4.
-                                    _unity.BankIncreaseTarget = string.Format("Start: {0} Target: Off / Off", Math.Round(targetBalance.SessionStartingBalance.Value, 0));
+                                    currentSettings.BankIncreaseTarget = string.Format("Start: {0} Target: Off / Off", Math.Round(targetBalance.SessionStartingBalance.Value, 0));
                                     continue;
                                 }
                             }
 
                             if (targetBalance.TargetBalanceAmount.GetValueOrDefault(0) < 0.00001)
                             {
-                                _unity.BankIncreaseTarget = string.Format("Start: {0} Target: Off / {1}", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalancePerc.Value, 0));
+                                currentSettings.BankIncreaseTarget = string.Format("Start: {0} Target: Off / {1}", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalancePerc.Value, 0));
                             }
                             else
                             {
                                 if (targetBalance.TargetBalancePerc == null)
                                 {
-                                    _unity.BankIncreaseTarget = string.Format("Start: {0} Target: {1} / Off", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalanceAmount.Value, 0));
+                                    currentSettings.BankIncreaseTarget = string.Format("Start: {0} Target: {1} / Off", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalanceAmount.Value, 0));
                                 }
                                 else
                                 {
-                                    _unity.BankIncreaseTarget = string.Format("Start: {0} Target: {1} / {2}", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalanceAmount.Value, 0), Math.Round(targetBalance.TargetBalancePerc.Value, 0));
+                                    currentSettings.BankIncreaseTarget = string.Format("Start: {0} Target: {1} / {2}", Math.Round(targetBalance.SessionStartingBalance.Value, 0), Math.Round(targetBalance.TargetBalanceAmount.Value, 0), Math.Round(targetBalance.TargetBalancePerc.Value, 0));
                                 }
                             }
                         }
@@ -381,10 +377,10 @@ namespace BetBotPro.Models.Betfair
         private void OnKeepAliveTimer(Object sender, EventArgs e)
         {
             if (KeepAlive())
-                keepAliveTimer.Interval = TimeSpan.FromMinutes(19);
+                keepAliveTimer.Interval = TimeSpan.FromMinutes(keepAliveMinutes);
             else
             {
-                keepAliveTimer.Interval = TimeSpan.FromSeconds(60);
+                keepAliveTimer.Interval = TimeSpan.FromSeconds(keepAliveSecondsRetry);
             }
         }
 

@@ -133,7 +133,7 @@ namespace BetBotPro.Models.Betfair
                         DateTime currentTime = DateTime.UtcNow;
                         // The token in the reply replaces the session token used by every later
                         // request. The next keep-alive is scheduled 19 minutes ahead.
-                        nextKeepAlive = currentTime.AddMinutes(19);
+                        nextKeepAlive = currentTime.AddMinutes(keepAliveMinutes);
                         success = true;
                         NLog.Log(LogLevel.Info, string.Format("KeepAlive Successful. Next KeepAlive: {0}", nextKeepAlive), "Logs");
                     }
@@ -358,12 +358,12 @@ namespace BetBotPro.Models.Betfair
                             arrayCount += 1;
                             /* Sturkture for Windows Treeview */
                             TreeNode childTreeNode = new TreeNode();
-                            foreach (JToken ABOVE in childrens)
+                            foreach (JToken arrayElement in childrens)
                             {
                                 childTreeNode.Name = "Above";
-                                TreeNode cattrui = new TreeNode();
-                                cattrui.Name = ABOVE.ToString();
-                                childTreeNode.Children.Add(cattrui);
+                                TreeNode elementNode = new TreeNode();
+                                elementNode.Name = arrayElement.ToString();
+                                childTreeNode.Children.Add(elementNode);
                                 childTreeNode.FilterableData = jsonData;
                             }
                         }

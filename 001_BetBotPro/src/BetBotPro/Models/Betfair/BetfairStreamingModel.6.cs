@@ -249,7 +249,7 @@ namespace BetBotPro.Models.Betfair
 
       // The next allowed time is set before the remote calls, so a slow or failing call still
       // waits 10 seconds before retrying. Exceptions from these calls are not caught here.
-      this.nextAccountUpdate = now.AddSeconds(10.0);
+      this.nextAccountUpdate = now.AddSeconds(maxAccountUpdateSec);
 
       IClient Client2 = new JsonRpcClient(this.AccountURLUK, this.User.AppKeyLive, this.User.Token);
       AccountFundsResponse funds = Client2.getAccountFunds(Wallet.UK);

@@ -547,19 +547,19 @@ namespace BetBotPro.Models.Betfair
                                 // prefix leaves both unset.
                                 if (runnerDesc.RunnerName.Contains(".") && int.TryParse(runnerDesc.RunnerName.Split('.')[0], out int clothNumber))
                                 {
-                                    runner.ClothNumber = (double)clothNumber;
-                                    runner.StallDraw = (double)clothNumber;
+                                    runner.ClothNumber = clothNumber;
+                                    runner.StallDraw = clothNumber;
                                 }
                             }
                             else if (marketCatalogue.EventType.Name.Contains("Horse"))
                             {
                                 // Cloth Number should be in the metadata
                                 if (runnerDesc.Metadata != null && runnerDesc.Metadata.ContainsKey("CLOTH_NUMBER") && runnerDesc.Metadata["CLOTH_NUMBER"] != null && int.TryParse(runnerDesc.Metadata["CLOTH_NUMBER"], out int clothNumber))
-                                    runner.ClothNumber = (double)clothNumber;
+                                    runner.ClothNumber = clothNumber;
 
                                 // Draw may be in the metadata
                                 if (runnerDesc.Metadata != null && runnerDesc.Metadata.ContainsKey("STALL_DRAW") && runnerDesc.Metadata["STALL_DRAW"] != null && int.TryParse(runnerDesc.Metadata["STALL_DRAW"], out int stall))
-                                    runner.StallDraw = (double)stall;
+                                    runner.StallDraw = stall;
                             }
 
                         }

@@ -134,7 +134,7 @@ namespace BetBotPro.Models.Betfair
                             }
                             else
                             {
-                                limitOrder.Price = (double)1.01;
+                                limitOrder.Price = 1.01;
                             }
                         }
 
