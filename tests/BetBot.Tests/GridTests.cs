@@ -6,7 +6,7 @@ using Xunit;
 namespace BetBot.Tests
 {
     /// <summary>
-    /// The headless race grid the bot scans (Form1.mainGrid2, CSharpAPI5.0.cs): the rows of a races
+    /// The headless race grid the bot scans (Form1.mainGrid2, Grid.cs): the rows of a races
     /// table become GridRows whose cells keep the column order and read null for a column the
     /// table does not have.
     /// </summary>
