@@ -1,6 +1,6 @@
 // Stand-in for Telerik UI for WPF (a commercial UI library NuGet does not serve): the controls of
-// Telerik.Windows.Controls and its sub-namespaces, with only the types and members that BetBotPro,
-// WeldeRex and their .xaml use. Each control derives from the nearest WPF control, and each property
+// Telerik.Windows.Controls and its sub-namespaces, with only the types and members that BetBotPro
+// and its .xaml use. Each control derives from the nearest WPF control, and each property
 // a .xaml binds is a dependency property. RadGridView is a DataGrid showing its columns,
 // RadNumericUpDown a text box editing Value, RadPropertyGrid a list of Item's properties with an
 // editor each. A grid column's filter (distinct values, field conditions) is in the grid's
