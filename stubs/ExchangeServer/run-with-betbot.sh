@@ -7,9 +7,9 @@ set -e
 root=$(cd "$(dirname "$0")/../.." && pwd)
 port=${1:-8800}
 server=$root/stubs/ExchangeServer/bin/Debug/net48/ExchangeServer.exe
-betbot=$root/001_BetBotPro/src/BetBot/bin/Debug/net48/BetBot.exe
+betbot=$root/src/BetBot/bin/Debug/net48/BetBot.exe
 dotnet build "$root/stubs/ExchangeServer/ExchangeServer.csproj" -nologo -v q
-dotnet build "$root/001_BetBotPro/src/BetBot/BetBot.csproj" -nologo -v q
+dotnet build "$root/src/BetBot/BetBot.csproj" -nologo -v q
 mono "$server" --configure "$betbot.config" "$port"
 mono "$server" "$port" ${2:+"$2"} ${3:+"$3"} &
 pid=$!
