@@ -337,8 +337,8 @@ namespace BetBotPro.Staking
 
             using (await _mutex.LockAsync())
             {
-                // A BetId already in the results means this is a resettlement. Only single-bet
-                // results carry a BetId, so a repeated dutch is appended as new.
+                // A BetId already in the results, or among a stored dutch's orders, means this is a
+                // resettlement.
                 var x = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (x > -1)

@@ -268,8 +268,7 @@ namespace BetBotPro.Staking
 
             using (await _mutex.LockAsync())
             {
-                // Results with more than one leg store no BetId, so only single-bet results can
-                // match here.
+                // Results with more than one leg store no BetId; they match by their stored orders.
                 int idx = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
                 if (idx > -1)
                 {

@@ -375,8 +375,8 @@ namespace BetBotPro.Staking
             {
                 // A settlement whose first BetId matches a stored result replaces that result, and
                 // every later result is replayed from its stored orders and commission so that
-                // balance, streaks and targets chain again. Only single-bet results carry a BetId,
-                // so dutched settlements never match and are always appended.
+                // balance, streaks and targets chain again. Only single-bet results carry a BetId;
+                // a dutched settlement matches by the stored result's orders.
                 var indexCOS = StakingProgress.BetResults.FindIndex(p => p.BetId == clearedOrderSummaryList.First().BetId || (p.ClearedOrderSummaryList != null && p.ClearedOrderSummaryList.Any(c => c.BetId == clearedOrderSummaryList.First().BetId)));
 
                 if (indexCOS > -1)

@@ -913,8 +913,7 @@ namespace BetBotPro.Models.Betdaq
                     else
                     {
                         // When not live, the balance is the account balance plus the P/L of every
-                        // system. Each system must therefore have a staking plan with progress and
-                        // stats.
+                        // system that has a staking plan with progress and stats.
                         double aggregateProfitLoss = 0;
                         foreach (ControlSettings cs in SystemSettingsDict.ToArray().Select(x => x.Value).ToList())
                         {

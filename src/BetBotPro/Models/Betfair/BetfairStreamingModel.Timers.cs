@@ -361,7 +361,7 @@ namespace BetBotPro.Models.Betfair
             catch (Exception ex)
             {
                 // Any failure skips the rest of the pass. The next tick still runs because of
-                // finally.
+                // finally, unless the model is being disposed.
                 LogManager.GetCurrentClassLogger().Error(ex, "Logs");
             }
             finally
