@@ -108,8 +108,8 @@ namespace BetBotPro.Models
         #endregion Balance
 
         /// <summary>
-        /// Never sums both balances. UK wins when known, otherwise AUS is used, or 0. For example,
-        /// UK 100 and AUS 50 give 100.
+        /// The sum of both balances; an unknown one adds 0. For example, UK 100 and AUS 50 give
+        /// 150.
         /// </summary>
         public double TotalBalance
         {
@@ -117,7 +117,7 @@ namespace BetBotPro.Models
             {
                 if (UKBalance != null)
                 {
-                    return (double)UKBalance;
+                    return (double)UKBalance + AUSBalance.GetValueOrDefault();
                 }
                 else
                 {
