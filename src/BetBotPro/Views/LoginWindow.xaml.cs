@@ -48,11 +48,12 @@ namespace BetBotPro.Views
            
             endpoint = new ApplicationSettings("Main", Exchange.BetfairStreaming).GetBetfairEndPointSetting();
 
-            DataContext = null;
-            // Bindings such as LoginViewModel.LicenceViewVisibility resolve against this window.
-            DataContext = this;
-                
             loginViewModel = new LoginViewModel(_exchange, endpoint);
+
+            DataContext = null;
+            // Bindings such as LoginViewModel.LicenceViewVisibility resolve against this window,
+            // so it is set once the view model exists.
+            DataContext = this;
 
             // A close action the view model already set is kept.
             if (loginViewModel.CloseAction == null)

@@ -47,11 +47,11 @@ namespace BetBotPro.Views.Betdaq
             var settings = new BetBotPro.Settings.ApplicationSettings("Main", Exchange.BetfairStreaming);
             string endpointName = settings.GetBetdaqEndPointSetting();
 
-            // Set data context so bindings work
-            this.DataContext = this;
-
             // Initialize login view-model with proper exchange type and endpoint name.
             loginViewModel = new LoginViewModel(Exchange.Betdaq, endpointName);
+
+            // Set data context so bindings work, once the view model they read exists
+            this.DataContext = this;
 
             // Ensure close action
             if (loginViewModel.CloseAction == null)
