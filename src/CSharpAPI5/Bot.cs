@@ -190,21 +190,25 @@ namespace CSharpAPI5
                     if (createdthreads.Peek() != Thread.CurrentThread.ManagedThreadId)
                     {
                         Utilities.write("I am suspending my self...", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
-                        // Joining the current thread never returns. An older loop thread whose id
-                        // is no longer on top of createdthreads parks here, so only the most
-                        // recently started thread keeps scanning the grid.
-                        Thread.CurrentThread.Join();
+                        // An older loop thread whose id is no longer on top of createdthreads ends
+                        // here, so only the most recently started thread keeps scanning the grid
+                        // and no parked foreground thread keeps the program from exiting.
+                        return;
                     }
 
                     // Removals are deferred to this loop. Failure callbacks only queue the
                     // selection ids, and this thread takes them out of placedBetsSelections at the
-                    // start of each pass.
-                    foreach (int s in placedBetsSelections_todelete)
+                    // start of each pass, then empties the queue.
+                    lock (placedBetsSelections_todelete)
                     {
-                        if (Form1.placedBetsSelections.Contains(s))
+                        foreach (int s in placedBetsSelections_todelete)
                         {
-                            Form1.placedBetsSelections.Remove(s);
+                            if (Form1.placedBetsSelections.Contains(s))
+                            {
+                                Form1.placedBetsSelections.Remove(s);
+                            }
                         }
+                        placedBetsSelections_todelete.Clear();
                     }
                     for (int i = 0; i < grid.Rows.Count; i++)
                     {
@@ -219,7 +223,7 @@ namespace CSharpAPI5
                         {
                             int market_ID = int.Parse(grid.Rows[i].Cells["marketId"].ToString());
 
-                            if (Form1.rowsmap[market_ID].DefaultCellStyle.BackColor == Form1.ColorActive)
+                            if (Form1.rowsmap.ContainsKey(market_ID) && Form1.rowsmap[market_ID].DefaultCellStyle.BackColor == Form1.ColorActive)
                             {
                                 // Active rows are skipped in live mode unless in-play betting is
                                 // on. In replay without in-play betting they are closed instead.
@@ -786,6 +790,8 @@ namespace CSharpAPI5
             catch (Exception ex1)
             {
                 Utilities.Exc(ex1);
+                // The loop has ended: the bot is shown stopped, so it can be started again.
+                Stop();
             }
            
         }
@@ -796,9 +802,9 @@ namespace CSharpAPI5
             {
                 // Price callbacks can come from a worker thread. The call is re-posted to the UI
                 // thread because the grids and shared dictionaries are touched below.
-                if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
+                if (mForm != null && mForm.InvokeRequired)
                 {
-                    Form.ActiveForm.Invoke(new GetMarketPricesTask.OnGetMarketPricesDelegate(GetMarketPricesTask_OnGetGetMarketPrices), new object[] { respUK, respAU, market, toplace });
+                    mForm.Invoke(new GetMarketPricesTask.OnGetMarketPricesDelegate(GetMarketPricesTask_OnGetGetMarketPrices), new object[] { respUK, respAU, market, toplace });
                 }
                 else
                 {
@@ -1701,6 +1707,7 @@ namespace CSharpAPI5
                     // The id is queued rather than removed here. OnTimer deletes it from
                     // placedBetsSelections on its next pass, which lets the selection qualify
                     // again.
+                    lock (placedBetsSelections_todelete)
                     if (!placedBetsSelections_todelete.Contains(selection_id))
                     {
                         placedBetsSelections_todelete.Add(selection_id);
@@ -1768,8 +1775,8 @@ namespace CSharpAPI5
         }
 
         /// <summary>
-        /// Batch version: each entry in the arrays is one bet. The whole-response error code and
-        /// first result apply to every entry.
+        /// Batch version: each entry in the arrays is one bet, with its result at the same index.
+        /// The whole-response error code applies to every entry.
         /// </summary>
         private static void PlaceBetTask_OnPlaceBet(int[] market_ID, BetBot.betfair.UK.exchange.PlaceBetsResp respUK, BetBot.betfair.AU.exchange.PlaceBetsResp respAU, double[] lessthanminimum, double[] orig_price, int[] selection_id, string[] bettype)
         {
@@ -1778,8 +1785,8 @@ namespace CSharpAPI5
                 Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ": onPLACEBET running", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
                 for (int i = 0; i < market_ID.Length; i++)
                 {
-                    if ((respUK != null && respUK.errorCode == 0 && respUK.betResults != null && respUK.betResults[0].resultCode == PlaceBetsResultEnum.SUCCESS) ||
-                      (respAU != null && respAU.errorCode == 0 && respAU.betResults != null && respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.SUCCESS))
+                    if ((respUK != null && respUK.errorCode == 0 && respUK.betResults != null && respUK.betResults[i].resultCode == PlaceBetsResultEnum.SUCCESS) ||
+                      (respAU != null && respAU.errorCode == 0 && respAU.betResults != null && respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.SUCCESS))
                     {
                         if (!Form1.placedBets.Contains(market_ID[i]))
                         {
@@ -1791,15 +1798,15 @@ namespace CSharpAPI5
                             ((respUK != null && respUK.betResults.Length != 0) ||
                             (respAU != null && respAU.betResults.Length != 0)))
                         {
-                            Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ", Place bet but call update (" + (respUK != null ? "uk" : "au") + "bet id):" + (respUK != null ? respUK.betResults[0].betId : respAU.betResults[0].betId).ToString(), "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
-                            UpdateBetTask utask = new UpdateBetTask((respUK != null ? respUK.betResults[0].betId : respAU.betResults[0].betId),
+                            Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ", Place bet but call update (" + (respUK != null ? "uk" : "au") + "bet id):" + (respUK != null ? respUK.betResults[i].betId : respAU.betResults[i].betId).ToString(), "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
+                            UpdateBetTask utask = new UpdateBetTask((respUK != null ? respUK.betResults[i].betId : respAU.betResults[i].betId),
                                 bettype[i].ToLower() == "l" ? 1.01 : 1000, Math.Round(2 * Form1.minimumStake + lessthanminimum[i], 2), bettype[i].ToLower() == "l" ? 1.01 : 1000, Form1.minimumStake, respUK != null ? BettingExchangeType.UK : BettingExchangeType.AUS,
                                 orig_price[i], market_ID[i], selection_id[i], Utilities.GetProperty("KEEP_BETS_INPLAY") == "1" && (respUK != null), bettype[i]);
                             utask.PerformTask();
                         }
                         else
                         {
-                            long id1 = respUK != null ? respUK.betResults[0].betId : respAU.betResults[0].betId;
+                            long id1 = respUK != null ? respUK.betResults[i].betId : respAU.betResults[i].betId;
 
 
                             Utilities.write("PlaceFinal\t" + market_ID[i].ToString() + "\t" + id1.ToString() + "\n", "log" + filepath + ".txt");
@@ -1831,27 +1838,28 @@ namespace CSharpAPI5
                     }
                     else if (respUK != null)
                     {
-                        Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ": " + respUK.betResults[0].resultCode.ToString() + "\n", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
-                        if (respUK.betResults[0].resultCode == PlaceBetsResultEnum.INSUFFICIENT_BALANCE ||
-                            respUK.betResults[0].resultCode == PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ||
-                            respUK.betResults[0].resultCode == PlaceBetsResultEnum.INVALID_SIZE ||
-                            respUK.betResults[0].resultCode == PlaceBetsResultEnum.AUTHORISATION_PENDING)
-                            Form1.highlight_bet = Utilities.AddHighlightReason(market_ID[i], selection_id[i], respUK.betResults[0].resultCode == PlaceBetsResultEnum.INSUFFICIENT_BALANCE || respUK.betResults[0].resultCode == PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ? Form1.NO_BET_INSUFFICIENT_FUNDS : Form1.NO_BET_INVALID_SIZE, Form1.highlight_bet);
+                        Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ": " + respUK.betResults[i].resultCode.ToString() + "\n", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
+                        if (respUK.betResults[i].resultCode == PlaceBetsResultEnum.INSUFFICIENT_BALANCE ||
+                            respUK.betResults[i].resultCode == PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ||
+                            respUK.betResults[i].resultCode == PlaceBetsResultEnum.INVALID_SIZE ||
+                            respUK.betResults[i].resultCode == PlaceBetsResultEnum.AUTHORISATION_PENDING)
+                            Form1.highlight_bet = Utilities.AddHighlightReason(market_ID[i], selection_id[i], respUK.betResults[i].resultCode == PlaceBetsResultEnum.INSUFFICIENT_BALANCE || respUK.betResults[i].resultCode == PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ? Form1.NO_BET_INSUFFICIENT_FUNDS : Form1.NO_BET_INVALID_SIZE, Form1.highlight_bet);
 
                     }
                     else if (respAU != null)
                     {
-                        Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ": " + respAU.betResults[0].resultCode.ToString() + "\n", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
-                        if (respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INSUFFICIENT_BALANCE ||
-                        respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ||
-                        respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INVALID_SIZE ||
-                        respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.AUTHORISATION_PENDING
+                        Utilities.write("\n" + DateTime.Now.ToLongTimeString() + ": " + respAU.betResults[i].resultCode.ToString() + "\n", "debug_" + Utilities.GetWeekNumber(Form1.Now()) + ".txt");
+                        if (respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INSUFFICIENT_BALANCE ||
+                        respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ||
+                        respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INVALID_SIZE ||
+                        respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.AUTHORISATION_PENDING
                            )
-                            Form1.highlight_bet = Utilities.AddHighlightReason(market_ID[i], selection_id[i], respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INSUFFICIENT_BALANCE || respAU.betResults[0].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ? Form1.NO_BET_INSUFFICIENT_FUNDS : Form1.NO_BET_INVALID_SIZE, Form1.highlight_bet);
+                            Form1.highlight_bet = Utilities.AddHighlightReason(market_ID[i], selection_id[i], respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.INSUFFICIENT_BALANCE || respAU.betResults[i].resultCode == BetBot.betfair.AU.exchange.PlaceBetsResultEnum.EXPOSURE_OR_AVAILABLE_BALANCE_EXCEEDED ? Form1.NO_BET_INSUFFICIENT_FUNDS : Form1.NO_BET_INVALID_SIZE, Form1.highlight_bet);
                         if (Form1.placedBets.Contains(market_ID[i]))
                         {
                             Form1.placedBets.Remove(market_ID[i]);
                         }
+                        lock (placedBetsSelections_todelete)
                         if (!placedBetsSelections_todelete.Contains(selection_id[i]))
                         {
                             placedBetsSelections_todelete.Add(selection_id[i]);
@@ -1888,9 +1896,9 @@ namespace CSharpAPI5
             {
                 // Re-posted to the UI thread, as with the price callback, before shared state is
                 // changed.
-                if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
+                if (mForm != null && mForm.InvokeRequired)
                 {
-                    Form.ActiveForm.Invoke(new UpdateBetTask.OnUpdateBetDelegate(UpdateBetTask_OnUpdateBet), new object[] { bet_id, respUK, respAU, orig_price, marketID, selectionId, bettype });
+                    mForm.Invoke(new UpdateBetTask.OnUpdateBetDelegate(UpdateBetTask_OnUpdateBet), new object[] { bet_id, respUK, respAU, orig_price, marketID, selectionId, bettype });
                 }
                 else
                 {
@@ -2049,9 +2057,9 @@ namespace CSharpAPI5
         private static void PlaceBetTask_OnPlaceBet_BQ(GBE_Data.GBE_API.PlaceOrdersNoReceiptResponse response, int market_ID, int selection_id)
         {
             // Same UI-thread marshalling for BQ placement results.
-            if (Form.ActiveForm != null && Form.ActiveForm.InvokeRequired)
+            if (mForm != null && mForm.InvokeRequired)
             {
-                Form.ActiveForm.Invoke(new PlaceBetTask_BQ.OnPlaceBetDelegate_BQ(PlaceBetTask_OnPlaceBet_BQ), new object[] { response, market_ID, selection_id });
+                mForm.Invoke(new PlaceBetTask_BQ.OnPlaceBetDelegate_BQ(PlaceBetTask_OnPlaceBet_BQ), new object[] { response, market_ID, selection_id });
             }
             else
             {
@@ -2100,6 +2108,7 @@ namespace CSharpAPI5
                         {
                             Form1.placedBets.Remove(market_ID);
                         }
+                        lock (placedBetsSelections_todelete)
                         if (!placedBetsSelections_todelete.Contains(selection_id))
                         {
                             placedBetsSelections_todelete.Add(selection_id);

@@ -193,6 +193,8 @@ namespace CSharpAPI5
                             bet.size = bets_UK[i].size;
                             bet.betType = bets_UK[i].betType;
                             bet.betStatus = bets_UK[i].betStatus;
+                            bet.betCategoryType = bets_UK[i].betCategoryType;
+                            bet.bspLiability = bets_UK[i].bspLiability;
                             bet.betId = bets_UK[i].betId;
                             bet.transactionId = bets_UK[i].transactionId;
                             // A transaction id already seen in this response is not added again,
@@ -228,6 +230,8 @@ namespace CSharpAPI5
                             {
                                 bet.betStatus = BetBot.betfair.UK.exchange.BetStatusEnum.U;
                             }
+                            bet.betCategoryType = (BetBot.betfair.UK.exchange.BetCategoryTypeEnum)bets_AU[i].betCategoryType;
+                            bet.bspLiability = bets_AU[i].bspLiability;
                             bet.betId = bets_AU[i].betId;
                             bet.transactionId = bets_AU[i].transactionId;
                             if (!transaction_ids.Contains(bet.transactionId))

@@ -57,13 +57,13 @@ namespace CSharpAPI5
                         this.selectionsGrid.Enabled = true;
                         dataGridViewCell.Value = null;
                     }
-                    this.UpdateActiveRaces();
-                    // Changing the race tick clears any runner choices for that market, but only
-                    // after the file was saved, so the cleared list is written on the next save.
+                    // Changing the race tick clears any runner choices for that market before the
+                    // file is saved, so no runner line of it is reloaded.
                     if (Form1.selectionsToPlace.ContainsKey(num))
                     {
                         Form1.selectionsToPlace[num] = new List<int>();
                     }
+                    this.UpdateActiveRaces();
                 }
                 DataGridViewRow dataGridViewRow2 = this.mainGrid.Rows[e.RowIndex];
                 int num2 = int.Parse(dataGridViewRow2.Cells["marketId"].Value.ToString());
@@ -369,10 +369,10 @@ namespace CSharpAPI5
                             thread.Start();
                         }
                     }
-                    if (Form1.betfair != true)
+                    // With both exchanges the second exchange is queried by the linked market id,
+                    // and only for a market that has one, as waitingforprices counts.
+                    if (Form1.betfair == false || (Form1.betfair == null && Form1.marketsMap.ContainsKey(marketId)))
                     {
-                        // With both exchanges the second exchange is queried by the linked market
-                        // id, so marketsMap must hold the market.
                         IApiTask apiTask3 = new GetMarketPricesTask_BQ(_readonlyAgent, (Form1.betfair == null) ? Form1.marketsMap[marketId].Value : marketId, false);
                         Thread thread2 = new Thread(new ThreadStart(apiTask3.PerformTask));
                         thread2.IsBackground = true;

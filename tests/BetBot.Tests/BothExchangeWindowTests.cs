@@ -80,7 +80,7 @@ namespace BetBot.Tests
         /// <summary>
         /// A press on a cell's content, as the grid raises it for a mouse click there.
         /// </summary>
-        private static bool ContentClick(DataGridView grid, DataGridViewCell cell)
+        internal static bool ContentClick(DataGridView grid, DataGridViewCell cell)
         {
             typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(grid, new object[] { new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex) });

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -114,10 +115,65 @@ namespace BetBot.Tests
 
             Assert.True(Window.WaitFor(() => File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
             string[] lines = File.ReadAllLines(log);
-            var bet = window.Server.Exchange.Bets.Single();
+            var bet = window.Server.Exchange.Bets.Single(b => b.Market.Id == 201);
             Assert.Contains("PlaceFinal\t201\t" + bet.Id, lines);
             Assert.Contains(lines, l => l.StartsWith("MatchedBets\t201\t") && l.Contains("|ML2.00@"));
             Assert.Contains(lines, l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
+        }
+
+        /// <summary>
+        /// A starting-price lay, unmatched before the off of race 203, shows in the race's matched
+        /// bets as its liability at "[SP?]".
+        /// </summary>
+        [Fact]
+        public void AnUnmatchedStartingPriceBetShowsItsLiabilityAtSP()
+        {
+            string bsp = Settings1.Default.BSP;
+            Settings1.Default.BSP = "1";
+            try
+            {
+                new PlaceBetTask(203, 2031, 0, "L", 3.2, 2, BettingExchangeType.UK, Form1.minimumStake, 3.2, false, 3.2).PerformTask();
+            }
+            finally
+            {
+                Settings1.Default.BSP = bsp;
+            }
+
+            Assert.True(Window.WaitFor(() => window.Do(() => Form1.matchedBets.ContainsKey(203) && Form1.matchedBets[203].Contains("|UL[4.40]@[SP?]")), 1));
+        }
+
+        /// <summary>
+        /// Two lays of race 203 sent in one batch, below the prices on offer so they stay
+        /// unmatched, are each kept under their own bet id.
+        /// </summary>
+        [Fact]
+        public void EachBetOfABatchIsKeptUnderItsOwnId()
+        {
+            var batch = new PlaceBetTaskMultiple();
+            batch.AddBet(203, 2033, 0, "L", 1.5, 2, BettingExchangeType.UK, Form1.minimumStake, 1.5, false);
+            batch.AddBet(203, 2034, 0, "L", 1.5, 2, BettingExchangeType.UK, Form1.minimumStake, 1.5, false);
+            batch.PerformTask();
+
+            var ids = window.Server.Exchange.Bets.Where(b => b.Market.Id == 203 && b.Runner.Id >= 2033).Select(b => b.Id).ToList();
+            Assert.Equal(2, ids.Count);
+            Assert.All(ids, id => Assert.True(window.Do(() => Form1.placedBetsIdsMapMarkets.ContainsKey(id))));
+        }
+
+        /// <summary>
+        /// Ticking race 203 in the races grid drops the runner chosen in it, also from bets.txt,
+        /// which the next start reads back. A second press unticks it again.
+        /// </summary>
+        [Fact]
+        public void TickingARaceDropsItsChosenRunnersFromTheSavedBets()
+        {
+            DataGridView races = window.Find<DataGridView>("mainGrid");
+            window.Do(() => Form1.selectionsToPlace[203] = new List<int> { 2031 });
+            window.Do(() => BothExchangeWindowTests.ContentClick(races, Form1.rowsmap[203].Cells[0]));
+            string[] saved = File.ReadAllLines("bets.txt");
+            window.Do(() => BothExchangeWindowTests.ContentClick(races, Form1.rowsmap[203].Cells[0]));
+
+            Assert.Contains(saved, l => l.StartsWith("\"203\";") && l.EndsWith(";\" \""));
+            Assert.DoesNotContain(saved, l => l.StartsWith("\"203\";") && l.EndsWith(";\"2031\""));
         }
 
         /// <summary>
