@@ -107,6 +107,8 @@ namespace BetBot.Tests
                 // As Bot.PlaceBetTask_OnPlaceBet does for a negative lessthanminimum.
                 new UpdateBetTask(betId, 1000, Math.Round(2 * 2 + lessthanminimum, 2), 1000, 2, BettingExchangeType.UK, 3, 301, 3011, false, "b").PerformTask();
                 new GetMUBetsTask(301, 1, UK.BetStatusEnum.MU).PerformTask();
+                // The window's request-rate label counts these requests of the current second.
+                Assert.NotEqual(0, LoginTask.GetRequestsPerSecond());
             }
             finally
             {

@@ -51,7 +51,7 @@ namespace CSharpAPI5.Utils
             if (m_exchange == BettingExchangeType.UK)
             {
                 GetMUBetsReq getMUBetsReq = new GetMUBetsReq();
-                getMUBetsReq.betStatus = BetStatusEnum.MU;
+                getMUBetsReq.betStatus = m_betstatus;
                 getMUBetsReq.marketId = m_market;
                 getMUBetsReq.orderBy = BetsOrderByEnum.BET_ID;
                 getMUBetsReq.sortOrder = SortOrderEnum.ASC;
@@ -110,7 +110,6 @@ namespace CSharpAPI5.Utils
                         break;
                 }
 
-                getMUBetsReq.betStatus = BetBot.betfair.AU.exchange.BetStatusEnum.MU;
                 getMUBetsReq.marketId = m_market;
                 getMUBetsReq.orderBy = BetBot.betfair.AU.exchange.BetsOrderByEnum.BET_ID;
                 getMUBetsReq.sortOrder = BetBot.betfair.AU.exchange.SortOrderEnum.ASC;

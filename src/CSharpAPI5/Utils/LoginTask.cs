@@ -60,10 +60,9 @@ namespace CSharpAPI5.Utils
 
         public static int GetRequestsPerSecond()
         {
-            // True while the last counting window began less than one second ago; once a full
-            // second has passed with no new request, the rate reads as zero instead of the stale
-            // count.
-            if (lastRequestCall.Subtract(DateTime.Now) > (-TimeSpan.FromSeconds(1.0)))
+            // Once a full second has passed since the last counting window began, the rate reads
+            // as zero instead of the stale count.
+            if (lastRequestCall.Subtract(DateTime.Now) <= (-TimeSpan.FromSeconds(1.0)))
             {
                 return 0;
             }
