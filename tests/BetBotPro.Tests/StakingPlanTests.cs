@@ -29,7 +29,7 @@ namespace BetBotPro.Tests
             yield return Row("Fibonacci15StepStake", "Back", 3.0, false, cs => { }, 2, 3);
             yield return Row("RetirementStakingPlan", "Back", 3.0, false, cs => { }, 20, 23.33);
             yield return Row("KellyStake", "Back", 6.0, false, cs => { }, 4, 3.84);
-            yield return Row("KellyLayStake", "Lay", 6.0, false, cs => { }, 4, 3.2);
+            yield return Row("KellyLayStake", "Lay", 3.0, false, cs => { }, 40, 8);
             yield return Row("DAlembertStakingPlan", "Back", 3.0, false, cs => { }, 2, 4);
             yield return Row("Lay1to4StakingPlan", "Lay", 3.0, false, cs => { }, 2, 4);
             yield return Row("Lay88StakingPlan", "Lay", 3.0, false, cs => { }, 2, 4);
@@ -133,6 +133,19 @@ namespace BetBotPro.Tests
 
             Assert.Equal(1000 - size, balance, 6);
             Assert.Equal(balance, system.StakingPlan.StakingProgress.BetResults.Last().Balance, 6);
+        }
+
+        /// <summary>
+        /// A lay at 6 of a runner that wins one race in five loses more than it wins: no stake.
+        /// </summary>
+        [Fact]
+        public void AnUnfavourableKellyLayGetsNoStake()
+        {
+            var system = new SystemSettings(Exchange.Betfair, 1000, SettingsDb.NewInstance()).CurrentControlSettings;
+            system.BetType = "Lay";
+            system.StakingPlanSelected = "KellyLayStake";
+
+            Assert.Equal(0, Bet(system.StakingPlan, "1", 6.0, Side.LAY));
         }
 
         private static double Bet(IStakingPlan plan, string betId, double price, Side side)

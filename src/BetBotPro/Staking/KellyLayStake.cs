@@ -184,20 +184,20 @@ namespace BetBotPro.Staking
                 singleBetCalc.RecoverySize = 0;
 
                 var winProbPercent = stakingPlanArgs.WinProbability / 100.0;
-                // Kelly fraction (b·p − (1 − p)) / b with b = price − 1, scaled by the balance and
-                // divided by Divisor. Example: balance 100, price 3 and WinProbability 40 give b 2
-                // and p 0.4, so the fraction is (0.8 − 0.6) / 2 = 0.1, the amount is 10, and
-                // Divisor 2 makes it 5. When b·p is below 1 − p the result is negative. A price of
-                // 1 makes b zero, and double division then gives infinity or NaN instead of
-                // throwing.
-                stakeSizeLay = resultPrev.Balance * ((((singleBetCalc.BasePrice - 1) * winProbPercent) - (1 - winProbPercent)) / (singleBetCalc.BasePrice - 1)) / stakingPlanArgs.Divisor;
+                // Kelly fraction of a lay, which wins 1 for each price − 1 risked when the runner
+                // loses (1 − p) and loses it when the runner wins (p): (1 − p) − p·(price − 1),
+                // scaled by the balance and divided by Divisor. Example: balance 100, price 3 and
+                // WinProbability 20 give 0.8 − 0.4 = 0.4, so the amount is 40, and Divisor 2 makes
+                // it 20. From a price of 1 / p up the lay is unfavourable and the result is zero
+                // or negative.
+                stakeSizeLay = resultPrev.Balance * ((1 - winProbPercent) - (winProbPercent * (singleBetCalc.BasePrice - 1))) / stakingPlanArgs.Divisor;
                 // A null StakeOrLiability throws here. Any value other than "Liability", ignoring
                 // case, sizes as stake.
                 if (stakingPlanArgs.StakeOrLiability.Equals("Liability", StringComparison.OrdinalIgnoreCase))
                 {
                     // Liability mode reads the Kelly amount as the lay liability and converts it
-                    // to a stake, since liability = stake × (price − 1). With the example above, 5
-                    // / 2 gives a stake of 2.5.
+                    // to a stake, since liability = stake × (price − 1). With the example above, 20
+                    // / 2 gives a stake of 10.
                     singleBetCalc.BaseSize = stakeSizeLay / (singleBetCalc.BasePrice - 1);
                 }
                 else
