@@ -135,6 +135,16 @@ namespace BetBot.Tests
 
         public T Find<T>(string name) where T : Control => Do(() => (T)Form.Controls.Find(name, true).Single());
 
+        /// <summary>
+        /// A press on a cell's content, as the grid raises it for a mouse click there.
+        /// </summary>
+        public static bool ContentClick(DataGridView grid, DataGridViewCell cell)
+        {
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex) });
+            return true;
+        }
+
         public void Click(string button) => Do(() => { ((Button)Form.Controls.Find(button, true).Single()).PerformClick(); return true; });
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using CSharpAPI5;
 using CSharpAPI5.Utils;
@@ -60,11 +59,11 @@ namespace BetBot.Tests
             window.Do(() => Form1.rowsmap[201].Cells[0].Value = true);
             Assert.True(Window.WaitFor(() => window.Do(() => Form1.rowsmap[201].Cells["favourite"].Value as string) == "1. Swift Flyer[3.25|3.50][3.55|3.20]0"));
             DataGridView races = window.Find<DataGridView>("mainGrid"), selections = window.Find<DataGridView>("selectionsGrid");
-            window.Do(() => ContentClick(races, Form1.rowsmap[201].Cells["marketId"]));
+            window.Do(() => Window.ContentClick(races, Form1.rowsmap[201].Cells["marketId"]));
             Func<DataGridViewRow> flyer = () => selections.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => r.Cells["selectionId"].Value as string == "2011");
             Assert.True(Window.WaitFor(() => window.Do(() => selections.Enabled && flyer()?.Cells["bq_back"].Value as string == "3.50")));
             Assert.Equal("3.20", window.Do(() => flyer().Cells["bf_back"].Value));
-            window.Do(() => ContentClick(selections, flyer().Cells["bq_back"]));
+            window.Do(() => Window.ContentClick(selections, flyer().Cells["bq_back"]));
             window.Click("manualbet_confirm");
 
             Assert.True(Window.WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Any(l => l.StartsWith("pl\t201\t")), 3));
@@ -75,16 +74,6 @@ namespace BetBot.Tests
             Assert.Contains("PlaceFinal\t201\t" + bet.Id, lines);
             Assert.Contains(lines, l => l.StartsWith("MatchedBets\t201\t") && l.Contains("|MB2.00@3.50"));
             Assert.Contains(lines, l => l.StartsWith("pl\t201\t" + bet.Profit.Value.ToString("0.00", Form1.culture_GB) + "\t"));
-        }
-
-        /// <summary>
-        /// A press on a cell's content, as the grid raises it for a mouse click there.
-        /// </summary>
-        internal static bool ContentClick(DataGridView grid, DataGridViewCell cell)
-        {
-            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(cell.ColumnIndex, cell.RowIndex) });
-            return true;
         }
     }
 }

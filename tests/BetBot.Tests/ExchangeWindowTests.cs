@@ -168,9 +168,9 @@ namespace BetBot.Tests
         {
             DataGridView races = window.Find<DataGridView>("mainGrid");
             window.Do(() => Form1.selectionsToPlace[203] = new List<int> { 2031 });
-            window.Do(() => BothExchangeWindowTests.ContentClick(races, Form1.rowsmap[203].Cells[0]));
+            window.Do(() => Window.ContentClick(races, Form1.rowsmap[203].Cells[0]));
             string[] saved = File.ReadAllLines("bets.txt");
-            window.Do(() => BothExchangeWindowTests.ContentClick(races, Form1.rowsmap[203].Cells[0]));
+            window.Do(() => Window.ContentClick(races, Form1.rowsmap[203].Cells[0]));
 
             Assert.Contains(saved, l => l.StartsWith("\"203\";") && l.EndsWith(";\" \""));
             Assert.DoesNotContain(saved, l => l.StartsWith("\"203\";") && l.EndsWith(";\"2031\""));
